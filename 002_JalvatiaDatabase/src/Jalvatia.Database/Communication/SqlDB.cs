@@ -1,0 +1,6 @@
+namespace Jalvatia.Communication
+{
+    public class SqlDB
+    {
+    }
+}

@@ -1,0 +1,28 @@
+namespace Jalvatia.Animation
+{
+	public enum ERRORTYPE
+	{
+		ROUTE, 
+		GENSHAFTPART, 
+		GENPARTTYPE, 
+		CNTBYMODEL, 
+		PART_INTERVAL, 
+		DISPENSER, 
+		MAGAZINE, 
+		LINKINVALID, 
+		LINKOVER, 
+		INLINK, 
+		OUTLINK, 
+		LINK, 
+		LINEOVERLAP,
+		OCU, 
+		LINEISOLATION, 
+		RECIPE, 
+		BAY, 
+		TWOWAY, 
+		NODEEXIST,
+		VALUE,
+		ZCU,
+		SETTING,
+	}
+}

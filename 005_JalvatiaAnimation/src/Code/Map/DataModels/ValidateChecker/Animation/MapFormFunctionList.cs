@@ -1,0 +1,38 @@
+namespace Jalvatia.Animation
+{
+    public enum functionList
+    {
+        Undo,
+        Redo,
+        Copy,
+        Paste,
+        Delete,
+        SelectAll,
+        MoveLeft,
+        MoveRight,
+        MoveUp,
+        MoveDown,
+        Rotate,
+        Inversion,
+        Split,
+        NodeZUp,
+        NodeZDown,
+        TypeLabelVisible,
+        NameLabelVisible,
+        MoveToFloor,
+        BayVisible,
+        ScaleXUp,
+        ScaleXDown,
+        ScaleYUp,
+        ScaleYDown,
+        ClearSelection,
+        HomeView,
+        FloorVisbleIdx,
+        SetViewShortcutKey,
+        Save,
+        POSet,
+        DWGVisible,
+        EQPVisible,
+        Merge
+    }
+}

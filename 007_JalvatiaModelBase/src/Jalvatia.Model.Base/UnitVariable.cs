@@ -1,0 +1,14 @@
+using System;
+
+namespace Jalvatia.Model.Base
+{
+    public class UnitVariable : Attribute
+    {
+        public bool isUnit;
+
+        public UnitVariable(bool unit)
+        {
+            isUnit = unit;
+        }
+    }
+}

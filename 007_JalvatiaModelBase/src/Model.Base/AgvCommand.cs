@@ -1,0 +1,14 @@
+namespace Jalvatia.Model.Base
+{
+    
+
+    public class AgvCommand : VCommand
+    {
+        
+        public AgvCommand(uint Id, MR mr, SubCS cs, Part part, Station startNode, Station endNode, TXNode loadNode, TXNode unLoadNode, COMMAND_TYPE type)
+            : base(Id, mr, cs, part, startNode, endNode, loadNode, unLoadNode)
+        {
+            this.CmdType = type;
+        }
+    }
+}

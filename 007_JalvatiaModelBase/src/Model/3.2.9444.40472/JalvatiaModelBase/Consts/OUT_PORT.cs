@@ -1,0 +1,8 @@
+namespace Jalvatia.Model.Base
+{
+    public class OUT_PORT
+    {
+        #region Empty
+        #endregion
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using Jalvatia.Geometry;
+
+namespace Jalvatia.Model.Base
+{
+    public interface ILineStationComponent
+    {
+        Double DistanceToLine { get; set; }
+        LineStation LineStation { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Jalvatia.Model.Base
+{
+    public enum PORT_TYPE
+    {
+        SINGLE,
+        BOTH,
+    }
+}

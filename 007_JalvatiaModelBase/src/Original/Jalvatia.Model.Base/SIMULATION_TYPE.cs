@@ -1,0 +1,8 @@
+namespace Jalvatia.Model.Base
+{
+    public enum SIMULATION_TYPE
+    {
+        MATERIAL_HANDLING,
+        PRODUCTION
+    }
+}

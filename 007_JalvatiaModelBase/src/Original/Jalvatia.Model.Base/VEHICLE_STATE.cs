@@ -1,0 +1,12 @@
+namespace Jalvatia.Model.Base
+{
+    public enum VEHICLE_STATE
+    {
+        IDLE,
+        MOVE_TO_LOAD,
+        LOADING,
+        MOVE_TO_UNLOAD,
+        UNLOADING,
+        STAGE,
+    }
+}
