@@ -7,7 +7,9 @@ dotnet build Jalvatia.sln -c Release -nologo -v q -clp:ErrorsOnly || { echo "0 p
 runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48*/xunit.console.exe 2>/dev/null | head -n 1)
 [ -n "$runner" ] || runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net4*/xunit.console.exe | tail -n 1)
 result=$(mktemp)
-xvfb-run -a mono "$runner" tests/Jalvatia.Tests/bin/Release/Jalvatia.Tests.dll -noshadow -xml "$result" "$@"
+tests_dll=tests/Jalvatia.Tests/bin/Release/Jalvatia.Tests.dll
+[ -z "${JV_OUT:-}" ] || tests_dll=$JV_OUT/bin/Jalvatia.Tests/Release/Jalvatia.Tests.dll
+xvfb-run -a mono "$runner" "$tests_dll" -noshadow -xml "$result" "$@"
 rc=$?
 python3 - "$result" <<'PY'
 import sys, xml.etree.ElementTree as ET
