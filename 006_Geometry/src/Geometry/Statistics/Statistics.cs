@@ -12,7 +12,23 @@ namespace Jalvatia.Geometry
         Normal,
         Triangle,
         Exponential,
-        Gamma
+        Gamma,
+        NONE,
+        NORMAL,
+        CONSTANT,
+        EXPONENTIAL,
+        UNIFORM,
+        ERLANG,
+        LOGNORM,
+        TRIANGLE,
+        WEIBULL,
+        Deterministic,
+        Exponetial,
+        UnifiedReal,
+        LogNormal,
+        Triangular,
+        Weibull,
+        Fix
     }
 
     [JsonObject(MemberSerialization.Fields)]
@@ -24,24 +40,35 @@ namespace Jalvatia.Geometry
             switch (type)
             {
                 case DistributionType.Constant:
+                case DistributionType.CONSTANT:
+                case DistributionType.Deterministic:
+                case DistributionType.Fix:
                     distr = new Const(mean);
                     break;
                 case DistributionType.Triangle:
+                case DistributionType.TRIANGLE:
+                case DistributionType.Triangular:
                     if (offset >= 0)
                     {
                         distr = new Triangle(mean - offset, mean + offset, mean);
                     }
                     break;
                 case DistributionType.Lognormal:
+                case DistributionType.LOGNORM:
+                case DistributionType.LogNormal:
                     distr = new LogNormal(mean, offset);
                     break;
                 case DistributionType.Uniform:
+                case DistributionType.UNIFORM:
+                case DistributionType.UnifiedReal:
                     if (offset >= 0)
                     {
                         distr = new Uniform(mean - offset, mean + offset);
                     }
                     break;
                 case DistributionType.Exponential:
+                case DistributionType.EXPONENTIAL:
+                case DistributionType.Exponetial:
                     if (offset == 0)
                     {
                         distr = new Exponential(mean);
@@ -54,9 +81,11 @@ namespace Jalvatia.Geometry
                     }
                     break;
                 case DistributionType.None:
+                case DistributionType.NONE:
                     distr = new Const(mean); // const
                     break;
                 case DistributionType.Normal:
+                case DistributionType.NORMAL:
                     throw new NotImplementedException("Not Implemented Distribution '" + type.ToString() + "'");
             }
             distr.ProcessingTimeUnitInt = procTimeUnitInt;
