@@ -8,6 +8,7 @@ using devDept.Geometry;
 using Logger;
 using Jalvatia.Geometry;
 using Jalvatia.Model.User;
+using Region = devDept.Eyeshot.Entities.Region;
 
 namespace Jalvatia.Animation
 {

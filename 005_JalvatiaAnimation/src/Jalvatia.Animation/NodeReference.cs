@@ -7,7 +7,7 @@ namespace Jalvatia.Animation
     using devDept.Geometry;
     using Logger;
     using Jalvatia.Database;
-    using Jalvatia.Database.XmlDB;
+    using static Jalvatia.Database.XmlDB;
     using Jalvatia.Geometry;
     using Jalvatia.Model.Base;
     using Simulation.Engine;
@@ -22,7 +22,7 @@ namespace Jalvatia.Animation
     /// NodeReference: 설비 객체
     /// </summary>
     [Serializable]
-    public class NodeReference : ObjectReference
+    public partial class NodeReference : ObjectReference
     {
         // 심플레이션 엔진 연결 하는 작업이 먼저 수행 되어아 하는 경우를 위한 플래그객체 = true 시 선 진행
         public static bool ActiveLoad = false;
@@ -819,7 +819,7 @@ namespace Jalvatia.Animation
         {
             try
             {
-                string tableName = this.GetType().Name;
+                string tableName = RefTypeDefine.GetObjName(this.GetType());
 
                 List<Tuple<string, string>> datas = GetSaveDatas(this);
                 Tuple<string, string> upPoints = this.GetUpPointsInfo();

@@ -25,7 +25,7 @@ using Jalvatia.Model.Base;
 namespace Jalvatia.Animation
 {
     [Serializable()]
-    public class ObjectReference : BlockReference
+    public partial class ObjectReference : BlockReference
     {
         public static double InitialHeight = 0;
 
@@ -43,7 +43,9 @@ namespace Jalvatia.Animation
             { typeof(uint), true },
             { typeof(bool), true },
             { typeof(DateTime), true },
-            { typeof(double[,]), true }
+            { typeof(double[,]), true },
+            { typeof(THREE.Vector3), true },
+            { typeof(Color), true }
         };
 
         #region _core
@@ -104,7 +106,7 @@ namespace Jalvatia.Animation
                 if (_core != null)
                     return _core.ID;
                 else
-                    return 0;
+                    return _id;
             }
         }
 
@@ -132,10 +134,10 @@ namespace Jalvatia.Animation
         [Category("0. Obj 정보"), DisplayName("3.레이어(Floor)")]
         [Description("Obj가 속한 층 수입니다.")]
         [Storable(true)]
-        public string Node_Layer
+        public uint Node_Layer
         {
-            get { return LayerName; }
-            set { LayerName = value; }
+            get { return uint.TryParse(LayerName, out uint layer) ? layer : 0; }
+            set { LayerName = value.ToString(); }
         }
 
         [Browsable(true)]
@@ -149,7 +151,7 @@ namespace Jalvatia.Animation
                 if (_core != null)
                     return _core.Name;
                 else
-                    return String.Empty;
+                    return _name;
             }
         }
 
@@ -447,6 +449,10 @@ namespace Jalvatia.Animation
             {
                 if (t.Equals(typeof(string)))
                     return os.ToString();
+                else if (os is THREE.Vector3 v3)
+                    return FormattableString.Invariant($"{v3.X},{v3.Y},{v3.Z}");
+                else if (os is Color color)
+                    return color.Name;
                 else if (t.Equals(typeof(double[,])))
                 {
                     var each = os as double[,];
@@ -514,9 +520,9 @@ namespace Jalvatia.Animation
             {
                 var v = (Vector3D)os;
 
-                Point3D p = new Point3D(v.X, v.Y, v.Z);
+                Point3D q = new Point3D(v.X, v.Y, v.Z);
 
-                return p.ToString();
+                return q.ToString();
             }
             else               
                 return os.ToString();

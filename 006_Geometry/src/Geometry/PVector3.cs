@@ -191,7 +191,7 @@ namespace Jalvatia.Geometry
 
         public override string ToString()
         {
-            return string.Format("{0},{1},{2}", X, Y, Z);
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2}", X, Y, Z);
         }
     }
 }

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 namespace Jalvatia.Model.Base
 {
     [JsonObject(MemberSerialization.OptIn)]
-    public class LineStation : Station, ILineComponent
+    public partial class LineStation : Station, ILineComponent
     {
         [JsonIgnore]
         private TransportLine _line;
@@ -23,7 +23,7 @@ namespace Jalvatia.Model.Base
         private SortedDictionary<double, uint> _rightSTBs4Serial;
 
         [Storable(true)]
-        public double Length { get; set; }
+        public override double Length { get; set; }
         [Storable(true)]
         public uint LineID { get; set; }
 

@@ -1,5 +1,6 @@
 using Simulation.Engine;
 using System.ComponentModel;
+using Jalvatia.Geometry;
 
 namespace Jalvatia.Model.Base
 {

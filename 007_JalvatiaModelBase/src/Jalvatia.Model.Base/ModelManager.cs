@@ -15,7 +15,7 @@ using System.Windows.Forms;
 namespace Jalvatia.Model.Base
 {
     [JsonObject(MemberSerialization.Fields)]
-    public class ModelManager
+    public partial class ModelManager
     {
         private double _animationSpeedRate = 1.0;
 
@@ -368,7 +368,7 @@ namespace Jalvatia.Model.Base
                     List<SimObj> lstResult = new List<SimObj>();
                     if (activeLoad)
                     {
-                        var minfo = t.GetMethods().ToList().Find(x => x.Name == "LoadNode");
+                        var minfo = t.GetMethods().ToList().Find(x => x.Name == "LoadNode" || x.Name == "LoadNode_xml");
                         if (minfo != null)
                         {
                             minfo.Invoke(null, null);
@@ -454,7 +454,7 @@ namespace Jalvatia.Model.Base
                     Dictionary<Type, Dictionary<string, MemberInfo>> typeMemberInfos = new Dictionary<Type, Dictionary<string, MemberInfo>>();
                     if (activeLoad)
                     {
-                        var minfo = t.GetMethods().ToList().Find(x => x.Name == "LoadNode");
+                        var minfo = t.GetMethods().ToList().Find(x => x.Name == "LoadNode" || x.Name == "LoadNode_xml");
                         if (minfo != null)
                         {
                             minfo.Invoke(null, null);
@@ -543,7 +543,7 @@ namespace Jalvatia.Model.Base
                 int level = listLevel[i];
                 foreach (var t in typeDic[level])
                 {
-                    var minfo = t.GetMethods().ToList().Find(x => x.Name == "LoadNode");
+                    var minfo = t.GetMethods().ToList().Find(x => x.Name == "LoadNode" || x.Name == "LoadNode_xml");
                     if (minfo != null)
                     {
                         minfo.Invoke(null, null);

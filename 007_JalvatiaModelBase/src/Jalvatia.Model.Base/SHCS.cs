@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using David;
 using Jalvatia.Model.Base.CurrentManagement;
 using Jalvatia.Model.Base.TaskManagement;
 using Logger;

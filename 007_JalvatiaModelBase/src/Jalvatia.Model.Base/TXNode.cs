@@ -10,7 +10,7 @@ using System.Linq;
 namespace Jalvatia.Model.Base
 {
     [JsonObject(MemberSerialization.OptIn)]
-    public class TXNode : SimNode
+    public partial class TXNode : SimNode
     {
         private UNIT_TYPE _capaType;
 
@@ -195,31 +195,7 @@ namespace Jalvatia.Model.Base
             {
                 case (int)SimPort.PORT_TYPE.ARRIVE:
                     {
-                        foreach (var arrivedSimPort in ArrivedPorts.ToArray())
-                        {
-                            if (arrivedSimPort.Object == port.Object)
-                            {
-                                ArrivedPorts.Remove(arrivedSimPort);
-                            }
-                        }
-                        ArrivedPorts.Add(port);
-
-                        if (ParentNode != null)
-                        {
-                            if (port.FromNode.ParentNode == null)
-                            {
-                                ParentNode.ArriveAtCoupled(simTime, port, this);
-                            }
-                            else
-                            {
-                                if (port.FromNode.ParentNode != null && ParentNode != port.FromNode.ParentNode)
-                                {
-                                    ParentNode.ArriveAtCoupled(simTime, port, this);
-                                }
-                            }
-                        }
-
-                        Request2EnterArrivedObjects(simTime);
+                        this.Arrive(simTime, port);
                     }
                     break;
 
@@ -279,6 +255,35 @@ namespace Jalvatia.Model.Base
                     }
                     break;
             }
+        }
+
+        protected virtual void Arrive(Time simTime, SimPort port)
+        {
+            foreach (var arrivedSimPort in ArrivedPorts.ToArray())
+            {
+                if (arrivedSimPort.Object == port.Object)
+                {
+                    ArrivedPorts.Remove(arrivedSimPort);
+                }
+            }
+            ArrivedPorts.Add(port);
+
+            if (ParentNode != null)
+            {
+                if (port.FromNode.ParentNode == null)
+                {
+                    ParentNode.ArriveAtCoupled(simTime, port, this);
+                }
+                else
+                {
+                    if (port.FromNode.ParentNode != null && ParentNode != port.FromNode.ParentNode)
+                    {
+                        ParentNode.ArriveAtCoupled(simTime, port, this);
+                    }
+                }
+            }
+
+            Request2EnterArrivedObjects(simTime);
         }
 
         protected virtual void EnterCoupledModel(Time simTime, SimPort port)

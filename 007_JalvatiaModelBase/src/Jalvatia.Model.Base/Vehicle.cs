@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Jalvatia.Geometry;
-using Jalvatia.Object;
 using Simulation.Engine;
 using System;
 using System.Collections.Generic;
@@ -15,7 +14,7 @@ namespace Jalvatia.Model.Base
     /// 차량 Entity
     /// </summary>
     [JsonObject(MemberSerialization = MemberSerialization.OptIn)]
-    public class Vehicle : TXNode, IVehicle
+    public partial class Vehicle : TXNode, IVehicle
     {
         /// <summary>
         ///  Vehicle이 Line 위를 이동한 거리(m)
@@ -294,11 +293,11 @@ namespace Jalvatia.Model.Base
         ///  진행중인 Command
         /// </summary>
         [Browsable(false)]
-        public Command Command
+        public VCommand Command
         {
             get
             {
-                return _command;
+                return (VCommand)_command;
             }
             set
             {
@@ -465,6 +464,7 @@ namespace Jalvatia.Model.Base
             {
                 return GetDistanceAtTime(SimEngine.Instance.TimeNow);
             }
+            set { StartPos = value; }
         }
 
         /// <summary>
@@ -538,7 +538,7 @@ namespace Jalvatia.Model.Base
         [Browsable(true)]
         [Category("Vehicle 정보")]
         [DisplayName("5. State")]
-        public VEHICLE_STATE State
+        public VehicleStateValue State
         {
             get
             {
@@ -925,6 +925,10 @@ namespace Jalvatia.Model.Base
             {
                 case (int)PORT_TYPE.MOVE:
                     Move(simTime, this, ref port);
+                    break;
+                case (int)FB_SIGNAL.FB_MTBF:
+                case (int)FB_SIGNAL.FB_FAILURE:
+                    Failure(simTime, port);
                     break;
                 case (int)PORT_TYPE.ARRIVED_TO_STATION:
                     ArriveToStation(simTime, port);

@@ -1,5 +1,4 @@
 using Jalvatia.Geometry;
-using Jalvatia.Model.Base.PortType;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -168,11 +167,11 @@ namespace Jalvatia.Model.Base
             switch (port.PortType)
             {
                 case 0:
-                    ((CS as ACS).AlarmArriveEntity(simTime, this, port.Object as Model.Base.Part, port.FromNode as TXNode));
+                    (CS as ACS).AlarmArriveEntity(simTime, this, port.Object as Model.Base.Part, port.FromNode as TXNode);
                     break;
 
                 case 67:
-                    ((CS as ACS).AlarmArriveStageCmd(simTime, this, port.Object as Model.Base.Part, port.FromNode as TXNode));
+                    (CS as ACS).AlarmArriveStageCmd(simTime, this, port.Object as Model.Base.Part, port.FromNode as TXNode);
                     break;
             }
         }

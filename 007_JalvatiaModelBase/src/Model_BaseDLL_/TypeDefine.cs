@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Jalvatia.Model.Base;
 using Logger;
-using Jalvatia.Object;
 using System.Windows;
 using System.Reflection;
 

@@ -730,7 +730,9 @@ namespace Jalvatia.Database
 
         private static string GenerateVerificationCode()
         {
-            return RandomNumberGenerator.GetInt32(100000, 999999).ToString();
+            byte[] bytes = new byte[4];
+            using (var rng = RandomNumberGenerator.Create()) rng.GetBytes(bytes);
+            return (100000 + BitConverter.ToUInt32(bytes, 0) % 899999).ToString();
         }
 
         private static string GenerateTemporaryPassword()

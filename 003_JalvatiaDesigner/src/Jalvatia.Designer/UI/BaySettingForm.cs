@@ -13,8 +13,6 @@ using Jalvatia.Model.Base;
 using Jalvatia.Database;
 using Logger;
 using System.Numerics;
-using Excel = Microsoft.Office.Interop.Excel;
-using ST.Library.UI.NodeEditor;
 using System.Runtime.CompilerServices;
 
 

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
-using Jalvatia.Logger;
 
 public class ConsoleLogWriter : TextWriter
 {

@@ -1,4 +1,3 @@
-using Jalvatia.Logger;
 using System;
 
 public class LogItem

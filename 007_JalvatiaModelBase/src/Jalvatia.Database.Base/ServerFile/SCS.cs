@@ -1,4 +1,3 @@
-using Microsoft.EntityFrameworkCore;
 using Logger;
 using Newtonsoft.Json;
 using Jalvatia.Geometry;
@@ -14,7 +13,7 @@ using Timer = System.Timers.Timer;
 
 namespace Jalvatia.Model.Base
 {
-    public class SCS : VSubCS
+    public partial class SCS : VSubCS
     {
         #region 변수 및 프로퍼티
 

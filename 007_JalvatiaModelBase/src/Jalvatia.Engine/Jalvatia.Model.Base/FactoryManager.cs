@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Jalvatia.Database;
 using Jalvatia.Geometry;
 using Jalvatia.Model.Base.Structure;
-using Jalvatia.Object;
 using Simulation.Engine;
 using System;
 using System.Collections.Generic;
@@ -17,7 +16,7 @@ namespace Jalvatia.Model.Base
     /// <summary>
     /// 공통 팩토리 데이터를 관리하는 클래스
     /// </summary>
-    public class FactoryManager
+    public partial class FactoryManager
     {
         private static FactoryManager _factoryMng;
 

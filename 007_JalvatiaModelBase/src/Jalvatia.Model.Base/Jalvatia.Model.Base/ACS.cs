@@ -12,7 +12,7 @@ using System.Windows.Forms;
 
 namespace Jalvatia.Model.Base
 {
-    public class ACS : VSubCS
+    public partial class ACS : VSubCS
     {
         /// <summary>
         /// 모든 agv 후보
@@ -2862,8 +2862,8 @@ namespace Jalvatia.Model.Base
             mergeString += (command as VCommand).CmdType.ToString() + "^";
             mergeString += ((command as VCommand).LoadNode != null ? (command as VCommand).LoadNode.Name : " ") + "^";
             mergeString += ((command as VCommand).UnloadNode != null ? (command as VCommand).UnloadNode.Name : " ") + "^";
-            mergeString += (Math.Floor((command as VCommand).ActivatedDateTime.TotalSeconds * 100) / 100).ToString() + "^";
-            mergeString += (Math.Floor((command as VCommand).CompletedDateTime.TotalSeconds * 100) / 100).ToString() + "^";
+            mergeString += (Math.Floor((command as VCommand).ActivatedTime.TotalSeconds * 100) / 100).ToString() + "^";
+            mergeString += (Math.Floor((command as VCommand).CompletedTime.TotalSeconds * 100) / 100).ToString() + "^";
             mergeString += (Math.Floor((command as VCommand).AssignedDateTime.TotalSeconds * 100) / 100).ToString() + "^";
             mergeString += (Math.Floor((command as VCommand).LoadedDateTime.TotalSeconds * 100) / 100).ToString() + "^";
             mergeString += (((VCommand)command).GetVehicle as Agv).Bay + "^";

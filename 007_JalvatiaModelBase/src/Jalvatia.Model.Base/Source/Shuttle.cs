@@ -1,5 +1,5 @@
 using Simulation.Engine;
-using SimResultDBManager;
+using static Jalvatia.Model.Base.SimResultDBManager;
 using System.Runtime.CompilerServices;
 using Logger;
 using Jalvatia.Geometry;

@@ -13,7 +13,7 @@ using Jalvatia.Model.Base.Structure;
 namespace Jalvatia.Model.Base
 {
     [JsonObject(MemberSerialization.Fields)]
-    public  class MES : TXNode, IFactorySystem
+    public  partial class MES : TXNode, IFactorySystem
     {
         #region Internal variables
         private ConcurrentDictionary<uint, PartStep> _dicPartStep;

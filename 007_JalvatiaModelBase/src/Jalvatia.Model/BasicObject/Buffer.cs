@@ -9,12 +9,12 @@ using Jalvatia.Database;
 namespace Jalvatia.Model.Base
 {
     [JsonObject(MemberSerialization.OptIn)]
-    public class Buffer : TXNode
+    public partial class Buffer : TXNode
     {
         #region Constructors
         [JsonIgnore]
-        private List<Object.Part> _wips = new List<Object.Part>();
-        public List<Object.Part> WIPs { get { return _wips; } }
+        private List<Part> _wips = new List<Part>();
+        public List<Part> WIPs { get { return _wips; } }
 
         private List<uint> _wips4Serial;
 
@@ -64,7 +64,7 @@ namespace Jalvatia.Model.Base
             {
                 base.Enter(simTime, port);
 
-                Object.Part arrivedPart = port.Object as Object.Part;
+                Part arrivedPart = port.Object as Part;
                 arrivedPart.PosVec3 = PosVec3;
 
                 if (arrivedPart.MR != null && arrivedPart.MR.EndNode != null)
@@ -104,7 +104,7 @@ namespace Jalvatia.Model.Base
                 TXNode arriedNode = port.FromNode as TXNode;
 
                 //Arrived Object 경로 따라가기
-                Object.Part arrivedPart = port.Object as Object.Part;
+                Part arrivedPart = port.Object as Part;
                 arrivedPart.PosVec3 = PosVec3;
 
                 TXNode findNode = null;
@@ -163,7 +163,7 @@ namespace Jalvatia.Model.Base
         {
             base.Leave(simTime, port);
 
-            WIPs.Remove(port.Object as Object.Part);
+            WIPs.Remove(port.Object as Part);
 
             Request2EnterArrivedObjects(simTime);
         }
@@ -203,7 +203,7 @@ namespace Jalvatia.Model.Base
 
             if( _wips4Serial != null )
             {
-                _wips = new List<Object.Part>();
+                _wips = new List<Part>();
 
                 foreach (var partID in _wips4Serial)
                 {

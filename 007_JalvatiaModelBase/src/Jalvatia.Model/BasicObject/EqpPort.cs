@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Simulation.Engine;
-using Jalvatia.Object;
 using Jalvatia.Geometry;
 using Newtonsoft.Json;
 using Jalvatia.Database;

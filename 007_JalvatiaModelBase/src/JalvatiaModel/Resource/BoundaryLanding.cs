@@ -110,7 +110,7 @@ public static class BoundaryLanding
             dt = double.PositiveInfinity;
             if (r1 > eps) dt = Math.Min(dt, r1);
             if (r2 > eps) dt = Math.Min(dt, r2);
-            if (!double.IsFinite(dt)) return false;
+            if (double.IsNaN(dt) || double.IsInfinity(dt)) return false;
         }
 
         // 이제 TrySolveLandingA에 dt, 경계 위치 전달

@@ -434,7 +434,7 @@ namespace Jalvatia.Model.Base
             SetWaitingCommand(simTime, command);
 
             assignVehicle.Route = assignVehicle.CandidateRoute;
-            assignVehicle.Command = command;
+            assignVehicle.Command = (VCommand)command;
             assignVehicle.State = VEHICLE_STATE.MOVE_TO_LOAD;
             assignVehicle.Destination = command.StartStation;
             command.Vehicle = assignVehicle;
@@ -993,7 +993,7 @@ namespace Jalvatia.Model.Base
             SetWaitingCommand(simTime, command);
 
             assignVehicle.Route = assignVehicle.CandidateRoute;
-            assignVehicle.Command = command;
+            assignVehicle.Command = (VCommand)command;
             command.Part.Command = command;
             assignVehicle.State = VEHICLE_STATE.MOVE_TO_LOAD;
             assignVehicle.Destination = command.StartStation;

@@ -12,19 +12,19 @@ namespace Jalvatia.Model.Base
 
     [JsonObject(MemberSerialization.Fields)]
     #endregion
-    public class Command : IPreprocessSerialization
+    public partial class Command : IPreprocessSerialization
     {
         protected uint _id;
         protected string _name;
         #region //MR
         [Browsable(false)]
-        public TXNode EndNode
+        public Station EndNode
         {
             get { return _endNode; }
             set { this._endNode = value; }
         }
         [Browsable(false)]
-        public TXNode StartNode
+        public Station StartNode
         {
             get { return _startNode; }
             set { this._startNode = value; }
@@ -529,9 +529,9 @@ namespace Jalvatia.Model.Base
 
         private Jalvatia.Geometry.PVector3 _endPos = Jalvatia.Geometry.PVector3.Zero;
         [JsonIgnore]
-        private TXNode _startNode;
+        private Station _startNode;
         [JsonIgnore]
-        private TXNode _endNode;
+        private Station _endNode;
         [JsonIgnore]
         private Station _startStation;
         [JsonIgnore]
@@ -652,11 +652,11 @@ namespace Jalvatia.Model.Base
             }
             if (ModelManager.Instance.SimNodes.ContainsKey(_startNode4Serial))
             {
-                _startNode = (TXNode)ModelManager.Instance.SimNodes[_startNode4Serial];
+                _startNode = (Station)ModelManager.Instance.SimNodes[_startNode4Serial];
             }
             if (ModelManager.Instance.SimNodes.ContainsKey(_endNode4Serial))
             {
-                _endNode = (TXNode)ModelManager.Instance.SimNodes[_endNode4Serial];
+                _endNode = (Station)ModelManager.Instance.SimNodes[_endNode4Serial];
             }
             if (_route4Serial != null)
             {
@@ -728,7 +728,7 @@ namespace Jalvatia.Model.Base
         }
 
         //현재 command
-        public Command(MR mr, SubCS cs, Part part, TXNode startNode, TXNode endNode)
+        public Command(MR mr, SubCS cs, Part part, Station startNode, Station endNode)
         {
             _id = cs.CurrentID ++;
             Name = this.GetName(_id);

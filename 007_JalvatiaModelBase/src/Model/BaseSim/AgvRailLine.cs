@@ -11,7 +11,7 @@ using Simulation.Engine;
 
 namespace Jalvatia.Model.Base
 {
-    public class AgvRailLine : TransportLine
+    public class AgvRailLine : GuidedLine
     {
         private List<PVector3> _upPoints = new List<PVector3>();
         [Browsable(false), ReadOnly(true), Category("Simulation Node Info +")]

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Simulation.Engine;
 using Jalvatia.Model.Common;
 using Jalvatia.Geometry;
-using Jalvatia.Object;
 using System.ComponentModel;
 using Jalvatia.Database;
 using Newtonsoft.Json;
@@ -11,7 +10,7 @@ using Newtonsoft.Json;
 namespace Jalvatia.Model.Base
 {
     [JsonObject(MemberSerialization.OptIn)]
-    public class GuidedLine : TransportLine
+    public partial class GuidedLine : TransportLine
     {
         #region Constructors
         public List<Vehicle> Vehicles

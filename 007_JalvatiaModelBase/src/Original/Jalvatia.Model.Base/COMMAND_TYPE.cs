@@ -6,5 +6,10 @@ namespace Jalvatia.Model.Base
         TRANSFER_UPDATE_COMMAND,
         STAGE_COMMAND,
         LIFTER_COMMAND,
+        JOB,
+        READY,
+        STANDBY,
+        CHARGER,
+        STAGE,
     }
 }

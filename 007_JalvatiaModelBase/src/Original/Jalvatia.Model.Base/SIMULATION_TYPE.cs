@@ -3,6 +3,7 @@ namespace Jalvatia.Model.Base
     public enum SIMULATION_TYPE
     {
         MATERIAL_HANDLING,
-        PRODUCTION
+        PRODUCTION,
+        MHS_MODE,
     }
 }

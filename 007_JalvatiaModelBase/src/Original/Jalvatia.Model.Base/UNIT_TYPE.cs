@@ -11,5 +11,23 @@ namespace Jalvatia.Model.Base
         /// micrometer
         /// </summary>
         QUANTITY,
+        CART,
+        None,
+        MILLI,
+        CENTI,
+        MICRO,
+        KILO,
+        INCH,
+        FOOT,
+        MILE,
+        Millimeter,
+        Centimeter,
+        Micrometer,
+        Meter,
+        Kilometer,
+        Inch,
+        Foot,
+        Feet,
+        Mile,
     }
 }

@@ -8,5 +8,14 @@ namespace Jalvatia.Model.Base
         MOVE_TO_UNLOAD,
         UNLOADING,
         STAGE,
+        TRANSFER,
+        STOP,
+        READY,
+        NORMAL,
+        MEASURE,
+        LOAD,
+        JAM,
+        DOWN,
+        BUMPING,
     }
 }

@@ -1823,7 +1823,7 @@ namespace Jalvatia.Model.Base
         private void MoveBlockIdleOht(Time simTime)
         {
             OCS cs = CS as OCS;
-            BAY targetBay = FactoryManager.Instance.Bays[Bay];
+            Bay targetBay = FactoryManager.Instance.Bays[Bay];
 
             if (Command != null)
             {
@@ -3065,7 +3065,7 @@ namespace Jalvatia.Model.Base
                     {
                         calPos = pos._endPos;
                     }
-                    curPos = Math.Clamp(calPos, Math.Min(pos._startPos, pos._endPos), Math.Max(pos._startPos, pos._endPos));
+                    curPos = Math.Min(Math.Max(calPos, Math.Min(pos._startPos, pos._endPos)), Math.Max(pos._startPos, pos._endPos));
                     break;
                 }
             }

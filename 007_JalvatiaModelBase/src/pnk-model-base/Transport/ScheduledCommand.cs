@@ -1,6 +1,5 @@
 using Jalvatia.Database;
 using Jalvatia.Geometry;
-using Jalvatia.Object;
 using Simulation.Engine;
 
 namespace Jalvatia.Model.Base

@@ -16,6 +16,9 @@ namespace Jalvatia.Database
     {
         // Static HttpClient - 애플리케이션 전체에서 하나의 인스턴스 사용
         private static readonly HttpClient client = new HttpClient();
+
+        // 라이선스 서버 주소: appSettings 의 "LicenseApiUrl", 없으면 이 컴퓨터
+        private static readonly string BaseUrl = System.Configuration.ConfigurationManager.AppSettings["LicenseApiUrl"] ?? "http://127.0.0.1:5000";
                 
         /// <summary>
         /// 1-1. 이메일 인증 코드 요청 (사용자 계정 생성) 
@@ -46,7 +49,7 @@ namespace Jalvatia.Database
                     "application/json"
                 );
                 
-                var response = await client.PostAsync("http://203.0.113.10:5000/api/license/request-register", content);
+                var response = await client.PostAsync(BaseUrl + "/api/license/request-register", content);
                 
                 var responseString = await response.Content.ReadAsStringAsync();
                 var responseObject = JsonSerializer.Deserialize<Dictionary<string, string>>(responseString);
@@ -94,7 +97,7 @@ namespace Jalvatia.Database
                     "application/json"
                 );
                 
-                var response = await client.PostAsync("http://203.0.113.10:5000/api/license/verify-register", content);
+                var response = await client.PostAsync(BaseUrl + "/api/license/verify-register", content);
                 
                 var responseString = await response.Content.ReadAsStringAsync();
                 var responseObject = JsonSerializer.Deserialize<Dictionary<string, string>>(responseString);
@@ -142,7 +145,7 @@ namespace Jalvatia.Database
                     "application/json"
                 );
                 
-                var response = await client.PostAsync("http://203.0.113.10:5000/api/license/request-license", content);
+                var response = await client.PostAsync(BaseUrl + "/api/license/request-license", content);
                 
                 var responseString = await response.Content.ReadAsStringAsync();
                 var responseObject = JsonSerializer.Deserialize<Dictionary<string, string>>(responseString);
@@ -190,7 +193,7 @@ namespace Jalvatia.Database
                     "application/json"
                 );
                 
-                var response = await client.PostAsync("http://203.0.113.10:5000/api/license/check", content);
+                var response = await client.PostAsync(BaseUrl + "/api/license/check", content);
                 
                 var responseString = await response.Content.ReadAsStringAsync();
                 var responseObject = JsonSerializer.Deserialize<Dictionary<string, string>>(responseString);
@@ -240,7 +243,7 @@ namespace Jalvatia.Database
                     "application/json"
                 );
                 
-                var response = await client.PostAsync("http://203.0.113.10:5000/api/license/change-password", content);
+                var response = await client.PostAsync(BaseUrl + "/api/license/change-password", content);
                 
                 var responseString = await response.Content.ReadAsStringAsync();
                 var responseObject = JsonSerializer.Deserialize<Dictionary<string, string>>(responseString);
@@ -286,7 +289,7 @@ namespace Jalvatia.Database
                     "application/json"
                 );
                 
-                var response = await client.PostAsync("http://203.0.113.10:5000/api/license/forgot-password", content);
+                var response = await client.PostAsync(BaseUrl + "/api/license/forgot-password", content);
                 
                 var responseString = await response.Content.ReadAsStringAsync();
                 var responseObject = JsonSerializer.Deserialize<Dictionary<string, string>>(responseString);
@@ -337,7 +340,7 @@ namespace Jalvatia.Database
                     "application/json"
                 );
                 
-                var response = await client.PostAsync("http://203.0.113.10:5000/api/license/login-check", content);
+                var response = await client.PostAsync(BaseUrl + "/api/license/login-check", content);
                 
                 var responseString = await response.Content.ReadAsStringAsync();
                 var responseObject = JsonSerializer.Deserialize<Dictionary<string, string>>(responseString);
@@ -385,7 +388,7 @@ namespace Jalvatia.Database
                     "application/json"
                 );
                 
-                var response = await client.PostAsync("http://203.0.113.10:5000/api/license/check-mac", content);
+                var response = await client.PostAsync(BaseUrl + "/api/license/check-mac", content);
                 
                 var responseString = await response.Content.ReadAsStringAsync();
                 
@@ -451,7 +454,7 @@ namespace Jalvatia.Database
                     "application/json"
                 );
                 
-                var response = await client.PostAsync("http://203.0.113.10:5000/api/license/get-cname", content);
+                var response = await client.PostAsync(BaseUrl + "/api/license/get-cname", content);
                 
                 var responseString = await response.Content.ReadAsStringAsync();
                 var responseObject = System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, string>>(responseString);
@@ -499,7 +502,7 @@ namespace Jalvatia.Database
                     "application/json"
                 );
                 
-                var response = await client.PostAsync("http://203.0.113.10:5000/api/license/record-mac", content);
+                var response = await client.PostAsync(BaseUrl + "/api/license/record-mac", content);
                 
                 var responseString = await response.Content.ReadAsStringAsync();
                 var responseObject = JsonSerializer.Deserialize<Dictionary<string, string>>(responseString);

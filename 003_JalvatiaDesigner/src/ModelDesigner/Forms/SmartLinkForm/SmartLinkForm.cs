@@ -12,7 +12,6 @@ using DevExpress.XtraGrid;
 using DevExpress.XtraLayout;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
-using Microsoft.Office.Interop.Excel;
 using Jalvatia.Animation;
 using Jalvatia.Animation.User;
 using Jalvatia.Designer.DataClass;

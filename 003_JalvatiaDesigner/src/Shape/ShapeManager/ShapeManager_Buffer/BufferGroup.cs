@@ -9,7 +9,7 @@ using THREE;
 using static Jalvatia.Animation.NodeReference;
 using static Jalvatia.Designer.ModelDesigner.DESIGNER;
 
-namespace Jalvatia.Designer.Shape
+namespace Jalvatia.Designer
 {
     /// <summary>
     /// Buffer Group Generator Tool

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using THREE;
 using static Jalvatia.Designer.ModelDesigner;
 
-namespace Jalvatia.Designer.Shape
+namespace Jalvatia.Designer
 {
     public class Chamber : Shape
     {

@@ -4,7 +4,7 @@ using THREE;
 using static Jalvatia.Designer.ModelDesigner;
 using static Jalvatia.Designer.ShapeManager;
 
-namespace Jalvatia.Designer.Shape
+namespace Jalvatia.Designer
 {
     /// <summary>
     /// AGV Rail Line Generator Tool

@@ -13,7 +13,7 @@ using System.Linq;
 namespace Jalvatia.Model.Base
 {
     [JsonObject(MemberSerialization.OptIn)]
-    public class SimResultDBManager
+    public partial class SimResultDBManager
     {
         #region [동적변수]
         /// <summary>
@@ -130,7 +130,8 @@ namespace Jalvatia.Model.Base
             PART_STEP_LOG,
             FACTORY_INFO,
             RESULT_TIME,
-            FACTORY_INOUT_LOG
+            FACTORY_INOUT_LOG,
+            ACC, AGVCMD, AGVNETWORK, AGVUTIL, AGV_NETWORK, AGV_TRS_PART, BAY, CMP, CRAUTIL, DEADLOCK, DEADLOCK_LOG, DI, D_ZONE, EQP, EQPUTIL, EQP_INOUT, EQP_INOUTNUM, EQP_PART, EQP_UTIL, ETC_STOCKER, GEN_LOAD, GEN_LOAD_ZONE, LB, LFTUTIL, LIFTER, LOGTYPE, LogType, OHTCMD, OHTUTIL, OHT_NETWORK, OHT_SPD, OHT_UTIL, PART_LOG, PORT, PTYPE_TRACKING, PTYPE_USE_RECIPE, PTYPE_USE_RECIPE_WAIT_TIME, PT_PART_TYPE, SF, SIM_TIME, SPEED, STG, STK, STKUTIL, STK_UTIL, STK_ZONE_UTIL, SimTime, TB, TE, TRF_AGV, TRF_CON, TRS, TSP, VH_NETWORK, Vehicle, WIP
         }
 
         public enum RESULT_TIME_LOW

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Jalvatia.Database;
 using Jalvatia.Geometry;
-using Jalvatia.Object;
 using Simulation.Engine;
 
 namespace Jalvatia.Model.Base

@@ -1,7 +1,6 @@
 using Logger;
 using Newtonsoft.Json;
 using Jalvatia.Geometry;
-using Jalvatia.Object;
 using Simulation.Engine;
 using System;
 using System.Collections.Generic;
@@ -12,7 +11,7 @@ using System.Windows.Forms;
 namespace Jalvatia.Model.Base
 {
     [JsonObject(MemberSerialization.Fields)]
-    public class TransportLine : TXNode, ICurvedLine
+    public partial class TransportLine : TXNode, ICurvedLine
     {
         #region Attributes
         /// <summary>
@@ -39,7 +38,7 @@ namespace Jalvatia.Model.Base
         [JsonIgnore]
         private List<Sensor> _sensors = null;
         [JsonIgnore]
-        private List<LineStation> _lineStations = null;
+        private List<Station> _lineStations = null;
         private double _cost = 0.0;
         private bool _isTwoWay = false;
 
@@ -172,7 +171,7 @@ namespace Jalvatia.Model.Base
             get { return this._sensors; }
             set { this._sensors = value; }
         }
-        public List<LineStation> LineStations
+        public List<Station> LineStations
         {
             get { return this._lineStations; }
             set { this._lineStations = value; }
@@ -340,7 +339,7 @@ namespace Jalvatia.Model.Base
             this._inLinkNodeConnections = new Dictionary<TXNode, Station>();
             this._outLinkNodeConnections = new Dictionary<TXNode, Station>();
             this._sensors = new List<Sensor>();
-            this._lineStations = new List<LineStation>();
+            this._lineStations = new List<Station>();
             this._nwLines = new List<NetworkLine>();
 			this._dicBay = new Dictionary<string, ZONE_LINE_TYPE>();
 			this.RemoveEnteredObjects();
@@ -1340,7 +1339,7 @@ namespace Jalvatia.Model.Base
             // stations
             if (_lineStations4Serial != null)
             {
-                _lineStations = new List<LineStation>();
+                _lineStations = new List<Station>();
 
                 foreach (uint stationID in _lineStations4Serial)
                 {

@@ -14,7 +14,7 @@ namespace Jalvatia.Model.Base
     /// 중앙 제어기
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
-    public class MCS : SimNode, IFactorySystem
+    public partial class MCS : SimNode, IFactorySystem
     {
         #region " Field Define "
 
@@ -359,7 +359,7 @@ namespace Jalvatia.Model.Base
                     greetNode = part.MR.Route[0];
                 }
 
-                TXNode endNode = command.EndNode = GetEndNodeByGreetNode(part.MR.Route, greetNode);
+                TXNode endNode = command.EndNode = GetEndNodeByGreetNode(part.MR.Route, greetNode) as Station;
 
                 var index = part.MR.Route.IndexOf(endNode);
 
@@ -643,7 +643,7 @@ namespace Jalvatia.Model.Base
 
             TXNode endNode = GetEndNodeByGreetNode(route, greetNode);
 
-            return new Command(part.MR, subCS, part, startNode, endNode);
+            return new VCommand(subCS.CurrentID++, part.MR, subCS, part, startNode as Station, endNode as Station, startNode, endNode);
         }
 
         protected TXNode GetEndNodeByGreetNode(List<TXNode> route, TXNode greetNode)

@@ -9,7 +9,7 @@ namespace Jalvatia.Model.Base
     using System.Linq;
 
     [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
-    public class Diverter : TXNode
+    public partial class Diverter : TXNode
     {
         [Storable(false)]
         protected double partHeight = 1000;

@@ -98,8 +98,8 @@ namespace Jalvatia.Model.Base.Structure
             _inputNodeID = 0;
             _manufactureQty = 1;
             _intervalTime = 60.0f; // default value = 60
-            _limitTime = DateTime.MaxValue;
-            _creationTime = DateTime.MinValue;
+            _limitTime = double.MaxValue;
+            _creationTime = Time.MinValue;
             _unitValue = 0;
         }
 

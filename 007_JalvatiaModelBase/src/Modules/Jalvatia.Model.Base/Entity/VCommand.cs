@@ -160,7 +160,7 @@ namespace Jalvatia.Model.Base
         {
             get
             {
-                double queuedTime = Math.Round((this._assignedDateTime - this._activatedDateTime).TotalSeconds, 1);
+                double queuedTime = Math.Round((this._assignedDateTime - this.ActivatedTime).TotalSeconds, 1);
                 return queuedTime > 0 ? queuedTime : 0.00;
             }
         }
@@ -203,7 +203,7 @@ namespace Jalvatia.Model.Base
         {
             get
             {
-                return Math.Round((this._completedDateTime - this._unloadingStartDateTime).TotalSeconds, 1);
+                return Math.Round((this.CompletedTime - this._unloadingStartDateTime).TotalSeconds, 1);
             }
         }
 

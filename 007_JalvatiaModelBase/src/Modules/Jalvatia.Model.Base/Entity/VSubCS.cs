@@ -9,7 +9,7 @@ using Jalvatia.Database;
 
 namespace Jalvatia.Model.Base
 {
-    public class VSubCS : SubCS
+    public partial class VSubCS : SubCS
     {
         #region Data Members
         // 후보 정보를 담기 위한 구조체
@@ -258,7 +258,7 @@ namespace Jalvatia.Model.Base
         public virtual void AddQueuedCommand(Time simTime, VCommand command)
         {
             command.ActivatedTime = simTime;
-            command.ActivatedDateTime = SimEngine.Instance.TimeNow;
+            command.ActivatedDateTime = SimEngine.Instance.SimDateTime;
             command.State = COMMAND_STATE.QUEUED;
             if (_dicQueuedCommand.TryAdd(command.Id, command))
                 Mcs.QueuedCommandList.TryAdd(command.Id, command);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Jalvatia.Object;
 using Simulation.Engine;
 using Newtonsoft.Json;
 using Logger;

@@ -14,7 +14,7 @@ using TimeSpan = Simulation.Engine.Time;
 
 namespace Jalvatia.Model.Base
 {
-    public class OhtRailLine : TransportLine, IPlaybackSave
+    public class OhtRailLine : GuidedLine, IPlaybackSave
     {
         public static int LoadLevel = 4;
 

@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 namespace Jalvatia.Model.Base
 {
     [JsonObject(MemberSerialization.Fields)]
-    public class SubCS : CoupledModel, IFactorySystem
+    public partial class SubCS : CoupledModel, IFactorySystem
     {
         [Browsable(false)]
         public static bool IsInserted = false;

@@ -4,7 +4,6 @@ using System.Linq;
 
 using Simulation.Engine;
 using Jalvatia.Geometry;
-using Jalvatia.Object;
 using Jalvatia.Database;
 using Newtonsoft.Json;
 

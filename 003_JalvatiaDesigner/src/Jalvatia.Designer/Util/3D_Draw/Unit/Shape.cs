@@ -273,7 +273,7 @@ namespace Jalvatia.Designer
         {
             return;
         }
-        public BufferGeometry ConvertGeometryToBufferGeometry(Geometry geometry)
+        public BufferGeometry ConvertGeometryToBufferGeometry(THREE.Geometry geometry)
         {
             var bufferGeometry = new BufferGeometry();
 

@@ -125,7 +125,7 @@ namespace Jalvatia.Model.Base
                                     {
                                         switch (conv.TYPE)
                                         {
-                                            case Conveyor.CONVEYOR_TYPE.HOMEPOSTION:
+                                            case CONVEYOR_TYPE.HOMEPOSTION:
                                                 if (conv.LineStations.First().OutLinkNodes.Count == 0)
                                                 {
                                                     stk = (conv.OutLinkNodes.First() as Conveyor).LineStations.First().OutLinkNodes.First() as StockerRailStation;
@@ -135,8 +135,8 @@ namespace Jalvatia.Model.Base
                                                     stk = (node as Conveyor).LineStations.First().OutLinkNodes.First() as StockerRailStation;
                                                 }
                                                 break;
-                                            case Conveyor.CONVEYOR_TYPE.GENERAL:
-                                            case Conveyor.CONVEYOR_TYPE.ASSEMBLY:
+                                            case CONVEYOR_TYPE.GENERAL:
+                                            case CONVEYOR_TYPE.ASSEMBLY:
                                             default:
                                                 Console.WriteLine("ERRRROR!!");
                                                 break;
@@ -1518,7 +1518,7 @@ namespace Jalvatia.Model.Base
                 TXNode node = tx.InLinkNodes[i];
                 if (node is Conveyor)
                 {
-                    if ((node as Conveyor).TYPE.Equals(Conveyor.CONVEYOR_TYPE.HOMEPOSTION))
+                    if ((node as Conveyor).TYPE.Equals(CONVEYOR_TYPE.HOMEPOSTION))
                         return node as Conveyor;
                 }
                 return GetSTKOutConvFromAGVStation(node);
@@ -1532,7 +1532,7 @@ namespace Jalvatia.Model.Base
                 TXNode node = tx.OutLinkNodes[i];
                 if (node is Conveyor)
                 {
-                    if ((node as Conveyor).TYPE.Equals(Conveyor.CONVEYOR_TYPE.HOMEPOSTION))
+                    if ((node as Conveyor).TYPE.Equals(CONVEYOR_TYPE.HOMEPOSTION))
                     {
                         return (node as Conveyor).LineStations.First().OutLinkNodes.First() as StockerRailStation;
                     }

@@ -14,7 +14,7 @@ using Point = Simulation.Engine.Point;
 
 namespace Jalvatia.Model.Base
 {
-    public class Conveyor : TransportLine
+    public partial class Conveyor : TransportLine
     {
         private CONVEYOR_MOVE_TYPE _moveType;
 

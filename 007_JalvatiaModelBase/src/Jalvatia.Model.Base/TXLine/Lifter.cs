@@ -1,0 +1,40 @@
+using Simulation.Engine;
+using System;
+using System.Collections.Generic;
+
+namespace Jalvatia.Model.Base
+{
+    /// <summary>Lifter between floors (LCS); its cars are Elevators that run between its two points.</summary>
+    public class Lifter : TXNode
+    {
+        public Lifter() { }
+
+        public Lifter(uint id, string name) : base(id, name) { }
+
+        /// <summary>The group of lifters that serve the same floors.</summary>
+        public string GroupName { get; set; }
+
+        public ANODE IsAnode { get; set; }
+
+        /// <summary>The part types each linked node (by link ID) takes from the lifter.</summary>
+        public Dictionary<uint, List<string>> LinkMachingNodeName { get; } = new Dictionary<uint, List<string>>();
+
+        public List<Elevator> LstElevator { get; } = new List<Elevator>();
+
+        public LifterPoint StartPoint { get; set; }
+
+        public LifterPoint EndPoint { get; set; }
+    }
+
+    public class LifterPoint : TransportPoint
+    {
+        public LifterPoint() { }
+
+        public LifterPoint(uint id, string name) : base(id, name) { }
+    }
+
+    public class LifterStation : LineStation
+    {
+        public LifterStation() { }
+    }
+}

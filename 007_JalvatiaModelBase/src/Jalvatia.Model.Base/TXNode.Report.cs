@@ -1,0 +1,131 @@
+using Simulation.Engine;
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+
+namespace Jalvatia.Model.Base
+{
+    /// <summary>
+    /// TXNode members of the later version the node classes are written against:
+    /// the Entities spelling of the entity lists, the in/out records (KPI) and the display data.
+    /// </summary>
+    public partial class TXNode
+    {
+        protected List<string> _lstBay = new List<string>();
+        protected Dictionary<uint, Time> _dicStartTimebyPart = new Dictionary<uint, Time>();
+
+        public List<SimObj> EnteredEntities { get { return EnteredObjects; } }
+
+        public List<SimObj> RequestedEntities { get { return RequestedObjects; } }
+
+        protected List<SimObj> _lstEnteredEntities { get { return EnteredObjects; } }
+
+        protected bool Request2EnterArrivedEntities(Time simTime)
+        {
+            return Request2EnterArrivedObjects(simTime);
+        }
+
+        public string LayerName { get; set; }
+
+        public Color MeshColor { get; set; }
+
+        public List<string> LstBay { get { return _lstBay; } }
+
+        /// <summary>The control system (SubCS) the node belongs to.</summary>
+        public SubCS CS { get; set; }
+
+        #region KPI
+        public uint MaxInCnt { get; set; }
+        public uint MinInCnt { get; set; }
+        public uint MaxWaitCnt { get; set; }
+        public Dictionary<uint, Time> DicStartTimeByPart { get { return _dicStartTimebyPart; } }
+        public Dictionary<PART_TYPE, int> DicOutCnt { get; } = NewReport<int>();
+        public Dictionary<PART_TYPE, double> DicSumStayTime { get; } = NewReport<double>();
+        public Dictionary<PART_TYPE, int> DicWaitObjAllCnt { get; } = NewReport<int>();
+        public Dictionary<PART_TYPE, int> DicCompleteWaitPartCnt { get; } = NewReport<int>();
+        public Dictionary<PART_TYPE, double> DicSumWaitPartTime { get; } = NewReport<double>();
+        public Dictionary<PART_TYPE, uint> DicMinClaimCnt { get; } = NewReport<uint>();
+        public Dictionary<PART_TYPE, uint> DicMaxClaimCnt { get; } = NewReport<uint>();
+
+        private static Dictionary<PART_TYPE, T> NewReport<T>()
+        {
+            return Enum.GetValues(typeof(PART_TYPE)).Cast<PART_TYPE>().ToDictionary(x => x, x => default(T));
+        }
+
+        /// <summary>An object entered the node: its stay starts.</summary>
+        public virtual void RecordInObj(uint id, Time simTime)
+        {
+            _dicStartTimebyPart[id] = simTime;
+        }
+
+        /// <summary>An object left the node: its stay is summed and counted.</summary>
+        public virtual void RecordOutObj(uint id, Time simTime, PART_TYPE type = PART_TYPE.NONE)
+        {
+            if (_dicStartTimebyPart.ContainsKey(id))
+            {
+                DicSumStayTime[type] += (simTime - _dicStartTimebyPart[id]).TotalSeconds;
+                _dicStartTimebyPart.Remove(id);
+            }
+            DicOutCnt[type]++;
+        }
+
+        public virtual void RecordWaitObjCnt(PART_TYPE type)
+        {
+            DicWaitObjAllCnt[type]++;
+        }
+
+        /// <summary>Mean number of objects in the node over the run so far.</summary>
+        public virtual double GetUtilization()
+        {
+            double now = SimEngine.Instance.TimeNow;
+            double stay = DicSumStayTime.Values.Sum() + _dicStartTimebyPart.Values.Sum(x => now - x);
+            return now > 0 ? stay / now : 0;
+        }
+
+        /// <summary>Hook for nodes that refresh a report when their content changes.</summary>
+        public virtual void InitializeReport(int inCnt = 0, int outCnt = 0)
+        {
+        }
+
+        public virtual void SaveTrafficData()
+        {
+        }
+
+        public virtual void processingSave()
+        {
+        }
+
+        public virtual void SaveNode()
+        {
+        }
+
+        public virtual void InitializeColor()
+        {
+        }
+        #endregion
+
+        public uint NodeID { get { return ID; } }
+
+        /// <summary>The control units (OCU, ZCU) that guard the node.</summary>
+        public virtual List<TXNode> GetControlUnit()
+        {
+            return new List<TXNode>();
+        }
+
+        /// <summary>The lines out of and into a point (TransportPoint).</summary>
+        public List<TransportLine> OutLines { get { return ((TransportPoint)this).OutLines; } }
+
+        public List<TransportLine> InLines { get { return ((TransportPoint)this).InLines; } }
+
+        public virtual void RequestEntityFromSource(Time simTime)
+        {
+            Request2EnterArrivedObjects(simTime);
+        }
+
+        public static Color ParseColorString(string color)
+        {
+            return BaseUtill.ConvertStringToColor(color);
+        }
+    }
+}

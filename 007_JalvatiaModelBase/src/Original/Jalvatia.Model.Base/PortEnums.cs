@@ -1,0 +1,92 @@
+namespace Jalvatia.Model.Base
+{
+    // Port types share one int space with SimPort.PORT_TYPE (0-3), the engine's PORT_INT/PORT_EXT,
+    // and the literals 28, 105, 132, 174: each enum below takes its own range (below 256 where callers cast to byte).
+
+    public enum EventPortTypes { InPalletSend = 10, InPalletRequest, Move, LastIn }
+
+    public enum ConveyorPortTypes { FAILURE = 20, RequestNext, REPAIR }
+
+    public enum DefaultPortTypes { INTERNAL_MOVE = 30, ARRIVE_TO_LOAD, REQ_ENT, ENT_EXIT, ARRIVE_TO_UNLOAD, ARRIVE_TO_IDLE, END_UNLOAD, ENTER }
+
+    public enum SimPortType
+    {
+        START_LOADINGnTURN = 40, COMPLETE_STEP, PRODUCT_TRANSFORM, TRACK_OUT_PART_STEP, END_LOADINGnTURN, END_UNLOADINGnTURN, FINISHED_TURNING,
+        REQUEST_2_ENTER_ARRIVED_OBJECT, END_OF_PROCESS_STEPPING_PART, DEQUEUEING_CHECK, TRY_TRACK_OUT, REQUEST_TRANSPORT, DONE_PROCESS_STEPPING_PART, DONE_TRACK_OUT_PART_STEP
+    }
+
+    public enum UserPortCase { REST_STATE_START = 60, PROCESSING_SAVE, GEN_PART, ENTER, RETURN, REST_STATE_END, RETURN_PART }
+
+    public enum EVENT_CASE { DEFAULT_ENTER = 70, START_LOAD, VEHICLE_GET_ENTITY_REQUEST, DEFAULT_REQUEST, ROTATION_COMPLETE, COMPLETE_UNLOAD, COMPLETE_LOAD, UNLOAD, ROTATION_REQEUST }
+
+    public static class OHT_EVT
+    {
+        public const int MOVE = 110;
+        public const int CMD_ARRIVE = 111;
+        public const int ZCU_ENTER_RESET = 112;
+        public const int JUNCTION_ARRIVE = 113;
+        public const int ZCU_ENTER = 114;
+        public const int _MOVE = 115;
+        public const int UNLOADED = 116;
+        public const int LOADED = 117;
+        public const int RESERVE_WAIT = 118;
+        public const int LINE_START = 119;
+    }
+
+    public enum USER_EVENT_TYPE { INPUT_MAIN_PORT_SAVE = 140, SETMTBF_FUNC, FAILURE_FUNC, DEFAULT }
+
+    public static class FB_SIGNAL
+    {
+        public const int FB_MTBF = 150;
+        public const int FB_FAILURE = 151;
+    }
+
+    public enum INT_EVT_TYPE { EVT_UNLOAD = 160, EVT_STRIGHTENED, EVT_COMPLETE_LOAD, EVT_PICKED_UP }
+
+    public enum RT_EVT_TYPE { EVT_LEAVED = 165, EVT_ARRIVE, EVT_READYTO_START }
+
+    public enum EXT_EVT_TYPE { EVT_ARRIVE = 170 }
+
+    public enum StockerRailPortTypes { Request = 180 }
+
+    public enum IROCV_PortType { Request = 182 }
+
+    public enum SystemPortType { SPT_LIFTER_MOVE = 185, SPT_LIFTER_COMMAND_FIN_CHECK }
+
+    public static class GARDETRA_PortType
+    {
+        public const int DATA_REQUEST = 190;
+        public const int GARDETRA_DATA_REQUEST = 191;
+        public const int GARDETRA_CREATE_LOT = 192;
+        public const int UTB_CMD = 193;
+        public const int GARDETRA_STAGE_MR = 194;
+    }
+
+    public enum EXTERNAL_PORT { RESUME_MOVING = 200, ARRIVING_TO_SENSOR }
+
+    public enum EXTERNAL_PORTTYPE { PATH_CALCULATED = 205, COMMAND_COMPLETED, SET_COMMANDS }
+
+    public enum INTERNAL_PORT { LEAVING = 210 }
+
+    public enum INTERNAL_PORTTYPE { TRAFFIC_SAVE = 215, DISPATCH_COMMANDS }
+
+    public enum VCS_INTERNAL_PORT { COST_UPDATE = 220, DISPATCHING, RESERVE_CMD, ADD_MHS_COMMAND }
+
+    public enum EPort { enterEx = 230, stop }
+
+    public static class HLDC_Port
+    {
+        public const int ENABLE_HLDC = 235;
+        public const int DISABLE_HLDC = 236;
+    }
+
+    public static class EXTERNAL_RETURN_VOID
+    {
+        public const int in_evt_EmptyReleased = 250;
+    }
+}
+
+namespace Jalvatia.Model.Common
+{
+    public enum NodeProcessPort { CheckTransportChange = 240, CheckTransportChangeFirst, InitializeLoading, RequestExitPart, RequestRelease }
+}
