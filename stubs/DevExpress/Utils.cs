@@ -25,24 +25,18 @@ namespace DevExpress.Utils
         public bool UseForeColor { get; set; }
         public bool UseFont { get; set; }
         public bool UseTextOptions { get; set; }
-        public bool UseBorderColor { get; set; }
-        public bool UseImage { get; set; }
     }
 
     public class TextOptions
     {
         public HorzAlignment HAlignment { get; set; }
         public VertAlignment VAlignment { get; set; }
-        public WordWrap WordWrap { get; set; }
     }
-
-    public enum WordWrap { Default, NoWrap, Wrap }
 
     public class AppearanceObject
     {
         public Color BackColor { get; set; }
         public Color ForeColor { get; set; }
-        public Color BorderColor { get; set; }
         public Font Font { get; set; }
         public FontStyle FontStyleDelta { get; set; }
         public AppearanceOptions Options { get; } = new AppearanceOptions();
@@ -77,8 +71,10 @@ namespace DevExpress.Utils
 
 namespace DevExpress.Utils.Svg
 {
+    /// <summary>An SVG image; forms' resources make it from its file (nothing draws it).</summary>
     public class SvgImage
     {
+        public SvgImage(System.IO.Stream stream) { }
     }
 }
 

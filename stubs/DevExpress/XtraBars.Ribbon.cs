@@ -116,12 +116,6 @@ namespace DevExpress.XtraBars.Ribbon
         public int OptionsMenuMinWidth { get; set; }
         public DefaultBoolean ShowApplicationButton { get; set; }
 
-        public RibbonPage SelectedPage
-        {
-            get => tabs.SelectedTab?.Tag as RibbonPage;
-            set { var t = tabs.TabPages.Cast<TabPage>().FirstOrDefault(p => p.Tag == value); if (t != null) tabs.SelectedTab = t; }
-        }
-
         private void OnPageChanged(object sender, EventArgs e) => MarkDirty();
 
         private void MarkDirty()
@@ -218,12 +212,6 @@ namespace DevExpress.XtraBars.Ribbon
         public bool Selected { get; set; }
     }
 
-    public class BackstageViewButtonItem : BackstageViewItemBase
-    {
-        public event ItemClickEventHandler ItemClick;
-        internal void RaiseClick() => ItemClick?.Invoke(this, new ItemClickEventArgs(null, this));
-    }
-
     public class BackstageViewClientControl : Panel
     {
     }
@@ -264,7 +252,7 @@ namespace DevExpress.XtraBars.Ribbon
                 if (item is BackstageViewItemSeparator) { menu.Controls.Add(new Label { Height = 2, Width = 150, BorderStyle = BorderStyle.Fixed3D }); continue; }
                 var b = new Button { Text = item.Caption, Width = 150, FlatStyle = FlatStyle.Flat };
                 var it = item;
-                b.Click += (s, e) => { if (it is BackstageViewTabItem t) SelectedTab = t; (it as BackstageViewButtonItem)?.RaiseClick(); };
+                b.Click += (s, e) => { if (it is BackstageViewTabItem t) SelectedTab = t; };
                 menu.Controls.Add(b);
             }
         }

@@ -27,9 +27,6 @@ namespace DevExpress.XtraBars
     public class BarItemAppearance
     {
         public AppearanceObject Normal { get; } = new AppearanceObject();
-        public AppearanceObject Hovered { get; } = new AppearanceObject();
-        public AppearanceObject Pressed { get; } = new AppearanceObject();
-        public AppearanceObject Disabled { get; } = new AppearanceObject();
     }
 
     /// <summary>A command; each place it is linked gets its own tool strip item, kept in step with it.</summary>
@@ -43,7 +40,6 @@ namespace DevExpress.XtraBars
 
         public string Name { get; set; }
         public int Id { get; set; }
-        public object Tag { get; set; }
         public BarManager Manager { get; set; }
         public ImageCollectionOptions ImageOptions { get; } = new ImageCollectionOptions();
         public BarItemAppearance ItemAppearance { get; } = new BarItemAppearance();
@@ -55,8 +51,6 @@ namespace DevExpress.XtraBars
         public string Hint { get => hint; set { hint = value; Update(); } }
 
         public event ItemClickEventHandler ItemClick;
-
-        public void PerformClick() => OnClick(null);
 
         protected virtual void OnClick(ToolStripItem view) => ItemClick?.Invoke(this, new ItemClickEventArgs(this, view));
 
@@ -177,6 +171,7 @@ namespace DevExpress.XtraBars
     {
         private object editValue;
         private bool syncing;
+        private Control changingEditor;
         private readonly List<Control> editors = new List<Control>();
 
         public RepositoryItem Edit { get; set; }
@@ -193,7 +188,7 @@ namespace DevExpress.XtraBars
                 try { foreach (var c in editors) SetEditorValue(c, value); }
                 finally { syncing = false; }
                 EditValueChanged?.Invoke(this, EventArgs.Empty);
-                Edit?.RaiseEditValueChanged(this);
+                Edit?.RaiseEditValueChanged(changingEditor ?? (object)this);
             }
         }
 
@@ -228,51 +223,55 @@ namespace DevExpress.XtraBars
                 case RepositoryItemSpinEdit _:
                     // a text box: Mono does not draw a NumericUpDown inside a tool strip
                     var se = new TextEdit();
-                    se.EditValueChanged += (s, e) => { if (decimal.TryParse(se.Text, out var d)) FromEditor(d); };
+                    se.EditValueChanged += (s, e) => { if (decimal.TryParse(se.Text, out var d)) FromEditor(se, d); };
                     c = se; break;
                 case RepositoryItemComboBox combo:
                     var cb = new ComboBoxEdit();
                     cb.Properties.Items.AddRange(combo.Items);
-                    cb.EditValueChanged += (s, e) => FromEditor(cb.EditValue);
+                    cb.EditValueChanged += (s, e) => FromEditor(cb, cb.EditValue);
                     c = cb; break;
                 case RepositoryItemToggleSwitch toggle:
                     var ts = new ToggleSwitch();
                     ts.Properties.OnText = toggle.OnText; ts.Properties.OffText = toggle.OffText;
-                    ts.EditValueChanged += (s, e) => FromEditor(ts.IsOn);
+                    ts.EditValueChanged += (s, e) => FromEditor(ts, ts.IsOn);
                     c = ts; break;
                 case RepositoryItemZoomTrackBar zoom:
                     var tb = new ZoomTrackBarControl { AutoSize = false, Height = 22 };
                     tb.Properties.Minimum = zoom.Minimum; tb.Properties.Maximum = zoom.Maximum;
                     tb.LargeChange = zoom.LargeChange;
-                    tb.EditValueChanged += (s, e) => FromEditor(tb.Value);
+                    tb.EditValueChanged += (s, e) => FromEditor(tb, tb.Value);
                     c = tb; break;
                 case RepositoryItemTimeEdit _:
                 case RepositoryItemDateEdit _:
-                    var te = new TextEdit { Tag = "time" };
-                    te.EditValueChanged += (s, e) => { if (DateTime.TryParse(te.Text, out var t)) FromEditor(t); };
+                    var te = new TextEdit();
+                    te.EditValueChanged += (s, e) => { if (DateTime.TryParse(te.Text, out var t)) FromEditor(te, t); };
                     c = te; break;
                 case RepositoryItemRadioGroup radio:
                     var rg = new RadioGroup { Height = 22 };
                     rg.Properties.Items.AddRange(radio.Items.ToArray());
-                    rg.EditValueChanged += (s, e) => FromEditor(rg.EditValue);
+                    rg.EditValueChanged += (s, e) => FromEditor(rg, rg.EditValue);
                     c = rg; break;
                 case RepositoryItemCheckedComboBoxEdit check:
                     var cc = new CheckedComboBoxEdit();
                     cc.Properties.Items.AddRange(check.Items.ToArray());
-                    cc.EditValueChanged += (s, e) => FromEditor(cc.EditValue);
+                    cc.EditValueChanged += (s, e) => FromEditor(cc, cc.EditValue);
                     c = cc; break;
                 default:
                     var tx = new TextEdit();
-                    tx.EditValueChanged += (s, e) => FromEditor(tx.Text);
+                    tx.EditValueChanged += (s, e) => FromEditor(tx, tx.Text);
                     c = tx; break;
             }
             c.Enabled = Enabled;
             return c;
         }
 
-        private void FromEditor(object value)
+        /// <summary>A value typed into one of the item's editors (the repository item's handlers get that editor as sender).</summary>
+        private void FromEditor(Control editor, object value)
         {
-            if (!syncing) EditValue = value;
+            if (syncing) return;
+            changingEditor = editor;
+            try { EditValue = value; }
+            finally { changingEditor = null; }
         }
 
         private static void SetEditorValue(Control c, object value)
@@ -363,7 +362,6 @@ namespace DevExpress.XtraBars.Navigation
         public string Text { get; set; }
         public bool Expanded { get; set; }
         public ElementStyle Style { get; set; }
-        public object Tag { get; set; }
         public AccordionControlElementCollection Elements { get; } = new AccordionControlElementCollection();
         public event EventHandler Click;
         internal void RaiseClick() => Click?.Invoke(this, EventArgs.Empty);

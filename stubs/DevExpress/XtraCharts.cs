@@ -21,7 +21,6 @@ namespace DevExpress.XtraCharts
     {
         public SeriesPoint(string argument, double value) { Argument = argument; Value = value; }
         public SeriesPoint(DateTime argument, double value) { Argument = argument.ToString("g"); Value = value; }
-        public SeriesPoint(object argument, params double[] values) { Argument = argument?.ToString(); Value = values.FirstOrDefault(); }
         public string Argument { get; }
         public double Value { get; }
     }
@@ -35,7 +34,6 @@ namespace DevExpress.XtraCharts
         public bool Visible { get; set; } = true;
         public DefaultBoolean LabelsVisibility { get; set; }
         public List<SeriesPoint> Points { get; } = new List<SeriesPoint>();
-        public object Tag { get; set; }
     }
 
     public class SeriesCollection : IEnumerable<Series>
@@ -45,16 +43,14 @@ namespace DevExpress.XtraCharts
         internal SeriesCollection(Control owner) { this.owner = owner; }
         public int Count => list.Count;
         public Series this[int index] => list[index];
-        public Series this[string name] => list.FirstOrDefault(s => s.Name == name);
         public int Add(Series s) { list.Add(s); owner.Invalidate(); return list.Count - 1; }
-        public void AddRange(Series[] s) { list.AddRange(s); owner.Invalidate(); }
         public void Remove(Series s) { list.Remove(s); owner.Invalidate(); }
         public void Clear() { list.Clear(); owner.Invalidate(); }
         public IEnumerator<Series> GetEnumerator() => list.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => list.GetEnumerator();
     }
 
-    public class AxisTitle { public string Text { get; set; } public DefaultBoolean Visibility { get; set; } }
+    public class AxisTitle { public string Text { get; set; } }
     public class DateTimeScaleOptions { public AggregateFunction AggregateFunction { get; set; } }
 
     public class Axis

@@ -37,9 +37,6 @@ namespace DevExpress.XtraEditors.Controls
         public EditorButton(ButtonPredefines kind) { Kind = kind; }
         public ButtonPredefines Kind { get; set; }
         public string Caption { get; set; }
-        public bool Visible { get; set; } = true;
-        public bool Enabled { get; set; } = true;
-        public object Tag { get; set; }
     }
 
     /// <summary>Buttons of an editor; a button edit starts with one default button, replaced by the first AddRange.</summary>
@@ -72,9 +69,7 @@ namespace DevExpress.XtraEditors.Controls
     public class CheckedListBoxItem
     {
         public CheckedListBoxItem() { }
-        public CheckedListBoxItem(object value) { Value = value; }
         public CheckedListBoxItem(object value, string description) { Value = value; Description = description; }
-        public CheckedListBoxItem(object value, bool isChecked) { Value = value; CheckState = isChecked ? CheckState.Checked : CheckState.Unchecked; }
         public object Value { get; set; }
         public string Description { get; set; }
         public CheckState CheckState { get; set; }
@@ -86,7 +81,7 @@ namespace DevExpress.XtraEditors.Controls
         internal event EventHandler Changed;
         private int updating;
 
-        public void Add(object value) => Add(value as CheckedListBoxItem ?? new CheckedListBoxItem(value));
+        public void Add(object value) => Add(value as CheckedListBoxItem ?? new CheckedListBoxItem { Value = value });
         public new void Add(CheckedListBoxItem item) { base.Add(item); Notify(); }
         public void AddRange(CheckedListBoxItem[] items) { base.AddRange(items); Notify(); }
         public new void Clear() { base.Clear(); Notify(); }
@@ -102,7 +97,6 @@ namespace DevExpress.XtraEditors.Controls
         public RadioGroupItem(object value, string description) { Value = value; Description = description; }
         public object Value { get; set; }
         public string Description { get; set; }
-        public bool Enabled { get; set; } = true;
     }
 
     public class RadioGroupItemCollection : List<RadioGroupItem>
@@ -131,11 +125,7 @@ namespace DevExpress.XtraEditors.Controls
         public void Clear() => list.Clear();
         public bool Contains(object item) => list.Contains(item);
         public int IndexOf(object item) => list.IndexOf(item);
-        public void Insert(int index, object item) => list.Insert(index, item);
         public void Remove(object item) => list.Remove(item);
-        public void RemoveAt(int index) => list.RemoveAt(index);
-        public void BeginUpdate() { }
-        public void EndUpdate() { }
         public IEnumerator GetEnumerator() => list.GetEnumerator();
     }
 }
@@ -178,7 +168,6 @@ namespace DevExpress.XtraEditors.Repository
         public FormatInfo EditFormat { get; } = new FormatInfo();
         public bool UseMaskAsDisplayFormat { get; set; }
         public ExportMode ExportMode { get; set; }
-        public object Tag { get; set; }
 
         public event EventHandler EditValueChanged;
         internal void RaiseEditValueChanged(object sender) => EditValueChanged?.Invoke(sender, EventArgs.Empty);

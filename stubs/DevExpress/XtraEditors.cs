@@ -327,8 +327,6 @@ namespace DevExpress.XtraEditors
             }
         }
 
-        public Color Color { get => color; set => EditValue = value; }
-
         public event EventHandler EditValueChanged;
 
         protected override void OnClick(EventArgs e)
@@ -445,7 +443,7 @@ namespace DevExpress.XtraEditors
             for (int i = 0; i < Properties.Items.Count; i++)
             {
                 int index = i;
-                var b = new RadioButton { Text = Properties.Items[i].Description, AutoSize = true, Checked = i == selectedIndex, Enabled = Properties.Items[i].Enabled };
+                var b = new RadioButton { Text = Properties.Items[i].Description, AutoSize = true, Checked = i == selectedIndex };
                 b.CheckedChanged += (s, e) => { if (b.Checked) SelectedIndex = index; };
                 buttons.Add(b);
                 flow.Controls.Add(b);
@@ -534,13 +532,12 @@ namespace DevExpress.XtraEditors
         public string[] FileNames { get; private set; } = new string[0];
         public string Filter { get; set; }
         public string Title { get; set; }
-        public string InitialDirectory { get; set; }
         public bool RestoreDirectory { get; set; }
         public bool Multiselect { get; set; }
 
         public DialogResult ShowDialog(IWin32Window owner = null)
         {
-            using (var dlg = new OpenFileDialog { FileName = FileName ?? string.Empty, Filter = Filter ?? string.Empty, Title = Title ?? string.Empty, InitialDirectory = InitialDirectory ?? string.Empty, RestoreDirectory = RestoreDirectory, Multiselect = Multiselect })
+            using (var dlg = new OpenFileDialog { FileName = FileName ?? string.Empty, Filter = Filter ?? string.Empty, Title = Title ?? string.Empty, RestoreDirectory = RestoreDirectory, Multiselect = Multiselect })
             {
                 var r = dlg.ShowDialog(owner);
                 if (r == DialogResult.OK) { FileName = dlg.FileName; FileNames = dlg.FileNames; }
@@ -560,9 +557,6 @@ namespace DevExpress.XtraEditors
     public class AppearanceStates
     {
         public AppearanceObject Normal { get; } = new AppearanceObject();
-        public AppearanceObject Hovered { get; } = new AppearanceObject();
-        public AppearanceObject Pressed { get; } = new AppearanceObject();
-        public AppearanceObject Disabled { get; } = new AppearanceObject();
     }
 
     public class TileItem
@@ -572,7 +566,6 @@ namespace DevExpress.XtraEditors
         public TileItemSize ItemSize { get; set; }
         public List<TileItemElement> Elements { get; } = new List<TileItemElement>();
         public AppearanceStates AppearanceItem { get; } = new AppearanceStates();
-        public object Tag { get; set; }
     }
 
     public class TileGroup

@@ -92,7 +92,6 @@ namespace DevExpress.XtraGrid.Columns
     {
         public bool AllowEdit { get; set; } = true;
         public bool ReadOnly { get; set; }
-        public bool AllowSort { get; set; } = true;
     }
 
     /// <summary>A column of a grid view; changing what it shows re-makes the view's columns.</summary>
@@ -112,12 +111,7 @@ namespace DevExpress.XtraGrid.Columns
         public FormatInfo DisplayFormat { get; } = new FormatInfo();
         public RepositoryItem ColumnEdit { get => columnEdit; set { columnEdit = value; View?.Rebind(); } }
         public OptionsColumn OptionsColumn { get; } = new OptionsColumn();
-        public DevExpress.Data.UnboundColumnType UnboundType { get; set; }
-        public AppearanceObject AppearanceCell { get; } = new AppearanceObject();
-        public AppearanceObject AppearanceHeader { get; } = new AppearanceObject();
         public BaseView View { get; internal set; }
-        public object Tag { get; set; }
-        public int AbsoluteIndex => View?.Columns.IndexOf(this) ?? -1;
     }
 
     public class GridColumnCollection : List<GridColumn>
@@ -130,8 +124,6 @@ namespace DevExpress.XtraGrid.Columns
         public new void Add(GridColumn column) { column.View = view; base.Add(column); view.Rebind(); }
         public void AddRange(GridColumn[] columns) { foreach (var c in columns) { c.View = view; base.Add(c); } view.Rebind(); }
         public new void Clear() { base.Clear(); view.Rebind(); }
-        public GridColumn AddField(string fieldName) { var c = new GridColumn { FieldName = fieldName, Caption = fieldName, Name = "col" + fieldName, VisibleIndex = Count }; Add(c); return c; }
-        public GridColumn ColumnByFieldName(string fieldName) => this[fieldName];
     }
 }
 
@@ -177,8 +169,6 @@ namespace DevExpress.XtraGrid.Views.Base
         internal event EventHandler Changed;
         private DevExpress.XtraGrid.Views.Grid.NewItemRowPosition newItemRowPosition;
         public bool ShowGroupPanel { get; set; } = true;
-        public bool ShowIndicator { get; set; } = true;
-        public bool ColumnAutoWidth { get; set; } = true;
         public DevExpress.XtraGrid.Views.Grid.NewItemRowPosition NewItemRowPosition { get => newItemRowPosition; set { newItemRowPosition = value; Changed?.Invoke(this, EventArgs.Empty); } }
     }
 
@@ -198,7 +188,6 @@ namespace DevExpress.XtraGrid.Views.Base
     public class OptionsCustomization
     {
         public bool AllowQuickHideColumns { get; set; } = true;
-        public bool AllowSort { get; set; } = true;
     }
 
     /// <summary>
@@ -305,18 +294,6 @@ namespace DevExpress.XtraGrid.Views.Base
 
         public object GetRowCellValue(int rowHandle, GridColumn column) => GetRowCellValue(rowHandle, column?.FieldName);
 
-        public void SetRowCellValue(int rowHandle, string fieldName, object value)
-        {
-            var row = GetRow(rowHandle);
-            var p = row == null ? null : TypeDescriptor.GetProperties(row)[fieldName];
-            if (p == null) return;
-            p.SetValue(row, value);
-            gridControl.Grid.InvalidateRow(rowHandle);
-            RaiseCellValueChanged(rowHandle, Columns[fieldName]);
-        }
-
-        public void SetRowCellValue(int rowHandle, GridColumn column, object value) => SetRowCellValue(rowHandle, column.FieldName, value);
-
         public object GetFocusedRow() => GetRow(FocusedRowHandle);
         public object FocusedRowObject => GetFocusedRow();
         public object GetFocusedRowCellValue(string fieldName) => GetRowCellValue(FocusedRowHandle, fieldName);
@@ -324,7 +301,7 @@ namespace DevExpress.XtraGrid.Views.Base
 
         public int FocusedRowHandle
         {
-            get => IsDataRow(focusedHandle) ? focusedHandle : (RowCount > 0 && focusedHandle == InvalidRowHandle && GridHasRows && gridControl.Grid.CurrentCell != null ? gridControl.Grid.CurrentCell.RowIndex : focusedHandle);
+            get => focusedHandle;
             set
             {
                 if (GridHasRows && value >= 0 && value < GridRowCount)
@@ -390,8 +367,6 @@ namespace DevExpress.XtraGrid.Views.Base
 
         public void MoveNext() { if (FocusedRowHandle + 1 < RowCount) FocusedRowHandle = FocusedRowHandle < 0 ? 0 : FocusedRowHandle + 1; }
         public void MovePrev() { if (FocusedRowHandle > 0) FocusedRowHandle--; }
-        public void MoveFirst() { if (RowCount > 0) FocusedRowHandle = 0; }
-        public void MoveLast() { if (RowCount > 0) FocusedRowHandle = RowCount - 1; }
 
         /// <summary>Shows the data source again (a List does not tell the grid of its changes).</summary>
         public void RefreshData()
@@ -429,8 +404,6 @@ namespace DevExpress.XtraGrid.Views.Base
             if (gridControl != null) gridControl.Grid.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.DisplayedCells);
         }
 
-        public void ExpandAllGroups() { }
-
         internal void RaiseCellValueChanged(int rowHandle, GridColumn column)
             => CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(rowHandle, column, GetRowCellValue(rowHandle, column)));
 
@@ -444,7 +417,6 @@ namespace DevExpress.XtraGrid.Views.Base
             g.MultiSelect = OptionsSelection.MultiSelect;
             g.AllowUserToAddRows = OptionsView.NewItemRowPosition != DevExpress.XtraGrid.Views.Grid.NewItemRowPosition.None && gridControl.DataSource is IBindingList bl && bl.AllowNew
                 || OptionsView.NewItemRowPosition != DevExpress.XtraGrid.Views.Grid.NewItemRowPosition.None && gridControl.DataSource is DataTable;
-            g.RowHeadersVisible = OptionsView.ShowIndicator;
         }
 
         /// <summary>Makes the grid's columns from Columns (populated from the data source when empty) and binds it.</summary>

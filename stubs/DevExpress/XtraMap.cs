@@ -22,7 +22,6 @@ namespace DevExpress.XtraMap
 
     public class WmsDataProvider : MapDataProviderBase
     {
-        public string ServerUri { get; set; }
     }
 
     public class ImageLayer

@@ -35,16 +35,11 @@ namespace DevExpress.XtraTreeList.Columns
         public TreeListOptionsColumn OptionsColumn { get; } = new TreeListOptionsColumn();
         public AppearanceObject AppearanceCell { get; } = new AppearanceObject();
         public AppearanceObject AppearanceHeader { get; } = new AppearanceObject();
-        public DevExpress.Data.UnboundColumnType UnboundType { get; set; }
-        public int AbsoluteIndex { get; internal set; } = -1;
     }
 
     public class TreeListColumnCollection : List<TreeListColumn>
     {
         public TreeListColumn this[string fieldName] => this.FirstOrDefault(c => c.FieldName == fieldName);
-        public new void Add(TreeListColumn column) { column.AbsoluteIndex = Count; base.Add(column); }
-        public void AddRange(TreeListColumn[] columns) { foreach (var c in columns) Add(c); }
-        public TreeListColumn ColumnByFieldName(string fieldName) => this[fieldName];
     }
 }
 
@@ -61,8 +56,6 @@ namespace DevExpress.XtraTreeList.Nodes
 
         public int Count => list.Count;
         public TreeListNode this[int index] => list[index];
-        public TreeListNode FirstNode => list.FirstOrDefault();
-        public TreeListNode LastNode => list.LastOrDefault();
         public bool Contains(TreeListNode node) => node != null && list.Contains(node);
         public int IndexOf(TreeListNode node) => list.IndexOf(node);
 
@@ -114,11 +107,7 @@ namespace DevExpress.XtraTreeList.Nodes
         public TreeListNode ParentNode { get; internal set; }
         public TreeListNodes Nodes { get; }
         public object Tag { get; set; }
-        public int Level => ParentNode == null ? 0 : ParentNode.Level + 1;
-        public int Id => TreeList.AllNodes().ToList().IndexOf(this);
-        public bool HasChildren => Nodes.Count > 0;
         public bool Expanded { get => ViewNode.IsExpanded; set { if (value) ViewNode.Expand(); else ViewNode.Collapse(); } }
-        public bool Checked { get => CheckState == CheckState.Checked; set => CheckState = value ? CheckState.Checked : CheckState.Unchecked; }
 
         public CheckState CheckState
         {
@@ -138,13 +127,10 @@ namespace DevExpress.XtraTreeList.Nodes
         }
 
         public void Expand() => ViewNode.Expand();
-        public void Collapse() => ViewNode.Collapse();
-        public void ExpandAll() => ViewNode.ExpandAll();
 
         public object GetValue(int columnIndex) => columnIndex >= 0 && columnIndex < values.Length ? values[columnIndex] : null;
         public object GetValue(string fieldName) => GetValue(TreeList.FieldIndex(fieldName));
         public object GetValue(TreeListColumn column) => GetValue(TreeList.Columns.IndexOf(column));
-        public string GetDisplayText(int columnIndex) => GetValue(columnIndex)?.ToString() ?? string.Empty;
 
         public void SetValue(int columnIndex, object value)
         {
@@ -155,7 +141,6 @@ namespace DevExpress.XtraTreeList.Nodes
         }
 
         public void SetValue(string fieldName, object value) => SetValue(TreeList.FieldIndex(fieldName), value);
-        public void SetValue(TreeListColumn column, object value) => SetValue(TreeList.Columns.IndexOf(column), value);
 
         internal object[] Values => values;
 
@@ -219,14 +204,11 @@ namespace DevExpress.XtraTreeList
         internal event EventHandler Changed;
         private bool showCheckBoxes;
         public bool ShowCheckBoxes { get => showCheckBoxes; set { showCheckBoxes = value; Changed?.Invoke(this, EventArgs.Empty); } }
-        public bool ShowIndicator { get; set; } = true;
-        public bool ShowColumns { get; set; } = true;
     }
 
     public class TreeListOptionsBehavior
     {
         public bool Editable { get; set; } = true;
-        public bool ReadOnly { get; set; }
     }
 
     /// <summary>Tree of nodes with cell values, shown in a TreeView.</summary>
@@ -272,7 +254,6 @@ namespace DevExpress.XtraTreeList
         public string KeyFieldName { get; set; } = "ID";
         public string ParentFieldName { get; set; } = "ParentID";
         public string CheckBoxFieldName { get; set; }
-        public object RootValue { get; set; } = 0;
         public object MenuManager { get; set; }
         public int FixedLineWidth { get; set; }
         public int HorzScrollStep { get; set; }
@@ -312,16 +293,12 @@ namespace DevExpress.XtraTreeList
             return node;
         }
 
-        public TreeListNode AppendNode(object nodeData, int parentNodeId) => AppendNode(nodeData, parentNodeId < 0 ? null : AllNodes().ElementAtOrDefault(parentNodeId));
-
         public void DeleteNode(TreeListNode node)
         {
             if (node == null) return;
             (node.ParentNode?.Nodes ?? Nodes).Remove(node);
             if (focused == node) SetFocused(null);
         }
-
-        public void ClearNodes() => Nodes.Clear();
 
         public int GetNodeIndex(TreeListNode node) => node == null ? -1 : (node.ParentNode?.Nodes ?? Nodes).IndexOf(node);
 
@@ -330,8 +307,6 @@ namespace DevExpress.XtraTreeList
         public TreeListNode FindNodeByFieldValue(string fieldName, object value)
             => AllNodes().FirstOrDefault(n => Equals(FieldValue(n, fieldName), value) || Equals(FieldValue(n, fieldName)?.ToString(), value?.ToString()));
 
-        public TreeListNode FindNodeByKeyID(object keyId) => FindNodeByFieldValue(KeyFieldName, keyId);
-
         public List<TreeListNode> GetAllCheckedNodes() => AllNodes().Where(n => n.CheckState == CheckState.Checked).ToList();
 
         /// <summary>The record a bound node was made from; for an unbound node, its cell values.</summary>
@@ -339,24 +314,12 @@ namespace DevExpress.XtraTreeList
 
         public object GetFocusedRow() => GetDataRecordByNode(focused);
 
-        public void ExpandAll() => View.ExpandAll();
-        public void CollapseAll() => View.CollapseAll();
-        public void BeginUnboundLoad() => View.BeginUpdate();
-        public void EndUnboundLoad() => View.EndUpdate();
         public void RefreshDataSource() => Populate();
 
         public TreeListHitInfo CalcHitInfo(Point point)
         {
             var n = View.GetNodeAt(View.PointToClient(PointToScreen(point)))?.Tag as TreeListNode;
             return new TreeListHitInfo { Node = n, Column = ColumnAt(n, point.X) };
-        }
-
-        /// <summary>Editor for a node's cell, as the CustomNodeCellEdit handlers choose it.</summary>
-        public RepositoryItem GetNodeCellEdit(TreeListNode node, TreeListColumn column)
-        {
-            var e = new GetCustomNodeCellEditEventArgs(column, node, column?.ColumnEdit);
-            CustomNodeCellEdit?.Invoke(this, e);
-            return e.RepositoryItem;
         }
 
         internal IEnumerable<TreeListNode> AllNodes() => Walk(Nodes);
@@ -393,7 +356,7 @@ namespace DevExpress.XtraTreeList
             int i = 0, left = text.Left;
             for (; i < Columns.Count - 1; i++)
             {
-                left += TextRenderer.MeasureText(n.GetDisplayText(i) + "   ", View.Font).Width;
+                left += TextRenderer.MeasureText(n.GetValue(i) + "   ", View.Font).Width;
                 if (x < left) break;
             }
             return Columns[i];

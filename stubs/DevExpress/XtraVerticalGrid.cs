@@ -34,7 +34,6 @@ namespace DevExpress.XtraVerticalGrid.Rows
         private readonly List<BaseRow> list = new List<BaseRow>();
         public int Count => list.Count;
         public BaseRow this[int index] => list[index];
-        public BaseRow this[string name] => list.FirstOrDefault(r => r.Name == name);
         internal void Add(BaseRow row) => list.Add(row);
         public IEnumerator<BaseRow> GetEnumerator() => list.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => list.GetEnumerator();
@@ -54,9 +53,6 @@ namespace DevExpress.XtraVerticalGrid.Rows
         public BaseRow ParentRow { get; }
         public VGridRows ChildRows { get; } = new VGridRows();
         public RowProperties Properties { get; }
-        public object Tag { get; set; }
-        public bool HasChildren => ChildRows.Count > 0;
-        public int Level => ParentRow == null ? 0 : ParentRow.Level + 1;
 
         internal string Key => this is CategoryRow ? Name : Properties.FieldName;
 
@@ -82,7 +78,6 @@ namespace DevExpress.XtraVerticalGrid.Events
         public CellValueChangedEventArgs(BaseRow row, int recordIndex, object value) { Row = row; RecordIndex = recordIndex; Value = value; }
         public BaseRow Row { get; }
         public int RecordIndex { get; }
-        public int CellIndex => 0;
         public object Value { get; }
     }
 
@@ -98,9 +93,8 @@ namespace DevExpress.XtraVerticalGrid.Events
 
     public class FocusedRowChangedEventArgs : EventArgs
     {
-        public FocusedRowChangedEventArgs(BaseRow row, BaseRow oldRow) { Row = row; OldRow = oldRow; }
+        public FocusedRowChangedEventArgs(BaseRow row) { Row = row; }
         public BaseRow Row { get; }
-        public BaseRow OldRow { get; }
     }
 
     public delegate void FocusedRowChangedEventHandler(object sender, FocusedRowChangedEventArgs e);
@@ -110,8 +104,6 @@ namespace DevExpress.XtraVerticalGrid.Events
         public CustomDrawRowHeaderCellEventArgs(BaseRow row) { Row = row; }
         public BaseRow Row { get; }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
-        public string Caption { get; set; }
-        public bool Handled { get; set; }
     }
 
     public delegate void CustomDrawRowHeaderCellEventHandler(object sender, CustomDrawRowHeaderCellEventArgs e);
@@ -137,7 +129,6 @@ namespace DevExpress.XtraVerticalGrid
     {
         public DefaultBoolean AllowReadOnlyRowAppearance { get; set; }
         public int FixedLineWidth { get; set; }
-        public bool ShowRootCategories { get; set; } = true;
     }
 
     /// <summary>Property grid editing SelectedObject(s), with DevExpress rows laid over its properties.</summary>
@@ -193,7 +184,6 @@ namespace DevExpress.XtraVerticalGrid
 
         public BaseRow GetRowByFieldName(string fieldName) => AllRows().FirstOrDefault(r => !(r is CategoryRow) && r.Properties.FieldName == fieldName);
         public BaseRow GetRowByName(string name) => AllRows().FirstOrDefault(r => r.Name == name);
-        public BaseRow GetFirst() => Rows.FirstOrDefault();
 
         public object GetCellValue(BaseRow row, int recordIndex)
         {
@@ -219,8 +209,6 @@ namespace DevExpress.XtraVerticalGrid
             p.SetValue(o, ConvertTo(p, value));
             QueueRefresh();
         }
-
-        public void SetCellValue(BaseRow row, int recordIndex, int cellIndex, object value) => SetCellValue(row, recordIndex, value);
 
         public override void Refresh()
         {
@@ -251,11 +239,6 @@ namespace DevExpress.XtraVerticalGrid
             }
             finally { settingObject = false; }
         }
-
-        public void UpdateRows() => Refresh();
-        public void RetrieveFields() => Refresh();
-        public void ExpandAllRows() => ExpandAllGridItems();
-        public void CollapseAllRows() => CollapseAllGridItems();
 
         internal bool IsShown(string key) => key != null && !hidden.Contains(key);
 
@@ -320,8 +303,12 @@ namespace DevExpress.XtraVerticalGrid
                 }
             }
             Rows = rows;
-            foreach (var r in AllRows())
-                CustomDrawRowHeaderCell?.Invoke(this, new CustomDrawRowHeaderCellEventArgs(r));
+            foreach (var r in AllRows().Where(r => !(r is CategoryRow)).ToList())
+            {
+                var e = new GetCustomRowCellEditEventArgs(r, 0, null);
+                CustomRecordCellEdit?.Invoke(this, e);
+                r.Properties.RowEdit = e.RepositoryItem;
+            }
         }
 
         private EditorRow MakeRow(PropertyDescriptor p, BaseRow parent, string path, object value, int depth)
@@ -330,9 +317,6 @@ namespace DevExpress.XtraVerticalGrid
             row.Properties.FieldName = path;
             row.Properties.Caption = p.DisplayName;
             row.Properties.ReadOnly = p.IsReadOnly;
-            var e = new GetCustomRowCellEditEventArgs(row, 0, null);
-            CustomRecordCellEdit?.Invoke(this, e);
-            row.Properties.RowEdit = e.RepositoryItem;
             if (value != null && depth < 4 && !(value is string) && p.Converter != null && p.Converter.GetPropertiesSupported())
             {
                 var children = p.Converter.GetProperties(value);
@@ -374,9 +358,8 @@ namespace DevExpress.XtraVerticalGrid
             var key = KeyOf(item);
             var row = key == null ? null : AllRows().FirstOrDefault(r => r.Key == key);
             if (row == focusedRow) return;
-            var old = focusedRow;
             focusedRow = row;
-            FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(row, old));
+            FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(row));
             if (row != null) RowChanged?.Invoke(this, new RowChangedEventArgs(row));
         }
 
@@ -385,6 +368,30 @@ namespace DevExpress.XtraVerticalGrid
             base.OnControlAdded(e);
             e.Control.DoubleClick += (s, a) => OnDoubleClick(a);
             e.Control.MouseDoubleClick += (s, a) => OnDoubleClick(a);
+            e.Control.Paint += (s, a) => CheckExpansion();
+        }
+
+        /// <summary>Notices rows the user expanded or collapsed (the PropertyGrid tells no one): raises RowChanged and refreshes.</summary>
+        private void CheckExpansion()
+        {
+            if (settingObject || refreshQueued) return;
+            var root = SelectedGridItem;
+            while (root?.Parent != null) root = root.Parent;
+            if (root == null) return;
+            var changed = new List<string>();
+            foreach (var item in WalkItems(root).Where(i => i.Expandable && i.GridItemType == GridItemType.Property))
+            {
+                var key = KeyOf(item);
+                if (key != null && item.Expanded != expanded.Contains(key))
+                {
+                    if (item.Expanded) expanded.Add(key); else expanded.Remove(key);
+                    changed.Add(key);
+                }
+            }
+            if (changed.Count == 0) return;
+            foreach (var row in AllRows().Where(r => changed.Contains(r.Key)).ToList())
+                RowChanged?.Invoke(this, new RowChangedEventArgs(row));
+            QueueRefresh();
         }
 
         private static object ConvertTo(PropertyDescriptor p, object value)

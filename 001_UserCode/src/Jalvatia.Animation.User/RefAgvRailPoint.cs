@@ -109,16 +109,16 @@ namespace Jalvatia.Animation.User
             {
                 try
                 {
-                    string _name = row.TryGetString("_name");
-                    int _type = row.TryGetInt("_type");
+                    string _name = TryGetString(row, "_name");
+                    int _type = TryGetInt(row, "_type");
 
-                    uint _id = row.TryGetUInt("_id");
-                    uint layer = row.TryGetUInt("Node_Layer", 1);
+                    uint _id = TryGetUInt(row, "_id");
+                    uint layer = TryGetUInt(row, "Node_Layer", 1);
 
-                    int _parentID = row.TryGetInt("_parentID", -1);
+                    int _parentID = TryGetInt(row, "_parentID", -1);
 
-                    string _bayList_ID = row.TryGetString("_bayList_ID");
-                    string _OcuList_ID = row.TryGetString("_OcuList_ID");
+                    string _bayList_ID = TryGetString(row, "_bayList_ID");
+                    string _OcuList_ID = TryGetString(row, "_OcuList_ID");
 
                     List<RefOCU> lstOcu = new();
                     string lstOcuStr = string.Empty;
@@ -132,6 +132,7 @@ namespace Jalvatia.Animation.User
                     }
 
                     RefAgvRailPoint agvRailPoint = new(_type, _id);
+                    agvRailPoint.SetName(_name);
 
                     foreach (string item in _OcuList_ID.Split(','))
                     {
@@ -186,12 +187,12 @@ namespace Jalvatia.Animation.User
                     agvRailPoint.BayList.AddRange(LstBay);
                     #endregion end for Bay
 
-                    agvRailPoint._noSendGoal = row.TryGetBoolean("_noSendGoal");
-                    agvRailPoint.ObjectColor = row.TryGetColor();
+                    agvRailPoint._noSendGoal = TryGetBoolean(row, "_noSendGoal");
+                    agvRailPoint.ObjectColor = TryGetColor(row);
 
-                    agvRailPoint.BReverseReq = row.TryGetBoolean("_bReverseReq");
+                    agvRailPoint.BReverseReq = TryGetBoolean(row, "_bReverseReq");
 
-                    agvRailPoint.Position = row.TryGetPosition("Position");
+                    agvRailPoint.Position = TryGetPosition(row, "Position");
 
                     if (NodeReferenceByID.ContainsKey((uint)agvRailPoint.ParentID))
                     {
@@ -356,7 +357,7 @@ namespace Jalvatia.Animation.User
         }
 
         // 캐러셀 드럼 만들 때, navi로 만들 오브젝트가 AVG_Rail_Point 혼자 선택됐는지 확인하는 함수
-        public override (NodeReference parent, List<uint> selecIDs, bool isMove) Select(Dictionary<uint, NodeReference> nodeReferenceByID, List<uint> selectIDs, bool isMove = true)
+        public override (NodeReference, List<uint>, bool) Select(Dictionary<uint, NodeReference> nodeReferenceByID, List<uint> selectIDs, bool isMove = true)
         {
             var coupledModelIDs = new List<uint>();
 

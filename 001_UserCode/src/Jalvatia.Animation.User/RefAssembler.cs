@@ -91,19 +91,19 @@ namespace Jalvatia.Animation.User
             {
                 try
                 {
-                    string _name = row.TryGetString("_name");
-                    uint _id = row.TryGetUInt("_id");
+                    string _name = TryGetString(row, "_name");
+                    uint _id = TryGetUInt(row, "_id");
 
-                    uint layer = row.TryGetUInt("Node_Layer", 1);
+                    uint layer = TryGetUInt(row, "Node_Layer", 1);
 
                     RefAssembler assembler = new RefAssembler(_id, _name)
                     {
-                        Size = row.TryGetDouble("_size", 1500),
+                        Size = TryGetDouble(row, "_size", 1500),
                         Node_Layer = layer,
-                        Position = row.TryGetPosition("Position")
+                        Position = TryGetPosition(row, "Position")
                     };
 
-                    string _recipeString = row.TryGetString(nameof(assembler._assemblyRecipeString));
+                    string _recipeString = TryGetString(row, nameof(assembler._assemblyRecipeString));
 
                     assembler._assemblyRecipe = DeserializeRecipe(_recipeString);
 

@@ -110,7 +110,7 @@ namespace Jalvatia.Animation.User
             }
         }
 
-        public override void CheckInteGrity(Dictionary<uint, NodeReference> nodeReferenceByID, ref List<LogData> ErrorList, ref Dictionary<uint, (string message, Vector3 errorPos)> ErrorPos)
+        public override void CheckInteGrity(Dictionary<uint, NodeReference> nodeReferenceByID, ref List<LogData> ErrorList, ref Dictionary<uint, (string, Vector3)> ErrorPos)
         {
             var LineModels = nodeReferenceByID.Values.ToList().FindAll(x => x is RefShuttleRailLine).ToList();
             LineModels = LineModels.FindAll(x => x.Node_Layer == this.Node_Layer);
@@ -129,7 +129,7 @@ namespace Jalvatia.Animation.User
             }
         }
 
-        public override (NodeReference selectObject, List<uint> additional, bool isMove) Select(Dictionary<uint, NodeReference> nodeReferenceByID, List<uint> selectIDs, bool isMove = true)
+        public override (NodeReference, List<uint>, bool) Select(Dictionary<uint, NodeReference> nodeReferenceByID, List<uint> selectIDs, bool isMove = true)
         {
             var additional = new List<uint>();
 
@@ -292,7 +292,7 @@ namespace Jalvatia.Animation.User
         }
 
 
-        public override bool Move(Dictionary<uint, NodeReference> nodeReferenceByID, Vector3 changePos, Dictionary<uint, Vector3> returnValues, Dictionary<uint, List<(string methodName, object param)>> returnData, bool isUpdate = false)
+        public override bool Move(Dictionary<uint, NodeReference> nodeReferenceByID, Vector3 changePos, Dictionary<uint, Vector3> returnValues, Dictionary<uint, List<(string, object)>> returnData, bool isUpdate = false)
         {
             if (changePos.X == 0 && changePos.Y == 0 && changePos.Z != 0)
             {

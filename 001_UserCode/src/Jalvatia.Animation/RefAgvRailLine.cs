@@ -216,7 +216,7 @@ namespace Jalvatia.Animation.User
 
         }
 
-        public override (NodeReference parentObj, List<uint> sameSelectIDs, bool isMove) Select(Dictionary<uint, NodeReference> nodeReferenceByID, List<uint> selectIDs, bool isMove = true)
+        public override (NodeReference, List<uint>, bool) Select(Dictionary<uint, NodeReference> nodeReferenceByID, List<uint> selectIDs, bool isMove = true)
         {
             List<uint> removeFlag = new List<uint>();
             isMove = false;

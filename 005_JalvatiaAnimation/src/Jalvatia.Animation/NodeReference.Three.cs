@@ -21,9 +21,6 @@ namespace Jalvatia.Animation
         protected int _parentID = -1;
 
         [Storable(false)]
-        private Vector3 _position = new Vector3();
-
-        [Storable(false)]
         private List<NodeReference> _coupledModels = new List<NodeReference>();
 
         [Storable(true)]
@@ -59,12 +56,13 @@ namespace Jalvatia.Animation
         }
 
         [Browsable(false)]
-        [Storable(true)]
-        public Vector3 Position
-        {
-            get { return _position; }
-            set { _position = value; }
-        }
+        public THREE.Euler Rotation { get; set; } = new THREE.Euler();
+
+        [Browsable(false)]
+        public List<Vector3> UpPoints { get; set; } = new List<Vector3>();
+
+        [Browsable(false)]
+        public GroupIdx EQP_TYPE { get; set; }
 
         [Browsable(false)]
         public List<NodeReference> CoupledModels
@@ -210,7 +208,7 @@ namespace Jalvatia.Animation
 
         #region Model file (XmlDB) readers
 
-        public static string TryGetString(DataRow dr, string column, string defaultValue)
+        public static string TryGetString(DataRow dr, string column, string defaultValue = "")
         {
             if (dr.Table.Columns.Contains(column) && !(dr[column] is DBNull))
                 return dr[column].ToString();
@@ -218,22 +216,22 @@ namespace Jalvatia.Animation
             return defaultValue;
         }
 
-        public static uint TryGetUInt(DataRow dr, string column, uint defaultValue)
+        public static uint TryGetUInt(DataRow dr, string column, uint defaultValue = 0)
         {
             return uint.TryParse(TryGetString(dr, column, null), NumberStyles.Any, CultureInfo.InvariantCulture, out uint value) ? value : defaultValue;
         }
 
-        public static int TryGetInt(DataRow dr, string column, int defaultValue)
+        public static int TryGetInt(DataRow dr, string column, int defaultValue = 0)
         {
             return int.TryParse(TryGetString(dr, column, null), NumberStyles.Any, CultureInfo.InvariantCulture, out int value) ? value : defaultValue;
         }
 
-        public static double TryGetDouble(DataRow dr, string column, double defaultValue)
+        public static double TryGetDouble(DataRow dr, string column, double defaultValue = 0)
         {
             return double.TryParse(TryGetString(dr, column, null), NumberStyles.Any, CultureInfo.InvariantCulture, out double value) ? value : defaultValue;
         }
 
-        public static bool TryGetBoolean(DataRow dr, string column, bool defaultValue)
+        public static bool TryGetBoolean(DataRow dr, string column, bool defaultValue = false)
         {
             return bool.TryParse(TryGetString(dr, column, null), out bool value) ? value : defaultValue;
         }

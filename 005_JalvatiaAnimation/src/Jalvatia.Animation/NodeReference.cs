@@ -111,9 +111,9 @@ namespace Jalvatia.Animation
         /// <summary>
         /// 朝向
         /// </summary>
-        private Point3D _direction;
+        private THREE.Vector3 _direction;
 
-        public Point3D Direction
+        public THREE.Vector3 Direction
         {
             get { return this._direction; }
             set { this._direction = value; }

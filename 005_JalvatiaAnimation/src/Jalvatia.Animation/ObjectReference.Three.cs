@@ -1,4 +1,5 @@
 using Simulation.Engine;
+using System.ComponentModel;
 
 namespace Jalvatia.Animation
 {
@@ -15,6 +16,17 @@ namespace Jalvatia.Animation
 
         [Storable(true)]
         protected string _name = string.Empty;
+
+        [Storable(false)]
+        private THREE.Vector3 _position = new THREE.Vector3();
+
+        [Browsable(false)]
+        [Storable(true)]
+        public THREE.Vector3 Position
+        {
+            get { return _position; }
+            set { _position = value; }
+        }
 
         protected static uint NewID()
         {

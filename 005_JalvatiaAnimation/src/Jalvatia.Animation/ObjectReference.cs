@@ -1003,7 +1003,7 @@ namespace Jalvatia.Animation
                 tempEntity = UtilityBR.GenerateObjectMesh(this, model.Blocks);
                 if (tempEntity == null)
                 {
-                    if(this is RefVehicle || this is RefVehicle2D)
+                    if(this is RefVehicle2D)
                         tempEntity = UtilityBR.CreateTriangleMesh(600);
                     else
                     {

@@ -33,7 +33,7 @@ namespace Jalvatia.Geometry
         {
         }
 
-        public double Length()
+        private double Length()
         {
             return Math.Sqrt(X * X + Y * Y + Z * Z);
         }

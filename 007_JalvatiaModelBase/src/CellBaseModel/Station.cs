@@ -47,6 +47,11 @@ namespace Jalvatia.Model.Base
             return _lstBay.Exists(x => bays.Contains(x));
         }
 
+        public bool IsEqualBay(string bay)
+        {
+            return _lstBay.Contains(bay);
+        }
+
         /// <summary>
         /// The line the station lies on, and (in length) its distance from the line's start.
         /// </summary>

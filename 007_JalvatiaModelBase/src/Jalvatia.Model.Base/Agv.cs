@@ -77,6 +77,8 @@ namespace Jalvatia.Model.Base
         public AgvCommand SecondCmd { get; set; }
         public EventHandler EvtUpateRoute { get; set; }
         public bool IsRest { get { return _isRest; } }
+        /// <summary>The heading the animation draws (degree).</summary>
+        public double AniAngle { get { return _angle; } }
         public bool IsRotating { get { return _isRotating; } }
         public bool IsTransfering { get { return _isTransfering; } }
         public bool BChangeRoute { get { return _bChangeRoute; } }
@@ -90,11 +92,6 @@ namespace Jalvatia.Model.Base
         /// <summary>Battery use while not charging, and gain while charging (% per second).</summary>
         public double BatteryConsumeRate { get; set; } = 100.0 / 28800;
         public double BatteryChargeRate { get; set; } = 100.0 / 3600;
-        /// <summary>True when the AGV has a command and no event of its own is pending.</summary>
-        public bool NeedUpdate
-        {
-            get { return Command != null && _lastProcessTime <= SimEngine.Instance.TimeNow && _scheduledTime <= SimEngine.Instance.TimeNow; }
-        }
         #endregion
 
         public override void InitializeNode(EventCalendar evtCal)
@@ -215,12 +212,7 @@ namespace Jalvatia.Model.Base
             acs.AlarmCompleteLoad(simTime, this);
         }
 
-        /// <summary>The unload node took the part (ENTER): the command is complete.</summary>
-        public override void RequestEntity(Time simTime, SimPort port)
-        {
-            base.RequestEntity(simTime, port);
-        }
-
+        /// <summary>The unload node has taken the part: the command is complete.</summary>
         protected override void Leave(Time simTime, SimPort port)
         {
             base.Leave(simTime, port);

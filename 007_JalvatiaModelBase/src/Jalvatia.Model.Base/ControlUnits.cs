@@ -136,6 +136,11 @@ namespace Jalvatia.Model.Base
             return Vehicles.Count == 0 || Vehicles.Contains(vhl);
         }
 
+        public bool IsEnter(Vehicle vhl)
+        {
+            return IsAvailableToEnter(vhl);
+        }
+
         public void AddVehicle(Vehicle vhl)
         {
             StopVehicles.Remove(vhl);
@@ -169,6 +174,16 @@ namespace Jalvatia.Model.Base
             Reservations[stopPoint.Name].Add(new ZCUReservation(reservationTime, vhl, stopPoint, FromPoints.Values.FirstOrDefault()));
         }
 
+        /// <summary>Reserves the zone for a vehicle waiting where it is.</summary>
+        public void AddReservation(Vehicle vhl)
+        {
+            if (ContainsReservation(vhl))
+                return;
+            if (!Reservations.ContainsKey(string.Empty))
+                Reservations.Add(string.Empty, new List<ZCUReservation>());
+            Reservations[string.Empty].Add(new ZCUReservation(SimEngine.Instance.TimeNow, vhl, null, FromPoints.Values.FirstOrDefault()));
+        }
+
         public bool ContainsReservation(Vehicle vhl)
         {
             return Reservations.Values.Any(x => x.Exists(r => r.Vehicle == vhl));
@@ -189,7 +204,8 @@ namespace Jalvatia.Model.Base
 
             RemoveReservation(first.Vehicle);
             StopVehicles.Remove(first.Vehicle);
-            first.StopPoint.CheckEnter(simTime, first.Vehicle);
+            if (first.StopPoint != null)
+                first.StopPoint.CheckEnter(simTime, first.Vehicle);
         }
 
         /// <summary>The time the vehicles ahead in the zone have planned to be through.</summary>

@@ -35,8 +35,12 @@ namespace Jalvatia.Model.Base
         public Dictionary<uint, Link> Links { get { return _simNodes.Values.OfType<Link>().ToDictionary(x => x.ID); } }
         public Dictionary<string, VehicleTypeSpec> AGV_TypeList { get; set; } = new Dictionary<string, VehicleTypeSpec>();
         public Dictionary<string, VehicleTypeSpec> OHT_TypeList { get; set; } = new Dictionary<string, VehicleTypeSpec>();
+        /// <summary>The designer's name of OHT_TypeList.</summary>
+        public Dictionary<string, VehicleTypeSpec> Oht_TypeList { get { return OHT_TypeList; } set { OHT_TypeList = value; } }
         public Dictionary<string, VehicleTypeSpec> Person_TypeList { get; set; } = new Dictionary<string, VehicleTypeSpec>();
         public Dictionary<string, VehicleTypeSpec> Shuttle_TypeList { get; set; } = new Dictionary<string, VehicleTypeSpec>();
+        public Dictionary<string, VehicleTypeSpec> DualArmAgv_TypeList { get; set; } = new Dictionary<string, VehicleTypeSpec>();
+        public Dictionary<string, VehicleTypeSpec> Crane_TypeList { get; set; } = new Dictionary<string, VehicleTypeSpec>();
         public List<BayInformation> BayToInformation { get; set; } = new List<BayInformation>();
         /// <summary>Lifter groups: group name and the IDs of its lifters.</summary>
         public Dictionary<string, List<int>> LifterGroup { get; set; } = new Dictionary<string, List<int>>();

@@ -663,7 +663,7 @@ namespace Jalvatia.Model.Base
             bool isRouteChanged = _bChangeRoute && _lstRouteStation.Count == 1 && GetCurStation().ID == Destination.ID;
             if (isStationChanged || isRouteChanged)
             {
-                if (isRouteChanged && station.StationType == STATION_TYPE.STANDBY && _command.CmdType == COMMAND_TYPE.STANDBY)
+                if (isRouteChanged && station.StationType.Equals(STATION_TYPE.STANDBY) && _command.CmdType.Equals(COMMAND_TYPE.STANDBY))
                 {
                     SetAngle(_defaultDir);
                 }

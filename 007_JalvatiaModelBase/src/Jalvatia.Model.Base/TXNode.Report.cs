@@ -1,6 +1,7 @@
 using Simulation.Engine;
 using System;
 using System.Collections.Generic;
+using Jalvatia.Geometry;
 using System.Drawing;
 using System.Linq;
 
@@ -28,6 +29,9 @@ namespace Jalvatia.Model.Base
 
         public string LayerName { get; set; }
 
+        /// <summary>The window follows the node (selected) and redraws it while this is on.</summary>
+        public bool NeedUpdate { get; set; }
+
         public Color MeshColor { get; set; }
 
         public List<string> LstBay { get { return _lstBay; } }
@@ -40,7 +44,7 @@ namespace Jalvatia.Model.Base
         public uint MinInCnt { get; set; }
         public uint MaxWaitCnt { get; set; }
         public Dictionary<uint, Time> DicStartTimeByPart { get { return _dicStartTimebyPart; } }
-        public Dictionary<PART_TYPE, int> DicOutCnt { get; } = NewReport<int>();
+        public Dictionary<PART_TYPE, uint> DicOutCnt { get; } = NewReport<uint>();
         public Dictionary<PART_TYPE, double> DicSumStayTime { get; } = NewReport<double>();
         public Dictionary<PART_TYPE, int> DicWaitObjAllCnt { get; } = NewReport<int>();
         public Dictionary<PART_TYPE, int> DicCompleteWaitPartCnt { get; } = NewReport<int>();
@@ -106,6 +110,29 @@ namespace Jalvatia.Model.Base
         #endregion
 
         public uint NodeID { get { return ID; } }
+
+        /// <summary>The animation still has to place the node at its start.</summary>
+        public bool InitPos;
+
+        /// <summary>The node's state was reset (the animation restarts it).</summary>
+        public bool Reset;
+
+        /// <summary>The animation state (name) of the node and since when.</summary>
+        protected (string, Time) _aniState;
+
+        public (string, Time) AnimationState { get { return _aniState; } set { _aniState = value; } }
+
+        /// <summary>The moving parts of the node's 3D model: position, joint axis and the 3D object, by part name.</summary>
+        public Dictionary<string, (PVector3, PVector3, object)> JointData { get; } = new Dictionary<string, (PVector3, PVector3, object)>();
+
+        /// <summary>The parts of the 3D model that carry the node's entities.</summary>
+        public List<string> LstPartMesh { get; } = new List<string>();
+
+        /// <summary>For each state: the motions of the parts (part, kind, start, end, clockwise, speed per second).</summary>
+        public Dictionary<string, List<(string, AnimationType, double, double, bool, double)>> StateAniData { get; } = new Dictionary<string, List<(string, AnimationType, double, double, bool, double)>>();
+
+        /// <summary>For each state: the parts whose pose the window resets, with their offsets.</summary>
+        public Dictionary<string, Dictionary<string, object>> StateByMatrix { get; } = new Dictionary<string, Dictionary<string, object>>();
 
         /// <summary>The control units (OCU, ZCU) that guard the node.</summary>
         public virtual List<TXNode> GetControlUnit()

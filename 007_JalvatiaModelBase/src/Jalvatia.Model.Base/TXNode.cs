@@ -68,6 +68,7 @@ namespace Jalvatia.Model.Base
         public List<TXNode> InLinkNodes
         {
             get { return _inLinkNodes; }
+            set { _inLinkNodes = value; }
         }
 
         [JsonIgnoreAttribute]
@@ -79,6 +80,7 @@ namespace Jalvatia.Model.Base
         public List<TXNode> OutLinkNodes
         {
             get { return _outLinkNodes; }
+            set { _outLinkNodes = value; }
         }
 
         [JsonIgnoreAttribute]
@@ -372,7 +374,7 @@ namespace Jalvatia.Model.Base
             return false;
         }
 
-        public virtual bool IsEnter(SimPort port)
+        public virtual bool IsEnter(SimPort port = null)
         {
             if (_capa == -1)
             {

@@ -394,6 +394,11 @@ namespace Jalvatia.Model.Base
                 }
                 return null;
             }
+            set
+            {
+                if (value != null && (_route.Count == 0 || _route[0] != value))
+                    _route.Insert(0, value);
+            }
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace Jalvatia.Model.Base
         public new StockerRail Line { get { return base.Line as StockerRail; } }
 
         /// <summary>The rack the station serves.</summary>
-        public string RackIDText { get; set; }
+        public string[] RackIDText { get; set; }
 
         /// <summary>The part types the rack takes.</summary>
         public List<string> PartTypeList { get; set; } = new List<string>();

@@ -10,14 +10,26 @@ namespace Simulation.Engine
     {
         private Dictionary<int, List<Event>> _dicEvt = new Dictionary<int, List<Event>>();
         private uint _evtID;
-        private int _curSlot;
-        private int _maxSlot = -1;
+
+        /// <summary>
+        /// 이벤트가 있을 수 있는 슬롯 (DicEvt에서 직접 지운 슬롯은 NextEvent에서 정리)
+        /// </summary>
+        private SortedSet<int> _slots = new SortedSet<int>();
 
         public Dictionary<int, List<Event>> DicEvt => _dicEvt;
 
         private static int GetSlot(Time time)
         {
             return (int)((float)time / 10f);
+        }
+
+        /// <summary>
+        /// 슬롯 번호가 int 범위를 넘는 시간 (NaN, 무한대 등): 어떤 종료 시간보다도 뒤이므로 실행하지 않음
+        /// </summary>
+        private static bool IsOutOfCalendar(Time time)
+        {
+            float slot = (float)time / 10f;
+            return !(slot > int.MinValue && slot < int.MaxValue);
         }
 
         /// <summary>
@@ -49,10 +61,8 @@ namespace Simulation.Engine
                     idx--;
                 lstEvt.Insert(idx, evt);
 
-                if (slot < _curSlot)
-                    _curSlot = slot;
-                if (slot > _maxSlot)
-                    _maxSlot = slot;
+                if (!IsOutOfCalendar(time))
+                    _slots.Add(slot);
 
                 return evt;
             }
@@ -76,8 +86,7 @@ namespace Simulation.Engine
             lock (_dicEvt)
             {
                 _dicEvt.Clear();
-                _curSlot = 0;
-                _maxSlot = -1;
+                _slots.Clear();
             }
         }
 
@@ -88,10 +97,11 @@ namespace Simulation.Engine
         {
             lock (_dicEvt)
             {
-                for (; _curSlot <= _maxSlot; _curSlot++)
+                while (_slots.Count > 0)
                 {
+                    int slot = _slots.Min;
                     List<Event> lstEvt;
-                    if (_dicEvt.TryGetValue(_curSlot, out lstEvt) && lstEvt.Count > 0)
+                    if (_dicEvt.TryGetValue(slot, out lstEvt) && lstEvt.Count > 0)
                     {
                         Event evt = lstEvt[0];
                         if (evt.Time > endTime)
@@ -100,6 +110,8 @@ namespace Simulation.Engine
                         lstEvt.RemoveAt(0);
                         return evt;
                     }
+
+                    _slots.Remove(slot);
                 }
 
                 return null;

@@ -88,9 +88,11 @@ namespace Simulation.Engine
                 Event evt = _eventCalender.NextEvent(_simEndTime);
                 if (evt == null)
                 {
-                    _timeNow = _simEndTime;
                     if (_engineState != ENGINE_STATE.ENGINE_STOP)
+                    {
+                        _timeNow = _simEndTime;
                         _engineState = ENGINE_STATE.ENGINE_END;
+                    }
                     break;
                 }
 

@@ -19,6 +19,8 @@ namespace Simulation.Engine
 
         protected double[,] _rotateMatrix = new double[,] { { 1, 0, 0, 0 }, { 0, 1, 0, 0 }, { 0, 0, 1, 0 }, { 0, 0, 0, 1 } };
 
+        protected PVector3 _direction = new PVector3(0, 1, 0);
+
         protected PVector3 _size;
 
         protected double _angleInRadians;
@@ -39,9 +41,9 @@ namespace Simulation.Engine
         public double[,] RotateMatrix { get => _rotateMatrix; set => _rotateMatrix = value; }
 
         /// <summary>
-        /// 객체의 방향: 회전된 Y축
+        /// 객체의 방향 (기본 +Y, SetRotate 하면 회전된 Y축)
         /// </summary>
-        public PVector3 Direction => new PVector3(_rotateMatrix[0, 1], _rotateMatrix[1, 1], _rotateMatrix[2, 1]);
+        public PVector3 Direction { get => _direction; set => _direction = value; }
 
         public PVector3 Size { get => _size; set => _size = value; }
 
@@ -70,6 +72,7 @@ namespace Simulation.Engine
                 { z * x * (1 - cos) - y * sin, z * y * (1 - cos) + x * sin, cos + z * z * (1 - cos), 0 },
                 { 0, 0, 0, 1 },
             };
+            _direction = new PVector3(_rotateMatrix[0, 1], _rotateMatrix[1, 1], _rotateMatrix[2, 1]);
         }
 
         #region Reflection

@@ -48,8 +48,8 @@ namespace Jalvatia.Tests.Engine
         public void Run_HandlesEventsInTimeOrderAndFifoAtEqualTimes()
         {
             var node = new RecordNode(1);
-            node.StartEvents.AddRange(new[] { Tuple.Create(30.0, 3), Tuple.Create(5.0, 1), Tuple.Create(19.99, 9), Tuple.Create(30.0, 4), Tuple.Create(5.0, 2) });
-            // an event scheduled at the current time runs after the ones already waiting at that time
+            node.StartEvents.AddRange(new[] { Tuple.Create(30.0, 3), Tuple.Create(5.0, 1), Tuple.Create(double.PositiveInfinity, 8), Tuple.Create(19.99, 9), Tuple.Create(30.0, 4), Tuple.Create(5.0, 2) });
+            // an event at an unreachable time never runs; one scheduled at the current time runs after those already waiting at it
             node.OnEvent = (t, port) =>
             {
                 if (port.PortType == 1)

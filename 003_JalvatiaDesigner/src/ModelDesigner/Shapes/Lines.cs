@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using THREE;
 using Vector3 = THREE.Vector3;
 
-public class Lines : Shape
+public class Lines : Jalvatia.Designer.Shape
 {
     protected ModelDesigner _editor;
 

@@ -15,7 +15,7 @@ using Jalvatia.Designer;
 
 #endregion
 
-public class ConveyorLines : Shape
+public class ConveyorLines : Jalvatia.Designer.Shape
 {
     public bool FirstClick { get; set; }
     public Vector3 StartPoint { get; set; }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Jalvatia.Model.Base;
+using Simulation.Engine;
 
 namespace Jalvatia.Simulation.UI.Modeling
 {

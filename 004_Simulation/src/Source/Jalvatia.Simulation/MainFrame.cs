@@ -272,7 +272,7 @@ namespace Jalvatia.Simulation.UI
                 return;
             }
 
-            TreeListNode rootNode = Eqp_TreeList.Nodes.FirstNode;
+            TreeListNode rootNode = Eqp_TreeList.Nodes[0];
             foreach (var item in list)
             {
                 TreeListNode node = rootNode.Nodes.FirstOrDefault(x => x.GetValue(0).ToString() == item.Key);
@@ -357,6 +357,7 @@ namespace Jalvatia.Simulation.UI
         /// </summary>
         public void InitSim()
         {
+            SimEngine.Instance.EngineState = ENGINE_STATE.ENGINE_STOP;
             RequestCloseSubForm?.Invoke(this, EventArgs.Empty);
             if (ModelManager.Instance.ModelDBPath != null)
                 OpenModel(ModelManager.Instance.ModelDBPath);
@@ -455,11 +456,7 @@ namespace Jalvatia.Simulation.UI
 
         private void bbiLoadReport_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
-            xtraOpenFileDialog1.Filter = "Result File (*.xml)|*.xml";
-            xtraOpenFileDialog1.Multiselect = true;
-            if (xtraOpenFileDialog1.ShowDialog() == DialogResult.OK)
-                new MultiReportForm(xtraOpenFileDialog1.FileNames).Show();
-            xtraOpenFileDialog1.Multiselect = false;
+            // MultiReportForm (KPI Report) is not in the build: its designer piece and data loaders are missing
         }
 
         private void barButtonItem8_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)

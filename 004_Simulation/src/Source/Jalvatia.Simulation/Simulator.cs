@@ -22,7 +22,7 @@ namespace Jalvatia.Simulation.UI
             }
         }
 
-        /// <summary> 종료 시간까지 실행을 마침 </summary>
+        /// <summary> 종료 시간까지 실행을 마침 (정지 버튼으로 멈춘 경우는 아님) </summary>
         public event EventHandler SimEndEvt;
 
         /// <summary> 실행이 시작되어 애니메이션 On/Off 를 바꿀 수 있음 </summary>
@@ -34,7 +34,7 @@ namespace Jalvatia.Simulation.UI
             ChangetoggleSwitchEvt?.Invoke(this, EventArgs.Empty);
 
             await run;
-            if (SimEngine.Instance.EngineState == ENGINE_STATE.ENGINE_END)
+            if (SimEngine.Instance.TimeNow.TotalSeconds >= SimEngine.Instance.SimEndTime.TotalSeconds)
                 SimEndEvt?.Invoke(this, EventArgs.Empty);
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using ImGuiNET;
 using Jalvatia.Model.Base;
 using OpenTK.WinForms;
 using Simulation.Engine;
@@ -86,7 +87,12 @@ namespace Jalvatia.Simulation.UI
             _glControl = new GLControl();
             _glControl.Dock = DockStyle.Fill;
             _glControl.Paint += (s, e) => Render();
-            _glControl.Resize += (s, e) => Resize(_glControl.ClientSize);
+            _glControl.Resize += (s, e) =>
+            {
+                Resize(_glControl.ClientSize);
+                ImGui.SetCurrentContext(imguiManager._context);
+                ImGui.GetIO().DisplaySize = new System.Numerics.Vector2(_glControl.Width, _glControl.Height);
+            };
             _glControl.MouseClick += glControl_MouseClick;
             _glControl.KeyDown += (s, e) => KeyDown(e.KeyCode);
 
@@ -95,7 +101,12 @@ namespace Jalvatia.Simulation.UI
             _camera = new Camera(45, 1, 0.1f, 100000);
             _camera.Position.Set(0, 0, 500);
             _controls = new TrackballControls(_camera);
-            imguiManager = new ImGuiManager(_glControl);
+            imguiManager = new ImGuiManager();
+            var io = ImGui.GetIO();
+            io.Fonts.AddFontDefault();
+            io.Fonts.GetTexDataAsRGBA32(out IntPtr pixels, out int width, out int height);
+            io.Fonts.SetTexID((IntPtr)1);
+            io.Fonts.ClearTexData();
 
             string path = Application.StartupPath + "/asset/textures/";
             _dicTexture.Add(TEXTURE_TYPE.CONVEYOR, TextureLoader.Load(path + "Conveyor.jpg"));
@@ -251,10 +262,6 @@ namespace Jalvatia.Simulation.UI
             {
                 _lstGenOht.Add(obj as Oht);
             }
-            else if (obj is SimNode && !(obj is Person))
-            {
-                _lstAddNode.Add(obj.ID);
-            }
         }
 
         private void GenAgvMesh(List<Agv> lstAgv)
@@ -308,15 +315,22 @@ namespace Jalvatia.Simulation.UI
         /// </summary>
         public void EntityUpdate()
         {
-            var entities = ModelManager.Instance.SimEntities;
-            foreach (var id in _dicEntity.Keys.ToList())
-            {
-                if (!entities.ContainsKey(id))
-                    _dicEntity[id] = false;
-            }
-            foreach (var id in entities.Keys.ToList())
+            RemoveLostEntities();
+            foreach (var id in ModelManager.Instance.SimEntities.Keys.ToList())
             {
                 _dicEntity[id] = true;
+            }
+        }
+
+        /// <summary>
+        /// 모델에서 사라진 파트 : instance 를 돌려주고 목록에서 뺌 (PosUpdate 는 모델에 있는 파트만 찾음)
+        /// </summary>
+        private void RemoveLostEntities()
+        {
+            foreach (var id in _dicEntity.Keys.Where(x => !ModelManager.Instance.SimEntities.ContainsKey(x)).ToList())
+            {
+                InitTrayPos((int)id);
+                _dicEntity.TryRemove(id, out _);
             }
         }
 
@@ -495,6 +509,7 @@ namespace Jalvatia.Simulation.UI
 
             if (SimEngine.Instance.EngineState != ENGINE_STATE.ENGINE_STOP)
             {
+                RemoveLostEntities();
                 PosUpdate();
                 UpdateTracking();
             }

@@ -10,6 +10,12 @@ namespace Jalvatia.Model.Base
         /// <summary>The random source of the model's draws (distributions, choices).</summary>
         internal static Random Random { get { return _random; } }
 
+        /// <summary>Makes the draws of a run repeatable.</summary>
+        public static void SetRandomSeed(int seed)
+        {
+            _random = new Random(seed);
+        }
+
         /// <summary>A random integer in [min, max).</summary>
         public int GetRandomValue(int min, int max)
         {

@@ -14,6 +14,8 @@ namespace Jalvatia.Model.Base
     public class ConveyorStation : LineStation
     {
         public ConveyorStation() { }
+
+        public new Conveyor Line { get { return base.Line as Conveyor; } set { base.Line = value; } }
     }
 
     public class GuidedLineStation : LineStation

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 
 namespace Jalvatia.Model.Base
 {
-    /// <summary>Lifter between floors (LCS); its cars are Elevators that run between its two points.</summary>
-    public class Lifter : TXNode
+    /// <summary>Lifter between floors (LCS): a vertical line whose cars are Elevators.</summary>
+    public class Lifter : TransportLine
     {
         public Lifter() { }
 
@@ -20,10 +20,6 @@ namespace Jalvatia.Model.Base
         public Dictionary<uint, List<string>> LinkMachingNodeName { get; } = new Dictionary<uint, List<string>>();
 
         public List<Elevator> LstElevator { get; } = new List<Elevator>();
-
-        public LifterPoint StartPoint { get; set; }
-
-        public LifterPoint EndPoint { get; set; }
     }
 
     public class LifterPoint : TransportPoint

@@ -29,5 +29,7 @@ namespace Jalvatia.Model.Base
     public class PersonStation : LineStation
     {
         public PersonStation() { }
+
+        public new PersonLine Line { get { return base.Line as PersonLine; } set { base.Line = value; } }
     }
 }

@@ -14,7 +14,7 @@ namespace Jalvatia.Model.Base
         public Dictionary<uint, TXNode> DicEquipments { get; } = new Dictionary<uint, TXNode>();
 
         /// <summary>Number of parts on their way to each equipment (or buffer), by ID.</summary>
-        public Dictionary<uint, int> DicEQPCommingNum { get; } = new Dictionary<uint, int>();
+        public Dictionary<uint, ushort> DicEQPCommingNum { get; } = new Dictionary<uint, ushort>();
 
         public Dictionary<uint, List<uint>> DicIROCVCommingNum { get; } = new Dictionary<uint, List<uint>>();
 
@@ -26,6 +26,9 @@ namespace Jalvatia.Model.Base
         public Dictionary<string, List<uint>> _dicEqpByStep = new Dictionary<string, List<uint>>();
 
         public Dictionary<string, List<PartPlanRow>> _dicPartPlan = new Dictionary<string, List<PartPlanRow>>();
+
+        /// <summary>The process steps of each part (by part name), in order.</summary>
+        public Dictionary<string, List<PartProcRow>> DicPartProc { get; } = new Dictionary<string, List<PartProcRow>>();
 
         /// <summary>True while AIData collects its data.</summary>
         public bool GenAIData { get; set; }
@@ -86,6 +89,13 @@ namespace Jalvatia.Model.Base
         {
             foreach (List<uint> parts in DicWaitPartsByEQP.Values)
                 parts.Remove(part.ID);
+        }
+
+        /// <summary>The part has reached the end of its route at the node: its MR is complete.</summary>
+        public void AlarmCompleteMR(Time simTime, Part part, TXNode node)
+        {
+            if (part.MR != null)
+                AlarmCompleteMR(simTime, part.MR);
         }
 
         /// <summary>The MCS has moved the part to its last node, where it stays until leaveTime.</summary>

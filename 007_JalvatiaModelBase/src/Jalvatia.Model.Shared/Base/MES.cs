@@ -705,7 +705,7 @@ namespace Jalvatia.Model.Base
                         }
 
                         while (candidatedParts.Count > 0 &&
-                            eqpStep.StepData.InputProducts[productID].Quantity > kv.Value.Count)
+                            eqpStep.StepData.InputProducts[productID].Item1 > kv.Value.Count)
                         {
                             this.SelectPartInCandidatedParts(eqp, eqpStep, ref candidatedParts, ref dispatchedParts);
                         }

@@ -853,7 +853,7 @@ namespace Jalvatia.Model.Base
             {
                 endLine = command.StartStation.GetLineNStationLength(ref endDistance);
             }
-			else if(command.StartNode is Vehicle startNodeVehicle)
+			else if((TXNode)command.StartNode is Vehicle startNodeVehicle)
 			{
                 endLine = startNodeVehicle.Line;
                 endDistance = startNodeVehicle.GetDistanceAtTime(simTime);

@@ -45,7 +45,11 @@ namespace Jalvatia.Model.Base
 
     public enum BATTERY_STATE { ONLY_CHARGE, ONLY_WORK, WORK_OR_CHARGE }
 
-    public enum VEHICLE_POSITION { ROAD }
+    /// <summary>Where a bay's vehicles run: ROAD, on the floor (AGVs).</summary>
+    public static class VEHICLE_POSITION
+    {
+        public const VEHICLETYPE ROAD = VEHICLETYPE.AGV;
+    }
 
     public enum PERSON_STATE { RUN_TO_START, RUN_TO_READY, RUN_TO_STANDBY, RUN_TO_CHARGER, LOAD2, RUN_TO_UNLOAD }
 
@@ -70,6 +74,8 @@ namespace Jalvatia.Model.Base
     }
 
     public enum EventType { ProductionComplete }
+
+    public enum AnimationType { Rotation, Translation }
 
     public enum ATTACHMENT { }
 

@@ -68,3 +68,18 @@ namespace Jalvatia.Model.Base
         }
     }
 }
+
+namespace Jalvatia.Model.Base
+{
+    public static class VehicleStateName
+    {
+        extension(VEHICLE_STATE)
+        {
+            /// <summary>The name of the state a vehicle is in (VEHICLE_STATE.GetStateName(vehicle.State)).</summary>
+            public static string GetStateName(VehicleStateValue state)
+            {
+                return state.ToString();
+            }
+        }
+    }
+}

@@ -14,7 +14,7 @@ namespace Jalvatia.Model.Base
 {
     using static SimResultDBManager;
 
-    public class Oht : Vehicle
+    public partial class Oht : Vehicle
     {
         #region [Const and Variable Region]
         public static int LoadLevel = 6;
@@ -1614,7 +1614,7 @@ namespace Jalvatia.Model.Base
                         newLstPosData.AddRange(CalFollowingPlan((Time)FOHTinitData.Item4, pd, FOHTinitData));
                         if (newLstPosData.Count > 0)
                         {
-                            FOHTinitData = (ModelManager.Instance.SimNodes[newLstPosData.Last()._lineid] as TransportLine, 
+                            FOHTinitData = (ModelManager.Instance.SimNodes[newLstPosData.Last()._lineid] as GuidedLine, 
                                                 newLstPosData.Last()._endPos, newLstPosData.Last()._endSpeed, newLstPosData.Last()._endTime);
                         }
                         else if (newLstPosData.Count == 0)
@@ -3152,17 +3152,17 @@ namespace Jalvatia.Model.Base
             {
                 // 충돌 차를 따라가는 경우
                 List<PosData> tmpLstPosData2 = BoundaryHitForDecelLeader.PlanToBoundary(
-                    simTime: (double)simTime,
-                    originPos: 0,
-                    initFOhtSpeed: initData.Speed,
-                    originGap: fOhtMoveDist - (leadPd._endPos - leadPd._startPos) - myDistTravelFromStop,
-                    leadStartSpeed: leadPd._startSpeed,
-                    leadCelerate: leadPd._celerate,
-                    fOhtAccForInitSpeed: GetAccelerationForSpeed(initData.Speed),
-                    fOhtDecForInitSpeed: GetDecelerationForSpeed(initData.Speed),
-                    disStimatedMaxSpeed: Speed,
-                    leadEndTime: (double)leadPd._endTime,
-                    fOhtLinesInfo: localRoute
+                    (double)simTime,
+                    0,
+                    initData.Speed,
+                    fOhtMoveDist - (leadPd._endPos - leadPd._startPos) - myDistTravelFromStop,
+                    leadPd._startSpeed,
+                    leadPd._celerate,
+                    GetAccelerationForSpeed(initData.Speed),
+                    GetDecelerationForSpeed(initData.Speed),
+                    Speed,
+                    (double)leadPd._endTime,
+                    localRoute
                 );
 
                 if (tmpLstPosData2.Count > 0)

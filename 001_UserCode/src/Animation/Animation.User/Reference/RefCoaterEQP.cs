@@ -209,7 +209,7 @@ namespace Jalvatia.Animation.User
         // 7. Check Data Error
         #region Check Data Error
 
-        public override void CheckInteGrity(Dictionary<uint, NodeReference> nodeReferenceByID, ref List<LogData> ErrorList, ref Dictionary<uint, (string LogDetail, Vector3 ObjColor)> ErrorPos)
+        public override void CheckInteGrity(Dictionary<uint, NodeReference> nodeReferenceByID, ref List<LogData> ErrorList, ref Dictionary<uint, (string, Vector3)> ErrorPos)
         {
             base.CheckInteGrity(nodeReferenceByID, ref ErrorList, ref ErrorPos);
 

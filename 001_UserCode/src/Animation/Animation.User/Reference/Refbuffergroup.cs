@@ -167,7 +167,7 @@ namespace Jalvatia.Animation.User
         public override bool Move(Dictionary<uint, NodeReference> nodeReferenceByID
                                 , Vector3 changePos
                                 , Dictionary<uint, Vector3> returnValues
-                                , Dictionary<uint, List<(string PropertyName, object value)>> returnData
+                                , Dictionary<uint, List<(string, object)>> returnData
                                 , bool isUpdate = false)
         {
             foreach (var item in this.CoupledModels)
@@ -226,7 +226,7 @@ namespace Jalvatia.Animation.User
         /// <param name="selectIDs">선택한 항목들의 ID 리스트</param>
         /// <param name="isMove"></param>
         /// <returns></returns>
-        public override (NodeReference selectedNode, List<uint> selectedLinks, bool isMove) Select(Dictionary<uint, NodeReference> nodeReferenceByID
+        public override (NodeReference, List<uint>, bool) Select(Dictionary<uint, NodeReference> nodeReferenceByID
                                                        , List<uint> selectIDs
                                                        , bool isMove = true)
         {
@@ -266,7 +266,7 @@ namespace Jalvatia.Animation.User
         #region Check Data Error
         public override void CheckInteGrity(Dictionary<uint, NodeReference> nodeReferenceByID
                                           , ref List<LogData> ErrorList
-                                          , ref Dictionary<uint, (string LogDetail, Vector3 ObjColor)> ErrorPos)
+                                          , ref Dictionary<uint, (string, Vector3)> ErrorPos)
         {
         }
 

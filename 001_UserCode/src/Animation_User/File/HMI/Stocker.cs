@@ -265,7 +265,7 @@ namespace Jalvatia.Animation.User
         #endregion LoadXML
         #endregion 스태틱 함수
         #region 함수
-        public override bool Move(Dictionary<uint, NodeReference> nodeReferenceByID, Vector3 changePos, Dictionary<uint, Vector3> returnValues, Dictionary<uint, List<(string TAG, object Data)>> returnData, bool isUpdate = false)
+        public override bool Move(Dictionary<uint, NodeReference> nodeReferenceByID, Vector3 changePos, Dictionary<uint, Vector3> returnValues, Dictionary<uint, List<(string, object)>> returnData, bool isUpdate = false)
         {
             if (changePos.X == 0 && changePos.Y == 0 && changePos.Z != 0)
             {

@@ -142,7 +142,7 @@ namespace Jalvatia.Animation.User
         #region Integrity
 
         public override void CheckInteGrity(Dictionary<uint, NodeReference> nodeReferenceByID, ref List<LogData> ErrorList,
-            ref Dictionary<uint, (string errorMsg, THREE.Vector3 position)> ErrorPos)
+            ref Dictionary<uint, (string, THREE.Vector3)> ErrorPos)
         {
         }
 
@@ -230,7 +230,7 @@ namespace Jalvatia.Animation.User
         #region Move
 
         public override bool Move(Dictionary<uint, NodeReference> nodeReferenceByID, THREE.Vector3 changePos,
-            Dictionary<uint, THREE.Vector3> returnValues, Dictionary<uint, List<(string Command, dynamic Data)>> returnData,
+            Dictionary<uint, THREE.Vector3> returnValues, Dictionary<uint, List<(string, dynamic)>> returnData,
             bool isUpdate = false)
         {
             if (changePos.X == 0 && changePos.Y == 0 && changePos.Z != 0)

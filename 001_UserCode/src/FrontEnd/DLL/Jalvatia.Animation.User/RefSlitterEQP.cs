@@ -264,7 +264,7 @@ namespace Jalvatia.Animation.User
         #region Integrity
 
         public override void CheckInteGrity(Dictionary<uint, NodeReference> nodeReferenceByID, ref List<LogData> ErrorList,
-            ref Dictionary<uint, (string errorMsg, THREE.Vector3 position)> ErrorPos)
+            ref Dictionary<uint, (string, THREE.Vector3)> ErrorPos)
         {
             base.CheckInteGrity(nodeReferenceByID, ref ErrorList, ref ErrorPos);
 

@@ -1,6 +1,5 @@
 using Jalvatia.Database;
 using Jalvatia.Model.Base;
-using Jalvatia.Simulation;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
 using static Jalvatia.Model.Base.GlobalVariables;

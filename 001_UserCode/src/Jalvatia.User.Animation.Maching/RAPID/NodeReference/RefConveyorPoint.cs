@@ -160,7 +160,7 @@ namespace Jalvatia.Animation.User
             return ConveyorPoint;
         }
 
-        public override bool Move(Dictionary<uint, NodeReference> nodeReferenceByID, Vector3 changePos, Dictionary<uint, Vector3> returnValues, Dictionary<uint, List<(string paraName, object value)>> returnData, bool isUpdate = false)
+        public override bool Move(Dictionary<uint, NodeReference> nodeReferenceByID, Vector3 changePos, Dictionary<uint, Vector3> returnValues, Dictionary<uint, List<(string, object)>> returnData, bool isUpdate = false)
         {
             Position += changePos;
             returnValues.Add(ID, this.Position);

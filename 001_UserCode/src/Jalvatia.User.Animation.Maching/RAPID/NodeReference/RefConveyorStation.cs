@@ -212,7 +212,7 @@ namespace Jalvatia.Animation.User
             return step;
         }
 
-        public override bool Move(Dictionary<uint, NodeReference> nodeReferenceByID, Vector3 changePos, Dictionary<uint, Vector3> returnValues, Dictionary<uint, List<(string paraName, object value)>> returnData, bool isUpdate = false)
+        public override bool Move(Dictionary<uint, NodeReference> nodeReferenceByID, Vector3 changePos, Dictionary<uint, Vector3> returnValues, Dictionary<uint, List<(string, object)>> returnData, bool isUpdate = false)
         {
             if (!returnValues.ContainsKey(this.ID)) returnValues.Add(this.ID, this.Position);
             return false;

@@ -125,7 +125,7 @@ namespace Jalvatia.Animation.User
             }
         }
 
-        public override bool Move(Dictionary<uint, NodeReference> nodeReferenceByID, Vector3 changePos, Dictionary<uint, Vector3> returnValues, Dictionary<uint, List<(string what, object data)>> returnData, bool isUpdate = false)
+        public override bool Move(Dictionary<uint, NodeReference> nodeReferenceByID, Vector3 changePos, Dictionary<uint, Vector3> returnValues, Dictionary<uint, List<(string, object)>> returnData, bool isUpdate = false)
         {
             //노드 이동
             this.Position.Add(changePos);

@@ -21,7 +21,7 @@ namespace Jalvatia.Animation.User
 
         public static object CreateObject()
         {
-            GeometryReference reference = new Box(1000, 1000, 1000);
+            object reference = new Box(1000, 1000, 1000);
             return reference;
         }
 

@@ -176,7 +176,7 @@ namespace Jalvatia.Animation.User.UserClass
                 }
                 THREE.Vector3 p1 = TryGetPosition(reader, "_p1", "0,0,0");
                 THREE.Vector3 p2 = TryGetPosition(reader, "_p2", "0,0,0");
-                GameObject object0 = UtillFunction.CreateRectangle(p1, p2);
+                var object0 = UtillFunction.CreateRectangle(p1, p2);
 
                 eqpSample.ProcessingTime = TryGetInt(reader, "processingTime", 1);
                 eqpSample.Position = TryGetPosition(reader, "Position", "0,0,0");

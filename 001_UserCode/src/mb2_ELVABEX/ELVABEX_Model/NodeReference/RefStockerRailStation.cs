@@ -54,7 +54,7 @@ namespace Jalvatia.Animation.User
 
             try
             {
-                foreach (var data in XmlDB.Instance.GetDataTablebyNodeName("StockerRailStation").Rows)
+                foreach (System.Data.DataRow data in XmlDB.Instance.GetDataTablebyNodeName("StockerRailStation").Rows)
                 {
                     var _name = TryGetString(data, "_name", string.Empty);
                     var _id = TryGetUInt(data, "_id", 0);

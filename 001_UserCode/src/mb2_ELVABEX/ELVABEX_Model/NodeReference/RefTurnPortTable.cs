@@ -47,7 +47,7 @@ namespace Jalvatia.Animation.User
 
         public static void LoadXml(uint IndexFactor, Dictionary<uint, NodeReference> NodeReferenceByID)
         {
-            foreach (var data in XmlDB.Instance.GetDataTablebyNodeName("TurnPortTable").Rows)
+            foreach (System.Data.DataRow data in XmlDB.Instance.GetDataTablebyNodeName("TurnPortTable").Rows)
             {
                 var _name = TryGetString(data, "_name", string.Empty);
                 var _id = TryGetUInt(data, "_id", 0);

@@ -30,7 +30,7 @@ namespace Jalvatia.Animation.User
 
         public static void LoadXml(uint IndexFactor, Dictionary<uint, NodeReference> NodeReferenceByID)
         {
-            foreach (var data in XmlDB.Instance.GetDataTablebyNodeName("UnStacker").Rows)
+            foreach (System.Data.DataRow data in XmlDB.Instance.GetDataTablebyNodeName("UnStacker").Rows)
             {
                 try
                 {

@@ -1,14 +1,13 @@
 using DevExpress.XtraEditors;
 using Jalvatia.Animation;
 using Jalvatia.Animation.User;
-using Jalvatia.Designer.Model;
 using Jalvatia.Model.Base;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Linq;
-using static Jalvatia.Designer.Model.ModelDesigner;
+using static Jalvatia.Designer.ModelDesigner;
 
 namespace Jalvatia.Designer.UI
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Jalvatia.Animation;
 using Jalvatia.Designer.Data;
-using Jalvatia.Designer.Form.FormUtil;
 
 namespace Jalvatia.Designer.DataClass.Command
 {

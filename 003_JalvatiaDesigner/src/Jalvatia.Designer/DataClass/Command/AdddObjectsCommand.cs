@@ -4,7 +4,6 @@ using System.Linq;
 using Jalvatia.Animation;
 using Jalvatia.Animation.User;
 using Jalvatia.Designer.DataClass.Enums;
-using Jalvatia.Designer.Form.FormUtil;
 using Jalvatia.Model.Base;
 using Jalvatia.Model.Values;
 using Jalvatia.Model_Editor.Util;

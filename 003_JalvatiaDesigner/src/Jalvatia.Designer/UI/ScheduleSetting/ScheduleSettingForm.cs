@@ -10,9 +10,6 @@ using Jalvatia.UI.Base.Utils;
 using System.ComponentModel;
 using System.Data;
 using System.Globalization;
-using System.Runtime.Loader;
-using static Define.DefineEnumProject;
-using static Jalvatia.Animation.User.JalvatiaUser;
 
 namespace Jalvatia.Designer.UI
 {

@@ -124,7 +124,7 @@ public class OhtRailLines : Lines
         return false;
     }
 
-    protected override Jalvatia.Designer.Lines GenShapeByClass(Object3D objNextPt, uint startPtID, uint endPtID, uint lineID)
+    protected override Lines GenShapeByClass(Object3D objNextPt, uint startPtID, uint endPtID, uint lineID)
     {
         return GenShape(new OhtRailLines(_editor,SM), objNextPt, startPtID, endPtID, lineID);
     }

@@ -8,7 +8,7 @@ using System.Linq;
 using System;
 using System.Collections.Generic;
 
-public class Link : Shape
+public class Link : Jalvatia.Designer.Shape
 {
     public THREE.Vector3 StartPoint { get; set; }
     public THREE.Vector3 EndPoint { get; set; }

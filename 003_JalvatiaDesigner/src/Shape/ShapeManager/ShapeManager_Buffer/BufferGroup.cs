@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using THREE;
 using static Jalvatia.Animation.NodeReference;
-using static Jalvatia.Designer.ModelDesigner.DESIGNER;
+using static Jalvatia.Designer.ModelDesigner;
 
 namespace Jalvatia.Designer
 {

@@ -26,6 +26,7 @@ using DevExpress.Map.Native;
 using Simulation.Engine;
 using DevExpress.XtraMap.Native;
 using Color = THREE.Color;
+using Quaternion = THREE.Quaternion;
 using DevExpress.XtraGrid.Views.WinExplorer;
 using Jalvatia.Model.Common;
 using Jalvatia.Model.MOM;
@@ -114,8 +115,8 @@ namespace Jalvatia.Simulation.UI
                     _dicIdByInstanced[_agvConeInstMesh.Id].Add(i, line.ID);
                 }
 
-                Vector3 start = new Vector3(line.StartPoint.PosVec3.X / 100f, line.StartPoint.PosVec3.Y / 100f, line.StartPoint.PosVec3.Z / 100f);
-                Vector3 end = new Vector3(line.EndPoint.PosVec3.X / 100f, line.EndPoint.PosVec3.Y / 100f, line.EndPoint.PosVec3.Z / 100f);
+                Vector3 start = new Vector3((float)line.StartPoint.PosVec3.X / 100f, (float)line.StartPoint.PosVec3.Y / 100f, (float)line.StartPoint.PosVec3.Z / 100f);
+                Vector3 end = new Vector3((float)line.EndPoint.PosVec3.X / 100f, (float)line.EndPoint.PosVec3.Y / 100f, (float)line.EndPoint.PosVec3.Z / 100f);
                 float coneHeight = (end - start).Length();
                 Vector3 directionVector = new Vector3().SubVectors(end, start).Normalize();
                 Vector3 standardVector = new Vector3(0, 1, 0);
@@ -238,8 +239,8 @@ namespace Jalvatia.Simulation.UI
                         _dicIdByInstanced[instMesh.Id].Add(i, line.ID);
                     }
 
-                    Vector3 start = new Vector3(line.StartPoint.PosVec3.X / 100f, line.StartPoint.PosVec3.Y / 100f, line.StartPoint.PosVec3.Z / 100f);
-                    Vector3 end = new Vector3(line.EndPoint.PosVec3.X / 100f, line.EndPoint.PosVec3.Y / 100f, line.EndPoint.PosVec3.Z / 100f);
+                    Vector3 start = new Vector3((float)line.StartPoint.PosVec3.X / 100f, (float)line.StartPoint.PosVec3.Y / 100f, (float)line.StartPoint.PosVec3.Z / 100f);
+                    Vector3 end = new Vector3((float)line.EndPoint.PosVec3.X / 100f, (float)line.EndPoint.PosVec3.Y / 100f, (float)line.EndPoint.PosVec3.Z / 100f);
                     var length = (end - start).Length();
                     Vector3 directionVector = new Vector3().SubVectors(start, end).Normalize();
                     if (end.X - start.X < 0)
@@ -407,8 +408,8 @@ namespace Jalvatia.Simulation.UI
                 {
                     _dicIdByInstanced[_ohtLineInstMesh.Id].Add(i, line.ID);
                 }
-                Vector3 start = new Vector3(line.StartPoint.PosVec3.X / 100f, line.StartPoint.PosVec3.Y / 100f, line.StartPoint.PosVec3.Z / 100f);
-                Vector3 end = new Vector3(line.EndPoint.PosVec3.X / 100f, line.EndPoint.PosVec3.Y / 100f, line.EndPoint.PosVec3.Z / 100f);
+                Vector3 start = new Vector3((float)line.StartPoint.PosVec3.X / 100f, (float)line.StartPoint.PosVec3.Y / 100f, (float)line.StartPoint.PosVec3.Z / 100f);
+                Vector3 end = new Vector3((float)line.EndPoint.PosVec3.X / 100f, (float)line.EndPoint.PosVec3.Y / 100f, (float)line.EndPoint.PosVec3.Z / 100f);
                 var length = (end - start).Length();
                 Vector3 directionVector = new Vector3().SubVectors(start, end).Normalize();
                 if (directionVector.X < 0 && Math.Abs(directionVector.X) > 0.99 || directionVector.Y < 0 && Math.Abs(directionVector.Y) > 0.99)

@@ -4,6 +4,7 @@ using System.Drawing;
 using Simulation.Engine;
 using Newtonsoft.Json;
 using Jalvatia.Geometry;
+using Jalvatia.Database;
 
 namespace Jalvatia.Model.Base
 {

@@ -73,6 +73,11 @@ namespace Jalvatia.Model.Base
         public Time WaitStartTime { get; set; }
         public Time LeaveTime { get; set; }
         public Quaternion AttatchQuaternion { get; set; }
+        /// <summary>The node (tray, rack) the part belongs to.</summary>
+        public uint ParentID { get; set; }
+        /// <summary>Display flags the window sets: the part has its 3D instance, its colour must be redrawn.</summary>
+        public bool IsInstanceMatched { get; set; }
+        public bool ColorUpdate { get; set; }
 
         public void SetCurNode(SimNode node)
         {

@@ -1,3 +1,5 @@
+using Simulation.Engine;
+
 namespace Jalvatia.Model.Base
 {
     public partial class TransportLine
@@ -7,6 +9,11 @@ namespace Jalvatia.Model.Base
         {
             Initialize();
             Initialize4StartEndPoint(startPoint, endPoint);
+        }
+
+        /// <summary>Moves an object along the line; the lines that carry objects (Conveyor) override it.</summary>
+        protected virtual void Move(Time simTime, Part entity, SimPort port = null)
+        {
         }
 
         /// <summary>Adds a station that already knows its line and distance, in the order of the distance.</summary>

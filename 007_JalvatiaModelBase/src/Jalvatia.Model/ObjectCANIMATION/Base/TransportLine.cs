@@ -136,7 +136,7 @@ namespace Jalvatia.Model.Base
 
         [Storable(true)]
         public uint StartStationID { get; set; }
-        public TransportPoint StartPoint
+        public virtual TransportPoint StartPoint
         {
             get { return this._startPoint; }
             set
@@ -152,7 +152,7 @@ namespace Jalvatia.Model.Base
         [Storable(true)]
         public uint EndStationID { get; set; }
 
-        public TransportPoint EndPoint
+        public virtual TransportPoint EndPoint
         {
             get { return this._endPoint; }
             set

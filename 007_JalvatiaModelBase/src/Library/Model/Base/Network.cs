@@ -46,7 +46,7 @@ namespace Jalvatia.Model.Base
             TotalCost = length;
             StartPoint = startPoint;
             EndPoint = endPoint;
-            RailLines = lines ?? new List<TransportLine>();
+            RailLines = lines != null ? lines.ToArray() : new TransportLine[0];
             startPoint.OutLines.Add(this);
         }
 
@@ -57,10 +57,10 @@ namespace Jalvatia.Model.Base
         public NetworkPoint EndPoint { get; set; }
         public uint StartPointID { get { return StartPoint.ID; } }
         public uint EndPointID { get { return EndPoint.ID; } }
-        public List<TransportLine> RailLines { get; set; }
+        public TransportLine[] RailLines { get; set; }
 
         /// <summary>The rail lines from the end back to the start.</summary>
-        public List<TransportLine> RailLinesReverse { get { return Enumerable.Reverse(RailLines).ToList(); } }
+        public TransportLine[] RailLinesReverse { get { return Enumerable.Reverse(RailLines).ToArray(); } }
 
         /// <summary>Cost of the whole chain (sum of the lines' GetCost, or the length when it has no lines).</summary>
         public double TotalCost { get; set; }
@@ -70,7 +70,7 @@ namespace Jalvatia.Model.Base
 
         public double GetTotalCost()
         {
-            TotalCost = RailLines.Count > 0 ? RailLines.Sum(x => x.GetCost()) : Length;
+            TotalCost = RailLines.Length > 0 ? RailLines.Sum(x => x.GetCost()) : Length;
             return TotalCost;
         }
     }

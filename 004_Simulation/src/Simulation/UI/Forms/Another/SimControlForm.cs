@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Timers;
+using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using Jalvatia.Database;
 using Jalvatia.Dock;

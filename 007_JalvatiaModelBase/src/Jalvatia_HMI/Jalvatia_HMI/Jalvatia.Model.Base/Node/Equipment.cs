@@ -11,7 +11,7 @@ using System.Linq;
 namespace Jalvatia.Model.Base
 {
     [JsonObject(MemberSerialization.OptIn)]
-    public class Equipment : TXNode
+    public partial class Equipment : TXNode
     {
         #region Failure Data Parameters
         [JsonIgnore]

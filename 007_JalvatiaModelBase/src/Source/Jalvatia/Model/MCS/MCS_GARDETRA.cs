@@ -1364,7 +1364,7 @@ namespace Jalvatia.Model.Base
 
                 var lstStart = new List<TXNode>();
 
-                foreach (var (part, procData) in mes._dicPartStep)
+                foreach (var (part, procData) in mes.DicPartProc)
                 {
                     Console.WriteLine(part);
                     string curPart = part;

@@ -55,7 +55,7 @@ namespace Jalvatia.Animation.User
             returnValues.Add(this);
         }
 
-        public override void CheckInteGrity(Dictionary<uint, NodeReference> nodeReferenceByID, ref List<LogData> ErrorList, ref Dictionary<uint, (string error, Vector3 pos)> ErrorPos)
+        public override void CheckInteGrity(Dictionary<uint, NodeReference> nodeReferenceByID, ref List<LogData> ErrorList, ref Dictionary<uint, (string, Vector3)> ErrorPos)
         {
         }
 

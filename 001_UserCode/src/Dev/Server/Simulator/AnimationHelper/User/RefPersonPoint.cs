@@ -207,7 +207,7 @@ namespace Jalvatia.Animation.User
             return new List<uint>() { this.ID };
         }
 
-        public override void CheckInteGrity(Dictionary<uint, NodeReference> nodeReferenceByID, ref List<LogData> ErrorList, ref Dictionary<uint, (string error, Vector3 pos)> ErrorPos)
+        public override void CheckInteGrity(Dictionary<uint, NodeReference> nodeReferenceByID, ref List<LogData> ErrorList, ref Dictionary<uint, (string, Vector3)> ErrorPos)
         {
             try
             {

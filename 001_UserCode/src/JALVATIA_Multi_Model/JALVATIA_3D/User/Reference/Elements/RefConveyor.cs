@@ -378,7 +378,7 @@ namespace Jalvatia.Animation.User
             }
         }
 
-        public override void CheckInteGrity(Dictionary<uint, NodeReference> nodeReferenceByID, ref List<LogData> ErrorList, ref Dictionary<uint, (string Warning, Vector3 Position)> ErrorPos)
+        public override void CheckInteGrity(Dictionary<uint, NodeReference> nodeReferenceByID, ref List<LogData> ErrorList, ref Dictionary<uint, (string, Vector3)> ErrorPos)
         {
             if (ToLinked.Count > 1)
             {
@@ -397,7 +397,7 @@ namespace Jalvatia.Animation.User
             }
         }
 
-        public override bool Move(Dictionary<uint, NodeReference> nodeReferenceByID, Vector3 changePos, Dictionary<uint, Vector3> returnValues, Dictionary<uint, List<(string PropName, object PropValue)>> returnData, bool isUpdate = false)
+        public override bool Move(Dictionary<uint, NodeReference> nodeReferenceByID, Vector3 changePos, Dictionary<uint, Vector3> returnValues, Dictionary<uint, List<(string, object)>> returnData, bool isUpdate = false)
         {
             if (!returnValues.ContainsKey(this.ID))
             {
@@ -406,7 +406,7 @@ namespace Jalvatia.Animation.User
             return false;
         }
 
-        public override (NodeReference node, List<uint> selectNodes, bool isMove) Select(Dictionary<uint, NodeReference> nodeReferenceByID, List<uint> selectIDs, bool isMove = true)
+        public override (NodeReference, List<uint>, bool) Select(Dictionary<uint, NodeReference> nodeReferenceByID, List<uint> selectIDs, bool isMove = true)
         {
             List<uint> returnValues = new List<uint>();
             isMove = false;

@@ -340,7 +340,7 @@ namespace Jalvatia.Animation.User
             base.Copy(ref nodeReferenceByID, CopiedNodeByOriID, pos, layerName, originalProcessOpNode);
             return originalProcessOpNode;
         }
-        public override void CheckInteGrity(Dictionary<uint, NodeReference> nodeReferenceByID, ref List<LogData> ErrorList, ref Dictionary<uint, (string name, THREE.Vector3 pos)> ErrorPos)
+        public override void CheckInteGrity(Dictionary<uint, NodeReference> nodeReferenceByID, ref List<LogData> ErrorList, ref Dictionary<uint, (string, THREE.Vector3)> ErrorPos)
         {
             base.CheckInteGrity(nodeReferenceByID, ref ErrorList, ref ErrorPos);
             if (_genPartType == string.Empty)

@@ -158,7 +158,7 @@ namespace Jalvatia.Animation.User
 		}
         #endregion
 
-        public override (NodeReference node, List<uint> selectIDs, bool isMove) Select(Dictionary<uint,NodeReference> nodeReferenceByID, List<uint> selectIDs, bool isMove = true)
+        public override (NodeReference, List<uint>, bool) Select(Dictionary<uint,NodeReference> nodeReferenceByID, List<uint> selectIDs, bool isMove = true)
         {
             List<uint> retList = new List<uint>();
             isMove = false;
@@ -189,7 +189,7 @@ namespace Jalvatia.Animation.User
             return (this, retList, isMove);
         }
 
-        public override bool Move(Dictionary<uint, NodeReference> nodeReferenceByID, THREE.Vector3 changePos, Dictionary<uint, THREE.Vector3> returnValues, Dictionary<uint, List<(string columnName, object obj)>> returnData,
+        public override bool Move(Dictionary<uint, NodeReference> nodeReferenceByID, THREE.Vector3 changePos, Dictionary<uint, THREE.Vector3> returnValues, Dictionary<uint, List<(string, object)>> returnData,
             bool isUpdate = false)
         {
             if (returnValues.ContainsKey(ID) == false)

@@ -46,7 +46,6 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
         #region INITIAL
         private void InitializeReportForm()
         {
-            ExcelPackage.LicenseContext = OfficeOpenXml.LicenseContext.Commercial;
             timeEdit1.Properties.Mask.EditMask = @"yyyy\-MM\-dd\ / HH\:mm";
             timeEdit2.Properties.Mask.EditMask = @"yyyy\-MM\-dd\ / HH\:mm";
             SimST = DateTime.MinValue;

@@ -13,6 +13,7 @@ using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
 using Jalvatia.Model.Base;
+using Jalvatia.Geometry;
 
 namespace Jalvatia.Animation
 {

@@ -7,7 +7,7 @@ using System.Threading;
 namespace Jalvatia.Model.Base
 {
     [JsonObject(MemberSerialization.OptIn)]
-    public class EnginePauseNode : SettingNode
+    public partial class EnginePauseNode : SettingNode
     {
         public bool IsPause;
         public bool CreatedPauseSetting;

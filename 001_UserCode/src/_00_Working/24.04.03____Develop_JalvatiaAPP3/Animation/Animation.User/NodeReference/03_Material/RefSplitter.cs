@@ -98,7 +98,7 @@ namespace Jalvatia.Animation.User
 
             return false;
         }
-        public override (NodeReference Model, List<uint> ShowTagModelIDList, bool MoveMatch) Select(Dictionary<uint, NodeReference> nodeReferenceByID, List<uint> selectIDs, bool isMove = true)
+        public override (NodeReference, List<uint>, bool) Select(Dictionary<uint, NodeReference> nodeReferenceByID, List<uint> selectIDs, bool isMove = true)
         {
             List<uint> retVal = new List<uint>();
             if (selectIDs.Contains((uint)this.ParentID))

@@ -8,7 +8,7 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using THREE;
-using Jalvatia.Logger;
+using Logger;
 
 namespace Jalvatia.Animation.User
 {

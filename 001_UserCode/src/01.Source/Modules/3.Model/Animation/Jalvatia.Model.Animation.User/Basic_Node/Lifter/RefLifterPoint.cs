@@ -64,7 +64,7 @@ namespace Jalvatia.Animation.User
             }
         }
 
-        public override void CheckInteGrity(Dictionary<uint, NodeReference> nodeReferenceByID, ref List<Jalvatia.Logger.LogData> ErrorList, ref Dictionary<uint, (string, Vector3)> ErrorPos)
+        public override void CheckInteGrity(Dictionary<uint, NodeReference> nodeReferenceByID, ref List<LogData> ErrorList, ref Dictionary<uint, (string, Vector3)> ErrorPos)
         {
         }
 

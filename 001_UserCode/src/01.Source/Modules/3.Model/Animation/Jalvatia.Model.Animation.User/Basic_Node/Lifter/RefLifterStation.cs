@@ -1,6 +1,5 @@
 using Jalvatia.Animation.User;
 using Jalvatia.Database;
-using Jalvatia.Logger;
 using Jalvatia.Model.Base;
 using System;
 using System.Collections.Generic;

@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+
+namespace Jalvatia.Designer
+{
+    public static class MathExtension
+    {
+        public const double PI = System.Math.PI;
+
+        // Math.Clamp, which .NET Framework 4.8 does not have
+        extension(System.Math)
+        {
+            public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
+            public static double Clamp(double value, double min, double max) => value < min ? min : value > max ? max : value;
+        }
+    }
+
+    /// <summary>Dictionary.GetValueOrDefault, which .NET Framework 4.8 does not have.</summary>
+    internal static class DictionaryExtensions
+    {
+        public static TValue GetValueOrDefault<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, TKey key, TValue defaultValue)
+        {
+            return dictionary.TryGetValue(key, out TValue value) ? value : defaultValue;
+        }
+    }
+}
