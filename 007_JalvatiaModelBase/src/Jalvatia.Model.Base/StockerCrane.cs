@@ -20,6 +20,12 @@ namespace Jalvatia.Model.Base
         /// <summary>How long the crane stops at a rack or port to hand over a part.</summary>
         public double StopTime { get; set; }
 
+        /// <summary>Parts taken out of (output) and put into (input) the racks: the crane's picks and places.</summary>
+        public int SumCraneOutputCnt { get { return SumPickCnt; } }
+        public double SumCraneOutputTime { get { return SumPickTime; } }
+        public int SumCraneInputCnt { get { return SumPlaceCnt; } }
+        public double SumCraneInputTime { get { return SumPlaceTime; } }
+
         public int RetrieveNum { get; private set; }
         public double WorkAccumTime { get; private set; }
         public double RestAccumTime { get; private set; }

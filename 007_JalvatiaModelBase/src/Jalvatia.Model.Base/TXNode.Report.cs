@@ -50,6 +50,15 @@ namespace Jalvatia.Model.Base
         public Dictionary<PART_TYPE, int> DicCompleteWaitPartCnt { get; } = NewReport<int>();
         public Dictionary<PART_TYPE, double> DicSumWaitPartTime { get; } = NewReport<double>();
         public Dictionary<PART_TYPE, uint> DicMinClaimCnt { get; } = NewReport<uint>();
+        public Dictionary<PART_TYPE, int> DicWaitObjCurCnt { get; } = NewReport<int>();
+        public Dictionary<PART_TYPE, int> DicMinWaitClaimCnt { get; } = NewReport<int>();
+        public Dictionary<PART_TYPE, int> DicMaxWaitClaimCnt { get; } = NewReport<int>();
+
+        /// <summary>Mean wait (seconds) of the objects of the type that waited in the node.</summary>
+        public double GetAvgWaitObjTime(PART_TYPE type)
+        {
+            return DicCompleteWaitPartCnt[type] == 0 ? 0 : DicSumWaitPartTime[type] / DicCompleteWaitPartCnt[type];
+        }
         public Dictionary<PART_TYPE, uint> DicMaxClaimCnt { get; } = NewReport<uint>();
 
         private static Dictionary<PART_TYPE, T> NewReport<T>()

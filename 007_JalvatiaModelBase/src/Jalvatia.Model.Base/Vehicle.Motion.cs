@@ -65,6 +65,7 @@ namespace Jalvatia.Model.Base
             if (port.PortType == (int)FB_SIGNAL.FB_MTBF)
             {
                 IsFailure = true;
+                RecordFailure(simTime);
                 EvtCalendar.AddEvent(simTime + BaseUtill.SetDist(distMttr), this, new SimPort((int)FB_SIGNAL.FB_FAILURE, this));
             }
             else
@@ -76,6 +77,7 @@ namespace Jalvatia.Model.Base
         protected virtual void CompleteRepair(Time simTime)
         {
             IsFailure = false;
+            SumDownTime += simTime - _downStart;
             if (_useMTBF)
                 SetMTBF();
         }

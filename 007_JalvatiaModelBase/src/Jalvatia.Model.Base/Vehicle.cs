@@ -1796,7 +1796,7 @@ namespace Jalvatia.Model.Base
             try
             {
                 int lineObjIndex = Line.LstObjectIndex[objID];
-                double nextItemPos = (endPoint - fromPoint).Length() - startPos;
+                double nextItemPos = PVector3.Distance(endPoint, fromPoint) - startPos;
 
                 // Vehicle 도착 시간(엔드 시간) = 시뮬레이션 타임 + (구간(m) / 속도(m/s))
                 endTime = simTime + (nextItemPos / Line.MaxSpeed);
@@ -2228,7 +2228,7 @@ namespace Jalvatia.Model.Base
                     double minAng = double.MaxValue;
                     foreach(GuidedLine gl in stopLine.EndPoint.OutNodes)
                     {
-                        double ang = (stopLine.Direction - gl.Direction).Length();
+                        double ang = PVector3.Distance(stopLine.Direction, gl.Direction);
                         if (ang < minAng)
                         {
                             tGl = gl;

@@ -188,7 +188,7 @@ namespace Jalvatia.Designer.UI
                 string selectedBayinfo;
                 var s = propertyGridControl1.SelectedObject as BayInformation;
                 string fieldname = e.Row.Properties.FieldName;
-                var a = fieldname.Split(".");
+                var a = fieldname.Split('.');
                 fieldname = a[0];
 
                 var propertyInfo = propertyGridControl1.SelectedObject.GetType().GetRuntimeProperty(fieldname);

@@ -183,7 +183,7 @@ namespace Jalvatia.Simulation.UI
                 }
 
                 ModelManager.Instance.ModelDBPath = path;
-                ModelManager.Instance.SimResultDBManager = new SimResultDBManager();
+                ModelManager.Instance.SimResultDBManager = new SimResultDBManager() { ModelName = Path.GetFileNameWithoutExtension(path) };
                 ModelManager.Instance.EnginePauseNode = ModelManager.Instance.AddEnginePauseNode(true);
                 ModelManager.Instance.EngineStopNode = ModelManager.Instance.AddEngineStopNode(true);
                 ModelManager.Instance.AddSetAccelerationTimeNode(0.1, true);
@@ -363,9 +363,14 @@ namespace Jalvatia.Simulation.UI
                 OpenModel(ModelManager.Instance.ModelDBPath);
         }
 
+        /// <summary>
+        /// 결과 파일(Save 로 만든 SimResult_*.db)에 쌓인 로그를 올림
+        /// </summary>
         public void SaveData()
         {
-            ModelManager.Instance.SimResultDBManager?.UploadLogWithTransaction();
+            var resultDB = ModelManager.Instance.SimResultDBManager;
+            if (resultDB != null && !string.IsNullOrEmpty(resultDB.DBPath))
+                resultDB.UploadLogWithTransaction();
         }
 
         public void ChangeAnimationOnOff(bool isOn)

@@ -10,7 +10,7 @@ using System.Data;
 
 namespace Jalvatia.Model.Base
 {
-    public class Stocker : TXNode
+    public partial class Stocker : TXNode
     {
         private double                                                  _radian;
         private StockerCrane                                            _crane;

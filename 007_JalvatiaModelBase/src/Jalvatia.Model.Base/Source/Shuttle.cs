@@ -16,7 +16,7 @@ namespace Jalvatia.Model.Base
     /// <summary>
     /// Shuttle Model
     /// </summary>
-    public class Shuttle : Vehicle
+    public partial class Shuttle : Vehicle
     {
         #region 변수 
         private Station _bornStation = null;                   // 할당된 작업장   

@@ -1,9 +1,15 @@
+using Simulation.Engine;
+
 namespace Jalvatia.Model.Base
 {
     // Port types share one int space with SimPort.PORT_TYPE (0-3), the engine's PORT_INT/PORT_EXT,
     // and the literals 28, 105, 132, 174: each enum below takes its own range (below 256 where callers cast to byte).
 
-    public enum EventPortTypes { InPalletSend = 10, InPalletRequest, Move, LastIn }
+    /// <summary>
+    /// A conveyor hands a part on with the TXNode protocol: InPalletSend is ARRIVE at the next node, InPalletRequest the
+    /// ENTER that answers its REQUEST; Move and LastIn are the conveyor's own arrival at a station.
+    /// </summary>
+    public enum EventPortTypes { InPalletSend = SimPort.PORT_TYPE.ARRIVE, InPalletRequest = SimPort.PORT_TYPE.ENTER, Move = 12, LastIn = Move }
 
     public enum ConveyorPortTypes { FAILURE = 20, RequestNext, REPAIR }
 

@@ -55,7 +55,7 @@ namespace Jalvatia.Designer.UI
                         _viewData[assemblyNames[i]].Inputs.Add(inputname, inputcount);
                     }
 
-                    string[] ls_OutPutPartName = resultEQP.LstOutputPartText.Split(".");
+                    string[] ls_OutPutPartName = resultEQP.LstOutputPartText.Split('.');
                     string[] process_outputpart = ls_OutPutPartName[i].Split('^');
 
                     _viewData[assemblyNames[i]].Output = process_outputpart[0];

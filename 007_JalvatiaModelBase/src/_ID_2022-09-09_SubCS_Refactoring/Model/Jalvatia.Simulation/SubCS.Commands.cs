@@ -24,6 +24,9 @@ namespace Jalvatia.Model.Base
                 _dicTransferringCommand.Add(command.Id, command);
             if (!Mcs.TransferringCommandList.ContainsKey(command.Id))
                 Mcs.TransferringCommandList.Add(command.Id, command);
+            VCommand vCommand = command as VCommand;
+            if (vCommand != null && vCommand.GetVehicle != null)
+                vCommand.GetVehicle.RecordPick(vCommand, simTime);
         }
 
         public virtual void AddCompletedCommand(Time simTime, Command command)
@@ -36,6 +39,9 @@ namespace Jalvatia.Model.Base
         /// <summary>The vehicle has finished the command.</summary>
         public virtual void AlarmCompleteCommand(Time simTime, Command command)
         {
+            VCommand vCommand = command as VCommand;
+            if (vCommand != null && vCommand.GetVehicle != null)
+                vCommand.GetVehicle.RecordPlace(vCommand, simTime);
             AddCompletedCommand(simTime, command);
             UploadCommandLog_xml(command);
         }

@@ -835,6 +835,9 @@ namespace Jalvatia.Model.Base
                 base.InternalFunction(simTime, port);
                 switch (port.PortType)
                 {
+                    case (byte)ConveyorPortTypes.RequestNext:
+                        Move(simTime, port.Object as Part);
+                        break;
                     case (byte)EventPortTypes.Move:
                         {
                             ArriveToStation(simTime, port.Object as Part);
