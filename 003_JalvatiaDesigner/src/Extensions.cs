@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Jalvatia.Animation;
 
 namespace Jalvatia.Designer
 {
@@ -20,6 +21,21 @@ namespace Jalvatia.Designer
         public static TValue GetValueOrDefault<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, TKey key, TValue defaultValue)
         {
             return dictionary.TryGetValue(key, out TValue value) ? value : defaultValue;
+        }
+    }
+
+    /// <summary>
+    /// FloorPlan members the designer's files read: its height (FloorPlan shows FloorBottom as "Floor Height")
+    /// and the ID of its row in the designer's node tree.
+    /// </summary>
+    public static class FloorPlanExtension
+    {
+        internal static Dictionary<FloorPlan, int> TreeIDs = new Dictionary<FloorPlan, int>();
+
+        extension(FloorPlan floor)
+        {
+            public int FloorHeight => floor.FloorBottom;
+            public int TreeID => TreeIDs.TryGetValue(floor, out int id) ? id : -1;
         }
     }
 }

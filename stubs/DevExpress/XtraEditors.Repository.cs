@@ -173,7 +173,7 @@ namespace DevExpress.XtraEditors.Repository
         internal void RaiseEditValueChanged(object sender) => EditValueChanged?.Invoke(sender, EventArgs.Empty);
 
         public void BeginInit() { }
-        public void EndInit() { }
+        public void EndInit() => OnSettingsChanged();
 
         public class MaskSettingsCollection : Dictionary<string, object>
         {

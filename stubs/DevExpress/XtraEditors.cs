@@ -105,10 +105,25 @@ namespace DevExpress.XtraEditors
     {
         public TextEdit()
         {
-            Properties.SettingsChanged += (s, e) => ReadOnly = Properties.ReadOnly;
+            Properties.SettingsChanged += (s, e) => { ReadOnly = Properties.ReadOnly; ShowNonNull(); };
         }
 
         public virtual RepositoryItemTextEdit Properties { get; } = new RepositoryItemTextEdit();
+
+        /// <summary>A numeric mask with allowNull=False never leaves the box empty: it shows 0.</summary>
+        private void ShowNonNull()
+        {
+            var settings = Properties.MaskSettings;
+            if (Text.Length == 0 && settings.TryGetValue("MaskManagerType", out var type) && (Type)type == typeof(DevExpress.Data.Mask.NumericMaskManager)
+                && settings.TryGetValue("MaskManagerSignature", out var signature) && signature.ToString().Contains("allowNull=False"))
+                Text = "0";
+        }
+
+        protected override void OnLeave(EventArgs e)
+        {
+            ShowNonNull();
+            base.OnLeave(e);
+        }
 
         public object EditValue { get => Text; set => Text = value?.ToString() ?? string.Empty; }
 
@@ -379,6 +394,8 @@ namespace DevExpress.XtraEditors
         public ZoomTrackBarControl()
         {
             Properties.SettingsChanged += (s, e) => { Minimum = Properties.Minimum; Maximum = Math.Max(Properties.Minimum, Properties.Maximum); };
+            // Mono's TrackBar raises ValueChanged without calling OnValueChanged, so listen to the event itself.
+            ValueChanged += (s, e) => { EditValueChanged?.Invoke(this, EventArgs.Empty); Properties.RaiseEditValueChanged(this); };
         }
 
         public RepositoryItemZoomTrackBar Properties { get; } = new RepositoryItemZoomTrackBar();
@@ -386,13 +403,6 @@ namespace DevExpress.XtraEditors
         public object EditValue { get => Value; set => Value = Math.Max(Minimum, Math.Min(Maximum, Convert.ToInt32(value))); }
 
         public event EventHandler EditValueChanged;
-
-        protected override void OnValueChanged(EventArgs e)
-        {
-            base.OnValueChanged(e);
-            EditValueChanged?.Invoke(this, EventArgs.Empty);
-            Properties.RaiseEditValueChanged(this);
-        }
 
         public void BeginInit() { }
         public void EndInit() { }

@@ -338,10 +338,11 @@ namespace DevExpress.XtraGrid.Views.Base
             return IsDataRow(FocusedRowHandle) ? new[] { FocusedRowHandle } : new int[0];
         }
 
-        public int LocateByValue(string fieldName, object value)
+        /// <summary>The first row from startRowHandle on whose cell in column holds value (or its text).</summary>
+        public int LocateByValue(int startRowHandle, GridColumn column, object value)
         {
-            for (int i = 0; i < RowCount; i++)
-                if (Equals(GetRowCellValue(i, fieldName), value) || Equals(GetRowCellValue(i, fieldName)?.ToString(), value?.ToString())) return i;
+            for (int i = Math.Max(0, startRowHandle); i < RowCount; i++)
+                if (Equals(GetRowCellValue(i, column), value) || Equals(GetRowCellValue(i, column)?.ToString(), value?.ToString())) return i;
             return InvalidRowHandle;
         }
 

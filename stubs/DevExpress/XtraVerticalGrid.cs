@@ -299,7 +299,9 @@ namespace DevExpress.XtraVerticalGrid
                         cats[cat] = crow;
                         rows.Add(crow);
                     }
-                    crow.ChildRows.Add(MakeRow(p, crow, p.Name, p.GetValue(target), 0));
+                    object value = null;
+                    try { value = p.GetValue(target); } catch { } // a getter that throws still gets its row (the grid shows the error)
+                    crow.ChildRows.Add(MakeRow(p, crow, p.Name, value, 0));
                 }
             }
             Rows = rows;

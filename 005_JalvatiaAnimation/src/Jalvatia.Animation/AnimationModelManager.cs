@@ -159,6 +159,32 @@ namespace Jalvatia.Animation
 
         }
 
+        /// <summary>
+        /// 모델 파일 (XmlDB.Instance) 의 노드를 Ref 타입마다 LoadXml 로 읽는다 (LoadLevel 이 낮은 타입부터)
+        /// </summary>
+        public static void LoadXml(uint indexFactor, Dictionary<uint, NodeReference> nodeReferenceByID)
+        {
+            List<Type> refTypes = new List<Type>();
+            foreach (string assemblyName in new[] { typeof(AnimationModelManager).Namespace, typeof(AnimationModelManager).Namespace + ".User" })
+            {
+                Assembly assembly = Assembly.LoadWithPartialName(assemblyName);
+                if (assembly != null)
+                    refTypes.AddRange(assembly.GetTypes().Where(x => BaseUtill.IsSameBaseType(x, typeof(NodeReference))));
+            }
+
+            foreach (Type item in refTypes.OrderBy(x => x.GetField("LoadLevel")?.GetValue(null) as int? ?? 0))
+            {
+                try
+                {
+                    item.GetMethod("LoadXml", new[] { typeof(uint), typeof(Dictionary<uint, NodeReference>) })?.Invoke(null, new object[] { indexFactor, nodeReferenceByID });
+                }
+                catch (Exception ex)
+                {
+                    Logger.ErrorLogger.SaveLog(ex);
+                }
+            }
+        }
+
         public static void CreateLifterPart(JalvatiaBaseModel model, int floor, string Name)
         {
             Block block = new Block(Name);

@@ -170,11 +170,27 @@ namespace Jalvatia.Model.Base
             PosVec3 = CurStation.PosVec3;
             if (CurStation is AgvRailLineStation)
             {
-                Line = (CurStation as AgvRailLineStation).Line;
+                ChangeLine(simTime, (CurStation as AgvRailLineStation).Line);
                 Distance = CurStation.Length;
             }
             (CS as ACS).AlarmArriveStation(simTime, this, preStation, CurStation);
             MoveProcess(simTime);
+        }
+
+        /// <summary>The AGV leaves its rail for the next one of its route (as AgvRailLine.Leave and AddAgv do).</summary>
+        private void ChangeLine(Time simTime, AgvRailLine line)
+        {
+            if (line == Line)
+                return;
+            Line.EnteredEntities.Remove(this);
+            Line.RecordOutObj(ID, simTime);
+            if (Route.Count > 0 && Route[0] == Line)
+            {
+                Route.RemoveAt(0);
+                EvtUpateRoute?.Invoke(this, null);
+            }
+            line.AddAgv(this);
+            Line = line;
         }
 
         private void ArriveDestinationProcess(Time simTime)

@@ -1465,6 +1465,7 @@ namespace Jalvatia.Model.Base
         public void ClearAllData()
         {
             this.Parts.Clear();
+            this.SimEntities.Clear();
             this.SimNodes.Clear();
             this.SimNodesByName.Clear();
             this._curAbleID = 0;

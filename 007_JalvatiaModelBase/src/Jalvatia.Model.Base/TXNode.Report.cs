@@ -1,6 +1,7 @@
 using Simulation.Engine;
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using Jalvatia.Geometry;
 using System.Drawing;
 using System.Linq;
@@ -149,10 +150,12 @@ namespace Jalvatia.Model.Base
             return new List<TXNode>();
         }
 
-        /// <summary>The lines out of and into a point (TransportPoint).</summary>
-        public List<TransportLine> OutLines { get { return ((TransportPoint)this).OutLines; } }
+        /// <summary>The lines out of and into a point (TransportPoint); null for other nodes.</summary>
+        [Browsable(false)]
+        public List<TransportLine> OutLines { get { return this is TransportPoint ? ((TransportPoint)this).OutLines : null; } }
 
-        public List<TransportLine> InLines { get { return ((TransportPoint)this).InLines; } }
+        [Browsable(false)]
+        public List<TransportLine> InLines { get { return this is TransportPoint ? ((TransportPoint)this).InLines : null; } }
 
         public virtual void RequestEntityFromSource(Time simTime)
         {

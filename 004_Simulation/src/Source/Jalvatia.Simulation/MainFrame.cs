@@ -185,6 +185,7 @@ namespace Jalvatia.Simulation.UI
                 ModelManager.Instance.ModelDBPath = path;
                 ModelManager.Instance.SimResultDBManager = new SimResultDBManager() { ModelName = Path.GetFileNameWithoutExtension(path) };
                 ModelManager.Instance.EnginePauseNode = ModelManager.Instance.AddEnginePauseNode(true);
+                ModelManager.Instance.EnginePauseNode.PauseEvt += EnginePauseNode_PauseEvt;
                 ModelManager.Instance.EngineStopNode = ModelManager.Instance.AddEngineStopNode(true);
                 ModelManager.Instance.AddSetAccelerationTimeNode(0.1, true);
                 ModelManager.Instance.AddAccelerationTimeNode(1, true);
@@ -213,12 +214,12 @@ namespace Jalvatia.Simulation.UI
         }
 
         /// <summary>
-        /// Details > Part 탭 : 노드를 종류별로
+        /// Details > Part 탭 : 모델의 노드를 종류별로 (엔진 보조 노드 제외)
         /// </summary>
         private void FillModelTree()
         {
             treeListModel.Nodes.Clear();
-            foreach (var group in ModelManager.Instance.SimNodes.Values.Where(x => !(x is Link)).GroupBy(x => x.GetType().Name).OrderBy(x => x.Key))
+            foreach (var group in ModelManager.Instance.SimNodes.Values.Where(x => !(x is Link || x is UpdateNode || x is SettingNode)).GroupBy(x => x.GetType().Name).OrderBy(x => x.Key))
             {
                 TreeListNode typeNode = treeListModel.AppendNode(new object[] { group.Key, group.Count().ToString() }, null);
                 foreach (var node in group)
@@ -346,10 +347,20 @@ namespace Jalvatia.Simulation.UI
             _ = Simulator.Instance.Run(ModelManager.Instance.SimNodes.Values.ToList(), SimStartTime, SimEndTime);
         }
 
+        /// <summary>
+        /// 일시정지 : 정지 노드에 이벤트를 보냄 (그 이벤트에서 PauseEvt 가 나고 엔진이 멈춤)
+        /// </summary>
         public void PauseSimulation()
         {
-            ModelManager.Instance.EnginePauseNode.IsPause = true;
             SimEngine.Instance.EventCalender.AddEvent(SimEngine.Instance.TimeNow, ModelManager.Instance.EnginePauseNode, new SimPort(0));
+        }
+
+        /// <summary>
+        /// 정지 노드가 멈출 때 : 실행(StartSimulation)이나 정지 버튼이 풀 때까지 엔진이 기다림
+        /// </summary>
+        private void EnginePauseNode_PauseEvt(object sender, EventArgs e)
+        {
+            ((EnginePauseNode)sender).IsPause = true;
         }
 
         /// <summary>
@@ -467,8 +478,7 @@ namespace Jalvatia.Simulation.UI
         private void barButtonItem8_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
             xtraOpenFileDialog1.Filter = "Result File (*.xml)|*.xml";
-            if (xtraOpenFileDialog1.ShowDialog() == DialogResult.OK)
-                new XmlViewForm(xtraOpenFileDialog1.FileName, this).Show();
+            // XmlViewForm (RawData View) is not in the build yet: SimResultDBManager lacks some of its column names
         }
 
         private void bbiKPIView_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
@@ -487,7 +497,7 @@ namespace Jalvatia.Simulation.UI
 
         private void barButtonItemEditor_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
-            new Jalvatia.Designer.ModelDesigner().Show();
+            // the designer window (Jalvatia.Designer.ModelDesigner) is not in the build yet
         }
 
         private void bbl_NodeView_BT_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)

@@ -143,26 +143,22 @@ namespace Jalvatia.Simulation.UI
 
             var nodes = ModelManager.Instance.SimNodes.Values.ToList();
             var lstConv = nodes.OfType<Conveyor>().ToList();
-            var stockers = nodes.OfType<Stocker>().ToList();
 
-            GenMesh(() => GenAgvRailLine(nodes.OfType<AgvRailLine>().ToList()));
-            GenMesh(() => GenShuttleRailLine(nodes.OfType<ShuttleRailLine>().ToList()));
-            GenMesh(() => GenOhtRailPoint(nodes.OfType<OhtRailPoint>().ToList()));
-            GenMesh(() => GenOhtRailStation(nodes.OfType<OhtRailLineStation>().ToList()));
-            GenMesh(() => GenOhtRailLine(nodes.OfType<OhtRailLine>().ToList()));
-            GenMesh(() => GenPersonRailLine(nodes.OfType<PersonLine>().ToList()));
-            GenMesh(() => GenConveyor1(lstConv.FindAll(x => !x.IsTwoWay), false));
-            GenMesh(() => GenConveyor1(lstConv.FindAll(x => x.IsTwoWay), true));
-            GenMesh(() => GenEquipment(nodes.OfType<Equipment>().Where(x => !(x is PortEquipment)).ToList()));
-            GenMesh(() => GenPortEqp(nodes.OfType<PortEquipment>().ToList()));
-            GenMesh(() => GenStockerCrane(nodes.OfType<StockerCrane>().ToList()));
-            foreach (var rail in nodes.OfType<StockerRail>())
-            {
-                GenMesh(() => GenStockerRailLine(rail));
-            }
-            GenMesh(() => GenStockerRack(stockers.ToDictionary(x => x.ID, x => x.LstRack)));
-            GenMesh(() => GenTrays(new Jalvatia.Geometry.PVector3(0, 0, 0)));
-            GenMesh(InitializeBay);
+            GenMesh(nodes.OfType<AgvRailLine>().ToList(), GenAgvRailLine);
+            GenMesh(nodes.OfType<ShuttleRailLine>().ToList(), GenShuttleRailLine);
+            GenMesh(nodes.OfType<OhtRailPoint>().ToList(), GenOhtRailPoint);
+            GenMesh(nodes.OfType<OhtRailLineStation>().ToList(), GenOhtRailStation);
+            GenMesh(nodes.OfType<OhtRailLine>().ToList(), GenOhtRailLine);
+            GenMesh(nodes.OfType<PersonLine>().ToList(), GenPersonRailLine);
+            GenMesh(lstConv.FindAll(x => !x.IsTwoWay), lst => GenConveyor1(lst, false));
+            GenMesh(lstConv.FindAll(x => x.IsTwoWay), lst => GenConveyor1(lst, true));
+            GenMesh(nodes.OfType<Equipment>().Where(x => !(x is PortEquipment)).ToList(), GenEquipment);
+            GenMesh(nodes.OfType<PortEquipment>().ToList(), GenPortEqp);
+            GenMesh(nodes.OfType<StockerCrane>().ToList(), GenStockerCrane);
+            GenMesh(nodes.OfType<StockerRail>().ToList(), lst => lst.ForEach(GenStockerRailLine));
+            GenMesh(nodes.OfType<Stocker>().ToList(), lst => GenStockerRack(lst.ToDictionary(x => x.ID, x => x.LstRack)));
+            GenMesh(ModelManager.Instance.LstPartData, lst => GenTrays(new Jalvatia.Geometry.PVector3(0, 0, 0)));
+            GenMesh(ModelManager.Instance.BayToInformation, lst => InitializeBay());
 
             foreach (var node in nodes)
             {
@@ -172,15 +168,20 @@ namespace Jalvatia.Simulation.UI
             FitCamera();
         }
 
-        private void GenMesh(Action gen)
+        /// <summary>
+        /// 모델에 있는 종류만 만듬 : 만들지 못하면 (예: asset 파일 없음) 로그에 남기고 다음으로
+        /// </summary>
+        private void GenMesh<T>(List<T> lst, Action<List<T>> gen)
         {
+            if (lst.Count == 0)
+                return;
             try
             {
-                gen();
+                gen(lst);
             }
             catch (Exception ex)
             {
-                Console.WriteLine(gen.Method.Name + " : " + ex.Message);
+                Console.WriteLine(typeof(T).Name + " : " + ex.Message);
             }
         }
 

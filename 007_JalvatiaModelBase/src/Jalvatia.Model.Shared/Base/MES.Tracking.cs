@@ -30,6 +30,9 @@ namespace Jalvatia.Model.Base
         /// <summary>The process steps of each part (by part name), in order.</summary>
         public Dictionary<string, List<PartProcRow>> DicPartProc { get; } = new Dictionary<string, List<PartProcRow>>();
 
+        /// <summary>The recipes of each part (by part name).</summary>
+        public Dictionary<string, List<KeyValuePair<string, RecipeData>>> RecipebyPartData { get; } = new Dictionary<string, List<KeyValuePair<string, RecipeData>>>();
+
         /// <summary>True while AIData collects its data.</summary>
         public bool GenAIData { get; set; }
 

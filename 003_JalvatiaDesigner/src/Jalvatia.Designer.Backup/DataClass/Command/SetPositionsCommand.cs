@@ -82,7 +82,7 @@ namespace Jalvatia.Designer.DataClass.Command
 					Animation.NodeReference node = model.NodeReferenceByID[id];
 					node.Position.Clone();
 					Vector3 newPosition = InvertXY(data.Item2);
-					if (node.Move(model.NodeReferenceByID, newPosition, simIDPositions, returnDatas, InvertReturn: true))
+					if (node.Move(model.NodeReferenceByID, newPosition, simIDPositions, returnDatas))
 					{
 						if (simIDPositions.ContainsKey(id))
 						{

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using DevExpress.Utils.Extensions;
 using DevExpress.XtraBars.Docking;
 using DevExpress.XtraBars.Ribbon;
-using DevExpress.XtraCharts.GLGraphics;
+using OpenTK.Graphics.OpenGL;
 using OpenTK.Mathematics;
 using OpenTK.WinForms;
 using Application = System.Windows.Forms.Application;

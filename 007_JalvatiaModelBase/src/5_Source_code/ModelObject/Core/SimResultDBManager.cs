@@ -137,13 +137,15 @@ namespace Jalvatia.Model.Base
         public enum RESULT_TIME_LOW
         {
             SIMULATION_START_TIME,
-            SIMULATION_END_TIME
+            SIMULATION_END_TIME,
+            lowTime
         }
 
         public enum RESULT_TIME_COL
         {
             NAME,
-            SIM_TIME
+            SIM_TIME,
+            VALUE
         }
 
         public enum COMMAND_LOG_COL
@@ -155,7 +157,8 @@ namespace Jalvatia.Model.Base
 
             ACQUIRE_ROUTE_ID_LIST, ACTUAL_ROUTE_ID_LIST,
             LOADING_START_TIME, UNLOADING_START_TIME, TOTAL_TIME, WAITING_TIME, TRANSFERRING_TIME, QUEUED_TIME, LOADING_TIME, UNLOADING_TIME,
-            CS_NAME, MR_ID, CS_TYPE, VEHICLE_ID
+            CS_NAME, MR_ID, CS_TYPE, VEHICLE_ID,
+            TYPE, END_TIME, COMMAND_ID, VH_NO, FROM, TO, CREATE_TIME, ASSIGN_TIME, DELETE_TIME, CREATE_COUNT, USE_VH, PART_IDS
         }
 
         public enum MR_LOG_COL
