@@ -480,7 +480,9 @@ namespace Jalvatia.Designer
         #region Floor
         public FloorPlan AddFloor(int floorNum, string name)
         {
-            var floor = new FloorPlan(floorNum, name, 100000, 100000, (floorNum - 1) * ModelManager.Instance.FloorHeight);
+            var floor = ModelManager.Instance.SimNodesByName.TryGetValue(name, out var node) && node is Floor modelFloor
+                ? new FloorPlan(modelFloor, 1, string.Empty)
+                : new FloorPlan(floorNum, name, 100000, 100000, (floorNum - 1) * ModelManager.Instance.FloorHeight);
             var item = new InsertTreeItem(name, -1, "Floor", floor.FloorBottom, 0, 0, this);
             FloorPlanExtension.TreeIDs[floor] = item.ID;
             dicFloorTreeItem.Add(item.ID, floor);

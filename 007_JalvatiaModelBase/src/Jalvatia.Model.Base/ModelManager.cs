@@ -483,10 +483,17 @@ namespace Jalvatia.Model.Base
             var constructor = GetConstructInfoByClassName(t);
             if (constructor == null)
                 return;
-            var classEntity = constructor.Invoke(new object[0]);
-            SimObj result = (SimObj)classEntity;
+            // 기본 생성자가 없는 노드는 (id, name, ...) 생성자로: 나머지 인자는 기본값, 값은 아래에서 열 이름으로 채움
+            var args = constructor.GetParameters().Select(p => p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray();
+            if (args.Length > 0)
+            {
+                args[0] = uint.Parse(dataRow["ID"].ToString());
+                args[1] = dataRow["Name"].ToString();
+            }
             try
             {
+                var classEntity = constructor.Invoke(args);
+                SimObj result = (SimObj)classEntity;
                 foreach (DataColumn dc in lstDc)
                 {
                     try
@@ -689,6 +696,8 @@ namespace Jalvatia.Model.Base
                         return constructor;
                     }
                 }
+                return constructors.Where(x => x.GetParameters().Length >= 2 && x.GetParameters()[0].ParameterType == typeof(uint) && x.GetParameters()[1].ParameterType == typeof(string))
+                    .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
             }
             catch (Exception ex)
             {

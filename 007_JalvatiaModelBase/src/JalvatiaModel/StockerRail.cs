@@ -30,6 +30,9 @@ namespace Jalvatia.Model.Base
                 _stocker = value;
             }
         }
+        public StockerRail(UInt32 id, string name) : base(id, name)
+        {
+        }
         public StockerRail(UInt32 id, string name, StockerRailPoint start, StockerRailPoint end) : base(id, name, start, end)
         {
         }

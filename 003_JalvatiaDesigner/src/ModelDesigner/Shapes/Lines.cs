@@ -113,7 +113,7 @@ public class Lines : Jalvatia.Designer.Shape
 
                 if (uint.TryParse(strID, out var parseID) && editor.NodeReferenceByID.ContainsKey(parseID))
                 {
-                    ObjectReference quadNode = editor.NodeReferenceByID[parseID];
+                    NodeReference quadNode = editor.NodeReferenceByID[parseID];
                     editor.DESIGNER._GroupByChildID.Add(quadNode.ID, new List<uint>());
 
                     ParentID = (int)quadNode.ID;

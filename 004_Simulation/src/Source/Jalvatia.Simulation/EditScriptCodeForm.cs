@@ -36,7 +36,7 @@ namespace Jalvatia.Simulation.UI.Modeling
                 foreach (var field in fieldInfos.Where(x => x.Name.Contains(SettingList.ScriptCodeString) && x.FieldType == typeof(string)))
                 {
                     _lstScript.Add((node, field));
-                    cbScript.Items.Add(node.Name + " : " + field.Name);
+                    cbScript.Items.Add(node.Name + " : " + field.Name.Trim('<').Split('>')[0]);
                 }
             }
 

@@ -478,7 +478,8 @@ namespace Jalvatia.Simulation.UI
         private void barButtonItem8_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
             xtraOpenFileDialog1.Filter = "Result File (*.xml)|*.xml";
-            // XmlViewForm (RawData View) is not in the build yet: SimResultDBManager lacks some of its column names
+            if (xtraOpenFileDialog1.ShowDialog() == DialogResult.OK)
+                new XmlViewForm(xtraOpenFileDialog1.FileName, this).Show();
         }
 
         private void bbiKPIView_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)

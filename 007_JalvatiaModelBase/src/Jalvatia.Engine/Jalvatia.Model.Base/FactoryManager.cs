@@ -420,7 +420,7 @@ namespace Jalvatia.Model.Base
                         cmd.ExecuteNonQuery();
                     }
 
-                    using (var cmd = new SQLiteCommand($"INSERT INTO PRODUCTION_SCHEUDLE SELECT * FROM SourceDB.PRODUCTION_SCHEUDLE", conn))
+                    using (var cmd = new SQLiteCommand($"INSERT INTO PRODUCTION_SCHEDULE SELECT * FROM SourceDB.PRODUCTION_SCHEDULE", conn))
                     {
                         cmd.ExecuteNonQuery();
                     }

@@ -34,7 +34,7 @@ namespace Jalvatia.Model.Base
         [TypeConverter(typeof(ListConverter))]
         public NeighborList<string> NeighborBay { get; set; } = new NeighborList<string>();
 
-        public BayInformation(string bayName, int maxCount, string typeName, uint defaultCnt, VEHICLETYPE vehicleType, uint bayBalanceCnt, VEHICLE_BAYTYPE bayType, String neighborBay)
+        public BayInformation(string bayName, int maxCount, string typeName, uint defaultCnt, VEHICLETYPE vehicleType, uint bayBalanceCnt, VEHICLE_BAYTYPE bayType = default, String neighborBay = null)
         {
             BayName = bayName;
             MaxCount = maxCount;

@@ -85,6 +85,14 @@ namespace Jalvatia.Model.Base
         [Browsable(true), ReadOnly(true), Category("Simulation Node Info +")]
         public bool IsCurve { get => _isCurve; set => _isCurve = value; }
         
+        /// <summary>For a DB load (ModelManager.LoadSimNodes): the points are joined in InitializeAfterLoad.</summary>
+        public AgvRailLine(uint id, string name) : base(id, name)
+        {
+            _dicStartTimebyPart = new Dictionary<uint, Time>();
+            _dicTraffic = new Dictionary<Time, List<Time>>();
+            _enterTime = new List<Time>();
+        }
+
         public AgvRailLine(uint id, string name, TransportPoint startPoint, TransportPoint endPoint, bool twoway) : base(id, name, startPoint, endPoint)
         {
             LineStations = new List<Station>();

@@ -79,7 +79,7 @@ namespace Jalvatia.Designer
                             }
                         }
 
-                        RefLineStation refLineStation = null;
+                        RefStation refLineStation = null;
 
                         if (line is RefAgvRailLine)
                         {

@@ -169,6 +169,11 @@ namespace Jalvatia.Model.Base
 
         #region "Constructor"
 
+        //! 생성자 (DB 로드: ModelManager.LoadSimNodes)
+        public SourcePinSample(uint id, string name) : this(id, name, new Dictionary<Tuple<string, string>, Tuple<PartInterval, Time>>(), null)
+        {
+        }
+
         //! 생성자
         public SourcePinSample(uint id, string name, Dictionary<Tuple<string, string>, Tuple<PartInterval, Time>> interval, string lineType) : base(id, name)
         {

@@ -1,3 +1,4 @@
+using System.Linq;
 using Simulation.Engine;
 
 namespace Jalvatia.Model.Base
@@ -9,6 +10,27 @@ namespace Jalvatia.Model.Base
         {
             Initialize();
             Initialize4StartEndPoint(startPoint, endPoint);
+        }
+
+        /// <summary>After a DB load (ModelManager.LoadSimNodes): joins the line to its saved start and end points.</summary>
+        public override void InitializeAfterLoad()
+        {
+            base.InitializeAfterLoad();
+            if (_startPoint != null || !ModelManager.Instance.SimNodes.ContainsKey(StartStationID) || !ModelManager.Instance.SimNodes.ContainsKey(EndStationID))
+                return;
+            Initialize4StartEndPoint(ModelManager.Instance.SimNodes[StartStationID] as TransportPoint, ModelManager.Instance.SimNodes[EndStationID] as TransportPoint);
+
+            // as the lines' constructors do: joined to the lines that end at its start and start at its end
+            foreach (TransportLine line in StartPoint.InLines.Where(x => x != this))
+            {
+                line.AddOutLinkNode(this);
+                AddInLinkNode(line);
+            }
+            foreach (TransportLine line in EndPoint.OutLines.Where(x => x != this))
+            {
+                line.AddInLinkNode(this);
+                AddOutLinkNode(line);
+            }
         }
 
         /// <summary>Moves an object along the line; the lines that carry objects (Conveyor) override it.</summary>

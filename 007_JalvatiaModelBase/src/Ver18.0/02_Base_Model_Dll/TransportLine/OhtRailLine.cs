@@ -35,6 +35,12 @@ namespace Jalvatia.Model.Base
         private Dictionary<TimeSpan, int> _dicTraffic = new Dictionary<TimeSpan, int>();
         private List<Tuple<TimeSpan, TimeSpan>> _lstUtil = new List<Tuple<TimeSpan, TimeSpan>>();
 
+        /// <summary>For a DB load (ModelManager.LoadSimNodes): the points are joined in InitializeAfterLoad.</summary>
+        public OhtRailLine(uint id, string name) : base(id, name)
+        {
+            this._dicStartTimebyPart = new Dictionary<uint, TimeSpan>();
+        }
+
         public OhtRailLine(uint id, string name, TransportPoint startPoint, TransportPoint endPoint, bool twoway) : base(id, name, startPoint, endPoint)
         {
             LineStations = new List<Station>();
@@ -555,6 +561,12 @@ namespace Jalvatia.Model.Base
         public static int LoadLevel = 5;
         public ZCU Zcu { get; set; }
         private List<uint> _bayList;
+        /// <summary>For a DB load (ModelManager.LoadSimNodes): put on its line in InitializeAfterLoad.</summary>
+        public OhtRailLineStation(uint id, string name) : base(id, name, null)
+        {
+            _lstBay = new List<string>();
+        }
+
         public OhtRailLineStation(uint id, string name, OhtRailLine line, PVector3 pos) : base(id, name, line)
         {
             _lstBay = new List<string>();
