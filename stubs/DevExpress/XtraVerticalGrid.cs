@@ -473,7 +473,11 @@ namespace DevExpress.XtraVerticalGrid
             public override bool IsReadOnly => inner.IsReadOnly;
             public override Type PropertyType => inner.PropertyType;
             public override bool CanResetValue(object component) => inner.CanResetValue(Unwrap(component));
-            public override object GetValue(object component) => inner.GetValue(Unwrap(component));
+            public override object GetValue(object component)
+            {
+                try { return inner.GetValue(Unwrap(component)); }
+                catch { return null; } // a getter that throws (or an element of a 2-D array, which Mono's ArrayConverter can't read) shows empty
+            }
             public override void ResetValue(object component) => inner.ResetValue(Unwrap(component));
             public override bool ShouldSerializeValue(object component) => inner.ShouldSerializeValue(Unwrap(component));
             public override object GetEditor(Type editorBaseType) => inner.GetEditor(editorBaseType);

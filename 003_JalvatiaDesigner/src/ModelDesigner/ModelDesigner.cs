@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.XtraGrid;
@@ -129,7 +128,8 @@ namespace Jalvatia.Designer
             menu.Items.Add(edit);
 
             var draw = new ToolStripMenuItem("Draw");
-            foreach (var t in typeof(Shape).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Shape)) && !t.IsAbstract).OrderBy(t => t.Name))
+            var shapes = typeof(Shape).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Shape))).ToList();
+            foreach (var t in shapes.Where(t => !shapes.Any(x => x.BaseType == t)).OrderBy(t => t.Name)) // 도구들 (Lines 같은 바탕 클래스는 빼고)
                 draw.DropDownItems.Add(t.Name, null, (s, e) => CreateShape(t.Name));
             menu.Items.Add(draw);
 
@@ -191,7 +191,8 @@ namespace Jalvatia.Designer
                         if (d.ShowDialog() != DialogResult.OK) return;
                         ModelPath = d.FileName;
                     }
-                    SaveModel(ModelPath);
+                    if (!SaveModel(ModelPath))
+                        XtraMessageBox.Show("The model could not be saved.", "Save");
                     break;
             }
         }
@@ -551,15 +552,7 @@ namespace Jalvatia.Designer
         {
             XmlDB.LoadInstance(path);
             var loaded = new Dictionary<uint, NodeReference>();
-            var loaders = typeof(RefPoint).Assembly.GetTypes().Concat(typeof(RefLink).Assembly.GetTypes())
-                .Select(t => (type: t, method: t.GetMethod("LoadXml", BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly, null, new[] { typeof(uint), typeof(Dictionary<uint, NodeReference>) }, null)))
-                .Where(x => x.method != null)
-                .OrderBy(x => x.type.GetField("LoadLevel")?.GetValue(null) is int level ? level : 0).ToList();
-            foreach (var (type, method) in loaders)
-            {
-                try { method.Invoke(null, new object[] { 0u, loaded }); }
-                catch (Exception e) { Logger.ErrorLogger.SaveLog(e); }
-            }
+            AnimationModelManager.LoadXml(0, loaded);
             ModelPath = path;
             foreach (var node in loaded.Values.OrderBy(x => x.ParentID == -1 ? 0 : 1))
                 AddNodeReference(node);
@@ -596,14 +589,13 @@ namespace Jalvatia.Designer
                 foreach (var node in NodeReferenceByID.Values)
                     node.SaveDB();
                 ModelManager.Instance.SaveSimNodes();
-                FactoryManager.Instance.SaveFactoryDatas();
+                FactoryManager.Instance?.SaveFactoryDatas(); // 공장(MES/MCS)이 있는 모델만
                 SQLiteDB.Instance.DisconnectDB();
                 return true;
             }
             catch (Exception e)
             {
                 Logger.ErrorLogger.SaveLog(e);
-                XtraMessageBox.Show(e.Message, "Save");
                 return false;
             }
         }
