@@ -55,9 +55,39 @@ namespace Jalvatia.Designer
             glControl = new GLControl { Dock = DockStyle.Fill };
             glControl.MouseMove += (s, e) => UpdateRacaster(e);
             glControl.MouseDown += (s, e) => UpdateRacaster(e);
+            glControl.MouseWheel += (s, e) => Zoom(e.Delta > 0 ? 0.8f : 1.25f);
+            glControl.MouseMove += (s, e) => Pan(e);
             glControl.KeyDown += (s, e) => IsShift = e.Shift;
             glControl.KeyUp += (s, e) => IsShift = e.Shift;
             selectionHelper = new SelectionHelper(new ImGuiManager(), glControl, this, new SelectionBox(this));
+        }
+
+        private System.Drawing.Point _panFrom;
+
+        /// <summary>
+        /// 평면도 확대/축소
+        /// </summary>
+        public void Zoom(float factor)
+        {
+            var camera = (OrthographicCamera)_camera;
+            camera.Left *= factor; camera.Right *= factor; camera.Top *= factor; camera.Bottom *= factor;
+            camera.UpdateProjectionMatrix();
+        }
+
+        /// <summary>
+        /// 가운데 버튼으로 끌어 평면도를 옮긴다.
+        /// </summary>
+        private void Pan(MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Middle)
+            {
+                var camera = (OrthographicCamera)_camera;
+                float scale = (camera.Right - camera.Left) / Math.Max(1, glControl.Width);
+                camera.Position.X -= (e.X - _panFrom.X) * scale;
+                camera.Position.Y += (e.Y - _panFrom.Y) * scale;
+                camera.UpdateMatrixWorld();
+            }
+            _panFrom = e.Location;
         }
 
         public void SetCanMove(bool canMove) { _canMove = canMove; }

@@ -1,6 +1,8 @@
 using Jalvatia.Geometry;
 using MathNet.Numerics.Distributions;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 
 namespace Jalvatia.Model.Base
@@ -81,6 +83,25 @@ namespace Jalvatia.Model.Base
                     break;
             }
             return Math.Max(0, value);
+        }
+
+        /// <summary>
+        /// Names of the SimNode types that are or derive from one of baseTypeNames; a type with an interface of
+        /// interfaceConstraints that its base type lacks is left out (vehicles, track buffers: they have their own references).
+        /// </summary>
+        public static List<string> GetUsableSimNodeTypes(string[] baseTypeNames, string[] interfaceConstraints)
+        {
+            List<string> result = new List<string>();
+            foreach (Type type in TypeDefine.SimNodeTypes)
+            {
+                Type baseType = type;
+                while (baseType != null && !baseTypeNames.Contains(baseType.Name))
+                    baseType = baseType.BaseType;
+                if (baseType == null || type.IsAbstract || interfaceConstraints.Any(x => type.GetInterface(x) != null && baseType.GetInterface(x) == null))
+                    continue;
+                result.Add(type.Name);
+            }
+            return result;
         }
 
         /// <summary>True if the type is baseType or derives from it.</summary>
