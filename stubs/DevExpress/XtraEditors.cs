@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
@@ -475,13 +476,14 @@ namespace DevExpress.XtraEditors
         private bool horizontal = true;
         private SplitFixedPanel fixedPanel = SplitFixedPanel.Panel1;
         private int splitterPosition = 100;
+        private double share; // with FixedPanel None: Panel1's part of the width (height), kept when the control resizes
 
         public SplitContainerControl()
         {
             Controls.Add(Panel2);
             Controls.Add(splitter);
             Controls.Add(Panel1);
-            splitter.SplitterMoved += (s, e) => splitterPosition = horizontal ? FixedOne.Width : FixedOne.Height;
+            splitter.SplitterMoved += (s, e) => { splitterPosition = horizontal ? FixedOne.Width : FixedOne.Height; share = splitterPosition / (double)Math.Max(1, Extent); };
             Relayout();
         }
 
@@ -492,8 +494,18 @@ namespace DevExpress.XtraEditors
 
         public bool Horizontal { get => horizontal; set { horizontal = value; Relayout(); } }
         public SplitFixedPanel FixedPanel { get => fixedPanel; set { fixedPanel = value; Relayout(); } }
-        public int SplitterPosition { get => splitterPosition; set { splitterPosition = value; Relayout(); } }
+        public int SplitterPosition { get => splitterPosition; set { splitterPosition = value; share = value / (double)Math.Max(1, Extent); Relayout(); } }
         public bool IsSplitterFixed { get => !splitter.Enabled; set => splitter.Enabled = !value; }
+
+        private int Extent => horizontal ? Width : Height;
+
+        protected override void OnSizeChanged(EventArgs e)
+        {
+            base.OnSizeChanged(e);
+            if (fixedPanel != SplitFixedPanel.None || Extent <= 0) return;
+            splitterPosition = (int)(share * Extent);
+            Relayout();
+        }
 
         private void Relayout()
         {
@@ -571,23 +583,78 @@ namespace DevExpress.XtraEditors
 
     public class TileItem
     {
+        private bool isChecked;
+        internal Button View;
+
         public string Name { get; set; }
         public bool Enabled { get; set; } = true;
         public TileItemSize ItemSize { get; set; }
         public List<TileItemElement> Elements { get; } = new List<TileItemElement>();
         public AppearanceStates AppearanceItem { get; } = new AppearanceStates();
+
+        /// <summary>A checked tile shows a thick border.</summary>
+        public bool Checked
+        {
+            get => isChecked;
+            set { isChecked = value; if (View != null) View.FlatAppearance.BorderSize = value ? 3 : 1; }
+        }
     }
 
     public class TileGroup
     {
         public string Name { get; set; }
         public string Text { get; set; }
-        public List<TileItem> Items { get; } = new List<TileItem>();
+        public ObservableCollection<TileItem> Items { get; } = new ObservableCollection<TileItem>();
     }
 
-    /// <summary>Shows its groups' tiles as labelled boxes.</summary>
+    public class TileItemEventArgs : EventArgs
+    {
+        public TileItemEventArgs(TileItem item) { Item = item; }
+        public TileItem Item { get; }
+    }
+
+    public delegate void TileItemClickEventHandler(object sender, TileItemEventArgs e);
+
+    /// <summary>Shows its groups' tiles as boxes (the elements' texts on the item's back colour); a click on an enabled tile raises ItemClick.</summary>
     public class TileControl : FlowLayoutPanel
     {
-        public List<TileGroup> Groups { get; } = new List<TileGroup>();
+        public TileControl()
+        {
+            AutoScroll = true;
+            Groups.CollectionChanged += (s, e) =>
+            {
+                foreach (TileGroup g in e.NewItems ?? new TileGroup[0]) g.Items.CollectionChanged += (gs, ge) => ShowTiles();
+                ShowTiles();
+            };
+        }
+
+        public ObservableCollection<TileGroup> Groups { get; } = new ObservableCollection<TileGroup>();
+
+        public event TileItemClickEventHandler ItemClick;
+
+        private void ShowTiles()
+        {
+            SuspendLayout();
+            foreach (var old in Controls.Cast<Control>().ToList()) old.Dispose();
+            foreach (var item in Groups.SelectMany(g => g.Items))
+            {
+                var tile = new Button
+                {
+                    Text = string.Join("\n", item.Elements.Select(el => el.Text).Where(t => !string.IsNullOrEmpty(t))),
+                    TextAlign = ContentAlignment.TopLeft,
+                    FlatStyle = FlatStyle.Flat,
+                    Size = new Size(item.ItemSize == TileItemSize.Wide ? 248 : 120, 120),
+                    Enabled = item.Enabled,
+                };
+                var c = item.AppearanceItem.Normal.BackColor;
+                int Mix(int fore, int back) => (fore * c.A + back * (255 - c.A)) / 255; // a see-through colour laid over the control's own
+                if (item.AppearanceItem.Normal.Options.UseBackColor) tile.BackColor = Color.FromArgb(Mix(c.R, BackColor.R), Mix(c.G, BackColor.G), Mix(c.B, BackColor.B));
+                tile.Click += (s, e) => ItemClick?.Invoke(this, new TileItemEventArgs(item));
+                item.View = tile;
+                item.Checked = item.Checked;
+                Controls.Add(tile);
+            }
+            ResumeLayout();
+        }
     }
 }

@@ -804,7 +804,7 @@ namespace Jalvatia.Animation
                         saveDatas.Add(datas[idx].Item2);
                     }
 
-                    SQLiteDB.Instance.Insert4SnapShot(tableName, saveDatas);
+                    SQLiteDB.Instance.Insert(tableName, saveDatas);
                     SaveInstance.InsertData(XML_ELEMENT.UTC, tableName, datas);
                 }
             }

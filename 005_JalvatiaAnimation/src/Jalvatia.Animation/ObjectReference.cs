@@ -736,7 +736,7 @@ namespace Jalvatia.Animation
                         saveValues.Add(values[i].Item2);
                     }
 
-                    SQLiteDB.Instance.Insert4SnapShot(nodeName, saveValues);
+                    SQLiteDB.Instance.Insert(nodeName, saveValues);
                 }
                 else
                     return false;

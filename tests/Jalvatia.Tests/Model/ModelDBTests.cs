@@ -10,6 +10,8 @@ using Xunit;
 
 namespace Jalvatia.Tests.Model
 {
+    using Link = Jalvatia.Model.Base.Link;
+
     /// <summary>ModelManager and SQLiteDB are singletons: these tests run alone, with the window's.</summary>
     [Collection("SimulationWindow")]
     public class ModelDBTests

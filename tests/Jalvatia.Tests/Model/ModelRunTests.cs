@@ -7,6 +7,8 @@ using Xunit;
 
 namespace Jalvatia.Tests.Model
 {
+    using Link = Jalvatia.Model.Base.Link;
+
     [Collection("SimEngine")]
     public class ModelRunTests
     {

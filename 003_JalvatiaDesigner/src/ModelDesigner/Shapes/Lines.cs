@@ -8,7 +8,9 @@ using System.Windows.Forms;
 using THREE;
 using Vector3 = THREE.Vector3;
 
-public class Lines : Jalvatia.Designer.Shape
+namespace Jalvatia.Designer;
+
+public class Lines : Shape
 {
     protected ModelDesigner _editor;
 

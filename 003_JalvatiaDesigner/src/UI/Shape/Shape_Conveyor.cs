@@ -15,7 +15,9 @@ using Jalvatia.Designer;
 
 #endregion
 
-public class ConveyorLines : Jalvatia.Designer.Shape
+namespace Jalvatia.Designer;
+
+public class ConveyorLines : Shape
 {
     public bool FirstClick { get; set; }
     public Vector3 StartPoint { get; set; }

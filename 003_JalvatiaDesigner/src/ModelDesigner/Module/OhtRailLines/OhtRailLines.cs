@@ -7,6 +7,8 @@ using THREE;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
+namespace Jalvatia.Designer;
+
 public class OhtRailLines : Lines
 {
     public OhtRailLines(ModelDesigner editor, ShapeManager shapeManager) : base(editor, shapeManager)
@@ -124,7 +126,7 @@ public class OhtRailLines : Lines
         return false;
     }
 
-    protected override Lines GenShapeByClass(Object3D objNextPt, uint startPtID, uint endPtID, uint lineID)
+    protected override Jalvatia.Designer.Lines GenShapeByClass(Object3D objNextPt, uint startPtID, uint endPtID, uint lineID)
     {
         return GenShape(new OhtRailLines(_editor,SM), objNextPt, startPtID, endPtID, lineID);
     }

@@ -8,7 +8,9 @@ using System.Linq;
 using System;
 using System.Collections.Generic;
 
-public class Link : Jalvatia.Designer.Shape
+namespace Jalvatia.Designer;
+
+public class Link : Shape
 {
     public THREE.Vector3 StartPoint { get; set; }
     public THREE.Vector3 EndPoint { get; set; }
