@@ -576,10 +576,13 @@ namespace Jalvatia.Designer
         {
             try
             {
+                // 저장 문서(XmlDB.SaveInstance)는 하나를 계속 쓰므로 비운 뒤 채우고, 쓴 뒤 다시 비운다
                 var xml = XmlDB.SaveInstance;
+                xml.SimClassNames.Values.ToList().ForEach(x => x.RemoveNodes());
                 foreach (var node in NodeReferenceByID.Values)
                     node.SaveXmlDB();
                 xml.Save(path);
+                xml.SimClassNames.Values.ToList().ForEach(x => x.RemoveNodes());
 
                 string dbPath = Path.ChangeExtension(path, ".db");
                 if (File.Exists(dbPath))

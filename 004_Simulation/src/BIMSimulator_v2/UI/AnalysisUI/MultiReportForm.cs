@@ -9,7 +9,7 @@ using Simulation.UI.AnalysisUI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Jalvatia.Model.Base.SimResults.SimResultModelBase;
+using Jalvatia.Model.Base.SimResults.SimResultModelBase;
 using static Jalvatia.Model.Base.SimResultDBManager;
 
 namespace Jalvatia.Simulation.UI.AnalysisUI
