@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using Jalvatia.Database;
 using Xunit;
@@ -25,6 +26,8 @@ namespace Jalvatia.Tests.Database
         [Fact]
         public void SavedModelRows_ComeBackFromAFreshLoad()
         {
+            // The save document is one for the program: empty it first, as the designer's save does.
+            XmlDB.SaveInstance.SimClassNames.Values.ToList().ForEach(x => x.RemoveNodes());
             XmlDB.SaveInstance.InsertData(XML_ELEMENT.PARAM, "Conveyor", Row("3", "CV_3"));
             XmlDB.SaveInstance.InsertData(XML_ELEMENT.PARAM, "Conveyor", Row("5", "CV_5"));
             XmlDB.SaveInstance.InsertData(XML_ELEMENT.RECORD, TABLE_TYPE.ZONE.ToString(), Row("1", "BAY_1"));
@@ -41,7 +44,7 @@ namespace Jalvatia.Tests.Database
             Assert.Empty(db.SelectTable(XML_ELEMENT.PARAM, TABLE_TYPE.ZONE.ToString()).Rows);
             Assert.Equal("BAY_1", XmlDB.Instance.GetDataTablebyNodeName(TABLE_TYPE.ZONE.ToString()).Rows[0]["Name"]);
 
-            Assert.Null(db.SelectTable(XML_ELEMENT.PARAM, "Link"));
+            Assert.Null(db.SelectTable(XML_ELEMENT.PARAM, "NoSuchNode"));
             Assert.Empty(db.GetDataTablebyNodeName("OverheadCrane").Rows);
         }
 

@@ -472,7 +472,11 @@ namespace Jalvatia.Simulation.UI
 
         private void bbiLoadReport_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
-            // MultiReportForm (KPI Report) is not in the build: its designer piece and data loaders are missing
+            xtraOpenFileDialog1.Filter = "Result File (*.xml)|*.xml";
+            xtraOpenFileDialog1.Multiselect = true;
+            if (xtraOpenFileDialog1.ShowDialog() == DialogResult.OK)
+                new MultiReportForm(xtraOpenFileDialog1.FileNames).Show();
+            xtraOpenFileDialog1.Multiselect = false;
         }
 
         private void barButtonItem8_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
@@ -498,7 +502,7 @@ namespace Jalvatia.Simulation.UI
 
         private void barButtonItemEditor_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
-            // the designer window (Jalvatia.Designer.ModelDesigner) is not in the build yet
+            new Jalvatia.Designer.ModelDesigner().Show();
         }
 
         private void bbl_NodeView_BT_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)

@@ -21,10 +21,10 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            this.splitContainer1 = new SplitContainer() { Dock = DockStyle.Fill, SplitterDistance = 260 };
+            this.splitContainer1 = new SplitContainer() { Dock = DockStyle.Fill };
             this.splitContainer2 = new SplitContainer() { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal };
-            this.splitContainer3 = new SplitContainer() { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal, SplitterDistance = 60 };
-            this.splitContainer4 = new SplitContainer() { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal, SplitterDistance = 380 };
+            this.splitContainer3 = new SplitContainer() { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal };
+            this.splitContainer4 = new SplitContainer() { Dock = DockStyle.Fill, Orientation = Orientation.Horizontal };
             this.splitContainer5 = new SplitContainer() { Dock = DockStyle.Fill };
             this.splitContainer6 = new SplitContainer() { Dock = DockStyle.Fill };
             this.groupBox1 = new GroupBox() { Dock = DockStyle.Fill, Text = "Files" };
@@ -45,6 +45,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
 
             this.tileControl1.Groups.Add(this.tileGroup1);
             this.tileControl2.Groups.Add(this.tileGroup2);
+            this.tileControl2.ItemClick += new TileItemClickEventHandler(this.tileControl2_ItemClick);
             this.radioGroup1.Properties.Items.Add(new DevExpress.XtraEditors.Controls.RadioGroupItem("Hour", "Hour"));
             this.radioGroup1.Properties.Items.Add(new DevExpress.XtraEditors.Controls.RadioGroupItem("Day", "Day"));
             this.radioGroup1.SelectedIndex = 0;
@@ -66,6 +67,32 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
             this.Controls.Add(this.splitContainer1);
             this.ClientSize = new System.Drawing.Size(1280, 800);
             this.Text = "KPI Report";
+            this.splitContainer1.SplitterDistance = 280;
+            this.splitContainer3.SplitterDistance = 40;
+            this.splitContainer4.SplitterDistance = 480;
+        }
+
+        /// <summary>
+        /// 차트 타일 : 그 차트를 그림
+        /// </summary>
+        private void tileControl2_ItemClick(object sender, TileItemEventArgs e)
+        {
+            if (LastCheckedTileItem != null)
+                LastCheckedTileItem.Checked = false;
+            LastCheckedTileItem = e.Item;
+            e.Item.Checked = true;
+
+            ClearChart();
+            MainChart.Visible = true;
+            if (GanttChartForm != null)
+                GanttChartForm.Visible = false;
+            switch ((CHARTTYPE)Enum.Parse(typeof(CHARTTYPE), e.Item.Name))
+            {
+                case CHARTTYPE.AGV_UTIL: ShowAGVUtil(); break;
+                case CHARTTYPE.OHT_UTIL: ShowOHTUtil(); break;
+                case CHARTTYPE.EQP_UTIL: ShowEQPUtil(); break;
+                case CHARTTYPE.EQP_PART: ShowEQP_PART(); break;
+            }
         }
 
         private void chartControl1_CustomDrawCrosshair(object sender, CustomDrawCrosshairEventArgs e)

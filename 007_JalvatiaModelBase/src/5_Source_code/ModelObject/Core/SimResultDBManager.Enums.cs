@@ -17,6 +17,9 @@ namespace Jalvatia.Model.Base
 
         public enum AGV_LOG_TYPE { NONE, Moving, Charged }
 
+        /// <summary>Where an AGV's time went, for the AGV lead-time report (004 MultiReportForm).</summary>
+        public enum AGV_LT_TYPE { Moving, Waiting, Charged }
+
         public enum TRAFFIC_LOG_COL { ID, NAME, CUR_TIME, IN_VALUE, OUT_VALUE, PARTTYPE, SMEMA_STATE }
 
         public enum AGV_NETWORK_COL { ID, NAME, TYPE, VH_NO, START_X, START_Y, START_Z, END_X, END_Y, END_Z, X, Y, Z, SX, SY, SZ }
