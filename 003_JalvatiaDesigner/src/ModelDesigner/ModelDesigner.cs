@@ -581,6 +581,7 @@ namespace Jalvatia.Designer
                 xml.SimClassNames.Values.ToList().ForEach(x => x.RemoveNodes());
                 foreach (var node in NodeReferenceByID.Values)
                     node.SaveXmlDB();
+                FactoryManager.Instance?.SaveXmlFactoryDatas();
                 xml.Save(path);
                 xml.SimClassNames.Values.ToList().ForEach(x => x.RemoveNodes());
 

@@ -9,7 +9,7 @@ namespace Jalvatia.Animation
     public partial class ObjectReference
     {
         // 마지막으로 쓴 ID (새 객체는 그 다음 ID)
-        private static uint _lastID = 0;
+        private static uint _lastID = 2; // 시뮬레이션 모델의 1, 2 는 MES, MCS (ModelManager.InitializeMESnMCS)
 
         [Storable(true)]
         protected uint _id;

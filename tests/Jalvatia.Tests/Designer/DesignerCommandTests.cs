@@ -23,7 +23,7 @@ namespace Jalvatia.Tests.Designer
         /// <summary>
         /// 선 그리기 도구(AgvRailLines)로 from 에서 to 까지 클릭해 두 점과 그 사이의 선을 그린다.
         /// </summary>
-        private static RefAgvRailLine DrawLine(ModelDesigner designer, Vector3 from, Vector3 to)
+        internal static RefAgvRailLine DrawLine(ModelDesigner designer, Vector3 from, Vector3 to)
         {
             var before = designer.NodeReferenceByID.Keys.ToList();
             var tool = designer.CreateShape("AgvRailLines");

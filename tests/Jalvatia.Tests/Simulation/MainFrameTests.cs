@@ -3,10 +3,11 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraTreeList;
-using Jalvatia.Database;
-using Jalvatia.Geometry;
+using Jalvatia.Animation.User;
+using Jalvatia.Designer;
 using Jalvatia.Model.Base;
 using Jalvatia.Simulation.UI;
+using Jalvatia.Tests.Designer;
 using Simulation.Engine;
 using Xunit;
 
@@ -21,33 +22,30 @@ namespace Jalvatia.Tests.Simulation
     [Collection("SimulationWindow")]
     public class MainFrameTests
     {
-        /// <summary>A model file as the designer saves it for the simulator: ModelManager.SaveSimNodes into a new SQLite file.</summary>
-        private static string SaveModel()
+        /// <summary>A layout drawn in the designer (one AGV rail line of 10 m) and saved by its Save.</summary>
+        private static string SaveModel(out RefAgvRailLine line)
         {
-            string path = Path.Combine(Path.GetTempPath(), "jv_sim_model_" + Guid.NewGuid().ToString("N") + ".db");
-            ModelManager.Instance.ClearAllData();
-            ModelManager.Instance.AddNode(new ConveyorPoint(11, "CP_11") { PosVec3 = new PVector3(0, 0, 0) });
-            ModelManager.Instance.AddNode(new ConveyorPoint(12, "CP_12") { PosVec3 = new PVector3(5000, 0, 0) });
-            SQLiteDB.Instance.CreateSQLiteDBFile(path);
-            SQLiteDB.Instance.ConnectDB();
-            ModelManager.Instance.SaveSimNodes();
-            SQLiteDB.Instance.DisconnectDB();
-            ModelManager.Instance.ClearAllData();
+            string path = Path.Combine(Path.GetTempPath(), "jv_sim_model_" + Guid.NewGuid().ToString("N") + ".xml");
+            var designer = new ModelDesigner();
+            line = DesignerCommandTests.DrawLine(designer, new THREE.Vector3(0, 0, 0), new THREE.Vector3(10, 0, 0));
+            Assert.True(designer.SaveModel(path));
+            designer.Dispose();
             return path;
         }
 
         [Fact]
         public void OpenFile_LoadsTheSavedModel_AndTheControlPanelRunsItToItsEndTime()
         {
-            string path = SaveModel();
+            string path = SaveModel(out var line);
             using (var frame = new MainFrame())
             {
                 Assert.True(frame.OpenModel(path));
 
-                Assert.Equal(new[] { "CP_11", "CP_12" }, ModelManager.Instance.SimNodes.Values.OfType<ConveyorPoint>().Select(x => x.Name).OrderBy(x => x));
-                Assert.Equal(5000, ModelManager.Instance.SimNodesByName["CP_12"].PosVec3.X);
+                var rail = Assert.IsType<AgvRailLine>(ModelManager.Instance.SimNodes[line.ID]);
+                Assert.Equal((line.FromPointID, line.ToPointID), (rail.StartPoint.ID, rail.EndPoint.ID));
+                Assert.Equal(1000, ModelManager.Instance.SimNodes[line.ToPointID].PosVec3.X);
                 var tree = (TreeList)frame.Controls.Find("treeListModel", true).Single();
-                var typeNode = tree.Nodes.Single(x => (string)x.GetValue(0) == "ConveyorPoint");
+                var typeNode = tree.Nodes.Single(x => (string)x.GetValue(0) == "AgvRailPoint");
                 Assert.Equal(2, typeNode.Nodes.Count);
 
                 // Play on the control panel: StartSimulation over the panel's time window, at speed 1000
