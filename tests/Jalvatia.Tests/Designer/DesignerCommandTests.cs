@@ -21,19 +21,20 @@ namespace Jalvatia.Tests.Designer
     public class DesignerCommandTests
     {
         /// <summary>
-        /// 선 그리기 도구(AgvRailLines)로 from 에서 to 까지 클릭해 두 점과 그 사이의 선을 그린다.
+        /// 선 그리기 도구(shape)로 from 에서 to 까지 클릭해 두 점과 그 사이의 선(T)을 그린다.
         /// </summary>
-        internal static RefAgvRailLine DrawLine(ModelDesigner designer, Vector3 from, Vector3 to)
+        internal static T DrawLine<T>(ModelDesigner designer, Vector3 from, Vector3 to, string shape = "AgvRailLines") where T : NodeReference
         {
             var before = designer.NodeReferenceByID.Keys.ToList();
-            var tool = designer.CreateShape("AgvRailLines");
+            var tool = designer.CreateShape(shape);
             foreach (var pos in new[] { from, to })
             {
                 var click = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
+                tool.MouseDown(designer, click, pos, designer.DESIGNER.sm);
                 tool.MouseMove(designer, click, pos, designer.DESIGNER.sm);
                 tool.MouseUp(designer, click, pos, designer.DESIGNER.sm);
             }
-            return designer.NodeReferenceByID.Values.OfType<RefAgvRailLine>().Single(x => !before.Contains(x.ID));
+            return designer.NodeReferenceByID.Values.OfType<T>().Single(x => !before.Contains(x.ID));
         }
 
         [Fact]
@@ -43,7 +44,7 @@ namespace Jalvatia.Tests.Designer
             var before = designer.NodeReferenceByID.Keys.ToList();
             int treeBefore = designer.insertedNodeDataSource.Count;
 
-            var line = DrawLine(designer, new Vector3(0, 0, 0), new Vector3(10, 0, 0));
+            var line = DrawLine<RefAgvRailLine>(designer, new Vector3(0, 0, 0), new Vector3(10, 0, 0));
             Assert.Equal(1000, line.Distance, 3);
             Assert.Equal(2, designer.NodeReferenceByID.Values.OfType<RefAgvRailPoint>().Count());
 
@@ -57,8 +58,8 @@ namespace Jalvatia.Tests.Designer
         public void SavedLayout_OpensAgainWithTheSameNodesAndLinks()
         {
             var designer = new ModelDesigner();
-            var line = DrawLine(designer, new Vector3(0, 0, 0), new Vector3(10, 0, 0));
-            var other = DrawLine(designer, new Vector3(0, 5, 0), new Vector3(10, 5, 0));
+            var line = DrawLine<RefAgvRailLine>(designer, new Vector3(0, 0, 0), new Vector3(10, 0, 0));
+            var other = DrawLine<RefAgvRailLine>(designer, new Vector3(0, 5, 0), new Vector3(10, 5, 0));
             var end = designer.NodeReferenceByID[line.ToPointID];
             var link = new RefLink { FromNode = end, ToNode = designer.NodeReferenceByID[other.FromPointID] };
             end.ToLinked.Add(link);

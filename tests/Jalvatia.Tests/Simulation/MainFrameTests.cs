@@ -22,12 +22,13 @@ namespace Jalvatia.Tests.Simulation
     [Collection("SimulationWindow")]
     public class MainFrameTests
     {
-        /// <summary>A layout drawn in the designer (one AGV rail line of 10 m) and saved by its Save.</summary>
-        private static string SaveModel(out RefAgvRailLine line)
+        /// <summary>A layout drawn in the designer (a conveyor, then an AGV rail line) and saved by its Save.</summary>
+        private static string SaveModel(out RefConveyor conveyor, out RefAgvRailLine line)
         {
             string path = Path.Combine(Path.GetTempPath(), "jv_sim_model_" + Guid.NewGuid().ToString("N") + ".xml");
             var designer = new ModelDesigner();
-            line = DesignerCommandTests.DrawLine(designer, new THREE.Vector3(0, 0, 0), new THREE.Vector3(10, 0, 0));
+            conveyor = DesignerCommandTests.DrawLine<RefConveyor>(designer, new THREE.Vector3(0, 20, 0), new THREE.Vector3(10, 20, 0), "ConveyorLines");
+            line = DesignerCommandTests.DrawLine<RefAgvRailLine>(designer, new THREE.Vector3(0, 0, 0), new THREE.Vector3(10, 0, 0));
             Assert.True(designer.SaveModel(path));
             designer.Dispose();
             return path;
@@ -36,16 +37,18 @@ namespace Jalvatia.Tests.Simulation
         [Fact]
         public void OpenFile_LoadsTheSavedModel_AndTheControlPanelRunsItToItsEndTime()
         {
-            string path = SaveModel(out var line);
+            string path = SaveModel(out var conveyor, out var line);
             using (var frame = new MainFrame())
             {
                 Assert.True(frame.OpenModel(path));
 
+                var belt = Assert.IsType<Conveyor>(ModelManager.Instance.SimNodes[conveyor.ID]);
+                Assert.Equal((conveyor.FromPoint_ID, conveyor.ToPoint_ID), (belt.StartPoint.ID, belt.EndPoint.ID));
+                Assert.Equal(conveyor.Distance, belt.EndPoint.PosVec3.X - belt.StartPoint.PosVec3.X);
                 var rail = Assert.IsType<AgvRailLine>(ModelManager.Instance.SimNodes[line.ID]);
                 Assert.Equal((line.FromPointID, line.ToPointID), (rail.StartPoint.ID, rail.EndPoint.ID));
-                Assert.Equal(1000, ModelManager.Instance.SimNodes[line.ToPointID].PosVec3.X);
                 var tree = (TreeList)frame.Controls.Find("treeListModel", true).Single();
-                var typeNode = tree.Nodes.Single(x => (string)x.GetValue(0) == "AgvRailPoint");
+                var typeNode = tree.Nodes.Single(x => (string)x.GetValue(0) == "ConveyorPoint");
                 Assert.Equal(2, typeNode.Nodes.Count);
 
                 // Play on the control panel: StartSimulation over the panel's time window, at speed 1000
