@@ -129,8 +129,14 @@ namespace Jalvatia.Designer
 
             var draw = new ToolStripMenuItem("Draw");
             var shapes = typeof(Shape).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Shape))).ToList();
-            foreach (var t in shapes.Where(t => !shapes.Any(x => x.BaseType == t)).OrderBy(t => t.Name)) // 도구들 (Lines 같은 바탕 클래스는 빼고)
+            foreach (var t in shapes.Where(t => !shapes.Any(x => x.BaseType == t) && t != typeof(SourcePinSample)).OrderBy(t => t.Name)) // 도구들 (Lines 같은 바탕 클래스는 빼고)
                 draw.DropDownItems.Add(t.Name, null, (s, e) => CreateShape(t.Name));
+            string[] pins = { "Source", "Sink", "Marker", "TeleportStation" }; // SourcePinSample.Type 1 ~ 4
+            for (int i = 0; i < pins.Length; i++)
+            {
+                int type = i + 1;
+                draw.DropDownItems.Add(pins[i], null, (s, e) => CreateShape(nameof(SourcePinSample), type));
+            }
             menu.Items.Add(draw);
 
             AddSettingMenu(menu);
@@ -214,11 +220,13 @@ namespace Jalvatia.Designer
         /// <summary>
         /// className 도형으로 그리기 시작
         /// </summary>
-        public Shape CreateShape(string className)
+        public Shape CreateShape(string className, int pinType = 0)
         {
             var shape = NewShape(className);
             if (shape == null)
                 return null;
+            if (shape is SourcePinSample pin)
+                pin.Type = pinType;
             DESIGNER.sm.Object = shape;
             DESIGNER.editorType = EditorType.Select;
             shape.Create(this);

@@ -1,12 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
+using Jalvatia.Database;
+using Jalvatia.Geometry;
+using Jalvatia.Model.Base;
+using Jalvatia.Simulation.UI;
 using Jalvatia.Simulation.UI.AnalysisUI;
+using Simulation.Engine;
 using Xunit;
 
 namespace Jalvatia.Tests.Simulation
 {
+    [Collection("SimulationWindow")]
     public class MultiReportFormTests
     {
         /// <summary>A result file: one AGV moving 900 s, charging 600 s and idle 300 s.</summary>
@@ -37,6 +44,59 @@ namespace Jalvatia.Tests.Simulation
                 Assert.Equal(50, percents["Moving"]);
                 Assert.Equal(33.33, percents["Charged"]);
                 Assert.Equal(16.67, percents["NONE"]);
+            }
+            File.Delete(path);
+        }
+
+        /// <summary>A model with one source: every hour of the run it records the parts in the factory (WIP).</summary>
+        private static string SaveModel()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "jv_report_model_" + Guid.NewGuid().ToString("N") + ".db");
+            ModelManager.Instance.ClearAllData();
+            ModelManager.Instance.AddNode(new SourcePinSample(21, "SRC_21") { PosVec3 = new PVector3(0, 0, 0) });
+            SQLiteDB.Instance.CreateSQLiteDBFile(path);
+            SQLiteDB.Instance.ConnectDB();
+            ModelManager.Instance.SaveSimNodes();
+            SQLiteDB.Instance.DisconnectDB();
+            ModelManager.Instance.ClearAllData();
+            return path;
+        }
+
+        [Fact]
+        public void SaveData_AtTheEndOfARun_WritesTheResultXml_ThatKPIReportAndRawDataViewOpen()
+        {
+            string path = SaveModel();
+            using (var frame = new MainFrame())
+            {
+                Assert.True(frame.OpenModel(path));
+                frame.SimEndTime = frame.SimStartTime.AddMinutes(90);
+                frame.ChangeAnimationSpeed("1000");
+                frame.StartSimulation(false, 0);
+                var until = DateTime.Now.AddSeconds(30);
+                while (SimEngine.Instance.EngineState == ENGINE_STATE.RUNNING && DateTime.Now < until)
+                    System.Threading.Thread.Sleep(50);
+                Assert.Equal(ENGINE_STATE.ENGINE_END, SimEngine.Instance.EngineState);
+
+                frame.SaveData();
+
+                string result = Directory.GetFiles("Simulation Results", "SimResult_[" + Path.GetFileNameWithoutExtension(path) + "]_*.xml").Single();
+                using (var report = new MultiReportForm(new[] { result }))
+                {
+                    Assert.Equal(Tuple.Create(frame.SimStartTime, frame.SimEndTime), report.LstSimTimes["1"]);
+                    var wip = report.LstWIP.Single();
+                    Assert.Equal("SRC_21", wip.Name);
+                    Assert.Equal(frame.SimStartTime.AddHours(1), wip.ST);
+                }
+                using (var view = new XmlViewForm(result, frame))
+                {
+                    until = DateTime.Now.AddSeconds(10); // the window's message loop finishes the (async) reading
+                    while (view.Dgrid_Raw.DataSource == null && DateTime.Now < until)
+                        System.Windows.Forms.Application.DoEvents();
+                    var table = (DataTable)view.Dgrid_Raw.DataSource;
+                    Assert.Equal("WIP", table.TableName);
+                    Assert.Equal("0", table.Rows.Cast<DataRow>().Single()["PARTTYPE"]);
+                }
+                File.Delete(result);
             }
             File.Delete(path);
         }

@@ -378,13 +378,14 @@ namespace Jalvatia.Simulation.UI
         }
 
         /// <summary>
-        /// 결과 파일(Save 로 만든 SimResult_*.db)에 쌓인 로그를 올림
+        /// 결과 파일(Save 로 만든 SimResult_*.db)에 쌓인 로그를 올리고, 결과 XML(SimResult_*.xml)을 씀
         /// </summary>
         public void SaveData()
         {
             var resultDB = ModelManager.Instance.SimResultDBManager;
             if (resultDB != null && !string.IsNullOrEmpty(resultDB.DBPath))
                 resultDB.UploadLogWithTransaction();
+            resultDB?.SaveResultXml();
         }
 
         public void ChangeAnimationOnOff(bool isOn)

@@ -109,11 +109,12 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                 LstTRSPart.Add(new TRSPartViewModel(fileIndex.ToString(), name, int.Parse(v[1]), SimSec(v[0])));
         }
 
+        // Data : 개수^시각 (표 속성 NAME, SourcePinSample.SaveTrafficData)
         private void LoadWIP(int fileIndex, XmlReader xr)
         {
-            string name = xr.GetAttribute(SimResultDBManager.UTIL_LOG_COL.HEADER.ToString());
+            string name = xr.GetAttribute(SimResultDBManager.TRAFFIC_LOG_COL.NAME.ToString());
             foreach (var v in ReadDataRows(xr))
-                LstWIP.Add(new WIPViewModel(fileIndex.ToString(), name, SimSec(v[0]), int.Parse(v[1])));
+                LstWIP.Add(new WIPViewModel(fileIndex.ToString(), name, SimSec(v[1]), int.Parse(v[0])));
         }
 
         // Data : 시각^투입수^배출수 (표 속성 HEADER)

@@ -228,6 +228,24 @@ namespace Jalvatia.Model.Base
             UploadResultTimeTable();
         }
 
+        /// <summary>
+        /// 결과 XML (KPI Report, RawData View) : SIM_TIME (읽는 쪽은 시각을 그 시작부터 셈) + 노드의 SaveTrafficData 가 XmlDB RECORD 에 쓴 표를
+        /// InitResultFile 과 같은 이름의 .xml 로 저장 (불러온 모델 XML 의 노드와 공장 자료는 빼고 RECORD 의 결과 표만)
+        /// </summary>
+        public void SaveResultXml()
+        {
+            foreach (var time in new[] { (RESULT_TIME_LOW.SIMULATION_START_TIME, SimEngine.Instance.StartDateTime), (RESULT_TIME_LOW.SIMULATION_END_TIME, SimEngine.Instance.EndDateTime) })
+                XmlDB.Instance.InsertNodeAttribute(RESULT_TABLE_TYPE.SIM_TIME.ToString(), new List<Tuple<string, string>>() { Tuple.Create(RESULT_TIME_COL.NAME.ToString(), time.Item1.ToString()), Tuple.Create(RESULT_TIME_COL.VALUE.ToString(), time.Item2.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture)) });
+            foreach (TXNode node in ModelManager.Instance.SimNodes.Values.OfType<TXNode>())
+                node.SaveTrafficData();
+
+            string resultPath = Directory.GetCurrentDirectory() + "/Simulation Results";
+            Directory.CreateDirectory(resultPath);
+            var results = XmlDB.Instance.SimClassNames[XML_ELEMENT.RECORD.ToString()].Elements().Where(x => Enum.IsDefined(typeof(RESULT_TABLE_TYPE), x.Name.LocalName)).ToList();
+            new System.Xml.Linq.XElement("XmlDB", new System.Xml.Linq.XElement(XML_ELEMENT.RECORD.ToString(), results)).Save(resultPath + "/SimResult_[" + ModelName + "]_" + DateTime.Now.ToString("M_d_H_m_s") + ".xml");
+            results.ForEach(x => x.Remove()); // 다음 저장(다음 실행)은 그때 쓴 결과만
+        }
+
         #endregion 
 
         #region [Upload]
