@@ -77,6 +77,7 @@ namespace Jalvatia.Simulation.UI
         private void MainFrame_Load(object sender, EventArgs e)
         {
             SetModelUI(false);
+            ribbonPageGroup7.ItemLinks.Add(barButtonItemEditor); // 편집기(Editor) 는 어느 그룹에도 없어 Files 에 둔다
         }
 
         private void MainFrame_Shown(object sender, EventArgs e)
