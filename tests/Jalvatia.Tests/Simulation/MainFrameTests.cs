@@ -51,17 +51,21 @@ namespace Jalvatia.Tests.Simulation
                 var typeNode = tree.Nodes.Single(x => (string)x.GetValue(0) == "ConveyorPoint");
                 Assert.Equal(2, typeNode.Nodes.Count);
 
-                // Play on the control panel: StartSimulation over the panel's time window, at speed 1000
-                frame.SimEndTime = frame.SimStartTime.AddMinutes(10);
-                frame.ChangeAnimationSpeed("1000");
-                frame.StartSimulation(false, 0);
-                var until = DateTime.Now.AddSeconds(20);
-                while (SimEngine.Instance.EngineState == ENGINE_STATE.RUNNING && DateTime.Now < until)
-                    System.Threading.Thread.Sleep(50);
-
-                Assert.Equal(ENGINE_STATE.ENGINE_END, SimEngine.Instance.EngineState);
+                RunToEnd(frame, 10);
                 Assert.Equal(frame.SimEndTime, SimEngine.Instance.SimDateTime);
             }
+        }
+
+        /// <summary>Play on the control panel: StartSimulation over the panel's time window, at speed 1000, until the run ends.</summary>
+        internal static void RunToEnd(MainFrame frame, int minutes)
+        {
+            frame.SimEndTime = frame.SimStartTime.AddMinutes(minutes);
+            frame.ChangeAnimationSpeed("1000");
+            frame.StartSimulation(false, 0);
+            var until = DateTime.Now.AddSeconds(30);
+            while (SimEngine.Instance.EngineState == ENGINE_STATE.RUNNING && DateTime.Now < until)
+                System.Threading.Thread.Sleep(50);
+            Assert.Equal(ENGINE_STATE.ENGINE_END, SimEngine.Instance.EngineState);
         }
     }
 }

@@ -69,13 +69,7 @@ namespace Jalvatia.Tests.Simulation
             using (var frame = new MainFrame())
             {
                 Assert.True(frame.OpenModel(path));
-                frame.SimEndTime = frame.SimStartTime.AddMinutes(90);
-                frame.ChangeAnimationSpeed("1000");
-                frame.StartSimulation(false, 0);
-                var until = DateTime.Now.AddSeconds(30);
-                while (SimEngine.Instance.EngineState == ENGINE_STATE.RUNNING && DateTime.Now < until)
-                    System.Threading.Thread.Sleep(50);
-                Assert.Equal(ENGINE_STATE.ENGINE_END, SimEngine.Instance.EngineState);
+                MainFrameTests.RunToEnd(frame, 90);
 
                 frame.SaveData();
 
@@ -89,7 +83,7 @@ namespace Jalvatia.Tests.Simulation
                 }
                 using (var view = new XmlViewForm(result, frame))
                 {
-                    until = DateTime.Now.AddSeconds(10); // the window's message loop finishes the (async) reading
+                    var until = DateTime.Now.AddSeconds(10); // the window's message loop finishes the (async) reading
                     while (view.Dgrid_Raw.DataSource == null && DateTime.Now < until)
                         System.Windows.Forms.Application.DoEvents();
                     var table = (DataTable)view.Dgrid_Raw.DataSource;
