@@ -81,15 +81,20 @@ namespace Jalvatia.Tests.Simulation
                     Assert.Equal("SRC_21", wip.Name);
                     Assert.Equal(frame.SimStartTime.AddHours(1), wip.ST);
                 }
+                // Mono posts WinForms continuations to the thread that first made a control, which the test runner may not pump:
+                // the form's (async) reading goes on on the thread pool instead
+                System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
+                System.Threading.SynchronizationContext.SetSynchronizationContext(null);
                 using (var view = new XmlViewForm(result, frame))
                 {
-                    var until = DateTime.Now.AddSeconds(10); // the window's message loop finishes the (async) reading
+                    var until = DateTime.Now.AddSeconds(10);
                     while (view.Dgrid_Raw.DataSource == null && DateTime.Now < until)
-                        System.Windows.Forms.Application.DoEvents();
+                        System.Threading.Thread.Sleep(20);
                     var table = (DataTable)view.Dgrid_Raw.DataSource;
                     Assert.Equal("WIP", table.TableName);
                     Assert.Equal("0", table.Rows.Cast<DataRow>().Single()["PARTTYPE"]);
                 }
+                System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = true;
                 File.Delete(result);
             }
             File.Delete(path);
