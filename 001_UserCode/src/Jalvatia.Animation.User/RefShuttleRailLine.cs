@@ -1,6 +1,7 @@
 using DevExpress.Utils.Serializing.Helpers;
 using Jalvatia.Database;
 using Jalvatia.Database.Common;
+using Jalvatia.Model.Base;
 using Jalvatia.UI.Base;
 using System;
 using System.Collections.Generic;

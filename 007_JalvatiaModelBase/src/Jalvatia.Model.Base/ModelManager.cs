@@ -527,6 +527,17 @@ namespace Jalvatia.Model.Base
                 return null;
             }
 
+            LoadNodesByLevel();
+
+            Instance.ConLink(SQLiteDB.Instance.SelectDataTable(TABLE_TYPE.LINK));
+            return Instance.GenFloor(SQLiteDB.Instance.SelectDataTable(TABLE_TYPE.FLOOR));
+        }
+
+        /// <summary>
+        /// 노드 타입마다 LoadNode / LoadNode_xml 을 LoadLevel 순으로 (편집기 배치는 XmlDB.Instance 에서 읽는다)
+        /// </summary>
+        public void LoadNodesByLevel()
+        {
             Dictionary<int, List<Type>> typeDic = new Dictionary<int, List<Type>>();
             foreach (Type row in TypeDefine.SimObjTypes)
             {
@@ -557,9 +568,6 @@ namespace Jalvatia.Model.Base
                     }
                 }
             }
-
-            Instance.ConLink(SQLiteDB.Instance.SelectDataTable(TABLE_TYPE.LINK));
-            return Instance.GenFloor(SQLiteDB.Instance.SelectDataTable(TABLE_TYPE.FLOOR));
         }
 
         public void GetParameterValueInClass(Type classType, SimObj classEntity, string parameterName, object value)

@@ -53,19 +53,18 @@ namespace Jalvatia.Database
 
         public bool ConnectDB()
         {
-            SQLiteConnection conn = null;
-            string connString = null;
-            string dbPath = OriginDBPath;
-            bool result = ConnectDB(ref connString, ref dbPath, ref conn);
-            Conn = conn;
-            return result;
+            return ConnectDB(OriginDBPath);
         }
 
         public bool ConnectDB4Snapshot()
         {
+            return ConnectDB(SnapShotDBPath);
+        }
+
+        private bool ConnectDB(string dbPath)
+        {
             SQLiteConnection conn = null;
             string connString = null;
-            string dbPath = SnapShotDBPath;
             bool result = ConnectDB(ref connString, ref dbPath, ref conn);
             Conn = conn;
             return result;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
 
 namespace Jalvatia.Simulation.UI
 {
@@ -12,14 +11,6 @@ namespace Jalvatia.Simulation.UI
         public static bool Remove<TKey, TValue>(this ConcurrentDictionary<TKey, TValue> dic, TKey key, out TValue value)
         {
             return dic.TryRemove(key, out value);
-        }
-
-        public static bool TryAdd<TKey, TValue>(this Dictionary<TKey, TValue> dic, TKey key, TValue value)
-        {
-            if (dic.ContainsKey(key))
-                return false;
-            dic.Add(key, value);
-            return true;
         }
 
         public static string[] Split(this string str, string separator)

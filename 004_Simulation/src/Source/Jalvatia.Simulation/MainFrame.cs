@@ -165,9 +165,8 @@ namespace Jalvatia.Simulation.UI
                 {
                     XmlDB.LoadInstance(path);
                     loaded = ModelManager.Instance.LoadXmlSimNodes(out simNodes, path);
-                    if (simNodes.Count == 0) // 편집기가 저장한 배치 (Ref 노드 행) : 노드 타입마다 LoadNode_xml 을 LoadLevel 순으로
-                        foreach (Type t in TypeDefine.SimObjTypes.OrderBy(t => t.GetField("LoadLevel")?.GetValue(null) as int? ?? 0))
-                            t.GetMethod("LoadNode_xml")?.Invoke(null, null);
+                    if (simNodes.Count == 0) // 편집기가 저장한 배치 (Ref 노드 행)
+                        ModelManager.Instance.LoadNodesByLevel();
                     ModelManager.Instance.ConnectLinks();
                     FactoryManager.Instance.LoadXmlFactoryDatas();
                 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Jalvatia.Model.Base
 {
     /// <summary>Dictionary.TryAdd and KeyValuePair deconstruction, which .NET Framework 4.8 does not have.</summary>
-    internal static class DictionaryExtensions
+    public static class DictionaryExtensions
     {
         public static bool TryAdd<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, TKey key, TValue value)
         {
