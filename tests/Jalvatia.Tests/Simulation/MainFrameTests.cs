@@ -4,12 +4,18 @@ using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraTreeList;
 using Jalvatia.Animation.User;
+using Jalvatia.Database;
 using Jalvatia.Designer;
+using Jalvatia.Geometry;
 using Jalvatia.Model.Base;
+using Jalvatia.Model.Base.Structure;
 using Jalvatia.Simulation.UI;
 using Jalvatia.Tests.Designer;
 using Simulation.Engine;
 using Xunit;
+using Buffer = Jalvatia.Model.Base.Buffer;
+using Equipment = Jalvatia.Model.Base.Equipment;
+using Link = Jalvatia.Model.Base.Link;
 
 namespace Jalvatia.Tests.Simulation
 {
@@ -53,6 +59,47 @@ namespace Jalvatia.Tests.Simulation
 
                 RunToEnd(frame, 10);
                 Assert.Equal(frame.SimEndTime, SimEngine.Instance.SimDateTime);
+            }
+        }
+
+        [Fact]
+        public void ProductionSchedule_PutsPartsInTheInputBuffer_AndMCSMovesThemOnTheirRouteToTheEquipment()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "jv_sim_fab_" + Guid.NewGuid().ToString("N") + ".db");
+            var mm = ModelManager.Instance;
+            mm.ClearAllData();
+            mm.InitializeMESnMCS(new MES(), new MCS());
+            mm.AddNode(new Buffer(10, "IN_BUF"));
+            mm.AddNode(new Buffer(11, "EQ_BUF") { PosVec3 = new PVector3(5000, 0, 0) });
+            mm.AddNode(new Equipment(12, "EQP"));
+            mm.AddNode(new Link(13, "L13") { FromID = 10, ToID = 11 });
+            mm.AddNode(new Link(14, "L14") { FromID = 11, ToID = 12 });
+            var step = new StepData(1, "S1", "Process");
+            step.IdsOfEqp.Add(12);
+            FactoryManager.Instance.StepDatas[1] = step;
+            var product = new ProductData { ProductID = 1, ProductName = "P1" };
+            product.IdsOfStep.Add(1);
+            product.ProductionSchedules.Add(new ProductionSchedule(1, 10, 1, 1, 3600, 0, 120));
+            FactoryManager.Instance.ProductDatas[1] = product;
+            SQLiteDB.Instance.CreateSQLiteDBFile(path);
+            SQLiteDB.Instance.ConnectDB();
+            mm.SaveSimNodes();
+            FactoryManager.Instance.SaveFactoryDatas();
+            SQLiteDB.Instance.DisconnectDB();
+
+            using (var frame = new MainFrame())
+            {
+                Assert.True(frame.OpenModel(path));
+                mm.SimResultDBManager.InitResultFile(); // Save: the result DB the MES logs go to
+                RunToEnd(frame, 10); // MES books the schedules 10 minutes ahead
+
+                Assert.NotEmpty(mm.Parts);
+                foreach (Part part in mm.Parts.Values)
+                {
+                    Assert.Equal(new uint[] { 10, 11, 12 }, part.MR.Route.Select(x => x.ID));
+                    Assert.Equal("EQ_BUF", part.CurTXNode.Name);
+                    Assert.Equal(5000, part.PosVec3.X);
+                }
             }
         }
 

@@ -190,6 +190,7 @@ namespace Jalvatia.Simulation.UI
                 ModelManager.Instance.EnginePauseNode = ModelManager.Instance.AddEnginePauseNode(true);
                 ModelManager.Instance.EnginePauseNode.PauseEvt += EnginePauseNode_PauseEvt;
                 ModelManager.Instance.EngineStopNode = ModelManager.Instance.AddEngineStopNode(true);
+                ModelManager.Instance.EngineWarmUpNode = ModelManager.Instance.AddEngineWarmUpNode(false);
                 ModelManager.Instance.AddSetAccelerationTimeNode(0.1, true);
                 ModelManager.Instance.AddAccelerationTimeNode(1, true);
                 ModelManager.Instance.AddAnimationNode(0.1, Animation_Tog_Switch);

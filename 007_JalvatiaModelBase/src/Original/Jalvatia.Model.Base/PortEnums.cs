@@ -88,7 +88,8 @@ namespace Jalvatia.Model.Base
 
     public static class EXTERNAL_RETURN_VOID
     {
-        public const int in_evt_EmptyReleased = 250;
+        /// <summary>The route request MES sends as soon as it makes a part (its name there: PORT_TYPE.ALARM_MOVE_MR).</summary>
+        public const int in_evt_EmptyReleased = (int)PORT_TYPE.ALARM_MOVE_MR;
     }
 }
 
