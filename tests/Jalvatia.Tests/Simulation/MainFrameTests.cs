@@ -94,11 +94,12 @@ namespace Jalvatia.Tests.Simulation
                 RunToEnd(frame, 10); // MES books the schedules 10 minutes ahead
 
                 Assert.NotEmpty(mm.Parts);
+                var arrived = FactoryManager.Instance.Eqps[12].ArrivedPorts.Select(x => x.Object).ToList();
                 foreach (Part part in mm.Parts.Values)
                 {
-                    Assert.Equal(new uint[] { 10, 11, 12 }, part.MR.Route.Select(x => x.ID));
-                    Assert.Equal("EQ_BUF", part.CurTXNode.Name);
+                    Assert.Equal(new uint[] { 11, 12 }, part.MR.Route.Select(x => x.ID)); // the buffer asked MCS for the rest
                     Assert.Equal(5000, part.PosVec3.X);
+                    Assert.Contains(part, arrived);
                 }
             }
         }

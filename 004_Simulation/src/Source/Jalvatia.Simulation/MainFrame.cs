@@ -179,6 +179,12 @@ namespace Jalvatia.Simulation.UI
                     ModelManager.Instance.ConnectLinks();
                     FactoryManager.Instance.LoadFactoryDatas();
                 }
+                // 모델 파일의 MES, MCS 는 읽힐 때 FactoryManager 의 것이 됨 (MCS 생성자) : 엔진이 돌리는 노드도 그것으로
+                foreach (SimNode node in new SimNode[] { FactoryManager.Instance.MES, FactoryManager.Instance.MCS })
+                {
+                    ModelManager.Instance.SimNodes[node.ID] = node;
+                    ModelManager.Instance.SimNodesByName[node.Name] = node;
+                }
                 if (!loaded)
                 {
                     MessageBox.Show("Cannot load the model : " + path);

@@ -95,5 +95,13 @@ namespace Jalvatia.Model.Base
 
 namespace Jalvatia.Model.Common
 {
-    public enum NodeProcessPort { CheckTransportChange = 240, CheckTransportChangeFirst, InitializeLoading, RequestExitPart, RequestRelease }
+    /// <summary>
+    /// A buffer hands a part on with the TXNode protocol: RequestExitPart is ARRIVE at the next node; RequestRelease asks
+    /// MCS for the part's route on, as MES does for a new part (EXTERNAL_RETURN_VOID.in_evt_EmptyReleased).
+    /// </summary>
+    public enum NodeProcessPort
+    {
+        CheckTransportChange = 240, CheckTransportChangeFirst, InitializeLoading,
+        RequestExitPart = (int)SimPort.PORT_TYPE.ARRIVE, RequestRelease = Jalvatia.Model.Base.EXTERNAL_RETURN_VOID.in_evt_EmptyReleased
+    }
 }
