@@ -6,7 +6,6 @@ using DevExpress.XtraTreeList;
 using Jalvatia.Animation.User;
 using Jalvatia.Database;
 using Jalvatia.Designer;
-using Jalvatia.Geometry;
 using Jalvatia.Model.Base;
 using Jalvatia.Model.Base.Structure;
 using Jalvatia.Simulation.UI;
@@ -63,14 +62,14 @@ namespace Jalvatia.Tests.Simulation
         }
 
         [Fact]
-        public void ProductionSchedule_PutsPartsInTheInputBuffer_AndMCSMovesThemOnTheirRouteToTheEquipment()
+        public void ProductionSchedule_PartsGoFromTheInputBufferOnTheirRouteThroughTheEquipment_AndLeaveTheFactory()
         {
             string path = Path.Combine(Path.GetTempPath(), "jv_sim_fab_" + Guid.NewGuid().ToString("N") + ".db");
             var mm = ModelManager.Instance;
             mm.ClearAllData();
             mm.InitializeMESnMCS(new MES(), new MCS());
             mm.AddNode(new Buffer(10, "IN_BUF"));
-            mm.AddNode(new Buffer(11, "EQ_BUF") { PosVec3 = new PVector3(5000, 0, 0) });
+            mm.AddNode(new Buffer(11, "EQ_BUF"));
             mm.AddNode(new Equipment(12, "EQP"));
             mm.AddNode(new Link(13, "L13") { FromID = 10, ToID = 11 });
             mm.AddNode(new Link(14, "L14") { FromID = 11, ToID = 12 });
@@ -79,7 +78,7 @@ namespace Jalvatia.Tests.Simulation
             FactoryManager.Instance.StepDatas[1] = step;
             var product = new ProductData { ProductID = 1, ProductName = "P1" };
             product.IdsOfStep.Add(1);
-            product.ProductionSchedules.Add(new ProductionSchedule(1, 10, 1, 1, 3600, 0, 120));
+            product.ProductionSchedules.Add(new ProductionSchedule(1, 10, 1, 1, 300, 0, 120)); // parts at 0, 120 and 240 s
             FactoryManager.Instance.ProductDatas[1] = product;
             SQLiteDB.Instance.CreateSQLiteDBFile(path);
             SQLiteDB.Instance.ConnectDB();
@@ -93,14 +92,15 @@ namespace Jalvatia.Tests.Simulation
                 mm.SimResultDBManager.InitResultFile(); // Save: the result DB the MES logs go to
                 RunToEnd(frame, 10); // MES books the schedules 10 minutes ahead
 
-                Assert.NotEmpty(mm.Parts);
-                var arrived = FactoryManager.Instance.Eqps[12].ArrivedPorts.Select(x => x.Object).ToList();
-                foreach (Part part in mm.Parts.Values)
-                {
-                    Assert.Equal(new uint[] { 11, 12 }, part.MR.Route.Select(x => x.ID)); // the buffer asked MCS for the rest
-                    Assert.Equal(5000, part.PosVec3.X);
-                    Assert.Contains(part, arrived);
-                }
+                // each part made at IN_BUF went on its route (EQ_BUF, then EQP), was processed there and left
+                Assert.True(mm.Parts.Count == 0, string.Join(";", mm.Parts.Values.Select(p => p.ID + "@" + p.CurTXNode?.Name + " steps " + p.LstStep.Count + " mr " + (p.MR != null) + " eqp arrived " + FactoryManager.Instance.Eqps[12].ArrivedPorts.Count + " entered " + FactoryManager.Instance.Eqps[12].EnteredObjects.Count + " dispatched " + FactoryManager.Instance.Eqps[12].DispatchedParts.Count + " completed " + FactoryManager.Instance.Eqps[12].CompletedParts.Count)));
+                var log = SQLiteDB.Instance.SelectDataTable("FACTORY_INOUT_LOG").Rows.Cast<System.Data.DataRow>()
+                    .Select(x => (node: (string)x["NODE_NAME"], state: (string)x["STATE"], part: (string)x["PART_ID"])).ToList();
+                var input = log.Where(x => x.state == "Input").ToList();
+                Assert.NotEmpty(input);
+                Assert.All(input, x => Assert.Equal("IN_BUF", x.node));
+                Assert.Equal(input.Select(x => (node: "EQP", state: "Output", x.part)), log.Where(x => x.state == "Output"));
+                Assert.Empty(FactoryManager.Instance.MES.EqpSteps); // the equipment told MES each step's end
             }
         }
 

@@ -120,6 +120,7 @@ namespace Jalvatia.Simulation.UI
             ModelManager.Instance.AddAniObj = obj => _queUIAction.Enqueue(() => AddAniObj(obj));
             ModelManager.Instance.GeneratePart = part => _dicEntity[part.ID] = true;
             ModelManager.Instance.RemoveEntity = part => _dicEntity[part.ID] = false;
+            ModelManager.Instance.DeletePart = part => _dicEntity[part.ID] = false;
             ModelManager.Instance.RefreshEntity = (oldPart, newPart) =>
             {
                 _dicEntity[oldPart.ID] = false;

@@ -56,8 +56,10 @@ namespace Jalvatia.Model.Base
         public string ProcessingUnit { get; set; }
         public EQP_STEP_STATE State { get; set; }
 
-        public List<Part> InputParts { get; } = new List<Part>();
-        public List<Part> OutputParts { get; } = new List<Part>();
+        /// <summary>The parts of every input product (MES dispatches into InputProductParts and reads them here).</summary>
+        public List<Part> InputParts { get { return InputProductParts.Values.SelectMany(x => x).ToList(); } }
+        /// <summary>The parts of every output product (the equipment puts a finished step's parts in OutputProductParts).</summary>
+        public List<Part> OutputParts { get { return OutputProductParts.Values.SelectMany(x => x).ToList(); } }
         public Dictionary<ProductData, List<Part>> InputProductParts { get; } = new Dictionary<ProductData, List<Part>>();
         public Dictionary<ProductData, List<Part>> OutputProductParts { get; } = new Dictionary<ProductData, List<Part>>();
         public int InputPartCount { get { return InputParts.Count; } }
