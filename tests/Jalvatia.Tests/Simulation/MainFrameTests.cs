@@ -89,7 +89,6 @@ namespace Jalvatia.Tests.Simulation
             using (var frame = new MainFrame())
             {
                 Assert.True(frame.OpenModel(path));
-                mm.SimResultDBManager.InitResultFile(); // Save: the result DB the MES logs go to
                 RunToEnd(frame, 10); // MES books the schedules 10 minutes ahead
 
                 // each part made at IN_BUF went on its route (EQ_BUF, then EQP), was processed there and left

@@ -353,6 +353,7 @@ namespace Jalvatia.Simulation.UI
             if (seedOn)
                 FactoryManager.SetRandomSeed(seed);
 
+            ModelManager.Instance.SimResultDBManager.InitResultFile(); // MES 로그가 쌓일 결과 DB (Result 그룹의 Save 는 숨겨져 있음)
             ModelManager.Instance.EnginePauseNode.StopWatchSimTime.Restart();
             _ = Simulator.Instance.Run(ModelManager.Instance.SimNodes.Values.ToList(), SimStartTime, SimEndTime);
         }
