@@ -14,8 +14,6 @@ namespace Jalvatia.Model.Base
     /// </summary>
     public partial class ModelManager
     {
-        private Dictionary<uint, SimObj> _simEntities = new Dictionary<uint, SimObj>();
-
         #region Settings
         public bool IsSaveKPI { get; set; }
         public bool IsScriptMode { get; set; }
@@ -71,8 +69,8 @@ namespace Jalvatia.Model.Base
         public Action<Agv> agvSubGoal = delegate { };
         #endregion
 
-        /// <summary>The parts of the run, by ID.</summary>
-        public Dictionary<uint, SimObj> SimEntities { get { return _simEntities; } }
+        /// <summary>The parts of the run, by ID: the later version's name of Parts.</summary>
+        public SortedDictionary<uint, Part> SimEntities { get { return _parts; } }
 
         /// <summary>The smallest ID no node has.</summary>
         public uint GetNodeAbleMinID
@@ -96,7 +94,6 @@ namespace Jalvatia.Model.Base
         public void AddEntity(Part part, string name, PVector3 pos)
         {
             AddPart(part, name, pos);
-            _simEntities[part.ID] = part;
         }
 
         public void AddEntityWith3D(Part part, string name, PVector3 pos, int index)
@@ -107,7 +104,6 @@ namespace Jalvatia.Model.Base
 
         public void removeEntity(uint id)
         {
-            _simEntities.Remove(id);
             _parts.Remove(id);
         }
     }

@@ -347,7 +347,7 @@ namespace Jalvatia.Simulation.UI
         private bool IsUpdateTarget(Part part, out SimObj updatePos)
         {
             updatePos = part;
-            if (part.ParentID != 0 && ModelManager.Instance.SimEntities.TryGetValue(part.ParentID, out SimObj parent))
+            if (part.ParentID != 0 && ModelManager.Instance.SimEntities.TryGetValue(part.ParentID, out Part parent))
             {
                 updatePos = parent;
             }
