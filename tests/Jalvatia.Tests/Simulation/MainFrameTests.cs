@@ -6,6 +6,7 @@ using DevExpress.XtraTreeList;
 using Jalvatia.Animation.User;
 using Jalvatia.Database;
 using Jalvatia.Designer;
+using Jalvatia.Geometry;
 using Jalvatia.Model.Base;
 using Jalvatia.Model.Base.Structure;
 using Jalvatia.Simulation.UI;
@@ -61,8 +62,8 @@ namespace Jalvatia.Tests.Simulation
             }
         }
 
-        [Fact]
-        public void ProductionSchedule_PartsGoFromTheInputBufferOnTheirRouteThroughTheEquipment_AndLeaveTheFactory()
+        /// <summary>A factory model file: IN_BUF to EQ_BUF to EQP, step S1 (processingSeconds long) on EQP, and a schedule putting parts into IN_BUF.</summary>
+        private static string SaveFactoryModel(double processingSeconds)
         {
             string path = Path.Combine(Path.GetTempPath(), "jv_sim_fab_" + Guid.NewGuid().ToString("N") + ".db");
             var mm = ModelManager.Instance;
@@ -73,7 +74,7 @@ namespace Jalvatia.Tests.Simulation
             mm.AddNode(new Equipment(12, "EQP"));
             mm.AddNode(new Link(13, "L13") { FromID = 10, ToID = 11 });
             mm.AddNode(new Link(14, "L14") { FromID = 11, ToID = 12 });
-            var step = new StepData(1, "S1", "Process");
+            var step = new StepData(1, "S1", "Process") { ProcessingTimeData = new ProcessingTime(DistributionType.Constant, PROCESSING_TIMEUNIT.SECOND, processingSeconds, 0) };
             step.IdsOfEqp.Add(12);
             FactoryManager.Instance.StepDatas[1] = step;
             var product = new ProductData { ProductID = 1, ProductName = "P1" };
@@ -85,7 +86,14 @@ namespace Jalvatia.Tests.Simulation
             mm.SaveSimNodes();
             FactoryManager.Instance.SaveFactoryDatas();
             SQLiteDB.Instance.DisconnectDB();
+            return path;
+        }
 
+        [Fact]
+        public void ProductionSchedule_PartsGoFromTheInputBufferOnTheirRouteThroughTheEquipment_AndLeaveTheFactory()
+        {
+            string path = SaveFactoryModel(90);
+            var mm = ModelManager.Instance;
             using (var frame = new MainFrame())
             {
                 Assert.True(frame.OpenModel(path));
@@ -100,6 +108,22 @@ namespace Jalvatia.Tests.Simulation
                 Assert.All(input, x => Assert.Equal("IN_BUF", x.node));
                 Assert.Equal(input.Select(x => (node: "EQP", state: "Output", x.part)), log.Where(x => x.state == "Output"));
                 Assert.Empty(FactoryManager.Instance.MES.EqpSteps); // the equipment told MES each step's end
+            }
+        }
+
+        [Fact]
+        public void NodeViewPartList_ListsThePartsThatMESMade()
+        {
+            string path = SaveFactoryModel(400);
+            using (var frame = new MainFrame())
+            {
+                Assert.True(frame.OpenModel(path));
+                RunToEnd(frame, 10); // the parts made at 120 and 240 s are still in the factory
+
+                frame.RefreshDataSource();
+
+                Assert.NotEmpty(ModelManager.Instance.Parts);
+                Assert.Equal(ModelManager.Instance.Parts.Values.Select(x => x.Name).Distinct(), frame.PartDataSource.Select(x => x.Name));
             }
         }
 
