@@ -112,7 +112,7 @@ namespace Jalvatia.Tests.Simulation
         }
 
         [Fact]
-        public void NodeViewPartList_ListsThePartsThatMESMade()
+        public void LivePartList_ListsThePartsThatMESMade()
         {
             string path = SaveFactoryModel(400);
             using (var frame = new MainFrame())
