@@ -524,7 +524,7 @@ namespace Jalvatia.Designer
         /// <returns></returns>
         public Mesh GetSourcePinUnit(Color color)
         {
-            var geometryGroup = new OBJLoader().Parse(Application.StartupPath + "/3D_File/SourcePin_vin.obj");
+            var geometryGroup = new OBJLoader().Parse(System.IO.Path.Combine(UtillFunction.Get3DFolderPath(), "SourcePin_vin.obj"));
             var material = new MeshPhongMaterial()
             {
                 Color = color
