@@ -292,12 +292,13 @@ namespace DevExpress.XtraEditors
         }
     }
 
-    /// <summary>Time box; Time and EditValue are its DateTime.</summary>
+    /// <summary>Time box; Time and EditValue are its DateTime, shown with its date (the callers' masks all have one).</summary>
     public class TimeEdit : DateTimePicker
     {
         public TimeEdit()
         {
-            Format = DateTimePickerFormat.Time;
+            Format = DateTimePickerFormat.Custom;
+            CustomFormat = "yyyy-MM-dd HH:mm:ss";
             ShowUpDown = true;
         }
 

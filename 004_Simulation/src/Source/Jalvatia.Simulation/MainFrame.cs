@@ -47,6 +47,7 @@ namespace Jalvatia.Simulation.UI
         public MainFrame()
         {
             InitializeComponent();
+            Controls.OfType<MdiClient>().Single().Visible = false; // MDI 자식 창은 없음 : Mono 에서 빈 MDI 영역이 3D 뷰와 속성 창을 가림
 
             _logs = new BindingList<LogItem>();
             Grid_Log.DataSource = _logs;
