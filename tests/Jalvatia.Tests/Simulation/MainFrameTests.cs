@@ -62,6 +62,57 @@ namespace Jalvatia.Tests.Simulation
             }
         }
 
+        [Fact]
+        public void SelectingANodeInTheModelTree_ShowsItsLiveKPIsInNodeInfo()
+        {
+            string path = SaveModel(out var conveyor, out _);
+            using (var frame = new MainFrame())
+            {
+                Assert.True(frame.OpenModel(path));
+                var tree = (TreeList)frame.Controls.Find("treeListModel", true).Single();
+
+                tree.FocusedNode = tree.Nodes.Single(x => (string)x.GetValue(0) == "Conveyor").Nodes.Single();
+
+                var info = ((TreeList)frame.Controls.Find("Eqp_TreeList", true).Single()).Nodes.Single();
+                Assert.Equal(ModelManager.Instance.SimNodes[conveyor.ID].Name, info.GetValue(0));
+                Assert.Contains(info.Nodes, x => (string)x.GetValue(0) == "Utilization");
+            }
+        }
+
+        [Fact]
+        public void ControlPanel_PauseHoldsTheRunAtItsTime_AndPlayGoesOnToTheEnd()
+        {
+            string path = SaveModel(out _, out _);
+            using (var frame = new MainFrame())
+            {
+                Assert.True(frame.OpenModel(path));
+                frame.SimEndTime = frame.SimStartTime.AddMinutes(10);
+                frame.ChangeAnimationSpeed("1");
+                frame.StartSimulation(false, 0);
+                WaitWhile(() => SimEngine.Instance.EngineState != ENGINE_STATE.RUNNING);
+
+                frame.PauseSimulation();
+                WaitWhile(() => !ModelManager.Instance.EnginePauseNode.IsPause);
+                var pausedAt = SimEngine.Instance.SimDateTime;
+                System.Threading.Thread.Sleep(300);
+                Assert.Equal(pausedAt, SimEngine.Instance.SimDateTime);
+                Assert.Equal(ENGINE_STATE.RUNNING, SimEngine.Instance.EngineState);
+
+                frame.ChangeAnimationSpeed("1000");
+                frame.StartSimulation(false, 0);
+                WaitWhile(() => SimEngine.Instance.EngineState == ENGINE_STATE.RUNNING);
+                Assert.Equal(frame.SimEndTime, SimEngine.Instance.SimDateTime);
+            }
+        }
+
+        private static void WaitWhile(Func<bool> condition)
+        {
+            var until = DateTime.Now.AddSeconds(30);
+            while (condition() && DateTime.Now < until)
+                System.Threading.Thread.Sleep(20);
+            Assert.False(condition());
+        }
+
         /// <summary>A factory model file: IN_BUF to EQ_BUF to EQP, step S1 (processingSeconds long) on EQP, and a schedule putting parts into IN_BUF.</summary>
         private static string SaveFactoryModel(double processingSeconds)
         {
