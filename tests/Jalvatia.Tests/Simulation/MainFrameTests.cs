@@ -163,6 +163,26 @@ namespace Jalvatia.Tests.Simulation
         }
 
         [Fact]
+        public void DesignerSave_WithAFactoryModelOpen_WritesADbThatOpenFileRunsWithItsProduction()
+        {
+            string fab = SaveFactoryModel(90);
+            string path = Path.ChangeExtension(fab, ".designer.xml");
+            using (var frame = new MainFrame())
+            {
+                Assert.True(frame.OpenModel(fab));
+                var designer = new ModelDesigner(); // Editor
+                Assert.True(designer.SaveModel(path));
+                designer.Dispose();
+
+                Assert.True(frame.OpenModel(Path.ChangeExtension(path, ".db")));
+                RunToEnd(frame, 10);
+
+                var log = SQLiteDB.Instance.SelectDataTable("FACTORY_INOUT_LOG").Rows.Cast<System.Data.DataRow>().ToList();
+                Assert.Contains(log, x => (string)x["NODE_NAME"] == "EQP" && (string)x["STATE"] == "Output");
+            }
+        }
+
+        [Fact]
         public void LivePartList_ListsThePartsThatMESMade()
         {
             string path = SaveFactoryModel(400);
