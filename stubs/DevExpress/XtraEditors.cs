@@ -402,7 +402,10 @@ namespace DevExpress.XtraEditors
 
         public RepositoryItemZoomTrackBar Properties { get; } = new RepositoryItemZoomTrackBar();
 
-        public object EditValue { get => Value; set => Value = Math.Max(Minimum, Math.Min(Maximum, Convert.ToInt32(value))); }
+        /// <summary>Like EditValue, a value out of the range is taken to its nearer end.</summary>
+        public new int Value { get => base.Value; set => base.Value = Math.Max(Minimum, Math.Min(Maximum, value)); }
+
+        public object EditValue { get => Value; set => Value = Convert.ToInt32(value); }
 
         public event EventHandler EditValueChanged;
 

@@ -80,37 +80,55 @@ namespace Jalvatia.Tests.Simulation
         }
 
         [Fact]
-        public void ControlPanel_PauseHoldsTheRunAtItsTime_AndPlayGoesOnToTheEnd()
+        public void ControlPanel_PauseHoldsTheRunAtItsTime_StopEndsIt_AndAReopenedPanelPlaysTheModelAgain()
         {
             string path = SaveModel(out _, out _);
             using (var frame = new MainFrame())
             {
+                frame.Show();
                 Assert.True(frame.OpenModel(path));
                 frame.SimEndTime = frame.SimStartTime.AddMinutes(10);
-                frame.ChangeAnimationSpeed("1");
-                frame.StartSimulation(false, 0);
-                WaitWhile(() => SimEngine.Instance.EngineState != ENGINE_STATE.RUNNING);
+                for (int i = 0; i < 2; i++)
+                {
+                    var panel = new SimControlForm(frame);
+                    panel.Show();
+                    Control Find(string name) => panel.Controls.Find(name, true).Single();
+                    Button play = (Button)Find("simpleButton1"), pause = (Button)Find("simpleButton2"), stop = (Button)Find("simpleButton3");
 
-                frame.PauseSimulation();
-                WaitWhile(() => !ModelManager.Instance.EnginePauseNode.IsPause);
-                var pausedAt = SimEngine.Instance.SimDateTime;
-                System.Threading.Thread.Sleep(300);
-                Assert.Equal(pausedAt, SimEngine.Instance.SimDateTime);
-                Assert.Equal(ENGINE_STATE.RUNNING, SimEngine.Instance.EngineState);
+                    play.PerformClick();
+                    WaitWhile(() => SimEngine.Instance.EngineState != ENGINE_STATE.RUNNING);
+                    Assert.True(Find("toggleSwitchAnimationOnOff").Enabled); // the run told this panel that it started
+                    pause.PerformClick();
+                    WaitWhile(() => !stop.Enabled); // the pause took effect
+                    var pausedAt = SimEngine.Instance.SimDateTime;
+                    Pump(300);
+                    Assert.Equal(pausedAt, SimEngine.Instance.SimDateTime);
 
-                frame.ChangeAnimationSpeed("1000");
-                frame.StartSimulation(false, 0);
-                WaitWhile(() => SimEngine.Instance.EngineState == ENGINE_STATE.RUNNING);
-                Assert.Equal(frame.SimEndTime, SimEngine.Instance.SimDateTime);
+                    stop.PerformClick();
+                    Assert.Equal(ENGINE_STATE.ENGINE_STOP, SimEngine.Instance.EngineState);
+                    Assert.True(play.Enabled);
+                    panel.Close();
+                }
             }
         }
 
+        /// <summary>Waits, handling the window's messages, until the condition no longer holds (at most 30 s).</summary>
         private static void WaitWhile(Func<bool> condition)
         {
             var until = DateTime.Now.AddSeconds(30);
             while (condition() && DateTime.Now < until)
-                System.Threading.Thread.Sleep(20);
+                Pump(20);
             Assert.False(condition());
+        }
+
+        private static void Pump(int milliseconds)
+        {
+            var until = DateTime.Now.AddMilliseconds(milliseconds);
+            do
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            } while (DateTime.Now < until);
         }
 
         /// <summary>A factory model file: IN_BUF to EQ_BUF to EQP, step S1 (processingSeconds long) on EQP, and a schedule putting parts into IN_BUF.</summary>

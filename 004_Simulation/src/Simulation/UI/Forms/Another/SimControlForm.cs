@@ -109,6 +109,8 @@ public partial class SimControlForm : XtraForm
         if (SimEngine.Instance.EngineState == ENGINE_STATE.ENGINE_STOP)
         {
             ModelManager.Instance.EnginePauseNode.PauseEvt -= CompleteEnginePause;
+            Simulator.Instance.SimEndEvt -= SimEndEventHandler;
+            Simulator.Instance.ChangetoggleSwitchEvt -= ToggleSwitchEventHandler;
         }
         else
         {
