@@ -222,9 +222,7 @@ namespace Jalvatia.Tests.Simulation
             frame.SimEndTime = frame.SimStartTime.AddMinutes(minutes);
             frame.ChangeAnimationSpeed("1000");
             frame.StartSimulation(false, 0);
-            var until = DateTime.Now.AddSeconds(30);
-            while (SimEngine.Instance.EngineState == ENGINE_STATE.RUNNING && DateTime.Now < until)
-                System.Threading.Thread.Sleep(50);
+            WaitWhile(() => SimEngine.Instance.EngineState == ENGINE_STATE.RUNNING);
             Assert.Equal(ENGINE_STATE.ENGINE_END, SimEngine.Instance.EngineState);
         }
     }
