@@ -1,12 +1,16 @@
 /*
  * Stand-in for Dijkstra_Cpp.dll, the native shortest-path library that
- * Jalvatia.Model.Base.TXNetworkDijkstra calls (exportCppParallelShortestPathQueue).
+ * Jalvatia.Model.Base.TXNetworkDijkstra (exportCppParallelShortestPathQueue) and
+ * Jalvatia.Model.Base.Dijkstra (exportCppParallelShortestPathQueueWithCost) call.
  * Built as libDijkstra_Cpp.so, which Mono loads for "Dijkstra_Cpp.dll".
  *
  * From every node it runs Dijkstra over the graph the caller hands in and writes, for
  * each target j, the node before j on the cheapest path from i: refNode[i * nodeCount + j].
- * Unreached targets get -1. threadCount is taken but the sources run one after another.
+ * Unreached targets get -1. The WithCost form also writes that path's cost into
+ * costMatrix[i * nodeCount + j] (FLT_MAX when unreached), which the caller reads back.
+ * threadCount is taken but the sources run one after another.
  */
+#include <float.h>
 #include <stdlib.h>
 
 typedef struct { int id; float cost; } CostValue;
@@ -40,7 +44,7 @@ static HeapItem heap_pop(HeapItem *heap, int *size)
     return top;
 }
 
-void exportCppParallelShortestPathQueue(int *refNode, CostGraph *graph, int nodeCount, int threadCount)
+static void shortest_paths(int *refNode, float *costMatrix, CostGraph *graph, int nodeCount)
 {
     int edgeCount = 0;
     for (int i = 0; i < nodeCount; i++) edgeCount += graph[i].currentIndex;
@@ -70,7 +74,20 @@ void exportCppParallelShortestPathQueue(int *refNode, CostGraph *graph, int node
                 }
             }
         }
+        if (costMatrix)
+            for (int j = 0; j < nodeCount; j++)
+                costMatrix[(long)source * nodeCount + j] = dist[j] < 0 ? FLT_MAX : dist[j];
     }
     free(dist);
     free(heap);
+}
+
+void exportCppParallelShortestPathQueue(int *refNode, CostGraph *graph, int nodeCount, int threadCount)
+{
+    shortest_paths(refNode, NULL, graph, nodeCount);
+}
+
+void exportCppParallelShortestPathQueueWithCost(int *refNode, float *costMatrix, CostGraph *graph, int nodeCount, int threadCount)
+{
+    shortest_paths(refNode, costMatrix, graph, nodeCount);
 }

@@ -168,10 +168,11 @@ namespace Jalvatia.Model.Base
             LstRouteStation.RemoveAt(0);
             CurStation = LstRouteStation[0];
             PosVec3 = CurStation.PosVec3;
-            if (CurStation is AgvRailLineStation)
+            double length = 0;
+            if (CurStation.GetLineNStationLength(ref length) is AgvRailLine line) // 정거장과 레일 끝점 모두 : 그 레일 위의 거리
             {
-                ChangeLine(simTime, (CurStation as AgvRailLineStation).Line);
-                Distance = CurStation.Length;
+                ChangeLine(simTime, line);
+                Distance = length;
             }
             (CS as ACS).AlarmArriveStation(simTime, this, preStation, CurStation);
             MoveProcess(simTime);
@@ -226,6 +227,12 @@ namespace Jalvatia.Model.Base
             Command.Part.SetCurNode(this);
             Command.LoadNode.ExternalFunction(simTime, new SimPort((int)SimPort.PORT_TYPE.LEAVE, Command.Part, this));
             acs.AlarmCompleteLoad(simTime, this);
+        }
+
+        /// <summary>The unload node asks for the part: the AGV hands it over (ENTER), as every TXNode does.</summary>
+        public override void RequestEntity(Time simTime, SimPort port)
+        {
+            port.FromNode.ExternalFunction(simTime, new SimPort((int)SimPort.PORT_TYPE.ENTER, port.Object, this));
         }
 
         /// <summary>The unload node has taken the part: the command is complete.</summary>
@@ -300,9 +307,12 @@ namespace Jalvatia.Model.Base
             _bChangeRoute = isChange;
         }
 
+        /// <summary>The speed the AGV drives at right now (the ACS stops it when its route changes); it drives on at Speed.</summary>
+        public double CurSpeed { get; private set; }
+
         public void SetCurSpeed(double speed)
         {
-            Speed = speed;
+            CurSpeed = speed;
         }
 
         public void SetAngle(PVector3 direction)

@@ -19,8 +19,8 @@ namespace Jalvatia.Model.Base
         public bool IsScriptMode { get; set; }
         public bool IsAILogistics { get; set; }
         public DISPATCHING ACS_Dispatching { get; set; }
-        public double ACS_Interval { get; set; }
-        public double ACS_Standard { get; set; }
+        public double ACS_Interval { get; set; } = 1; // 분 : 0 이면 교착 검사가 같은 시각에 되풀이되어 시간이 멈춤
+        public double ACS_Standard { get; set; } = 5;
         public double ACS_SearchArea { get; set; } = 3000;
         public double StartDistance_BothArm { get; set; }
         public double EndDistance_BothArm { get; set; }

@@ -718,12 +718,12 @@ namespace Jalvatia.Model.Base
         {
             try
             {
-                string[] strArr = value.ToString().Split(';');
-                if (strArr.Length > 1)
+                string[] strArr = value.ToString().Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
                 {
                     //list
                     Type elementType = type.GetGenericArguments()[0];
-                    List<object> objs = new List<object>();
+                    System.Collections.IList objs = (System.Collections.IList)Activator.CreateInstance(type);
                     for (int i = 0; i < strArr.Length; i++)
                     {
                         objs.Add(ParseTypeObject(elementType, strArr[i]));
@@ -732,6 +732,8 @@ namespace Jalvatia.Model.Base
                 }
                 else if (type.Equals(typeof(PVector3)))
                     return ParsePVector3(value.ToString());
+                else if (type.IsEnum || type == typeof(Enum)) // Enum 형 (Station.StationType) 은 STATION_TYPE
+                    return Enum.Parse(type.IsEnum ? type : typeof(STATION_TYPE), value.ToString());
                 return Convert.ChangeType(value, type);
             }
             catch (Exception ex)

@@ -14,6 +14,7 @@ namespace Jalvatia.Model.Base
     /// </summary>
     public partial class TXNode
     {
+        [Storable(true)]
         protected List<string> _lstBay = new List<string>();
         protected Dictionary<uint, Time> _dicStartTimebyPart = new Dictionary<uint, Time>();
 

@@ -139,7 +139,7 @@ namespace Simulation.Engine
 
         private static void AddSaveData(List<Tuple<string, string>> datas, string name, Type type, Func<object> getValue)
         {
-            if (!type.IsPrimitive && type != typeof(string) && type != typeof(DateTime) && type != typeof(PVector3))
+            if (!type.IsPrimitive && type != typeof(string) && type != typeof(DateTime) && type != typeof(PVector3) && !typeof(Enum).IsAssignableFrom(type) && type != typeof(List<string>))
                 return;
 
             object value;
@@ -152,7 +152,8 @@ namespace Simulation.Engine
                 value = null;
             }
 
-            string str = value is PVector3 vec ? string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", vec.X, vec.Y, vec.Z) : Convert.ToString(value, CultureInfo.InvariantCulture);
+            string str = value is PVector3 vec ? string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", vec.X, vec.Y, vec.Z)
+                : value is List<string> lst ? string.Join(";", lst) : Convert.ToString(value, CultureInfo.InvariantCulture);
             datas.Add(new Tuple<string, string>(name, str ?? string.Empty));
         }
 

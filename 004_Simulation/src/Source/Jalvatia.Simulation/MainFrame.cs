@@ -158,7 +158,7 @@ namespace Jalvatia.Simulation.UI
             try
             {
                 ModelManager.Instance.ClearAllData();
-                ModelManager.Instance.InitializeMESnMCS(new MES(), new MCS());
+                ModelManager.Instance.InitializeMESnMCS(new MES(), new MCS_GARDETRA());
 
                 List<SimNode> simNodes;
                 bool loaded;
@@ -186,6 +186,7 @@ namespace Jalvatia.Simulation.UI
                     ModelManager.Instance.SimNodes[node.ID] = node;
                     ModelManager.Instance.SimNodesByName[node.Name] = node;
                 }
+                (FactoryManager.Instance.MCS as MCS_GARDETRA)?.CreateCS(); // 수송 제어기 (ACS, OCS, SCS, CCS, PCS, SHCS, LCS)
                 if (!loaded)
                 {
                     MessageBox.Show("Cannot load the model : " + path);

@@ -4,7 +4,7 @@ namespace Jalvatia.Model.Base
 {
     public partial class ACS
     {
-        public enum EX_PORT { TRAFFIC_SAVE = 400, TO_OUTPORT, CHECK_DEADLOCK, DISPATCH }
+        public enum EX_PORT { TRAFFIC_SAVE = 400, TO_OUTPORT, CHECK_DEADLOCK, DISPATCH = GARDETRA_PortType.DATA_REQUEST } // DISPATCH : MCS_GARDETRA 가 명령을 넣고 보내는 DATA_REQUEST
 
         public enum IN_PORT { DISPATCH = 410 }
 

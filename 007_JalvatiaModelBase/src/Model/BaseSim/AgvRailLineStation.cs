@@ -16,6 +16,10 @@ namespace Jalvatia.Model.Base
 
         public AgvRailLine Line { get => _line; set => _line = value; }
 
+        /// <summary>For a DB load (ModelManager.LoadSimNodes): the station's line, joined in InitializeAfterLoad.</summary>
+        public uint LineID { get => _line?.ID ?? _lineID; set => _lineID = value; }
+        private uint _lineID;
+
         public List<Agv> LstSubGoalAgv { get { return (CS != null) ? (CS as ACS).DicSubGoalByStation[ID] : null; } }
 
         public bool NoSendGoal()
@@ -43,6 +47,16 @@ namespace Jalvatia.Model.Base
             _lstOcu = new List<OCU>();
             _lstBay = new List<string>();
         }
+        public override void InitializeAfterLoad()
+        {
+            base.InitializeAfterLoad();
+            if (_line == null && ModelManager.Instance.SimNodes.TryGetValue(LineID, out SimNode line))
+            {
+                Line = (AgvRailLine)line;
+                Line.AddStation(this);
+            }
+        }
+
         public static void LoadNode_xml()
         {
             try

@@ -19,14 +19,15 @@ namespace Jalvatia.Model.Base
     /// Equipment and MES name their messages each their own way: MES's RESERVED_EQPSTEP lets the equipment take in the
     /// parts waiting at it, and the equipment asks MES to dispatch with it (DEQUEUEING_CHECK); its END_OF_PROCESS_STEPPING_PART
     /// and DONE_TRACK_OUT_PART_STEP are MES's COMPLETE_EQP_JOB and COMPLETE_TRANSPORT_JOB; REQUEST_TRANSPORT, which it sends
-    /// itself as a finished part leaves the factory, is the TXNode LEAVE.
+    /// itself as a finished part leaves the factory, is the TXNode LEAVE; DONE_PROCESS_STEPPING_PART, sent as a part enters it
+    /// (the end of the part's MR), is MES's ALARM_REGIST_MR.
     /// </summary>
     public enum SimPortType
     {
         START_LOADINGnTURN = 40, COMPLETE_STEP, PRODUCT_TRANSFORM, TRACK_OUT_PART_STEP, END_LOADINGnTURN, END_UNLOADINGnTURN, FINISHED_TURNING,
         REQUEST_2_ENTER_ARRIVED_OBJECT = PORT_TYPE.RESERVED_EQPSTEP, END_OF_PROCESS_STEPPING_PART = PORT_TYPE.COMPLETE_EQP_JOB,
         DEQUEUEING_CHECK = PORT_TYPE.RESERVED_EQPSTEP, TRY_TRACK_OUT = 50, REQUEST_TRANSPORT = SimPort.PORT_TYPE.LEAVE,
-        DONE_PROCESS_STEPPING_PART = 52, DONE_TRACK_OUT_PART_STEP = PORT_TYPE.COMPLETE_TRANSPORT_JOB
+        DONE_PROCESS_STEPPING_PART = PORT_TYPE.ALARM_REGIST_MR, DONE_TRACK_OUT_PART_STEP = PORT_TYPE.COMPLETE_TRANSPORT_JOB
     }
 
     public enum UserPortCase { REST_STATE_START = 60, PROCESSING_SAVE, GEN_PART, ENTER, RETURN, REST_STATE_END, RETURN_PART }

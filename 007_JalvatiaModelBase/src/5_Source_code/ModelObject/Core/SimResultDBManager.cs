@@ -350,7 +350,7 @@ namespace Jalvatia.Model.Base
             _valuelist.Add(command.Vehicle.ID);
             _valuelist.Add(command.StartStation.ID);
             _valuelist.Add(command.EndStation.ID);
-            if (FactoryManager.Instance.SIMULATION_TYPE == ENUM.ModelType.MHS)
+            if (FactoryManager.Instance.SIMULATION_TYPE == ENUM.ModelType.MHS || command.Part == null) // 부품 없는 명령 : 대기(READY), 충전 ...
             {
                 _valuelist.Add(0);
                 _valuelist.Add("MHSPart");

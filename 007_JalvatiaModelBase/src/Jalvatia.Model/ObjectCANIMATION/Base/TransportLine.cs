@@ -921,7 +921,7 @@ namespace Jalvatia.Model.Base
                 }
             }
 
-            foreach (LineStation ls in LineStations)
+            foreach (LineStation ls in LineStations.OfType<LineStation>()) // AgvRailLineStation 은 LineStation 이 아님
             {
                 foreach (SimNode node in ls.InNodes)
                 {

@@ -610,19 +610,19 @@ namespace Jalvatia.Model.Base
             //Write Route
             if (mr.EndNode != null)
             {
-                _dijkstra.GetRouteList(startNode, mr.EndNode, out route);
+                GetRoute(startNode, mr.EndNode, out route);
                 mr.Route = route;
             }
             else if (mr.WayPoint != null)
             {
-                _dijkstra.GetRouteList(startNode, mr.WayPoint, out route);
+                GetRoute(startNode, mr.WayPoint, out route);
                 mr.Route = route;
             }
 
             return route;
         }
 
-        public bool GetRoute(TXNode startNode, TXNode endNode, out List<TXNode> route)
+        public virtual bool GetRoute(TXNode startNode, TXNode endNode, out List<TXNode> route)
         {
             return _dijkstra.GetRouteList(startNode, endNode, out route);
         }

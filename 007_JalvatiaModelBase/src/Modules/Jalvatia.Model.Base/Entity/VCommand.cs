@@ -20,8 +20,6 @@ namespace Jalvatia.Model.Base
         Time _unloadingStartTime;
         protected Time _unloadingStartDateTime;
 
-        Vehicle _vehicle;
-
         string _vehicleName;
 
         double _scheduleCost;
@@ -52,7 +50,7 @@ namespace Jalvatia.Model.Base
 
         public Vehicle Vhcl
         {
-            get { return _vehicle; }
+            get { return Vehicle; }
         }
 
         Enum _type;
@@ -250,11 +248,11 @@ namespace Jalvatia.Model.Base
         {
             get
             {
-                return _vehicle;
+                return Vehicle;
             }
             set
             {
-                _vehicle = value;
+                Vehicle = value;
             }
         }
         #endregion
@@ -301,6 +299,8 @@ namespace Jalvatia.Model.Base
         {
             this._loadNode = loadNode;
             this._unloadNode = unloadNode;
+            StartStation = startNode;
+            EndStation = endNode;
         }
 
         public VCommand(UInt32 Id, MR mr, SubCS cs, TXNode unloadNode)

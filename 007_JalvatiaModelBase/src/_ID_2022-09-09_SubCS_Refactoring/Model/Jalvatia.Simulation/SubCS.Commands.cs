@@ -31,6 +31,8 @@ namespace Jalvatia.Model.Base
 
         public virtual void AddCompletedCommand(Time simTime, Command command)
         {
+            if (command.State == COMMAND_STATE.COMPLETED) // ACS, PCS, SHCS 는 이 알림 뒤에 다시 완료함
+                return;
             _dicTransferringCommand.Remove(command.Id);
             Mcs.TransferringCommandList.Remove(command.Id);
             SetCompletedCommand(simTime, command);

@@ -223,7 +223,9 @@ namespace Jalvatia.Model.Base
                             }
                             break;
                         }
-
+                    default: // MES 의 이동 요청 (MCS)
+                        base.ExternalFunction(simTime, port);
+                        break;
                 }
             }
             catch (Exception e)
@@ -1616,8 +1618,43 @@ namespace Jalvatia.Model.Base
             _dicPartRoute[part.ID] = new List<TXNode>(_dicRoute[new KeyValuePair<uint, uint>(startNode.ID, endNode.ID)]);
         }
 
+        /// <summary>
+        /// MES 와 MCS 의 경로 : 수송 망(AGV, OHT, 컨베이어, 스토커 ...)을 지나는 구간은 NW 망에서 (도착 Station 마다 다음 명령을 정하는 경로), 내려놓는 노드부터는 다시 경로 탐색
+        /// </summary>
+        public override bool GetRoute(TXNode startNode, TXNode endNode, out List<TXNode> route)
+        {
+            return GetRoute(startNode, endNode, out route, new HashSet<uint>());
+        }
+
+        private bool GetRoute(TXNode startNode, TXNode endNode, out List<TXNode> route, HashSet<uint> visited)
+        {
+            if (base.GetRoute(startNode, endNode, out route) || _lstDijkNode == null || !visited.Add(startNode.ID))
+                return route != null && route.Count > 0;
+
+            foreach (NWNode startNW in _lstDijkNode.Where(x => x.OriID == startNode.ID && x.OutLinkNodes.Count > 0).ToList())
+            {
+                foreach (NWNode endNW in startNW.OutLinkNodes.SelectMany(x => x.OutLinkNodes).OfType<NWNode>().Where(x => x.OriID != startNode.ID).ToList())
+                {
+                    TXNode unloadNode = ModelManager.Instance.SimNodes[endNW.OriID] as TXNode;
+                    List<TXNode> rest = null;
+                    if (unloadNode != endNode && !GetRoute(unloadNode, endNode, out rest, visited))
+                        continue;
+
+                    CalRoute(startNW, endNW);
+                    route = new List<TXNode>(_dicRoute[new KeyValuePair<uint, uint>(startNW.ID, endNW.ID)]);
+                    if (rest != null)
+                        route.AddRange(rest.Skip(1));
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public void AlarmArriveEntity(Time simTime, SubCS cs, Station StartS, Part part, TXNode loadNode, bool isLast = false)
         {
+            if (!_dicPartRoute.ContainsKey(part.ID) || !_dicPartRoute[part.ID].Contains(StartS)) // MES 의 MR (MCS 가 넘긴 부품) : MR 의 경로
+                _dicPartRoute[part.ID] = new List<TXNode>(part.MR.Route);
+
             #region 도착시 다음 명령 전달
 
             while (_dicPartRoute[part.ID].Count > 0)

@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Jalvatia.Database;
+using Jalvatia.Geometry;
+using Jalvatia.Model.Base;
+using Jalvatia.Model.Base.Structure;
+using Jalvatia.Simulation.UI;
+using Simulation.Engine;
+using Xunit;
+using Buffer = Jalvatia.Model.Base.Buffer;
+using Equipment = Jalvatia.Model.Base.Equipment;
+using Link = Jalvatia.Model.Base.Link;
+
+namespace Jalvatia.Tests.Simulation
+{
+    /// <summary>Factory models whose parts go from IN_BUF to EQ_BUF on one kind of transport, then to EQP and out of the factory.</summary>
+    [Collection("SimulationWindow")]
+    public class TransportTests
+    {
+        /// <summary>IN_BUF and EQ_BUF -> EQP, step S1 (60 s) on EQP, parts into IN_BUF at 0, 120 and 240 s; addTransport joins IN_BUF to EQ_BUF (IDs from 20 on).</summary>
+        private static string SaveModel(Action<ModelManager> addTransport)
+        {
+            string path = Path.Combine(Path.GetTempPath(), "jv_transport_" + Guid.NewGuid().ToString("N") + ".db");
+            var mm = ModelManager.Instance;
+            mm.ClearAllData();
+            mm.InitializeMESnMCS(new MES(), new MCS_GARDETRA());
+            mm.AddNode(new Buffer(10, "IN_BUF"));
+            mm.AddNode(new Buffer(11, "EQ_BUF"));
+            mm.AddNode(new Equipment(12, "EQP"));
+            Link(mm, 13, mm.SimNodes[11], mm.SimNodes[12]);
+            addTransport(mm);
+            var step = new StepData(1, "S1", "Process") { ProcessingTimeData = new ProcessingTime(DistributionType.Constant, PROCESSING_TIMEUNIT.SECOND, 60, 0) };
+            step.IdsOfEqp.Add(12);
+            FactoryManager.Instance.StepDatas[1] = step;
+            var product = new ProductData { ProductID = 1, ProductName = "P1" };
+            product.IdsOfStep.Add(1);
+            product.ProductionSchedules.Add(new ProductionSchedule(1, 10, 1, 1, 300, 0, 120));
+            FactoryManager.Instance.ProductDatas[1] = product;
+            SQLiteDB.Instance.CreateSQLiteDBFile(path);
+            SQLiteDB.Instance.ConnectDB();
+            mm.SaveSimNodes();
+            FactoryManager.Instance.SaveFactoryDatas();
+            SQLiteDB.Instance.DisconnectDB();
+            return path;
+        }
+
+        private static void Link(ModelManager mm, uint id, SimNode from, SimNode to)
+        {
+            mm.AddNode(new Link(id, "L" + id) { FromID = from.ID, ToID = to.ID });
+        }
+
+        /// <summary>Open File, Play for 20 minutes and the control panel's save at the end; then each part went in at IN_BUF and out at EQP, and MR_LOG and COMMAND_LOG hold the transport.</summary>
+        private static void RunAndAssertDelivered(string path, string csName)
+        {
+            using (var frame = new MainFrame())
+            {
+                Assert.True(frame.OpenModel(path));
+                MainFrameTests.RunToEnd(frame, 20);
+                frame.SaveData();
+
+                List<System.Data.DataRow> Rows(string table) => SQLiteDB.Instance.SelectDataTable(table).Rows.Cast<System.Data.DataRow>().ToList();
+                var inout = Rows("FACTORY_INOUT_LOG").Select(x => ((string)x["NODE_NAME"], (string)x["STATE"], Convert.ToInt32(x["PART_ID"]))).ToList();
+                var parts = inout.Where(x => x.Item2 == "Input").Select(x => x.Item3).ToList();
+                Assert.Equal(3, parts.Count);
+                Assert.Equal(parts.Select(p => ("EQP", "Output", p)), inout.Where(x => x.Item2 == "Output"));
+                Assert.Equal(parts.Select(p => ("IN_BUF", "EQP", p)), Rows("MR_LOG").Select(x => ((string)x["FROM_NODE_NAME"], (string)x["TO_NODE_NAME"], Convert.ToInt32(x["PART_ID"]))));
+                var carried = Rows("COMMAND_LOG").Where(x => (string)x["PART_NAME"] != "MHSPart"); // not the commands with no part (to a rest station)
+                Assert.All(carried, x => Assert.StartsWith(csName, (string)x["CS_NAME"]));
+                Assert.Equal(parts, carried.Select(x => Convert.ToInt32(x["PART_ID"])).Distinct());
+            }
+        }
+
+        [Fact]
+        public void Agv_CarriesThePartsFromTheInputBufferToTheEquipment()
+        {
+            string path = SaveModel(mm =>
+            {
+                var p1 = new AgvRailPoint(20, "P1", STATION_TYPE.READY) { PosVec3 = new PVector3(0, 0, 0), LayerName = "0" };
+                var p2 = new AgvRailPoint(21, "P2", STATION_TYPE.NONE) { PosVec3 = new PVector3(10000, 0, 0), LayerName = "0" };
+                var line = new AgvRailLine(22, "R1", p1, p2, true);
+                var s1 = new AgvRailLineStation(23, "S1", STATION_TYPE.NONE, line, new PVector3(2000, 0, 0));
+                var s2 = new AgvRailLineStation(24, "S2", STATION_TYPE.NONE, line, new PVector3(8000, 0, 0));
+                foreach (var node in new TXNode[] { p1, p2, line, s1, s2 })
+                {
+                    node.LstBay.Add("B1");
+                    mm.AddNode(node);
+                }
+                Link(mm, 25, mm.SimNodes[10], s1);
+                Link(mm, 26, s2, mm.SimNodes[11]);
+                mm.AGV_TypeList["T1"] = new VehicleTypeSpec(VEHICLETYPE.AGV);
+                mm.BayToInformation = new List<BayInformation> { new BayInformation("B1", 1, "T1", 1, VEHICLETYPE.AGV, 0) };
+            });
+
+            RunAndAssertDelivered(path, "ACS");
+        }
+    }
+}
