@@ -745,15 +745,15 @@ namespace Jalvatia.Database
         {
             try
             {
-                SmtpClient client = new SmtpClient("smtp.gmail.com");
-                client.Port = 587;
+                SmtpClient client = new SmtpClient(SmtpOption.Host());
+                client.Port = SmtpOption.Port();
                 client.UseDefaultCredentials = false;
-                client.Credentials = new System.Net.NetworkCredential("support@licensing.example", "<SMTP_PASSWORD>");
-                client.EnableSsl = true;
+                client.Credentials = new System.Net.NetworkCredential(SmtpOption.Account(), SmtpOption.Password());
+                client.EnableSsl = SmtpOption.EnableSsl();
                 client.DeliveryMethod = SmtpDeliveryMethod.Network;
 
                 MailMessage mailMessage = new MailMessage();
-                mailMessage.From = new MailAddress("support@licensing.example");
+                mailMessage.From = new MailAddress(SmtpOption.Account());
                 mailMessage.Subject = "[Taltevel Non-Reply] Your Verification Code";
                 mailMessage.Body = $"Your verification code is: {code}";
                 mailMessage.IsBodyHtml = false;
@@ -772,15 +772,15 @@ namespace Jalvatia.Database
         {
             try
             {
-                SmtpClient client = new SmtpClient("smtp.gmail.com");
-                client.Port = 587;
+                SmtpClient client = new SmtpClient(SmtpOption.Host());
+                client.Port = SmtpOption.Port();
                 client.UseDefaultCredentials = false;
-                client.Credentials = new System.Net.NetworkCredential("support@licensing.example", "<SMTP_PASSWORD>");
-                client.EnableSsl = true;
+                client.Credentials = new System.Net.NetworkCredential(SmtpOption.Account(), SmtpOption.Password());
+                client.EnableSsl = SmtpOption.EnableSsl();
                 client.DeliveryMethod = SmtpDeliveryMethod.Network;
 
                 MailMessage mailMessage = new MailMessage();
-                mailMessage.From = new MailAddress("support@licensing.example");
+                mailMessage.From = new MailAddress(SmtpOption.Account());
                 mailMessage.Subject = "[Taltevel Non-Reply] Your Temporary Password";
                 mailMessage.Body = $"Your temporary password is: {tempPassword}\nPlease change your password after logging in.";
                 mailMessage.IsBodyHtml = false;
