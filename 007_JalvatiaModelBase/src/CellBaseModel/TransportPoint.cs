@@ -247,7 +247,7 @@ namespace Jalvatia.Model.Base
 
             if (_inLines.Count == 0 && _outLines.Count == 0)
             {
-                integrityLogs.Add(new SimNodeIntegrityLog() { ErrorType = IntegrityErrors.Type.LINK.ToString(), ID = ID, Name = Name, LogDetail = IntegrityErrors.Details[IntegrityErrors.Type.LINK.ToString()], ParentNodeName = ParentNode.Name, NodeType = GetType().Name, FloorName = Floor.Name });
+                integrityLogs.Add(new SimNodeIntegrityLog() { ErrorType = IntegrityErrors.Type.LINK.ToString(), ID = ID, Name = Name, LogDetail = IntegrityErrors.Details[IntegrityErrors.Type.LINK.ToString()], ParentNodeName = ParentNode != null ? ParentNode.Name : string.Empty, NodeType = GetType().Name, FloorName = Floor != null ? Floor.Name : string.Empty });
             }
 
             return integrityLogs;

@@ -131,8 +131,8 @@ namespace Jalvatia.Tests.Simulation
             } while (DateTime.Now < until);
         }
 
-        /// <summary>A factory model file: IN_BUF to EQ_BUF to EQP, step S1 (processingSeconds long) on EQP, and a schedule putting parts into IN_BUF.</summary>
-        private static string SaveFactoryModel(double processingSeconds)
+        /// <summary>A factory model file: IN_BUF to EQ_BUF to EQP (and the nodes more), step S1 (processingSeconds long) on EQP, and a schedule putting parts into IN_BUF.</summary>
+        private static string SaveFactoryModel(double processingSeconds, params SimNode[] more)
         {
             string path = Path.Combine(Path.GetTempPath(), "jv_sim_fab_" + Guid.NewGuid().ToString("N") + ".db");
             var mm = ModelManager.Instance;
@@ -143,6 +143,8 @@ namespace Jalvatia.Tests.Simulation
             mm.AddNode(new Equipment(12, "EQP"));
             mm.AddNode(new Link(13, "L13") { FromID = 10, ToID = 11 });
             mm.AddNode(new Link(14, "L14") { FromID = 11, ToID = 12 });
+            foreach (var node in more)
+                mm.AddNode(node);
             var step = new StepData(1, "S1", "Process") { ProcessingTimeData = new ProcessingTime(DistributionType.Constant, PROCESSING_TIMEUNIT.SECOND, processingSeconds, 0) };
             step.IdsOfEqp.Add(12);
             FactoryManager.Instance.StepDatas[1] = step;
@@ -214,6 +216,53 @@ namespace Jalvatia.Tests.Simulation
                 Assert.NotEmpty(ModelManager.Instance.Parts);
                 Assert.Equal(ModelManager.Instance.Parts.Values.Select(x => x.Name).Distinct(), frame.PartDataSource.Select(x => x.Name));
             }
+        }
+
+        [Theory]
+        [InlineData(".empty.db")] // loads, with no model in it
+        [InlineData(".gone.xml")] // cannot be read
+        public void OpenFile_RefusesAFileWithNoModel_AndKeepsTheModelThatWasOpen(string badFile)
+        {
+            string fab = SaveFactoryModel(90);
+            string bad = Path.ChangeExtension(fab, badFile);
+            if (badFile.EndsWith(".db"))
+                File.WriteAllBytes(bad, new byte[0]);
+            using (var frame = new MainFrame())
+            {
+                Assert.True(frame.OpenModel(fab));
+                string title = frame.Text;
+
+                Assert.Equal(1, CloseMessageBoxes(() => Assert.False(frame.OpenModel(bad))));
+
+                Assert.Equal((title, fab), (frame.Text, ModelManager.Instance.ModelDBPath));
+                Assert.Same(FactoryManager.Instance.Eqps[12], ModelManager.Instance.SimNodesByName["EQP"]);
+            }
+        }
+
+        [Fact]
+        public void OpenFile_WritesTheModelChecksFindings_AsWarningsInTheLogTab()
+        {
+            string path = SaveFactoryModel(90, new ConveyorPoint(15, "LONE_POINT"));
+            using (var frame = new MainFrame())
+            {
+                Assert.Equal(0, CloseMessageBoxes(() => Assert.True(frame.OpenModel(path))));
+
+                var logs = (System.Collections.Generic.IEnumerable<LogItem>)((DevExpress.XtraGrid.GridControl)frame.Controls.Find("Grid_Log", true).Single()).DataSource;
+                Assert.Contains(logs, x => x.Level == "WARN" && x.Message.Contains("LONE_POINT") && x.Message.Contains(IntegrityErrors.Details["LINK"]));
+            }
+        }
+
+        /// <summary>Runs action, closing each message box it shows (a timer ticks in the box's modal loop); returns how many it showed.</summary>
+        private static int CloseMessageBoxes(Action action)
+        {
+            int shown = 0;
+            using (var timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(x => x.Modal).ToList().ForEach(x => { shown++; x.Close(); });
+                timer.Start();
+                action();
+            }
+            return shown;
         }
 
         /// <summary>Play on the control panel: StartSimulation over the panel's time window, at speed 1000, until the run ends.</summary>

@@ -186,9 +186,10 @@ namespace Jalvatia.Simulation.UI
                     ModelManager.Instance.SimNodes[node.ID] = node;
                     ModelManager.Instance.SimNodesByName[node.Name] = node;
                 }
-                if (!loaded)
+                if (!loaded || !ModelManager.Instance.SimNodes.Values.Any(x => !(x is MES || x is MCS))) // MES, MCS 뿐이면 모델이 아님 (빈 파일, 모델이 아닌 XML, 없는 파일)
                 {
                     MessageBox.Show("Cannot load the model : " + path);
+                    ReopenModel(path);
                     return false;
                 }
 
@@ -214,14 +215,29 @@ namespace Jalvatia.Simulation.UI
                 SetModelUI(true);
                 Text = "JALVATIA Simulator - " + Path.GetFileName(path);
                 _logWriter.WriteLine("INFO", "Model loaded : " + path + " (" + ModelManager.Instance.SimNodes.Count + " nodes)");
+                foreach (var log in ModelManager.Instance.CheckIntegrities()) // 모델 점검 : 찾은 것마다 Log 탭에 경고
+                    _logWriter.WriteLine("WARN", log.ErrorType + " : " + log.NodeType + " " + log.Name + " - " + log.LogDetail);
+                foreach (var log in FactoryManager.Instance.CheckIntegrities())
+                    _logWriter.WriteLine("WARN", log.ErrorType + " : " + log.DataType + " " + log.Name + " - " + log.LogDetail);
                 return true;
             }
             catch (Exception ex)
             {
                 Logger.ErrorLogger.SaveLog(ex);
                 MessageBox.Show("Cannot load the model : " + ex.Message);
+                ReopenModel(path);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// 열지 못한 파일 대신 열려 있던 모델을 다시 읽음 (읽기 전에 ModelManager 를 비우므로)
+        /// </summary>
+        private void ReopenModel(string failedPath)
+        {
+            string openPath = ModelManager.Instance.ModelDBPath;
+            if (openPath != null && openPath != failedPath)
+                OpenModel(openPath);
         }
 
         /// <summary>
@@ -524,8 +540,30 @@ namespace Jalvatia.Simulation.UI
             new DetailForm(VIEWTYPE.AGV, this).Show();
         }
 
+        /// <summary>
+        /// Key Information : 편집기 메뉴의 단축키 (ModelDesigner), OHT 레일 도구 (OhtRailLines, Lines) 와 컨베이어 도구 (ConveyorLines) 의 키
+        /// </summary>
         private void bbl_ShortCutKey_BT_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
+            MessageBox.Show(string.Join(Environment.NewLine, new[]
+            {
+                "Editor",
+                "  Ctrl+S : Save",
+                "  Ctrl+Z : Undo",
+                "  Ctrl+C : Copy",
+                "  Ctrl+V : Paste",
+                "  Delete : Delete",
+                "  Ctrl+A : Select all",
+                "  Esc : cancel the drawing tool and the selection",
+                "",
+                "Draw > OhtRailLines",
+                "  Space : after the first point, switch between a straight and a curved rail",
+                "  Ctrl : while drawing a curve, bend it to the other side",
+                "  Shift : keep the rail at a multiple of 45 degrees (every rail line tool)",
+                "",
+                "Draw > ConveyorLines",
+                "  Ctrl + mouse move : the conveyor's length follows the mouse (without Ctrl it keeps its length and only turns)",
+            }), "Key Information");
         }
 
         private void bbtnSource_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
