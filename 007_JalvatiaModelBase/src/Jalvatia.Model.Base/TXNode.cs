@@ -10,7 +10,7 @@ using System.Linq;
 namespace Jalvatia.Model.Base
 {
     [JsonObject(MemberSerialization.OptIn)]
-    public partial class TXNode : SimNode
+    public partial class TXNode : ScriptNode
     {
         private UNIT_TYPE _capaType;
 

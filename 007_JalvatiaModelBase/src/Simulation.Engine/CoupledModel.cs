@@ -5,7 +5,7 @@ namespace Simulation.Engine
     /// <summary>
     /// 하위 노드(Nodes)를 가진 노드
     /// </summary>
-    public class CoupledModel : SimNode
+    public class CoupledModel : Jalvatia.Model.Base.ScriptNode
     {
         [Storable(false)]
         private List<SimNode> _nodes = new List<SimNode>();

@@ -77,11 +77,12 @@ namespace Simulation.Engine
 
         #region Reflection
         /// <summary>
-        /// nodeType의 모든 필드 (static, instance, public, non-public)
+        /// nodeType의 모든 필드 (static, instance, public, non-public) : 자신의 것 먼저, 그다음 상위 클래스의 것
         /// </summary>
         public static void GetFieldInfo(Type nodeType, ref List<FieldInfo> fieldInfos)
         {
-            fieldInfos.AddRange(nodeType.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public));
+            for (Type t = nodeType; t != null && t != typeof(object); t = t.BaseType)
+                fieldInfos.AddRange(t.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly));
         }
 
         /// <summary>

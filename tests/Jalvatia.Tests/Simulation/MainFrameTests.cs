@@ -131,8 +131,8 @@ namespace Jalvatia.Tests.Simulation
             } while (DateTime.Now < until);
         }
 
-        /// <summary>A factory model file: IN_BUF to EQ_BUF to EQP, step S1 (processingSeconds long) on EQP, and a schedule putting parts into IN_BUF.</summary>
-        private static string SaveFactoryModel(double processingSeconds)
+        /// <summary>A factory model file: IN_BUF to EQ_BUF to EQP (and EQP2 with twoEqps), step S1 (processingSeconds long) on them, and a schedule putting parts into IN_BUF.</summary>
+        private static string SaveFactoryModel(double processingSeconds, bool twoEqps = false)
         {
             string path = Path.Combine(Path.GetTempPath(), "jv_sim_fab_" + Guid.NewGuid().ToString("N") + ".db");
             var mm = ModelManager.Instance;
@@ -145,6 +145,12 @@ namespace Jalvatia.Tests.Simulation
             mm.AddNode(new Link(14, "L14") { FromID = 11, ToID = 12 });
             var step = new StepData(1, "S1", "Process") { ProcessingTimeData = new ProcessingTime(DistributionType.Constant, PROCESSING_TIMEUNIT.SECOND, processingSeconds, 0) };
             step.IdsOfEqp.Add(12);
+            if (twoEqps)
+            {
+                mm.AddNode(new Equipment(15, "EQP2"));
+                mm.AddNode(new Link(16, "L16") { FromID = 11, ToID = 15 });
+                step.IdsOfEqp.Add(15);
+            }
             FactoryManager.Instance.StepDatas[1] = step;
             var product = new ProductData { ProductID = 1, ProductName = "P1" };
             product.IdsOfStep.Add(1);
@@ -213,6 +219,66 @@ namespace Jalvatia.Tests.Simulation
 
                 Assert.NotEmpty(ModelManager.Instance.Parts);
                 Assert.Equal(ModelManager.Instance.Parts.Values.Select(x => x.Name).Distinct(), frame.PartDataSource.Select(x => x.Name));
+            }
+        }
+
+        /// <summary>Part IDs by the node where the FACTORY_INOUT_LOG says they left the factory.</summary>
+        private static ILookup<string, string> OutputsByNode() => SQLiteDB.Instance.SelectDataTable("FACTORY_INOUT_LOG").Rows.Cast<System.Data.DataRow>()
+            .Where(x => (string)x["STATE"] == "Output").ToLookup(x => (string)x["NODE_NAME"], x => (string)x["PART_ID"]);
+
+        /// <summary>Plays the model with Script mode on, as the Script button sets it.</summary>
+        private static void RunInScriptMode(MainFrame frame)
+        {
+            ModelManager.Instance.IsScriptMode = true;
+            try
+            {
+                RunToEnd(frame, 10);
+            }
+            finally
+            {
+                ModelManager.Instance.IsScriptMode = false;
+            }
+        }
+
+        [Fact]
+        public void ScriptMode_TheEquipmentCostScriptSavedInEditScript_RunsInTheRun_AndMESPicksByIt()
+        {
+            string path = SaveFactoryModel(200, true); // without a script MES sends the part made at 120 s to EQP2, as EQP is busy
+            using (var frame = new MainFrame())
+            {
+                Assert.True(frame.OpenModel(path));
+                var form = new global::Jalvatia.Simulation.UI.Modeling.EditScriptCodeForm(frame); // Edit Script
+                form.Show();
+                var scripts = (ComboBox)form.Controls[1];
+                Assert.Contains("MCS : ScriptCodeSelectBuffer", scripts.Items.Cast<string>());
+                scripts.SelectedItem = "MES : ScriptCodeCalculateEqpCost";
+                form.Controls[0].Text = "using System.Collections.Generic;\nusing Jalvatia.Model.Base;\npublic Dictionary<Equipment, double> Cost(Part part, List<Equipment> eqps)\n"
+                    + "{ var costs = new Dictionary<Equipment, double>(); foreach (var eqp in eqps) costs[eqp] = eqp.Name == \"EQP\" ? 0 : 1; return costs; }";
+                ((Button)form.Controls[2]).PerformClick(); // Save
+                form.Close();
+
+                RunInScriptMode(frame);
+
+                var outputs = OutputsByNode();
+                Assert.Equal(new[] { "EQP" }, outputs.Select(x => x.Key));
+                Assert.Equal(3, outputs["EQP"].Count());
+            }
+        }
+
+        [Fact]
+        public void ScriptMode_AScriptThatDoesNotCompile_IsReportedInTheLog_AndTheRunGoesOnWithoutIt()
+        {
+            string path = SaveFactoryModel(90);
+            using (var frame = new MainFrame())
+            {
+                Assert.True(frame.OpenModel(path));
+                FactoryManager.Instance.MES.ScriptCodeCalculateEqpCost = "public Dictionary<Equipment, double> Cost(Part part, List<Equipment> eqps) { return null }";
+
+                RunInScriptMode(frame);
+
+                var logs = (System.ComponentModel.BindingList<LogItem>)((DevExpress.XtraGrid.GridControl)frame.Controls.Find("Grid_Log", true).Single()).DataSource;
+                Assert.Single(logs, x => x.Level == "ERROR" && x.Message.Contains("Script compile error")); // mcs: CS1525 Unexpected symbol `}', expecting `;'
+                Assert.Equal(3, OutputsByNode()["EQP"].Count()); // MES dispatched by its own cost
             }
         }
 

@@ -29,11 +29,11 @@ namespace Jalvatia.Simulation.UI.Modeling
             Controls.Add(cbScript);
             Controls.Add(btnSave);
 
-            foreach (var node in ModelManager.Instance.SimNodes.Values.OfType<TXNode>())
+            foreach (var node in ModelManager.Instance.SimNodes.Values) // MES, MCS, 제어기(SubCS) ... 스크립트 코드를 가진 모든 노드
             {
                 var fieldInfos = new List<FieldInfo>();
                 TXNode.GetFieldInfo(node.GetType(), ref fieldInfos);
-                foreach (var field in fieldInfos.Where(x => x.Name.Contains(SettingList.ScriptCodeString) && x.FieldType == typeof(string)))
+                foreach (var field in fieldInfos.Where(x => x.Name.Contains(SettingList.ScriptCodeString) && x.FieldType == typeof(string) && !string.IsNullOrEmpty(x.GetValue(node) as string)))
                 {
                     _lstScript.Add((node, field));
                     cbScript.Items.Add(node.Name + " : " + field.Name.Trim('<').Split('>')[0]);

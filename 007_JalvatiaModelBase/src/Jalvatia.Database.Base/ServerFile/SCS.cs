@@ -665,7 +665,7 @@ namespace Jalvatia.Model.Base
                 return availableBuf;
             }
 
-            if (ScriptCode_GetEmptyRack != null && ModelManager.Instance.IsScriptMode)
+            if (ScriptFunction_GetEmptyRack != null && ModelManager.Instance.IsScriptMode)
             {
                 return ScriptFunction_GetEmptyRack(part, _dicZoneBuffer, _lstBuffer);
             }
@@ -1343,7 +1343,7 @@ namespace Jalvatia.Model.Base
 
         public override void DispatchCommands(Clock simTime)
         {
-            if (ScriptCode_DispatchCommands != null && ModelManager.Instance.IsScriptMode)
+            if (ScriptFunction_DispatchCommands != null && ModelManager.Instance.IsScriptMode)
             {
                 ScriptFunction_DispatchCommands(simTime, this);
             }

@@ -396,7 +396,7 @@ namespace Jalvatia.Model.Base
             _deadlockStdTime = ModelManager.Instance.ACS_Standard * 60;
 
             #region CS Script
-            if (ScriptCode_RouteCost != null && ModelManager.Instance.IsScriptMode)
+            if (ScriptFunction_RouteCost != null && ModelManager.Instance.IsScriptMode)
                 ScriptFunction_RouteCost(LstAgvLine);
             else
                 CalculateLineCost(LstAgvLine);
@@ -572,7 +572,7 @@ namespace Jalvatia.Model.Base
         /// <returns></returns>
         public bool IsOCUEnter(OCU ocu, Agv agv)
         {
-            if (ScriptCode_OCUControl != null && ModelManager.Instance.IsScriptMode)
+            if (ScriptFunction_OCUControl != null && ModelManager.Instance.IsScriptMode)
                 return ScriptFunction_OCUControl(ocu, agv);
             else
                 return IsOCUControl(ocu, agv);
@@ -1342,7 +1342,7 @@ namespace Jalvatia.Model.Base
         protected override void CalculateCommandScheduleCost(Time simTime, List<VCommand> assignCommandList)
         {
             #region Script Start
-            if (ScriptCode_CmdScheduleCost != null && ModelManager.Instance.IsScriptMode)
+            if (ScriptFunction_CmdScheduleCost != null && ModelManager.Instance.IsScriptMode)
                 ScriptFunction_CmdScheduleCost(simTime, assignCommandList);
             else
                 ScriptCalCmdScheduleCost(simTime, assignCommandList);
@@ -3439,7 +3439,7 @@ namespace Jalvatia.Model.Base
             Station curStation = null;
 
             #region CS Script
-            if (ScriptCode_IdleAgvProcess != null && ModelManager.Instance.IsScriptMode)
+            if (ScriptFunction_IdleAgvProcess != null && ModelManager.Instance.IsScriptMode)
             {
                 curStation = ScriptFunction_IdleAgvProcess(dic, agv, this);
             }

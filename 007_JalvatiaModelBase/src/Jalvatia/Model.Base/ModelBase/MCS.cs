@@ -14,7 +14,7 @@ namespace Jalvatia.Model.Base
     /// 중앙 제어기
     /// </summary>
     [JsonObject(MemberSerialization.OptIn)]
-    public partial class MCS : SimNode, IFactorySystem
+    public partial class MCS : ScriptNode, IFactorySystem
     {
         #region " Field Define "
 
@@ -153,6 +153,7 @@ namespace Jalvatia.Model.Base
                 using System.Text;
                 using System.Threading.Tasks;
                 using Jalvatia.Model.Base;
+                using Buffer = Jalvatia.Model.Base.Buffer;
 
                 /// <summary>
                 /// (ENG) A function that determines a WayPoint (Buffer) for MR.

@@ -1,4 +1,3 @@
-using CSScriptLib;
 using Simulation.Engine;
 using System.Collections.Generic;
 
@@ -6,12 +5,11 @@ namespace Jalvatia.Model.Base
 {
     /// <summary>
     /// SubCS members of the later version the controllers (VSubCS, ACS, SCS, PCS, SHCS, LCS, CCS) are written against:
-    /// the transferring commands, the command alarms, and the scripts that replace parts of their logic.
+    /// the transferring commands and the command alarms (their scripts are ScriptNode's).
     /// </summary>
     public partial class SubCS
     {
         private Dictionary<uint, Command> _dicTransferringCommand = new Dictionary<uint, Command>();
-        private Dictionary<string, object> _scriptFunctions = new Dictionary<string, object>();
 
         public MCS Mcs { get { return _mcs; } }
 
@@ -54,32 +52,5 @@ namespace Jalvatia.Model.Base
         protected virtual void UploadCommandLog_xml(Command command)
         {
         }
-
-        #region Scripts (used when ModelManager.IsScriptMode)
-        public string ScriptCode_RouteCost { get; set; }
-        public string ScriptCode_OCUControl { get; set; }
-        public string ScriptCode_IdleAgvProcess { get; set; }
-        public string ScriptCode_CmdScheduleCost { get; set; }
-        public string ScriptCode_GetEmptyRack { get; set; }
-        public string ScriptCode_DispatchCommands { get; set; }
-
-        public dynamic ScriptFunction_RouteCost { get { return GetScriptFunction(ScriptCode_RouteCost); } }
-        public dynamic ScriptFunction_OCUControl { get { return GetScriptFunction(ScriptCode_OCUControl); } }
-        public dynamic ScriptFunction_IdleAgvProcess { get { return GetScriptFunction(ScriptCode_IdleAgvProcess); } }
-        public dynamic ScriptFunction_CmdScheduleCost { get { return GetScriptFunction(ScriptCode_CmdScheduleCost); } }
-        public dynamic ScriptFunction_GetEmptyRack { get { return GetScriptFunction(ScriptCode_GetEmptyRack); } }
-        public dynamic ScriptFunction_DispatchCommands { get { return GetScriptFunction(ScriptCode_DispatchCommands); } }
-
-        /// <summary>Compiles a script once (CS-Script) and keeps its delegate.</summary>
-        private object GetScriptFunction(string scriptCode)
-        {
-            if (!_scriptFunctions.ContainsKey(scriptCode))
-            {
-                CSScript.Evaluator.Reset(true);
-                _scriptFunctions.Add(scriptCode, CSScript.Evaluator.CreateDelegate(scriptCode));
-            }
-            return _scriptFunctions[scriptCode];
-        }
-        #endregion
     }
 }

@@ -537,7 +537,7 @@ namespace Jalvatia.Model.Base
             }
             else
             {
-                ScriptFunctionLineCost.CalculateLineCost(_lines);
+                ScriptFunctionLineCost(_lines);
             }
 
             CalculateRailCutCost();

@@ -79,7 +79,7 @@ namespace Jalvatia.Model.Base
         {
             base.InitializeNode(evtCal);
 
-            if (ScriptCode_RouteCost != null && ModelManager.Instance.IsScriptMode)
+            if (ScriptFunction_RouteCost != null && ModelManager.Instance.IsScriptMode)
             {
                 ScriptFunction_RouteCost(_lstCLine);
             }

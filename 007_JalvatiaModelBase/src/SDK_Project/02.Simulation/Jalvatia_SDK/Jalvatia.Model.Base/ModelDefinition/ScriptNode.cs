@@ -39,21 +39,21 @@ namespace Jalvatia.Model.Base
         /// <summary>
         /// EvalFunction
         /// </summary>
-        public object ScriptFunction_RouteCost { get; set; }
+        public dynamic ScriptFunction_RouteCost { get; set; }
 
-        public object ScriptFunction_OCUControl { get; set; }
+        public dynamic ScriptFunction_OCUControl { get; set; }
 
         public object ScriptFunction_ZCUControl { get; set; }
 
-        public object ScriptFunction_IdleAgvProcess { get; set; }
+        public dynamic ScriptFunction_IdleAgvProcess { get; set; }
 
-        public object ScriptFunction_CmdScheduleCost { get; set; }
+        public dynamic ScriptFunction_CmdScheduleCost { get; set; }
 
-        public object ScriptFunction_GetEmptyRack { get; set; }
+        public dynamic ScriptFunction_GetEmptyRack { get; set; }
 
         public object ScriptFunction_DistributionLogic { get; set; }
 
-        public object ScriptFunction_DispatchCommands { get; set; }
+        public dynamic ScriptFunction_DispatchCommands { get; set; }
 
         /// <summary>
         /// BScriptMode
@@ -75,6 +75,10 @@ namespace Jalvatia.Model.Base
         public bool BScriptMode_DispatchCommands { get; set; } = false;
 
         public ScriptNode() : base(ModelManager.Instance.GetNodeAbleID)
+        {
+        }
+
+        public ScriptNode(uint id) : base(id)
         {
         }
 
@@ -113,7 +117,7 @@ namespace Jalvatia.Model.Base
                         {
                             string script = kv.GetValue(this) as string;
 
-                            if (script != null)
+                            if (!string.IsNullOrEmpty(script)) // 모델 파일은 비어 있는 스크립트를 "" 로 읽음
                             {
                                 CSScript.Evaluator.Reset(true);
 
