@@ -113,7 +113,7 @@ namespace Jalvatia.Tests.Simulation
         }
 
         /// <summary>Waits, handling the window's messages, until the condition no longer holds (at most 30 s).</summary>
-        private static void WaitWhile(Func<bool> condition)
+        internal static void WaitWhile(Func<bool> condition)
         {
             var until = DateTime.Now.AddSeconds(30);
             while (condition() && DateTime.Now < until)
@@ -177,6 +177,20 @@ namespace Jalvatia.Tests.Simulation
                 Assert.All(input, x => Assert.Equal("IN_BUF", x.node));
                 Assert.Equal(input.Select(x => (node: "EQP", state: "Output", x.part)), log.Where(x => x.state == "Output"));
                 Assert.Empty(FactoryManager.Instance.MES.EqpSteps); // the equipment told MES each step's end
+            }
+        }
+
+        [Fact]
+        public void Play_WritesTheRunsStartAndEndIntoTheResultDatabase()
+        {
+            string path = SaveFactoryModel(90);
+            using (var frame = new MainFrame())
+            {
+                Assert.True(frame.OpenModel(path));
+                RunToEnd(frame, 10);
+
+                var times = SQLiteDB.Instance.SelectDataTable("RESULT_TIME").Rows.Cast<System.Data.DataRow>().Select(x => Convert.ToDateTime(x["SIM_TIME"]));
+                Assert.Equal(new[] { frame.SimStartTime, frame.SimEndTime }, times);
             }
         }
 

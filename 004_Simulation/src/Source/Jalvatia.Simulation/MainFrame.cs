@@ -354,6 +354,8 @@ namespace Jalvatia.Simulation.UI
             if (seedOn)
                 FactoryManager.SetRandomSeed(seed);
 
+            SimEngine.Instance.StartDateTime = SimStartTime; // 결과 DB 의 RESULT_TIME 은 이번 실행의 시작·끝 (결과 DB 는 엔진이 시작하기 전에 만듦)
+            SimEngine.Instance.EndDateTime = SimEndTime;
             ModelManager.Instance.SimResultDBManager.InitResultFile(); // MES 로그가 쌓일 결과 DB (Result 그룹의 Save 는 숨겨져 있음)
             ModelManager.Instance.EnginePauseNode.StopWatchSimTime.Restart();
             _ = Simulator.Instance.Run(ModelManager.Instance.SimNodes.Values.ToList(), SimStartTime, SimEndTime);
