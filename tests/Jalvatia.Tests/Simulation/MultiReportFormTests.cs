@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
+using DevExpress.XtraCharts;
+using DevExpress.XtraEditors;
 using Jalvatia.Database;
 using Jalvatia.Geometry;
 using Jalvatia.Model.Base;
@@ -25,7 +28,7 @@ namespace Jalvatia.Tests.Simulation
                 "<LOGTYPE LOG_TYPE=\"BASE\" REUNTIME=\"00:10:00\" />" +
                 "<SIM_TIME NAME=\"SIMULATION_START_TIME\" VALUE=\"2026-01-01 00:00:00.000\" />" +
                 "<SIM_TIME NAME=\"SIMULATION_END_TIME\" VALUE=\"2026-01-01 10:00:00.000\" />" +
-                "<AGVUTIL HEADER=\"AGV1\" BAY=\"1\"><Data>Moving^0^600</Data><Data>Charged^600^1200</Data><Data>Moving^1200^1500</Data><Data>NONE^1500^1800</Data></AGVUTIL>" +
+                "<AGVUTIL NAME=\"AGV1\" BAY=\"1\"><Data>Moving^0^600</Data><Data>Charged^600^1200</Data><Data>Moving^1200^1500</Data><Data>NONE^1500^1800</Data></AGVUTIL>" +
                 "</Tables></Result>");
             return path;
         }
@@ -63,41 +66,44 @@ namespace Jalvatia.Tests.Simulation
         }
 
         [Fact]
-        public void SaveData_AtTheEndOfARun_WritesTheResultXml_ThatKPIReportAndRawDataViewOpen()
+        public void SaveData_AtTheEndOfARun_WritesTheResultXml_WhoseRowsKPIReportsWIPTileAndRawDataViewShow()
         {
             string path = SaveModel();
             using (var frame = new MainFrame())
             {
                 Assert.True(frame.OpenModel(path));
-                MainFrameTests.RunToEnd(frame, 90);
+                MainFrameTests.RunToEnd(frame, 180);
 
                 frame.SaveData();
 
                 string result = Directory.GetFiles("Simulation Results", "SimResult_[" + Path.GetFileNameWithoutExtension(path) + "]_*.xml").Single();
                 using (var report = new MultiReportForm(new[] { result }))
                 {
-                    Assert.Equal(Tuple.Create(frame.SimStartTime, frame.SimEndTime), report.LstSimTimes["1"]);
-                    var wip = report.LstWIP.Single();
-                    Assert.Equal("SRC_21", wip.Name);
-                    Assert.Equal(frame.SimStartTime.AddHours(1), wip.ST);
+                    report.Show();
+                    Assert.Equal(new[] { frame.SimStartTime, frame.SimEndTime }, All(report).OfType<TimeEdit>().Select(x => x.Time)); // Period : the run's
+
+                    All(report).OfType<Button>().Single(x => x.Text.StartsWith("WIP\n")).PerformClick();
+
+                    var hours = new[] { 1, 2, 3 }.Select(h => ("SRC_21", frame.SimStartTime.AddHours(h)));
+                    Assert.Equal(hours, ((List<WIPViewModel>)report.Dgrid_Chart.DataSource).Select(x => (x.Name, x.ST)));
+                    Assert.Equal(3, report.Dgrid_Chart.Rows.Count);
+                    Assert.Equal(3, All(report).OfType<ChartControl>().SelectMany(x => x.Series).Sum(x => x.Points.Count));
                 }
-                // Mono posts WinForms continuations to the thread that first made a control, which the test runner may not pump:
-                // the form's (async) reading goes on on the thread pool instead
-                System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
-                System.Threading.SynchronizationContext.SetSynchronizationContext(null);
                 using (var view = new XmlViewForm(result, frame))
                 {
-                    var until = DateTime.Now.AddSeconds(10);
-                    while (view.Dgrid_Raw.DataSource == null && DateTime.Now < until)
-                        System.Threading.Thread.Sleep(20);
+                    MainFrameTests.WaitWhile(() => view.Dgrid_Raw.DataSource == null); // the form reads the file, then shows it on its own thread
                     var table = (DataTable)view.Dgrid_Raw.DataSource;
                     Assert.Equal("WIP", table.TableName);
-                    Assert.Equal("0", table.Rows.Cast<DataRow>().Single()["PARTTYPE"]);
+                    Assert.Equal(3, table.Rows.Count);
                 }
-                System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = true;
                 File.Delete(result);
             }
             File.Delete(path);
+        }
+
+        private static IEnumerable<Control> All(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
         }
     }
 }

@@ -79,6 +79,7 @@ namespace Jalvatia.Simulation.UI
         {
             SetModelUI(false);
             ribbonPageGroup7.ItemLinks.Add(barButtonItemEditor); // 편집기(Editor) 는 어느 그룹에도 없어 Files 에 둔다
+            barButtonItem8.Visibility = DevExpress.XtraBars.BarItemVisibility.Always; // RawData View (XmlViewForm) 는 이 버튼 말고 여는 곳이 없다
         }
 
         private void MainFrame_Shown(object sender, EventArgs e)

@@ -83,6 +83,8 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
             e.Item.Checked = true;
 
             ClearChart();
+            Dgrid_Chart.DataSource = null; // 기록이 없는 차트는 앞 차트의 표를 남기지 않음
+            Dgrid_Summary.DataSource = null;
             MainChart.Visible = true;
             if (GanttChartForm != null)
                 GanttChartForm.Visible = false;
@@ -92,6 +94,11 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                 case CHARTTYPE.OHT_UTIL: ShowOHTUtil(); break;
                 case CHARTTYPE.EQP_UTIL: ShowEQPUtil(); break;
                 case CHARTTYPE.EQP_PART: ShowEQP_PART(); break;
+                case CHARTTYPE.OHT_SPD: ShowOHTSpeed(); break;
+                case CHARTTYPE.EQP_IN: ShowEQPIn(); break;
+                case CHARTTYPE.EQP_OUT: ShowEQPOut(); break;
+                case CHARTTYPE.WIP: ShowWIP(); break;
+                case CHARTTYPE.TRS_PART: ShowTRSPart(); break;
             }
         }
 

@@ -43,16 +43,18 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
             LstSimTimes[fileIndex.ToString()] = new Tuple<DateTime, DateTime>(SimST, SimET);
         }
 
+        // Data : 상태^시작^끝 (표 속성 NAME, BAY)
         private List<UtilViewModel> LoadUtilData(int fileIndex, XmlReader xr)
         {
-            string name = xr.GetAttribute(SimResultDBManager.UTIL_LOG_COL.HEADER.ToString());
+            string name = xr.GetAttribute(SimResultDBManager.TRAFFIC_LOG_COL.NAME.ToString());
             string bay = xr.GetAttribute(SimResultDBManager.OHT_WORK_LOG_COL.BAY.ToString()) ?? string.Empty;
             return ReadDataRows(xr).Select(v => new UtilViewModel(fileIndex.ToString(), name, v[0], SimSec(v[1]), SimSec(v[2]), 0, bay)).ToList();
         }
 
+        // Data : Part^시작^끝 (표 속성 NAME = 설비)
         private List<UtilViewModel> LoadUtilPartData(int fileIndex, XmlReader xr)
         {
-            string name = xr.GetAttribute(SimResultDBManager.UTIL_LOG_COL.HEADER.ToString());
+            string name = xr.GetAttribute(SimResultDBManager.TRAFFIC_LOG_COL.NAME.ToString());
             return ReadDataRows(xr).Select(v => new UtilViewModel(fileIndex.ToString(), name, SimSec(v[1]), SimSec(v[2]), v[0])).ToList();
         }
 
@@ -85,12 +87,12 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
 
         private void LoadOHTCMD(int fileIndex, XmlReader xr) { LstOHTCmd.AddRange(LoadCMD(fileIndex, xr)); }
 
-        // Data : 시작^끝^평균속도 (표 속성 HEADER, BAY)
+        // Data : 평균속도^시작^끝 (표 속성 NAME, BAY : Oht.SaveTrafficData)
         private List<OHTSpeedModel> LoadSpeedData(int fileIndex, XmlReader xr)
         {
-            string name = xr.GetAttribute(SimResultDBManager.UTIL_LOG_COL.HEADER.ToString());
+            string name = xr.GetAttribute(SimResultDBManager.OHT_WORK_LOG_COL.NAME.ToString());
             string bay = xr.GetAttribute(SimResultDBManager.OHT_WORK_LOG_COL.BAY.ToString()) ?? string.Empty;
-            return ReadDataRows(xr).Select(v => new OHTSpeedModel(fileIndex.ToString(), name, bay, SimSec(v[0]), SimSec(v[1]), Convert.ToDouble(v[2], CultureInfo.InvariantCulture))).ToList();
+            return ReadDataRows(xr).Select(v => new OHTSpeedModel(fileIndex.ToString(), name, bay, SimSec(v[1]), SimSec(v[2]), Convert.ToDouble(v[0], CultureInfo.InvariantCulture))).ToList();
         }
 
         // Data : 교착시각^Bay (표 속성 HEADER)
@@ -101,12 +103,12 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                 LstAGVDeadLock.Add(new AGVDeadLockViewModel(fileIndex.ToString(), name, int.Parse(v[1]), SimSec(v[0])));
         }
 
-        // Data : 시각^개수 (표 속성 HEADER)
+        // Data : 들어온 시각 하나씩 (표 속성 ID, NAME : AgvRailLine, Conveyor.SaveTrafficData)
         private void LoadTRSPart_AGV(int fileIndex, XmlReader xr)
         {
-            string name = xr.GetAttribute(SimResultDBManager.UTIL_LOG_COL.HEADER.ToString());
+            string name = xr.GetAttribute(SimResultDBManager.TRAFFIC_LOG_COL.NAME.ToString());
             foreach (var v in ReadDataRows(xr))
-                LstTRSPart.Add(new TRSPartViewModel(fileIndex.ToString(), name, int.Parse(v[1]), SimSec(v[0])));
+                LstTRSPart.Add(new TRSPartViewModel(fileIndex.ToString(), name, 1, SimSec(v[0])));
         }
 
         // Data : 개수^시각 (표 속성 NAME, SourcePinSample.SaveTrafficData)
@@ -117,14 +119,14 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                 LstWIP.Add(new WIPViewModel(fileIndex.ToString(), name, SimSec(v[1]), int.Parse(v[0])));
         }
 
-        // Data : 시각^투입수^배출수 (표 속성 HEADER)
+        // Data : 투입수^배출수^시각 (표 속성 NAME : PortEquipment, IROCV.SaveTrafficData)
         private void LoadEQPInOutPartNum(int fileIndex, XmlReader xr)
         {
-            string name = xr.GetAttribute(SimResultDBManager.UTIL_LOG_COL.HEADER.ToString());
+            string name = xr.GetAttribute(SimResultDBManager.TRAFFIC_LOG_COL.NAME.ToString());
             foreach (var v in ReadDataRows(xr))
             {
-                _lstEQPInPart.Add(new EQPInPartNumViewModel(fileIndex.ToString(), name, int.Parse(v[1]), SimSec(v[0])));
-                _lstEQPOutPart.Add(new EQPOutPartNumViewModel(fileIndex.ToString(), name, int.Parse(v[2]), SimSec(v[0])));
+                _lstEQPInPart.Add(new EQPInPartNumViewModel(fileIndex.ToString(), name, int.Parse(v[0]), SimSec(v[2])));
+                _lstEQPOutPart.Add(new EQPOutPartNumViewModel(fileIndex.ToString(), name, int.Parse(v[1]), SimSec(v[2])));
             }
         }
 

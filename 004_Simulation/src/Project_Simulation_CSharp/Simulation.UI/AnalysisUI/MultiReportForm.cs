@@ -139,8 +139,8 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
             loadXML(FilePathes);
             this.LookAndFeel.UseDefaultLookAndFeel = false;
             this.LookAndFeel.SetSkinStyle("Classic");
-            this.timeEdit1.EditValue = this.LstSimTimes.Min(x => x.Value.Item1.Date);
-            this.timeEdit2.EditValue = this.LstSimTimes.Max(x => x.Value.Item1.Date.AddDays(1));
+            this.timeEdit1.EditValue = this.LstSimTimes.Min(x => x.Value.Item1);
+            this.timeEdit2.EditValue = this.LstSimTimes.Max(x => x.Value.Item2);
         }
 
         public void ClearChart()
@@ -286,12 +286,14 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                                     LstAGVUtil.AddRange(LoadUtilData(Fileindex, xmlReader));
                                     break;
                                 case RESULT_TABLE_TYPE.OHTUTIL:
+                                case RESULT_TABLE_TYPE.OHT_UTIL: // Oht.SaveTrafficData
                                     LstOHTUtil.AddRange(LoadUtilData(Fileindex, xmlReader));
                                     break;
                                 case RESULT_TABLE_TYPE.LFTUTIL:
                                     LstLFTUtil.AddRange(LoadUtilData(Fileindex, xmlReader));
                                     break;
                                 case RESULT_TABLE_TYPE.EQPUTIL:
+                                case RESULT_TABLE_TYPE.EQP_UTIL: // PortEquipment.SaveTrafficData
                                     LstEQPUtil.AddRange(LoadUtilData(Fileindex, xmlReader));
                                     break;
                                 case RESULT_TABLE_TYPE.CRAUTIL:
@@ -299,6 +301,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                                     break;
 
                                 case RESULT_TABLE_TYPE.PT_PART_TYPE:
+                                case RESULT_TABLE_TYPE.EQP_PART: // PortEquipment.SaveTrafficData
                                     LstEQPPartPT.AddRange(LoadUtilPartData(Fileindex, xmlReader));
                                     break;
 
@@ -315,12 +318,15 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                                     LoadOHTCMD(Fileindex, xmlReader);
                                     break;
                                 case RESULT_TABLE_TYPE.SPEED:
+                                case RESULT_TABLE_TYPE.OHT_SPD: // Oht.SaveTrafficData
                                     LstOHTSpeed.AddRange(LoadSpeedData(Fileindex, xmlReader));
                                     break;
                                 case RESULT_TABLE_TYPE.DEADLOCK:
                                     LoadAGVDEADLOCK(Fileindex, xmlReader);
                                     break;
                                 case RESULT_TABLE_TYPE.AGV_TRS_PART:
+                                case RESULT_TABLE_TYPE.TRF_AGV: // AgvRailLine.SaveTrafficData
+                                case RESULT_TABLE_TYPE.TRF_CON: // Conveyor.SaveTrafficData
                                     LoadTRSPart_AGV(Fileindex, xmlReader);
                                     break;
                                 case RESULT_TABLE_TYPE.WIP:
@@ -328,6 +334,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                                     break;
 
                                 case RESULT_TABLE_TYPE.EQP_INOUT:
+                                case RESULT_TABLE_TYPE.EQP: // PortEquipment, IROCV.SaveTrafficData
                                     LoadEQPInOutPartNum(Fileindex, xmlReader);
                                     break;
 
@@ -337,6 +344,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                                     break;
 
                                 case RESULT_TABLE_TYPE.AGVNETWORK:
+                                case RESULT_TABLE_TYPE.AGV_NETWORK: // AgvRailLine.SaveNetwork
                                     LoadAGVNetwork(Fileindex, xmlReader);
                                     break;
 

@@ -192,9 +192,9 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
 
                     if (agvlog.Count != 0)
                     {
-                        SummaryELEMENTS.AddRange(GetAgvSummaries(new List<ReportViewModel>(agvlog.FindAll(x => (AGV_LOG_TYPE)Enum.Parse(typeof(AGV_LOG_TYPE), x.LogType) == AGV_LOG_TYPE.Moving)), "#" + FileName + "_" + agvName + "_" + AGV_LOG_TYPE.Moving.ToString()));
+                        SummaryELEMENTS.AddRange(GetAgvSummaries(new List<ReportViewModel>(agvlog.FindAll(x => x.LogType == AGV_LOG_TYPE.Moving.ToString())), "#" + FileName + "_" + agvName + "_" + AGV_LOG_TYPE.Moving.ToString()));
 
-                        SummaryELEMENTS.AddRange(GetAgvSummaries(new List<ReportViewModel>(agvlog.FindAll(x => (AGV_LOG_TYPE)Enum.Parse(typeof(AGV_LOG_TYPE), x.LogType) == AGV_LOG_TYPE.Charged)), "#" + FileName + "_" + agvName + "_" + OHT_LOG_TYPE.Charged.ToString()));
+                        SummaryELEMENTS.AddRange(GetAgvSummaries(new List<ReportViewModel>(agvlog.FindAll(x => x.LogType == AGV_LOG_TYPE.Charged.ToString())), "#" + FileName + "_" + agvName + "_" + OHT_LOG_TYPE.Charged.ToString()));
 
 
                         foreach (var model in agvlog)

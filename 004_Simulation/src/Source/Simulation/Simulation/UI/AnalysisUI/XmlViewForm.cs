@@ -35,6 +35,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
             InitializeComponent();
             InitializeReportForm();
             InitializecomboBoxEdits();
+            CreateHandle(); // 읽기가 끝나면 BeginInvoke 로 이 창의 (UI) 스레드에서 표를 보임
             LoadXml(filePaths);
         }
         public async void LoadXml(string filePaths)
@@ -64,13 +65,14 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
         private async Task LoadRawXml(string path)
         {
             XmlDataSet = new DataSet();
+            List<string> tableNames = new List<string>();
             SplashScreenManager.Default.SendCommand(SplashScreenForm.SplashScreenCommand.XmlLoad, new SplashCommandArgs(50, " Load..."));
             XmlReaderSettings readerSettings = new XmlReaderSettings() { Async = true };
 
             using (XmlReader xr = XmlReader.Create(path, readerSettings))
             {
                 xr.MoveToContent();
-                while (await xr.ReadAsync())
+                while (await xr.ReadAsync().ConfigureAwait(false)) // 읽기는 스레드 풀에서 이어질 수 있어 컨트롤은 끝에 BeginInvoke 로
                 {
                     if (xr.IsStartElement() && xr.Depth >= 2 && xr.AttributeCount > 0)
                     {
@@ -82,9 +84,14 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                                 LoadLogTpe(xr);
                                 break;
                             case SimResultDBManager.RESULT_TABLE_TYPE.SimTime:
+                            case SimResultDBManager.RESULT_TABLE_TYPE.SIM_TIME: // SimResultDBManager.SaveResultXml
                                 SetSimTime(xr);
                                 break;
                             case SimResultDBManager.RESULT_TABLE_TYPE.Vehicle:
+                            case SimResultDBManager.RESULT_TABLE_TYPE.EQP_UTIL: // PortEquipment : 상태^시작^끝
+                            case SimResultDBManager.RESULT_TABLE_TYPE.EQP_PART: // PortEquipment : Part^시작^끝
+                            case SimResultDBManager.RESULT_TABLE_TYPE.OHT_UTIL: // Oht : 상태^시작^끝
+                            case SimResultDBManager.RESULT_TABLE_TYPE.OHT_SPD: // Oht : 평균속도^시작^끝
                                 SetUtil(xr);
                                 break;
                             case SimResultDBManager.RESULT_TABLE_TYPE.TB:
@@ -112,12 +119,15 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                                 SetAGVDeadLock(xr);
                                 break;
                             case SimResultDBManager.RESULT_TABLE_TYPE.ETC_STOCKER:
+                            case SimResultDBManager.RESULT_TABLE_TYPE.TRF_CON: // Conveyor : 시각
+                            case SimResultDBManager.RESULT_TABLE_TYPE.TRF_AGV: // AgvRailLine : 시각
                                 SetTRSPart(xr);
                                 break;
                             case SimResultDBManager.RESULT_TABLE_TYPE.WIP:
                                 SetWIP(xr);
                                 break;
                             case SimResultDBManager.RESULT_TABLE_TYPE.EQP_INOUTNUM:
+                            case SimResultDBManager.RESULT_TABLE_TYPE.EQP: // PortEquipment, IROCV : 투입수^배출수^시각
                                 SetEQPInOutPartNum(xr);
                                 break;
                             case SimResultDBManager.RESULT_TABLE_TYPE.PART_LOG:
@@ -125,6 +135,10 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                                 break;
                             case SimResultDBManager.RESULT_TABLE_TYPE.VH_NETWORK:
                                 LoadAGVNetwork(xr);
+                                break;
+                            case SimResultDBManager.RESULT_TABLE_TYPE.AGV_NETWORK:
+                            case SimResultDBManager.RESULT_TABLE_TYPE.OHT_NETWORK:
+                                SetLineNetwork(xr);
                                 break;
                             case SimResultDBManager.RESULT_TABLE_TYPE.ACC:
                                 break;
@@ -136,15 +150,21 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                                 break;
                         }
 
-                        if (!comboBoxEdit1.Properties.Items.Contains(xr.Name))
+                        if (!tableNames.Contains(xr.Name))
                         {
-                            comboBoxEdit1.Properties.Items.Add(xr.Name);
+                            tableNames.Add(xr.Name);
                         }
                     }
                 }
             }
             SplashScreenManager.Default.SendCommand(SplashScreenForm.SplashScreenCommand.Complete, 100);
-            comboBoxEdit1.SelectedIndex = 1;
+            BeginInvoke((Action)(() =>
+            {
+                tableNames.ForEach(x => comboBoxEdit1.Properties.Items.Add(x));
+                timeEdit1.EditValue = SimST;
+                timeEdit2.EditValue = SimET;
+                comboBoxEdit1.SelectedIndex = 1;
+            }));
         }
 
 
@@ -272,6 +292,30 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
             table.Rows.Add(LogType, type, x, y, z, sx, sy, sz);
 
         }
+
+        /// <summary>
+        /// AgvRailLine, OhtRailLine.SaveNetwork : 라인 하나가 속성만 있는 요소 하나 (ID, NAME, 시작·끝 좌표)
+        /// </summary>
+        private void SetLineNetwork(XmlReader xr)
+        {
+            string tableName = xr.Name;
+            DataTable table;
+            if (CopyDataSet.Tables.Contains(tableName))
+            {
+                table = CopyDataSet.Tables[tableName];
+            }
+            else
+            {
+                table = new DataTable();
+                table.TableName = tableName;
+                table.Columns.Add(SimResultDBManager.AGV_NETWORK_COL.ID.ToString());
+                foreach (string col in Enum.GetNames(typeof(SimResultDBManager.OHT_NETWORK_COL)))
+                    table.Columns.Add(col);
+                CopyDataSet.Tables.Add(table);
+            }
+
+            table.Rows.Add(table.Columns.Cast<DataColumn>().Select(c => (object)xr.GetAttribute(c.ColumnName)).ToArray());
+        }
         private void SetUtil(XmlReader xr)
         {
             string tableName = xr.Name;
@@ -297,7 +341,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                 CopyDataSet.Tables.Add(table);
             }
 
-            string vehicleID = xr.GetAttribute(SimResultDBManager.UTIL_LOG_COL.HEADER.ToString());
+            string vehicleID = xr.GetAttribute(SimResultDBManager.UTIL_LOG_COL.HEADER.ToString()) ?? xr.GetAttribute(SimResultDBManager.TRAFFIC_LOG_COL.NAME.ToString());
             int lineIdx = 0;
             if (tableName == SimResultDBManager.RESULT_TABLE_TYPE.TB.ToString())
             {
@@ -439,7 +483,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                 CopyDataSet.Tables.Add(table);
             }
 
-            string id = xr.GetAttribute(SimResultDBManager.TRAFFIC_LOG_COL.ID.ToString());
+            string id = xr.GetAttribute(SimResultDBManager.TRAFFIC_LOG_COL.ID.ToString()) ?? xr.GetAttribute(SimResultDBManager.TRAFFIC_LOG_COL.NAME.ToString());
 
             while (xr.Read())
             {
@@ -490,7 +534,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
 
 
             string id = xr.GetAttribute(SimResultDBManager.TRAFFIC_LOG_COL.ID.ToString());
-            int trsID = int.Parse(xr.GetAttribute(SimResultDBManager.TRAFFIC_LOG_COL.SMEMA_STATE.ToString()));
+            int trsID = Convert.ToInt32(xr.GetAttribute(SimResultDBManager.TRAFFIC_LOG_COL.SMEMA_STATE.ToString())); // 라인(TRF_*)의 표에는 없음 : 0
 
 
             while (xr.Read())
@@ -587,7 +631,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                 CopyDataSet.Tables.Add(table);
             }
 
-            string id = xr.GetAttribute(SimResultDBManager.TRAFFIC_LOG_COL.ID.ToString());
+            string id = xr.GetAttribute(SimResultDBManager.TRAFFIC_LOG_COL.ID.ToString()) ?? xr.GetAttribute(SimResultDBManager.TRAFFIC_LOG_COL.NAME.ToString());
 
             while (xr.Read())
             {
@@ -688,17 +732,15 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
             string logType = xr.GetAttribute("NAME");
             DateTime result = DateTime.ParseExact(xr.GetAttribute(SimResultDBManager.RESULT_TIME_COL.VALUE.ToString()), "yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
 
-            if (logType == SimResultDBManager.RESULT_TIME_LOW.lowTime.ToString())
+            if (logType == SimResultDBManager.RESULT_TIME_LOW.lowTime.ToString() || logType == SimResultDBManager.RESULT_TIME_LOW.SIMULATION_START_TIME.ToString())
             {
                 SimST = result;
-                timeEdit1.EditValue = SimST;
             }
 
 
             else
             {
                 SimET = result;
-                timeEdit2.EditValue = SimET;
             }
 
             table.Rows.Add(logType, result);
@@ -763,6 +805,10 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
             switch (tableType)
             {
                 case SimResultDBManager.RESULT_TABLE_TYPE.Vehicle:
+                case SimResultDBManager.RESULT_TABLE_TYPE.EQP_UTIL:
+                case SimResultDBManager.RESULT_TABLE_TYPE.EQP_PART:
+                case SimResultDBManager.RESULT_TABLE_TYPE.OHT_UTIL:
+                case SimResultDBManager.RESULT_TABLE_TYPE.OHT_SPD:
                     columnName = SimResultDBManager.UTIL_LOG_COL.ENDTIME.ToString();
                     break;
                 case SimResultDBManager.RESULT_TABLE_TYPE.TB:
@@ -787,6 +833,8 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                     columnName = SimResultDBManager.COMMAND_LOG_COL.END_TIME.ToString();
                     break;
                 case SimResultDBManager.RESULT_TABLE_TYPE.ETC_STOCKER:
+                case SimResultDBManager.RESULT_TABLE_TYPE.TRF_CON:
+                case SimResultDBManager.RESULT_TABLE_TYPE.TRF_AGV:
                     columnName = SimResultDBManager.TRAFFIC_LOG_COL.CUR_TIME.ToString();
                     break;
                 case SimResultDBManager.RESULT_TABLE_TYPE.TRS:
@@ -796,6 +844,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                     columnName = SimResultDBManager.TRAFFIC_LOG_COL.CUR_TIME.ToString();
                     break;
                 case SimResultDBManager.RESULT_TABLE_TYPE.EQP_INOUTNUM:
+                case SimResultDBManager.RESULT_TABLE_TYPE.EQP:
                     columnName = SimResultDBManager.TRAFFIC_LOG_COL.CUR_TIME.ToString();
                     break;
                 case SimResultDBManager.RESULT_TABLE_TYPE.WIP:
@@ -819,8 +868,6 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                 case SimResultDBManager.RESULT_TABLE_TYPE.STG:
                     break;
                 case SimResultDBManager.RESULT_TABLE_TYPE.PORT:
-                    break;
-                case SimResultDBManager.RESULT_TABLE_TYPE.EQP:
                     break;
             }
 
