@@ -79,6 +79,7 @@ namespace Jalvatia.Simulation.UI
         {
             SetModelUI(false);
             ribbonPageGroup7.ItemLinks.Add(barButtonItemEditor); // 편집기(Editor) 는 어느 그룹에도 없어 Files 에 둔다
+            barButtonItem8.Visibility = DevExpress.XtraBars.BarItemVisibility.Always; // RawData View (XmlViewForm) 는 이 버튼 말고 여는 곳이 없다
         }
 
         private void MainFrame_Shown(object sender, EventArgs e)
@@ -370,6 +371,8 @@ namespace Jalvatia.Simulation.UI
             if (seedOn)
                 FactoryManager.SetRandomSeed(seed);
 
+            SimEngine.Instance.StartDateTime = SimStartTime; // 결과 DB 의 RESULT_TIME 은 이번 실행의 시작·끝 (결과 DB 는 엔진이 시작하기 전에 만듦)
+            SimEngine.Instance.EndDateTime = SimEndTime;
             ModelManager.Instance.SimResultDBManager.InitResultFile(); // MES 로그가 쌓일 결과 DB (Result 그룹의 Save 는 숨겨져 있음)
             ModelManager.Instance.EnginePauseNode.StopWatchSimTime.Restart();
             _ = Simulator.Instance.Run(ModelManager.Instance.SimNodes.Values.ToList(), SimStartTime, SimEndTime);
