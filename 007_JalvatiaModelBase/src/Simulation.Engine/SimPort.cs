@@ -38,11 +38,12 @@ namespace Simulation.Engine
         }
 
         /// <summary>
-        /// 노드의 포트 번호 (0: Inport)
+        /// 차량(Oht)이 TXNode 절차로 쓰는 이름: RECEIVE 는 받는 노드의 ENTER (레일 진입, 내려놓기),
+        /// LOAD 는 싣는 노드에 부품을 청하는 REQUEST (노드가 ENTER 로 넘김), PRESENT 는 내려놓을 노드에 도착 알림 ARRIVE
         /// </summary>
-        public const int PORT_INDEX_RECEIVE = 0;
-        public const int PORT_INDEX_LOAD = 1;
-        public const int PORT_INDEX_PRESENT = 2;
+        public const int PORT_INDEX_RECEIVE = (int)PORT_TYPE.ENTER;
+        public const int PORT_INDEX_LOAD = (int)PORT_TYPE.REQUEST;
+        public const int PORT_INDEX_PRESENT = (int)PORT_TYPE.ARRIVE;
 
         private int _portType;
         private SimObj _object;

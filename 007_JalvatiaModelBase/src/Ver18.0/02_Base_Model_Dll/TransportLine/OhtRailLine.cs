@@ -665,6 +665,17 @@ namespace Jalvatia.Model.Base
             }
         }
 
+        /// <summary>A link from the station also joins the station itself to the node (as ModelManager.ConLink does): MCS_GARDETRA and the Oht read the station's OutLinkNodes.</summary>
+        public override void ConnectNode(SimNode toNode)
+        {
+            base.ConnectNode(toNode);
+            if (toNode is TXNode node)
+            {
+                AddOutLinkNode(node);
+                node.AddInLinkNode(this);
+            }
+        }
+
         public override void ExternalFunction(TimeSpan simTime, SimPort port)
         {
             if (port.PortType == (int)PortType.INPUT)
