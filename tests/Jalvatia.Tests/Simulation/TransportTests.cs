@@ -51,8 +51,8 @@ namespace Jalvatia.Tests.Simulation
             mm.AddNode(new Link(id, "L" + id) { FromID = from.ID, ToID = to.ID });
         }
 
-        /// <summary>Open File, Play for 20 minutes and the control panel's save at the end; then each part went in at IN_BUF and out at EQP, and MR_LOG and COMMAND_LOG hold the transport.</summary>
-        private static void RunAndAssertDelivered(string path, string csName)
+        /// <summary>Open File, Play for 20 minutes and the control panel's save at the end; then each part went in at IN_BUF and out at EQP, and MR_LOG and COMMAND_LOG hold the transport (a conveyor makes no commands).</summary>
+        private static void RunAndAssertDelivered(string path, string csName, bool commands = true)
         {
             using (var frame = new MainFrame())
             {
@@ -68,7 +68,7 @@ namespace Jalvatia.Tests.Simulation
                 Assert.Equal(parts.Select(p => ("IN_BUF", "EQP", p)), Rows("MR_LOG").Select(x => ((string)x["FROM_NODE_NAME"], (string)x["TO_NODE_NAME"], Convert.ToInt32(x["PART_ID"]))));
                 var carried = Rows("COMMAND_LOG").Where(x => (string)x["PART_NAME"] != "MHSPart"); // not the commands with no part (to a rest station)
                 Assert.All(carried, x => Assert.StartsWith(csName, (string)x["CS_NAME"]));
-                Assert.Equal(parts, carried.Select(x => Convert.ToInt32(x["PART_ID"])).Distinct());
+                Assert.Equal(commands ? parts : new List<int>(), carried.Select(x => Convert.ToInt32(x["PART_ID"])).Distinct());
             }
         }
 
@@ -94,6 +94,23 @@ namespace Jalvatia.Tests.Simulation
             });
 
             RunAndAssertDelivered(path, "ACS");
+        }
+
+        [Fact]
+        public void Conveyor_CarriesThePartsFromTheInputBufferToTheEquipment()
+        {
+            string path = SaveModel(mm =>
+            {
+                var p1 = new ConveyorPoint(20, "CP1") { PosVec3 = new PVector3(0, 0, 0), LayerName = "0" };
+                var p2 = new ConveyorPoint(21, "CP2") { PosVec3 = new PVector3(10000, 0, 0), LayerName = "0" };
+                var conveyor = new Conveyor(22, "C1", 10, p1, p2, CONVEYOR_TYPE.GENERAL, CONVEYOR_MOVE_TYPE.BELT, 0, 0, 0, 0, 500, PART_ATTACHMENT.RIGID) { Speed = 1000, LayerName = "0" };
+                foreach (var node in new TXNode[] { p1, p2, conveyor })
+                    mm.AddNode(node);
+                Link(mm, 23, mm.SimNodes[10], conveyor);
+                Link(mm, 24, conveyor, mm.SimNodes[11]);
+            });
+
+            RunAndAssertDelivered(path, "CCS", commands: false);
         }
     }
 }

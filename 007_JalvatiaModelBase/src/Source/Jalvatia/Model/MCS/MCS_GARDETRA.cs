@@ -1628,7 +1628,8 @@ namespace Jalvatia.Model.Base
 
         private bool GetRoute(TXNode startNode, TXNode endNode, out List<TXNode> route, HashSet<uint> visited)
         {
-            if (base.GetRoute(startNode, endNode, out route) || _lstDijkNode == null || !visited.Add(startNode.ID))
+            bool found = base.GetRoute(startNode, endNode, out route);
+            if (found && !route.OfType<Conveyor>().Any() || _lstDijkNode == null || !visited.Add(startNode.ID)) // 컨베이어를 지나는 경로도 NW 망에서 : CCS 는 진입, 진출 컨베이어를 읽음
                 return route != null && route.Count > 0;
 
             foreach (NWNode startNW in _lstDijkNode.Where(x => x.OriID == startNode.ID && x.OutLinkNodes.Count > 0).ToList())
@@ -1647,7 +1648,7 @@ namespace Jalvatia.Model.Base
                     return true;
                 }
             }
-            return false;
+            return found;
         }
 
         public void AlarmArriveEntity(Time simTime, SubCS cs, Station StartS, Part part, TXNode loadNode, bool isLast = false)

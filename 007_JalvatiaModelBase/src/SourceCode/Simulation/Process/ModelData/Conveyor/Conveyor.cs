@@ -16,6 +16,7 @@ namespace Jalvatia.Model.Base
 {
     public partial class Conveyor : TransportLine
     {
+        [Storable(true)]
         private CONVEYOR_MOVE_TYPE _moveType;
 
         #region 물류파트 컨베이어 관련
@@ -24,10 +25,12 @@ namespace Jalvatia.Model.Base
         private PART_TYPE _requiredPType;
         private Part _requiredPart;
 
+        [Storable(true)]
         private double _minPartIntervalLen;
         private Dictionary<uint, double> _dicFrontLen;
 
         //FIXED_INTERVAL만 쓰는 변수
+        [Storable(true)]
         private double _intervalSize;
 
         private List<Event> _reservedEvt;
@@ -38,8 +41,11 @@ namespace Jalvatia.Model.Base
         private double _accel;
         private double _decel;
 
+        [Storable(true)]
         private double _stopingSpace;
+        [Storable(true)]
         private double _inductionSpace;
+        [Storable(true)]
         private double _width;
 
         private Color _color;
