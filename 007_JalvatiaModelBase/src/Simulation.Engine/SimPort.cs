@@ -31,7 +31,7 @@ namespace Simulation.Engine
         public static class PORT_EXT
         {
             public const int START_SHUTTLE_MOVE = 2001;
-            public const int REMOVE_COMMAND = 2002;
+            public const int REMOVE_COMMAND = Jalvatia.Model.Base.GARDETRA_PortType.DATA_REQUEST; // SHCS 의 명령 배차 : MCS_GARDETRA 가 명령을 넣고 보내는 DATA_REQUEST
             public const int ARRIVE_STORAGE = 2003;
             public const int LINEINFO_READY_SEND = 2004;
             public const int REQ_OUTLINE = 2005;

@@ -95,5 +95,51 @@ namespace Jalvatia.Tests.Simulation
 
             RunAndAssertDelivered(path, "ACS");
         }
+
+        [Fact]
+        public void Person_CarriesThePartsFromTheInputBufferToTheEquipment()
+        {
+            string path = SaveModel(mm =>
+            {
+                var p1 = new PersonPoint(20, "P1") { PosVec3 = new PVector3(0, 0, 0), LayerName = "0" };
+                var p2 = new PersonPoint(21, "P2") { StationType = STATION_TYPE.STANDBY, PosVec3 = new PVector3(10000, 0, 0), LayerName = "0" };
+                var line = new PersonLine(22, "W1") { IsTwoWay = true };
+                line.Initialize4StartEndPoint(p1, p2);
+                var s1 = new PersonStation { ID = 23, Name = "S1", Line = line, Length = 2000, LayerName = "0" };
+                var s2 = new PersonStation { ID = 24, Name = "S2", Line = line, Length = 8000, LayerName = "0" };
+                foreach (var node in new TXNode[] { p1, p2, line, s1, s2 })
+                {
+                    node.LstBay.Add("B1");
+                    mm.AddNode(node);
+                }
+                line.AddStation(s1);
+                line.AddStation(s2);
+                Link(mm, 25, mm.SimNodes[10], s1);
+                Link(mm, 26, s2, mm.SimNodes[11]);
+                mm.Person_TypeList["T1"] = new VehicleTypeSpec(VEHICLETYPE.PERSON);
+                mm.BayToInformation = new List<BayInformation> { new BayInformation("B1", 1, "T1", 1, VEHICLETYPE.PERSON, 0) };
+            });
+
+            RunAndAssertDelivered(path, "PCS");
+        }
+
+        [Fact]
+        public void Shuttle_CarriesThePartsFromTheInputBufferToTheEquipment()
+        {
+            string path = SaveModel(mm =>
+            {
+                var p1 = new ShuttleRailPoint(20, "P1") { StartPort = true, GenShuttleType = "T1", PosVec3 = new PVector3(0, 0, 0), LayerName = "0" };
+                var p2 = new ShuttleRailPoint(21, "P2") { PosVec3 = new PVector3(10000, 0, 0), LayerName = "0" };
+                var line = new ShuttleRailLine(22, "R1") { IsTwoWay = true };
+                line.Initialize4StartEndPoint(p1, p2);
+                foreach (var node in new TXNode[] { p1, p2, line })
+                    mm.AddNode(node);
+                Link(mm, 25, mm.SimNodes[10], p1);
+                Link(mm, 26, p2, mm.SimNodes[11]);
+                mm.Shuttle_TypeList["T1"] = new VehicleTypeSpec(VEHICLETYPE.SHUTTLE);
+            });
+
+            RunAndAssertDelivered(path, "SHCS");
+        }
     }
 }

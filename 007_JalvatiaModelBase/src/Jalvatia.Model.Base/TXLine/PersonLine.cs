@@ -31,5 +31,19 @@ namespace Jalvatia.Model.Base
         public PersonStation() { }
 
         public new PersonLine Line { get { return base.Line as PersonLine; } set { base.Line = value; } }
+
+        /// <summary>A person loads and unloads at the station itself (PCS, MCS_GARDETRA read its link nodes, as AgvRailLineStation's), not at its line.</summary>
+        public override void ConnectNode(SimNode toNode)
+        {
+            AddOutLinkNode((TXNode)toNode);
+            ((TXNode)toNode).AddInLinkNode(this);
+        }
+
+        /// <summary>A part arrives at the station: PCS asks MCS for its command (as AgvRailLineStation asks ACS).</summary>
+        public override void ExternalFunction(Time simTime, SimPort port)
+        {
+            if (port.PortType == (int)SimPort.PORT_TYPE.ARRIVE)
+                (CS as PCS).AlarmArriveEntity(simTime, this, port.Object as Part, port.FromNode as TXNode);
+        }
     }
 }

@@ -32,5 +32,19 @@ namespace Jalvatia.Model.Base
 
         /// <summary>The node (a ReelSplitter) the point belongs to.</summary>
         public uint ParentID { get; set; }
+
+        /// <summary>A shuttle loads and unloads at the point itself (SHCS's stations are its points), not at its lines.</summary>
+        public override void ConnectNode(SimNode toNode)
+        {
+            AddOutLinkNode((TXNode)toNode);
+            ((TXNode)toNode).AddInLinkNode(this);
+        }
+
+        /// <summary>A part arrives at the point: SHCS asks MCS for its command.</summary>
+        public override void ExternalFunction(Time simTime, SimPort port)
+        {
+            if (port.PortType == (int)SimPort.PORT_TYPE.ARRIVE)
+                (CS as SHCS).AlarmArriveEntity(simTime, this, port.Object as Part, port.FromNode as TXNode);
+        }
     }
 }

@@ -32,7 +32,16 @@ namespace Jalvatia.Model.Base
 
     public enum UserPortCase { REST_STATE_START = 60, PROCESSING_SAVE, GEN_PART, ENTER, RETURN, REST_STATE_END, RETURN_PART }
 
-    public enum EVENT_CASE { DEFAULT_ENTER = 70, START_LOAD, VEHICLE_GET_ENTITY_REQUEST, DEFAULT_REQUEST, ROTATION_COMPLETE, COMPLETE_UNLOAD, COMPLETE_LOAD, UNLOAD, ROTATION_REQEUST }
+    /// <summary>
+    /// A person (Person) hands a part over with the TXNode protocol: it asks the load node for the part (COMPLETE_UNLOAD is
+    /// REQUEST), offers it to the unload node (DEFAULT_REQUEST is ARRIVE) and gives it on the node's request (VEHICLE_GET_ENTITY_REQUEST
+    /// is ENTER) when its unloading is done (COMPLETE_LOAD, the INT_PORT.COMPLETE_UNLOAD it schedules); PCS's PATH_CALCULATED starts it (UNLOAD).
+    /// </summary>
+    public enum EVENT_CASE
+    {
+        DEFAULT_ENTER = 70, START_LOAD, VEHICLE_GET_ENTITY_REQUEST = SimPort.PORT_TYPE.ENTER, DEFAULT_REQUEST = SimPort.PORT_TYPE.ARRIVE, ROTATION_COMPLETE = 74,
+        COMPLETE_UNLOAD = SimPort.PORT_TYPE.REQUEST, COMPLETE_LOAD = INT_PORT.COMPLETE_UNLOAD, UNLOAD = EXTERNAL_PORTTYPE.PATH_CALCULATED, ROTATION_REQEUST = 78
+    }
 
     public static class OHT_EVT
     {
@@ -56,11 +65,16 @@ namespace Jalvatia.Model.Base
         public const int FB_FAILURE = 151;
     }
 
-    public enum INT_EVT_TYPE { EVT_UNLOAD = 160, EVT_STRIGHTENED, EVT_COMPLETE_LOAD, EVT_PICKED_UP }
+    /// <summary>
+    /// A shuttle (Shuttle) hands a part over with the TXNode protocol: it asks the load node for the part (EVT_PICKED_UP is
+    /// REQUEST), offers it to the unload node (EXT_EVT_TYPE.EVT_ARRIVE is ARRIVE) and gives it on the node's request (EVT_LEAVED
+    /// is ENTER); SHCS's START_SHUTTLE_MOVE starts it (RT_EVT_TYPE.EVT_ARRIVE).
+    /// </summary>
+    public enum INT_EVT_TYPE { EVT_UNLOAD = 160, EVT_STRIGHTENED, EVT_COMPLETE_LOAD, EVT_PICKED_UP = SimPort.PORT_TYPE.REQUEST }
 
-    public enum RT_EVT_TYPE { EVT_LEAVED = 165, EVT_ARRIVE, EVT_READYTO_START }
+    public enum RT_EVT_TYPE { EVT_LEAVED = SimPort.PORT_TYPE.ENTER, EVT_ARRIVE = SimPort.PORT_EXT.START_SHUTTLE_MOVE, EVT_READYTO_START = 167 }
 
-    public enum EXT_EVT_TYPE { EVT_ARRIVE = 170 }
+    public enum EXT_EVT_TYPE { EVT_ARRIVE = SimPort.PORT_TYPE.ARRIVE }
 
     public enum StockerRailPortTypes { Request = 180 }
 
@@ -79,7 +93,7 @@ namespace Jalvatia.Model.Base
 
     public enum EXTERNAL_PORT { RESUME_MOVING = 200, ARRIVING_TO_SENSOR }
 
-    public enum EXTERNAL_PORTTYPE { PATH_CALCULATED = 205, COMMAND_COMPLETED, SET_COMMANDS }
+    public enum EXTERNAL_PORTTYPE { PATH_CALCULATED = 205, COMMAND_COMPLETED, SET_COMMANDS = GARDETRA_PortType.DATA_REQUEST } // SET_COMMANDS (PCS) : MCS_GARDETRA 가 명령을 넣고 보내는 DATA_REQUEST
 
     public enum INTERNAL_PORT { LEAVING = 210 }
 
