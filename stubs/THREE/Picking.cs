@@ -234,6 +234,9 @@ namespace THREE
 
         private void Hit(Object3D obj, Box3 box, Matrix4 world, int instanceId, List<Intersection> intersects)
         {
+            // an object of zero size (singular matrix) is hit by no ray, as in three.js (its inverse is all zero)
+            if (world.Determinant() == 0)
+                return;
             var inverse = new Matrix4().Invert(world);
             var local = new Ray(ray.origin.Clone(), ray.direction.Clone()).ApplyMatrix4(inverse);
             float? t = local.DistanceToBox(box);

@@ -24,8 +24,6 @@ namespace Jalvatia.Designer
             setting.DropDownItems.Add("Move To Floor", null, (s, e) => MoveToFloor());
             setting.DropDownItems.Add("Bay", null, (s, e) => new BaySettingForm(SelectedNodeReferences, this).Show(this));
             setting.DropDownItems.Add("Schedule", null, (s, e) => new ScheduleSettingForm(this).Show(this));
-            setting.DropDownItems.Add("Part Plan", null, (s, e) => new SetPartPlanForm().Show(this));
-            setting.DropDownItems.Add("OLP", null, (s, e) => new OlpSettingForm(this).Show(this));
             setting.DropDownItems.Add("Smart Link", null, (s, e) => new SmartLinkForm(this).Show(this));
             setting.DropDownItems.Add("Batch Type", null, (s, e) => AddTypeName(new AddBatchTypeForm(BatchTypeList), BatchTypeList, f => ((AddBatchTypeForm)f).BatchTypeName));
             setting.DropDownItems.Add("Device Type", null, (s, e) => AddTypeName(new AddDeviceTypeForm(DeviceTypeList), DeviceTypeList, f => ((AddDeviceTypeForm)f).ModelTypeName));
@@ -48,7 +46,10 @@ namespace Jalvatia.Designer
             if (form.ShowDialog(this) != DialogResult.OK || form.ChangeFloorIndex < 0)
                 return;
             var floor = FormFloorSelect.LstFloorPlan[form.ChangeFloorIndex];
-            foreach (var node in SelectedNodeReferences.SelectMany(x => x.CoupledModels.Prepend(x)).Distinct())
+            var nodes = SelectedNodeReferences.SelectMany(x => x.CoupledModels.Prepend(x)).ToList();
+            foreach (var line in nodes.OfType<RefLine>().ToList()) // 선은 그 두 점, 스테이션들과 함께 옮긴다
+                nodes.AddRange(line.StationList.Concat<Jalvatia.Animation.NodeReference>(new[] { NodeReferenceByID[line.FromPointID], NodeReferenceByID[line.ToPointID] }));
+            foreach (var node in nodes.Distinct())
                 node.Node_Layer = (uint)floor.FloorNum;
         }
 

@@ -258,8 +258,10 @@ namespace Jalvatia.Designer
 
         public void AddPositionsCommand(Vector3 diffPos)
         {
-            if (DESIGNER._selectGroup.Count > 0)
-                CommandHistory.Execute(new SetPositionsCommand(DESIGNER._selectGroup.ToList(), diffPos, this));
+            // 선(RefLine.Move)은 스스로 움직이지 않으므로 선 대신 그 두 점을 옮긴다
+            var ids = DESIGNER._selectGroup.SelectMany(id => NodeReferenceByID.TryGetValue(id, out var node) && node is RefLine line ? new[] { line.FromPointID, line.ToPointID } : new[] { id }).Distinct().ToList();
+            if (ids.Count > 0)
+                CommandHistory.Execute(new SetPositionsCommand(ids, diffPos, this));
         }
 
         /// <summary>

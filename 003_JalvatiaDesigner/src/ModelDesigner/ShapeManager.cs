@@ -25,8 +25,8 @@ namespace Jalvatia.Designer
         public float GetRackWidth => 1f;
         public float GetRackHeight => 1f;
         public float GetRackDepth => 1f;
-        public float GetConvWidth => 0.5f;
-        public float GetConvDistance => 1f;
+        public float GetConvWidth => RefConveyor.Default_Width / 100f; // 컨베이어 기본 크기 (노드 값 / 100)
+        public float GetConvDistance => RefConveyor.Default_Distance / 100f;
         public float GetBufWidth => 1f;
         public float GetBufDepth => 1f;
 
@@ -174,15 +174,21 @@ namespace Jalvatia.Designer
         /// </summary>
         public void AddMargeLineMesh(ModelDesigner editor, RefPoint point, RefLine line1, RefLine line2)
         {
+            void Add(NodeReference node) // 이름 없는 새 노드(선 나누기, 합치기)는 그리기 도구처럼 이름(종류 + 번호)을 붙여 넣는다
+            {
+                if (string.IsNullOrEmpty(node.Name))
+                    node.SetName(node.GetType().Name.Replace("Ref", "") + node.NodeGetOwnID(editor.NodeReferenceByID));
+                editor.AddNodeReference(node);
+            }
             var shape = new Shape(this);
             var pointMesh = shape.GetPointUnit(shape.TwoConColor);
             pointMesh.Position = point.Position / 100f;
             pointMesh.Scale = new Vector3(0.2f, 0.2f, 0.2f);
-            editor.AddNodeReference(point);
+            Add(point);
             SetInstanceMesh(pointMesh, point.ID, shape.TwoConColor, editor.DESIGNER);
             foreach (var line in new[] { line1, line2 })
             {
-                editor.AddNodeReference(line);
+                Add(line);
                 var lineMesh = shape.GetLineUnit(new Color(1, 1, 1));
                 SetInstanceMesh(lineMesh, line.ID, new Color(1, 1, 1), editor.DESIGNER);
                 if (editor.NodeReferenceByID.ContainsKey(line.FromPointID) && editor.NodeReferenceByID.ContainsKey(line.ToPointID))

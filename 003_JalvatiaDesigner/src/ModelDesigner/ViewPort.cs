@@ -75,11 +75,11 @@ namespace Jalvatia.Designer
         }
 
         /// <summary>
-        /// 가운데 버튼으로 끌어 평면도를 옮긴다.
+        /// 가운데 버튼으로 끌어 평면도를 옮긴다. 그리기 도구가 있을 때는 옮기지 않는다 (EQP 등은 가운데 버튼으로 그린다).
         /// </summary>
         private void Pan(MouseEventArgs e)
         {
-            if (e.Button == MouseButtons.Middle)
+            if (e.Button == MouseButtons.Middle && sm.Object == null)
             {
                 var camera = (OrthographicCamera)_camera;
                 float scale = (camera.Right - camera.Left) / Math.Max(1, glControl.Width);
@@ -192,14 +192,22 @@ namespace Jalvatia.Designer
             }
         }
 
+        private HashSet<uint> _syncHidden = new HashSet<uint>();
+
         /// <summary>
         /// 편집기에 없는 노드(지워졌거나 되돌린 노드)의 인스턴스를 숨긴다.
+        /// 도형은 인스턴스를 먼저 만들고 노드를 나중에 넣으므로, 여기서 숨긴 노드가 편집기에 들어오면 다시 보인다.
         /// </summary>
         public void SyncVisible()
         {
             foreach (var id in _Object3DByID.Keys.ToList())
-                if (!_editor.NodeReferenceByID.ContainsKey(id))
+            {
+                bool present = _editor.NodeReferenceByID.ContainsKey(id);
+                if (!present && _syncHidden.Add(id))
                     TempVisibleID(id, false);
+                else if (present && _syncHidden.Remove(id))
+                    TempVisibleID(id, true);
+            }
         }
 
         public void VisibleNodes(List<uint> ids, bool visible)

@@ -13,6 +13,7 @@ namespace Jalvatia.Designer.DataClass.Command
         private Dictionary<uint, (uint, uint)> UndoLineData = new Dictionary<uint, (uint, uint)>();
 
         private Dictionary<uint, (uint, double)> UndoStation = new Dictionary<uint, (uint, double)>();
+        private List<(NodeReference, List<NodeReference>)> UndoGroup = new List<(NodeReference, List<NodeReference>)>(); // 합치며 없앤 그룹과 그 자식들
         private ModelDesigner Designer;
 
         private List<(RefLine, RefLine, THREE.Vector3)> MargeData;
@@ -59,6 +60,8 @@ namespace Jalvatia.Designer.DataClass.Command
 
                     if (line1.ParentID != line2.ParentID)
                     {
+                        if (Designer.NodeReferenceByID.TryGetValue((uint)line2.ParentID, out var group2))
+                            UndoGroup.Add((group2, group2.CoupledModels.ToList()));
                         Designer.LinesGroupCombine(line1.ParentID, line2.ParentID);
                     }
 
@@ -366,6 +369,25 @@ namespace Jalvatia.Designer.DataClass.Command
                         }
                     }
                 }
+
+                // 합친 그룹을 되살리고 그 자식들을 돌려준다
+                foreach (var (group, children) in Enumerable.Reverse(UndoGroup))
+                {
+                    this.Designer.AddNodeReference(group);
+                    this.Designer.DESIGNER._GroupByChildID[group.ID] = new List<uint>();
+                    foreach (var child in children.Where(x => this.Designer.NodeReferenceByID.ContainsKey(x.ID)))
+                    {
+                        if (this.Designer.NodeReferenceByID.TryGetValue((uint)child.ParentID, out var other))
+                            other.CoupledModels.Remove(child);
+                        if (this.Designer.DESIGNER._GroupByChildID.TryGetValue((uint)child.ParentID, out var otherChildren))
+                            otherChildren.Remove(child.ID);
+                        child.ParentID = (int)group.ID;
+                        group.CoupledModels.Add(child);
+                        this.Designer.DESIGNER._GroupByChildID[group.ID].Add(child.ID);
+                        this.Designer.treeSourceBysimId[child.ID].SetParentID(this.Designer.treeSourceBysimId[group.ID].ID, this.Designer);
+                    }
+                }
+                this.Designer.RefrashDataInsertedTreeView();
 
                 if (ReturnValues.Count > 0)
                 {
