@@ -35,6 +35,7 @@ namespace Jalvatia.Model.Base
 
         #region Property
         public string ConnString { get { return _connString; } }
+        public SQLiteConnection Conn { get { return _conn; } } // AI 데이터 파일의 연결 (SQLiteDB 의 연결은 실행 시작에 결과 DB 로 감)
         public string DBPath { get { return _DBPath; } set { _DBPath = value; } }
         public DateTime SimulationStartTime { get; set; }
         public DateTime SimulationEndTime { get; set; }
@@ -89,6 +90,10 @@ namespace Jalvatia.Model.Base
             }
 
             CreateAIDataTables();
+
+            _conn?.Dispose();
+            _conn = null;
+            SQLiteDB.Instance.ConnectDB(ref _connString, ref _DBPath, ref _conn);
         }
 
         private void CreateAIDataTables()

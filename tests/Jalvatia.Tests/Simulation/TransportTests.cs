@@ -72,28 +72,61 @@ namespace Jalvatia.Tests.Simulation
             }
         }
 
+        /// <summary>An AGV rail line in bay B1 whose stations S1 and S2 join IN_BUF to EQ_BUF.</summary>
+        private static void AddAgv(ModelManager mm)
+        {
+            var p1 = new AgvRailPoint(20, "P1", STATION_TYPE.READY) { PosVec3 = new PVector3(0, 0, 0), LayerName = "0" };
+            var p2 = new AgvRailPoint(21, "P2", STATION_TYPE.NONE) { PosVec3 = new PVector3(10000, 0, 0), LayerName = "0" };
+            var line = new AgvRailLine(22, "R1", p1, p2, true);
+            var s1 = new AgvRailLineStation(23, "S1", STATION_TYPE.NONE, line, new PVector3(2000, 0, 0));
+            var s2 = new AgvRailLineStation(24, "S2", STATION_TYPE.NONE, line, new PVector3(8000, 0, 0));
+            foreach (var node in new TXNode[] { p1, p2, line, s1, s2 })
+            {
+                node.LstBay.Add("B1");
+                mm.AddNode(node);
+            }
+            Link(mm, 25, mm.SimNodes[10], s1);
+            Link(mm, 26, s2, mm.SimNodes[11]);
+            mm.AGV_TypeList["T1"] = new VehicleTypeSpec(VEHICLETYPE.AGV);
+            mm.BayToInformation = new List<BayInformation> { new BayInformation("B1", 1, "T1", 1, VEHICLETYPE.AGV, 0) };
+        }
+
         [Fact]
         public void Agv_CarriesThePartsFromTheInputBufferToTheEquipment()
         {
-            string path = SaveModel(mm =>
-            {
-                var p1 = new AgvRailPoint(20, "P1", STATION_TYPE.READY) { PosVec3 = new PVector3(0, 0, 0), LayerName = "0" };
-                var p2 = new AgvRailPoint(21, "P2", STATION_TYPE.NONE) { PosVec3 = new PVector3(10000, 0, 0), LayerName = "0" };
-                var line = new AgvRailLine(22, "R1", p1, p2, true);
-                var s1 = new AgvRailLineStation(23, "S1", STATION_TYPE.NONE, line, new PVector3(2000, 0, 0));
-                var s2 = new AgvRailLineStation(24, "S2", STATION_TYPE.NONE, line, new PVector3(8000, 0, 0));
-                foreach (var node in new TXNode[] { p1, p2, line, s1, s2 })
-                {
-                    node.LstBay.Add("B1");
-                    mm.AddNode(node);
-                }
-                Link(mm, 25, mm.SimNodes[10], s1);
-                Link(mm, 26, s2, mm.SimNodes[11]);
-                mm.AGV_TypeList["T1"] = new VehicleTypeSpec(VEHICLETYPE.AGV);
-                mm.BayToInformation = new List<BayInformation> { new BayInformation("B1", 1, "T1", 1, VEHICLETYPE.AGV, 0) };
-            });
+            RunAndAssertDelivered(SaveModel(AddAgv), "ACS");
+        }
 
-            RunAndAssertDelivered(path, "ACS");
+        /// <summary>Generate AI Data on, the control panel's Play: each transfer the AGV delivered (3 parts, IN_BUF to EQ_BUF) is an AMHS_AI row of the AI data file.</summary>
+        [Fact]
+        public void GenerateAIData_EachDeliveredTransferIsAnAMHS_AIRowOfTheAIDataFile()
+        {
+            string path = SaveModel(AddAgv);
+            using (var frame = new MainFrame())
+            {
+                frame.Show();
+                Assert.True(frame.OpenModel(path));
+                frame.SimEndTime = frame.SimStartTime.AddMinutes(20);
+                frame.GenAIData = true; // as the ribbon's Generate AI Data sets it
+                var panel = new SimControlForm(frame);
+                panel.Show();
+                ((System.Windows.Forms.NumericUpDown)panel.Controls.Find("numericUpDown1", true).Single()).Value = 1000;
+                var play = (System.Windows.Forms.Button)panel.Controls.Find("simpleButton1", true).Single();
+                MainFrameTests.CloseMessageBoxes(() =>
+                {
+                    play.PerformClick();
+                    MainFrameTests.WaitWhile(() => !play.Enabled); // the run ended and the panel saved it
+                });
+                panel.Close();
+            }
+
+            SQLiteDB.Instance.DisconnectDB();
+            SQLiteDB.Instance.SetDBPath(SimDBManager.Instance.DBPath);
+            Assert.True(SQLiteDB.Instance.ConnectDB());
+            var rows = SQLiteDB.Instance.SelectDataTable("AMHS_AI").Rows.Cast<System.Data.DataRow>().ToList();
+            Assert.Equal(3, rows.Count);
+            Assert.All(rows, x => Assert.Equal((10L, 11L), (Convert.ToInt64(x["From_Node"]), Convert.ToInt64(x["To_Node"]))));
+            Assert.All(rows, x => Assert.True((double)x["PreDrive_Time"] >= 0 && (double)x["MainDrive_Time"] > 0 && (double)x["Total_Time"] == (double)x["PreDrive_Time"] + (double)x["MainDrive_Time"]));
         }
     }
 }

@@ -173,10 +173,18 @@ namespace Jalvatia.Database
         /// </summary>
         public void Insert(string tableName, List<object> values)
         {
+            Insert(Conn, tableName, values);
+        }
+
+        /// <summary>
+        /// conn 이 연 파일에 (이 파일 말고 따로 연결을 가진 파일 : AI 데이터)
+        /// </summary>
+        public void Insert(SQLiteConnection conn, string tableName, List<object> values)
+        {
             lock (_lock)
             {
                 string query = "INSERT INTO [" + tableName + "] VALUES (" + string.Join(", ", values.Select((v, i) => "@p" + i)) + ")";
-                using (SQLiteCommand cmd = new SQLiteCommand(query, Conn))
+                using (SQLiteCommand cmd = new SQLiteCommand(query, conn))
                 {
                     for (int i = 0; i < values.Count; i++)
                         cmd.Parameters.AddWithValue("@p" + i, values[i] is Enum ? values[i].ToString() : values[i]);

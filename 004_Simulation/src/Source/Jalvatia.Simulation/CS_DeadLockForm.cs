@@ -10,8 +10,8 @@ namespace Jalvatia.Simulation.UI
     public class CS_DeadLockForm : DevExpress.XtraEditors.XtraForm
     {
         private MainFrame _mainFrame;
-        private NumericUpDown numInterval = new NumericUpDown() { Left = 150, Top = 12, Maximum = 100000, DecimalPlaces = 1 };
-        private NumericUpDown numStandard = new NumericUpDown() { Left = 150, Top = 42, Maximum = 100000, DecimalPlaces = 1 };
+        private NumericUpDown numInterval = new NumericUpDown() { Left = 150, Top = 12, Maximum = 100000, DecimalPlaces = 1, Minimum = 0.1m }; // 0 이면 검사가 같은 시각에 되풀이되어 시간이 멈춤
+        private NumericUpDown numStandard = new NumericUpDown() { Left = 150, Top = 42, Maximum = 100000, DecimalPlaces = 1, Minimum = 0.1m };
         private Button btnOK = new Button() { Text = "OK", Left = 150, Top = 76, DialogResult = DialogResult.OK };
 
         public CS_DeadLockForm(MainFrame mainFrame)

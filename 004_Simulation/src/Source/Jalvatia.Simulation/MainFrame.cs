@@ -578,6 +578,7 @@ namespace Jalvatia.Simulation.UI
         {
             bciRetrieve.Checked = e.Item == bciRetrieve;
             bciDNN.Checked = e.Item == bciDNN;
+            InferenceManager.Instance.SetInferenceType(e.Item == bciRetrieve ? InferenceType.Retrieve : InferenceType.DNN);
         }
 
         private void bbtnStartAI_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)

@@ -91,7 +91,7 @@ namespace Jalvatia.Model.Base
 
     public enum ENTITY_TYPE { }
 
-    public enum InferenceType { }
+    public enum InferenceType { Retrieve, DNN }
 
     public enum PartType { }
 

@@ -338,7 +338,7 @@ namespace Jalvatia.Model.Base
 
             List<object> aIdata = MakeAIDBData(data);
 
-            SQLiteDB.Instance.Insert("AMHS_AI", aIdata);
+            SQLiteDB.Instance.Insert(SimDBManager.Instance.Conn, "AMHS_AI", aIdata);
           
         }
 

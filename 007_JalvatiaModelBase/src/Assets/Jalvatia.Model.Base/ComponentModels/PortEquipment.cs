@@ -155,6 +155,9 @@ namespace Jalvatia.Model.Base
 
             Simulation.Engine.SimPort evt = new Simulation.Engine.SimPort((uint)174, part);
             AddEvt(simTime, evt);
+
+            if (FactoryManager.Instance.MES.GenAIData && FactoryManager.Instance.MES.DicEquipments.ContainsKey(ID)) // Generate AI Data : ToolGroup WIP
+                AIDataManager.Instance.UpdateToolGroupWip(this, 1);
         }
 
         public override void RequestEntity(Simulation.Engine.Time simTime, Simulation.Engine.SimPort port)
@@ -190,6 +193,9 @@ namespace Jalvatia.Model.Base
             OutTraffic();
             Request2EnterArrivedEntities(simTime);
             RecordOutObj(part.ID, simTime);
+
+            if (FactoryManager.Instance.MES.GenAIData && FactoryManager.Instance.MES.DicEquipments.ContainsKey(ID))
+                AIDataManager.Instance.UpdateToolGroupWip(this, -1);
         }
 
         protected void InTraffic()

@@ -262,6 +262,7 @@ namespace Jalvatia.Model.Base
             command.State = COMMAND_STATE.QUEUED;
             if (_dicQueuedCommand.TryAdd(command.Id, command))
                 Mcs.QueuedCommandList.TryAdd(command.Id, command);
+            StoreAIData(simTime, command); // Generate AI Data : MCS 가 만든 운반 명령이 요청됨 (T1)
         }
         public virtual void AddWaitingCommand(Time simTime, VCommand command)
         {

@@ -212,7 +212,7 @@ public partial class SimControlForm : XtraForm
                 randomEditText = randomEdit.Text.Replace(",", "");
             }
 
-            if (_mainFrame.GenAIData)
+            if (_mainFrame.GenAIData && !ModelManager.Instance.EnginePauseNode.IsPause) // 일시정지에서 다시 실행이면 이번 실행의 AI 데이터 파일에 이어 씀
             {
                 AIDataManager.Instance.Initialize();
 
