@@ -12,7 +12,14 @@ namespace Jalvatia.Model.Base
     /// </summary>
     public class StockerCrane : Vehicle
     {
+        private const int ARRIVE_DESTINATION = 447;
+        private const int COMPLETE_LOAD = 448;
+        private const int PUT_DOWN = 449;
+
         private Time _phaseStart;
+        private PVector3 _moveFrom;
+        private Time _moveStart;
+        private Time _moveEnd;
         private bool _isRetrieving;
         private bool _isResting;
 
@@ -45,6 +52,71 @@ namespace Jalvatia.Model.Base
                 StockerRail rail = ModelManager.Instance.SimNodes.Values.OfType<StockerRail>().FirstOrDefault(x => x.EnteredEntities.Contains(this));
                 return rail != null ? rail.ConnectedStocker : null;
             }
+        }
+
+        /// <summary>The SCS has given the crane its command (or the next leg of it): the crane drives to its Destination.</summary>
+        public override void ExternalFunction(Time simTime, SimPort port)
+        {
+            base.ExternalFunction(simTime, port);
+            if (port.PortType != (int)SCS.Port.AFTER_COMMAND)
+                return;
+            _moveFrom = PosVec3;
+            _moveStart = simTime;
+            _moveEnd = simTime + (Speed > 0 ? PVector3.Distance(PosVec3, Destination.PosVec3) / Speed : 0);
+            EvtCalendar.AddEvent(_moveEnd, this, new SimPort(ARRIVE_DESTINATION, this));
+        }
+
+        /// <summary>At its Destination the crane picks the part up from the load node (StopTime), or offers it to the unload node.</summary>
+        public override void InternalFunction(Time simTime, SimPort port)
+        {
+            base.InternalFunction(simTime, port);
+            SCS scs = CS as SCS;
+            VCommand command = Command as VCommand;
+            switch (port.PortType)
+            {
+                case ARRIVE_DESTINATION:
+                    PosVec3 = Destination.PosVec3;
+                    if (EnteredEntities.Count > 0)
+                    {
+                        scs.AddUnloadingCommand(simTime, command);
+                        scs.ArriveCrane4Unload(simTime, command);
+                        break;
+                    }
+                    scs.AddLoadingCommand(simTime, command);
+                    EvtCalendar.AddEvent(simTime + StopTime, this, new SimPort(COMPLETE_LOAD, this));
+                    break;
+                case COMPLETE_LOAD:
+                    scs.AddTransferringCommand(simTime, command);
+                    EnteredEntities.Add(command.Part);
+                    command.Part.SetCurNode(this);
+                    command.LoadNode.ExternalFunction(simTime, new SimPort((int)SimPort.PORT_TYPE.LEAVE, command.Part, this));
+                    scs.AlarmCompleteLoad(simTime, this);
+                    break;
+                case PUT_DOWN:
+                    port.FromNode.ExternalFunction(simTime, new SimPort((int)SimPort.PORT_TYPE.ENTER, port.Object, this));
+                    break;
+            }
+        }
+
+        /// <summary>The unload node asks for the part: the crane puts it down (StopTime) and hands it over (ENTER), as every TXNode does.</summary>
+        public override void RequestEntity(Time simTime, SimPort port)
+        {
+            EvtCalendar.AddEvent(simTime + StopTime, this, new SimPort(PUT_DOWN, port.Object, port.FromNode));
+        }
+
+        /// <summary>The unload node has taken the part: the SCS completes the command.</summary>
+        protected override void Leave(Time simTime, SimPort port)
+        {
+            base.Leave(simTime, port);
+            (CS as SCS).AlarmCompleteUnload(simTime, port.Object as Part, port.FromNode as TXNode);
+        }
+
+        /// <summary>The position on the rail at the time (interpolated while the crane drives).</summary>
+        public override void UpdateAnimationPos()
+        {
+            Time now = SimEngine.Instance.TimeNow;
+            if (Destination != null && now < _moveEnd)
+                PosVec3 = _moveFrom + (Destination.PosVec3 - _moveFrom) * ((now - _moveStart) / (_moveEnd - _moveStart));
         }
 
         /// <summary>A command starts: the rest ends and the crane goes to retrieve the part.</summary>

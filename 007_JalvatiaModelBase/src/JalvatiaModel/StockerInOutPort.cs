@@ -264,9 +264,11 @@ namespace Jalvatia.Model.Base
 
                 foreach (var item in OutLinkNodes)
                 {
-                    if ((item is AgvRailPoint) || (item is AgvRailLineStation) || (item is StockerRailStation))
+                    if ((item is AgvRailPoint) || (item is AgvRailLineStation) || (item is StockerRailStation) || (item is Buffer)) // Buffer : 출고 포트에 바로 이은 버퍼
                     {
                         item.ExternalFunction(simTime, s);
+                        if (item is StockerRailStation) // 입고 : Enter 에서와 같이 크레인을 기다림 (다음에 들어오는 부품이 이 부품을 다시 보내지 않게)
+                            _waitCrane = true;
 
                         break;
                     }

@@ -126,6 +126,19 @@ namespace Jalvatia.Model.Base
             Height = height;
             _dicStartTimebyPart = new Dictionary<uint, Time>();
         }
+        /// <summary>For a DB load (ModelManager.LoadSimNodes): the rack's stocker, joined in InitializeAfterLoad as LoadNode_xml joins it.</summary>
+        public uint StockerID { get => _stocker?.ID ?? _stockerID; set => _stockerID = value; }
+        private uint _stockerID;
+
+        public override void InitializeAfterLoad()
+        {
+            base.InitializeAfterLoad();
+            if (_stocker == null && ModelManager.Instance.SimNodes.TryGetValue(StockerID, out SimNode stocker))
+            {
+                ConnectedStocker = (Stocker)stocker;
+                ConnectedStocker.LstRack.Add(this);
+            }
+        }
         /// <summary>
         /// Stocker Rack의 전체 Capacity는 등록된 Rack의 전체 용량으로 한다.  
         /// 실제 Rack의 최대 용량과 상관없이 시뮬레이션을 하기 위함

@@ -33,6 +33,25 @@ namespace Jalvatia.Model.Base
         public StockerRail(UInt32 id, string name) : base(id, name)
         {
         }
+        /// <summary>For a DB load (ModelManager.LoadSimNodes): the stocker and the crane, joined in InitializeAfterLoad.</summary>
+        public uint StockerID { get => _stocker?.ID ?? _stockerID; set => _stockerID = value; }
+        public uint CraneID { get => _lstEnteredEntities.FirstOrDefault()?.ID ?? _craneID; set => _craneID = value; }
+        private uint _stockerID, _craneID;
+
+        public override void InitializeAfterLoad()
+        {
+            base.InitializeAfterLoad();
+            if (_stocker == null && ModelManager.Instance.SimNodes.TryGetValue(StockerID, out SimNode stocker))
+            {
+                ConnectedStocker = (Stocker)stocker;
+                ConnectedStocker.Rail = this;
+            }
+            if (_lstEnteredEntities.Count == 0 && ModelManager.Instance.SimNodes.TryGetValue(CraneID, out SimNode crane))
+            {
+                AddCrane((StockerCrane)crane);
+                ConnectedStocker.Crane = Crane;
+            }
+        }
         public StockerRail(UInt32 id, string name, StockerRailPoint start, StockerRailPoint end) : base(id, name, start, end)
         {
         }

@@ -95,5 +95,31 @@ namespace Jalvatia.Tests.Simulation
 
             RunAndAssertDelivered(path, "ACS");
         }
+
+        [Fact]
+        public void Stocker_CarriesThePartsFromTheInputBufferToTheEquipment()
+        {
+            string path = SaveModel(mm =>
+            {
+                var stocker = new Stocker(20, "STK");
+                var p1 = new StockerRailPoint(21, "SP1") { PosVec3 = new PVector3(0, 0, 0) };
+                var p2 = new StockerRailPoint(22, "SP2") { PosVec3 = new PVector3(10000, 0, 0) };
+                var crane = new StockerCrane { ID = 23, Name = "CR", Speed = 1000, StopTime = 5 };
+                var rack = new StockerRack(24, "RK", 1, 2) { ConnectedStocker = stocker, PosVec3 = new PVector3(4000, 2000, 0) };
+                var rail = new StockerRail(25, "SR", p1, p2) { ConnectedStocker = stocker };
+                rail.AddCrane(crane);
+                var inS = new StockerRailStation(26, "SS1", rail, new PVector3(1000, 0, 0));
+                var rackS = new StockerRailStation(27, "SS2", rail, new PVector3(5000, 0, 0)) { RackIDText = new[] { "24" }, PartTypeList = { "ALL" } };
+                var outS = new StockerRailStation(28, "SS3", rail, new PVector3(9000, 0, 0));
+                foreach (var node in new TXNode[] { stocker, p1, p2, crane, rack, rail, inS, rackS, outS, new StockerInOutPort(29, "IN"), new StockerInOutPort(30, "OUT") })
+                    mm.AddNode(node);
+                Link(mm, 31, mm.SimNodes[10], mm.SimNodes[29]);
+                Link(mm, 32, mm.SimNodes[29], inS);
+                Link(mm, 33, outS, mm.SimNodes[30]);
+                Link(mm, 34, mm.SimNodes[30], mm.SimNodes[11]);
+            });
+
+            RunAndAssertDelivered(path, "SCS");
+        }
     }
 }

@@ -17,7 +17,7 @@ namespace Jalvatia.Model.Base
         private StockerRail                                             _rail;
         private List<StockerRack>                                       _lstStockerRack;
         private bool                                                    _isdoubleDeep;
-        private string                                                  _doubleDeepType;
+        private string                                                  _doubleDeepType = DOUBLEDEEP_TYPE.LATE.ToString(); // LoadNode_xml 의 기본값
         private string                                                  _rackUsing = RACK_USING.BOTH.ToString();
         private uint                                                    _standardTime;
         private double                                                  _rackSizeHeight;

@@ -266,7 +266,11 @@ namespace Jalvatia.Model.Base
             IsTwinFork = rail.Crane.IsTwinFork;
 
             LstReadyVehicle.Add(rail.Crane);
+            FactoryManager.Instance.MES.DicSTKCommingParts[Stocker.ID] = new List<Part>(); // 스토커로 오는 부품 (CheckCanProcess)
 
+            foreach (StockerRailStation st in rail.LineStations.OfType<StockerRailStation>().Where(x => x.RackIDText != null)) // 정거장이 맡은 랙 (RackIDText) 의 버퍼
+                foreach (StockerRack rack in Stocker.LstRack.Where(x => st.RackIDText.Contains(x.ID.ToString())))
+                    RackBuffer.GenBuffer(st, rack);
             InitRackBufferIdx();
 
             Stocker.DicZoneBuffer = new Dictionary<string, List<RackBuffer>>();
@@ -632,7 +636,7 @@ namespace Jalvatia.Model.Base
                 if (buf != null)
                 {
                     cmd.UnloadNode = buf;
-                    cmd.EndNode = buf.InLinkNodes.First() as Station;
+                    cmd.EndNode = cmd.EndStation = buf.InLinkNodes.First() as Station; // EndStation : COMMAND_LOG 의 TO_STATION
                 }
             }
         }
@@ -1195,7 +1199,7 @@ namespace Jalvatia.Model.Base
 
         public void AlarmCompleteUnload(Clock simTime, Part part, TXNode fromNode)
         {
-            VCommand firstCmd = new VCommand();
+            VCommand firstCmd = null; // new VCommand() : Command() 는 SubCS 없이 ID 를 받다 멈춤 (쓰는 곳은 하나 남은 명령일 때뿐)
             if (_lstSelectedCmd.Count == 2)
             {
                 _dicTwinedCmd.Add(_lstSelectedCmd[1].Item1, true);

@@ -74,6 +74,8 @@ namespace Jalvatia.Model.Base
             _isReserved = false;
             _lstReservedPart = new List<Part>();
             _dicStartTimebyPart = new Dictionary<uint, Time>();
+            Capa = rack.ConnectedStocker.IsDoubleDeep ? 2 : 1; // 랙 한 칸 : 부품 하나 (더블 딥은 둘)
+            CapaType = UNIT_TYPE.CART;
         }
 
         #endregion
@@ -574,6 +576,7 @@ namespace Jalvatia.Model.Base
 
             // Check Request Stock Out
             (CS as SCS).CheckClaimCnt();
+            (CS as SCS).CheckWaitParts(simTime); // 빈 랙을 기다리던 입고 명령에 이 랙을
             (CS as SCS).UpdateLoadUtil((port.Object as Part).Name);  // 파트 삭제 시, Load Util.  Update시킴
         }
         #endregion

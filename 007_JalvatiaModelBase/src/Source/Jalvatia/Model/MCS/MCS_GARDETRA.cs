@@ -2014,6 +2014,12 @@ namespace Jalvatia.Model.Base
 
         public void AlarmCompleteMR(Time simTime, Part part, Time leaveTime)
         {
+            if (part.CurNode is RackBuffer rack && _dicPartRoute.TryGetValue(part.ID, out List<TXNode> route) && route.Count > 0) // 경로가 스토커를 지나감 : 다음 노드로 가는 출고 포트로
+            {
+                StockerInOutPort outPort = rack.ConnectedStation.Line.LineStations.SelectMany(x => x.OutLinkNodes).OfType<StockerInOutPort>().First(x => x.OutLinkNodes.Contains(route[0]));
+                GenStockerCommand(simTime, rack.CS as SCS, part, rack.ConnectedStation, outPort.InLinkNodes.First() as StockerRailStation, rack, outPort);
+                return;
+            }
             FactoryManager.Instance.MES.AlarmCompleteMR_fromMCS(simTime, part, leaveTime);
         }
 
