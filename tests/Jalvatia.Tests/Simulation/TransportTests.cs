@@ -137,7 +137,7 @@ namespace Jalvatia.Tests.Simulation
                 var p1 = new OhtRailPoint(20, "P1") { PosVec3 = new PVector3(0, 0, 0), LayerName = "0" };
                 var p2 = new OhtRailPoint(21, "P2") { PosVec3 = new PVector3(10000, 0, 0), LayerName = "0" };
                 var r1 = new OhtRailLine(22, "R1", p1, p2, false);
-                var r2 = new OhtRailLine(23, "R2", p2, p1, false); // 순환 레일
+                var r2 = new OhtRailLine(23, "R2", p2, p1, false); // back to P1: a loop
                 var s1 = new OhtRailLineStation(24, "S1", r1, new PVector3(2000, 0, 0));
                 var s2 = new OhtRailLineStation(25, "S2", r1, new PVector3(8000, 0, 0));
                 foreach (var node in new TXNode[] { p1, p2, r1, r2, s1, s2 })
