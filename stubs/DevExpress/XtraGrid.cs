@@ -37,7 +37,20 @@ namespace DevExpress.XtraGrid
             Controls.Add(Grid);
         }
 
-        internal DataGridView Grid { get; } = new DataGridView { RowHeadersWidth = 24, SelectionMode = DataGridViewSelectionMode.FullRowSelect, MultiSelect = false };
+        internal DataGridView Grid { get; } = new RowsGrid { RowHeadersWidth = 24, SelectionMode = DataGridViewSelectionMode.FullRowSelect, MultiSelect = false };
+
+        /// <summary>
+        /// A row the program adds to the bound list moves the current cell; Mono's grid then takes its new-item row for a row the
+        /// user began and adds another item, and throws. Only a user, editing in the grid (focused), begins a row.
+        /// </summary>
+        private class RowsGrid : DataGridView
+        {
+            protected override void OnUserAddedRow(DataGridViewRowEventArgs e)
+            {
+                if (ContainsFocus)
+                    base.OnUserAddedRow(e);
+            }
+        }
 
         public object DataSource
         {

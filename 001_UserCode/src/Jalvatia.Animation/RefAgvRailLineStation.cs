@@ -176,6 +176,7 @@ namespace Jalvatia.Animation.User
                     {
                         (NodeReferenceByID[_lineID] as RefAgvRailLine).StationList.Add(node);
                         node.Translate(pos.X, pos.Y, pos.Z);
+                        node.Position = pos; // Translate 는 블록(Eyeshot)만 옮김 : 편집기와 시뮬레이터는 Position 을 읽음
 
 
                         if (node.DistanceFromStart == 0

@@ -570,6 +570,7 @@ namespace Jalvatia.Designer
             foreach (var item in list)
                 SendLoadXmlDataByInterval_Editor(item.Key.Name, item.Value);
             SendLoadXmlDataByInterval_Editor("RefLink", linklist);
+            LoadLayoutRecords();
             RefrashDataInsertedTreeView();
             OCUZCUListGridUpdate();
             CommandHistory.Commands.Clear();
@@ -590,6 +591,9 @@ namespace Jalvatia.Designer
                 foreach (var node in NodeReferenceByID.Values)
                     node.SaveXmlDB();
                 FactoryManager.Instance?.SaveXmlFactoryDatas();
+                var records = LayoutRecords(); // 차량 타입, 베이, Schedule
+                foreach (var table in records)
+                    table.Value.ForEach(row => xml.InsertData(XML_ELEMENT.RECORD, table.Key, row));
                 xml.Save(path);
                 xml.SimClassNames.Values.ToList().ForEach(x => x.RemoveNodes());
 
@@ -602,6 +606,8 @@ namespace Jalvatia.Designer
                     node.SaveDB();
                 ModelManager.Instance.SaveSimNodes();
                 FactoryManager.Instance?.SaveFactoryDatas(); // 공장(MES/MCS)이 있는 모델만
+                foreach (var table in records)
+                    ModelManager.SaveRecords(table.Key, table.Value);
                 SQLiteDB.Instance.DisconnectDB();
                 return true;
             }

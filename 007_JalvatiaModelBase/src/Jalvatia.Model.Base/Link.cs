@@ -80,6 +80,22 @@ namespace Jalvatia.Model.Base
             _loadLevel = 99999;
         }
 
+        public static int LoadLevel = 99999;
+
+        /// <summary>
+        /// 편집기 배치의 링크 (Link 의 UTC 행) : 노드들을 읽은 뒤에
+        /// </summary>
+        public static void LoadNode_xml()
+        {
+            foreach (System.Data.DataRow row in Jalvatia.Database.XmlDB.Instance.GetDataTablebyNodeName("Link").Rows)
+            {
+                var link = new Link(Convert.ToUInt32(row["_id"]), row["_name"].ToString()) { FromID = Convert.ToUInt32(row["FromID"]), ToID = Convert.ToUInt32(row["ToID"]) };
+                link._twoWay = Convert.ToBoolean(row["_twoWay"]);
+                if (ModelManager.Instance.SimNodes.ContainsKey(link.FromID) && ModelManager.Instance.SimNodes.ContainsKey(link.ToID)) // 시뮬레이터가 읽는 노드 사이의 링크만 (ConnectLinks 는 하나라도 없으면 멈춤)
+                    ModelManager.Instance.AddNode(link);
+            }
+        }
+
         public override void InitializeAfterLoad()
         {
             try

@@ -273,7 +273,7 @@ namespace Jalvatia.Tests.Simulation
         }
 
         /// <summary>Runs action, closing each message box it shows (a timer ticks in the box's modal loop); returns how many it showed.</summary>
-        private static int CloseMessageBoxes(Action action)
+        internal static int CloseMessageBoxes(Action action)
         {
             int shown = 0;
             using (var timer = new Timer { Interval = 50 })

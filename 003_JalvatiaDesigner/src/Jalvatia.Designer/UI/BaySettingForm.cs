@@ -63,6 +63,7 @@ namespace Jalvatia.Designer.UI
                 foreach (var item in LB_BaySelected.Items)
                 {
                     string[] parts = item.ToString().Split(',');
+                    parts[1] = parts[1].ToUpper(); // 목록은 VehicleType 이름 (Agv, Oht, Person, DualArmAgv)
 
                     if (parts[1] == "AGV")
                     {

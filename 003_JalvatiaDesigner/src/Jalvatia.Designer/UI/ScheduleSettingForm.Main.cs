@@ -138,9 +138,6 @@ namespace Jalvatia.Designer.UI
         private DevExpress.XtraEditors.LabelControl lblEmptyColor;
         private DevExpress.XtraEditors.ColorEdit colorEditEmptyColor;
         private DevExpress.XtraEditors.ListBoxControl lbStepListPart;
-        private System.Drawing.SizeF AutoScaleDimensions;
-        private System.Drawing.Size ClientSize;
-        private System.Windows.Forms.Padding Margin;
 
         public ScheduleSettingForm(ModelDesigner designer)
         {

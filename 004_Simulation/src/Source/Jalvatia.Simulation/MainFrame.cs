@@ -193,6 +193,7 @@ namespace Jalvatia.Simulation.UI
                     ReopenModel(path);
                     return false;
                 }
+                ModelManager.Instance.LoadLayoutRecords(Path.GetExtension(path).ToLower() == ".xml"); // 편집기의 차량 타입, 베이, 생산 (Schedule)
                 (FactoryManager.Instance.MCS as MCS_GARDETRA)?.CreateCS(); // 수송 제어기 (ACS, OCS, SCS, CCS, PCS, SHCS, LCS)
 
                 ModelManager.Instance.ModelDBPath = path;

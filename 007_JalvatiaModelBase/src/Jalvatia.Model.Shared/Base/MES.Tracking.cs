@@ -67,17 +67,49 @@ namespace Jalvatia.Model.Base
             return string.IsNullOrEmpty(part.ProductName) ? part.Name : part.ProductName;
         }
 
-        /// <summary>Logs the part entering the factory.</summary>
+        /// <summary>Logs the part at the pin it is at: entering the factory at a source, leaving it at a sink (a pin with no way out).</summary>
         public void RecordPartIn(Part part)
         {
-            ModelManager.Instance.SimResultDBManager.UploadFactoryInoutLog(new FactoryInout(SimEngine.Instance.SimDateTime, ID, Name,
-                part.ID.ToString(), part.Name, "Input", part.ProductID, part.ProductName));
+            TXNode pin = part.CurTXNode;
+            ModelManager.Instance.SimResultDBManager.UploadFactoryInoutLog(new FactoryInout(SimEngine.Instance.SimDateTime, pin.ID, pin.Name,
+                part.ID.ToString(), part.Name, pin.OutLinkNodes.Count == 0 ? "Output" : "Input", part.ProductID, part.ProductName));
         }
 
-        /// <summary>A source has made the part.</summary>
+        /// <summary>The step each part made by a source is on (its index in DicPartProc), by part ID.</summary>
+        private readonly Dictionary<uint, int> _stepIdxByPart = new Dictionary<uint, int>();
+
+        /// <summary>A source has made the part: it is moved (MCS) to an equipment of its first step.</summary>
         public void AlarmGenPart(Time simTime, TXNode source, Part part, bool isLast, int index)
         {
             RecordPartIn(part);
+            if (!DicPartProc.ContainsKey(part.Name))
+                return;
+            RequestNextStep(simTime, part, source);
+            MCS.ExternalFunction(simTime, new SimPort((int)PORT_TYPE.ALARM_MOVE_MR, part, this));
+        }
+
+        /// <summary>
+        /// The part's MR from the node it is at to an equipment of its next step (which gets the step's time), or to a sink after its
+        /// last step. The holder of the part asks MCS to move it (a buffer does when the part enters it).
+        /// </summary>
+        private void RequestNextStep(Time simTime, Part part, TXNode from)
+        {
+            _stepIdxByPart.TryGetValue(part.ID, out int idx);
+            _stepIdxByPart[part.ID] = idx + 1;
+            List<PartProcRow> steps = DicPartProc[part.Name];
+            TXNode end;
+            if (idx < steps.Count)
+            {
+                end = ModelManager.Instance.SimNodes[_dicEqpByStep[steps[idx].StepName].First()] as TXNode;
+                (end as PortEquipment)?.SetProcessingTimeByPart(steps[idx].Time, part);
+            }
+            else
+                end = ModelManager.Instance.SimNodes.Values.OfType<SourcePinSample>().First(x => x.OutLinkNodes.Count == 0 && MCS.GetRoute(from, x, out _));
+
+            part.MR = new MR(MCS.MRCurrentID++, simTime, from, end, part);
+            DicMR.TryAdd(part.ID, part.MR);
+            MCS.DicMR.TryAdd(part.ID, part.MR);
+            MCS.MRCount++;
         }
 
         /// <summary>A node can take another part: one part less is on its way to it.</summary>
@@ -92,6 +124,8 @@ namespace Jalvatia.Model.Base
         {
             foreach (List<uint> parts in DicWaitPartsByEQP.Values)
                 parts.Remove(part.ID);
+            if (_stepIdxByPart.ContainsKey(part.ID)) // 소스가 만든 부품 : 다음 공정으로
+                RequestNextStep(simTime, part, part.CurTXNode);
         }
 
         /// <summary>The part has reached the end of its route at the node: its MR is complete.</summary>

@@ -1,4 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.Data;
+using Jalvatia.Database;
+using Jalvatia.Geometry;
+using Simulation.Engine;
 
 namespace Jalvatia.Model.Base
 {
@@ -30,6 +35,61 @@ namespace Jalvatia.Model.Base
     /// <summary>Port of a PortEquipment: a buffer the equipment takes parts in from or puts them out to.</summary>
     public class Port : Buffer
     {
+        public static int LoadLevel = 2;
+
+        public Port()
+        {
+        }
+
+        public Port(uint id, string name) : base(id, name)
+        {
+        }
+
+        /// <summary>The designer's ports (Port rows), each in the Ports of its PortEquipment (its _parentID).</summary>
+        public static void LoadNode_xml()
+        {
+            foreach (DataRow row in XmlDB.Instance.GetDataTablebyNodeName("Port").Rows)
+            {
+                string[] pos = row["Position"].ToString().Split(',');
+                var port = new Port(Convert.ToUInt32(row["_id"]), row["_name"].ToString())
+                {
+                    PortType = (PortType)Convert.ToInt32(row["_portType"]),
+                    PosVec3 = new PVector3(Convert.ToDouble(pos[0]), Convert.ToDouble(pos[1]), Convert.ToDouble(pos[2])),
+                    LayerName = row["Node_Layer"].ToString(),
+                };
+                ModelManager.Instance.AddNode(port);
+                var eqp = (PortEquipment)ModelManager.Instance.SimNodes[Convert.ToUInt32(row["_parentID"])];
+                eqp.Ports.Add(port);
+                port.SetParentID(eqp.ID);
+            }
+        }
+
+        /// <summary>
+        /// A part brought to an input port has reached its equipment (its MR is complete) and goes in (ARRIVE at the equipment);
+        /// the equipment hears of a part it put out (176: its ArriveToExportBuf) before the buffer hands it on.
+        /// </summary>
+        protected override void Enter(Time simTime, SimPort port)
+        {
+            var eqp = ModelManager.Instance.SimNodes[ParentID] as PortEquipment;
+            if (PortType == PortType.INPUT)
+            {
+                port.Object.PosVec3 = PosVec3;
+                FactoryManager.Instance.MES.AlarmCompleteMR(simTime, (Part)port.Object, this);
+                eqp.ExternalFunction(simTime, new SimPort((int)SimPort.PORT_TYPE.ARRIVE, port.Object, this));
+                return;
+            }
+            eqp.InternalFunction(simTime, new SimPort(176, port.Object));
+            base.Enter(simTime, port);
+        }
+
+        /// <summary>An output port taken empty: the equipment puts out the part that waited for it (GetWaitPart).</summary>
+        protected override void Leave(Time simTime, SimPort port)
+        {
+            base.Leave(simTime, port);
+            if (PortType == PortType.OUTPUT)
+                ((PortEquipment)ModelManager.Instance.SimNodes[ParentID]).GetWaitPart(simTime, this);
+        }
+
         /// <summary>Parts already promised to the port.</summary>
         public List<Part> LstAssignedParts { get; } = new List<Part>();
 

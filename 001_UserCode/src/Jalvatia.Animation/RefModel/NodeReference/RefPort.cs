@@ -44,7 +44,7 @@ namespace Jalvatia.Animation.User
                     RefPort port = new RefPort("Port");
                     port.SetID(id);
                     port.SetName(name);
-                    port._portType = TryGetInt(reader, "_equipmentType", 0);
+                    port._portType = TryGetInt(reader, "_portType", 0); // 저장하는 이름 (_equipmentType 은 설비의 열)
                     port.Node_Layer = TryGetUInt(reader, "Node_Layer", 1);
                     port.ParentID = TryGetInt(reader, "_parentID", -1);
                     port.Position = TryGetPosition(reader, "Position", "0,0,0");

@@ -98,6 +98,7 @@ namespace Jalvatia.Animation.User
                     uint id = (uint)TryGetUInt(reader, "_id", 0);
                     RefPortEquipment eqp = new RefPortEquipment(name);
                     eqp = LoadEqpXml(IndexFactor, eqp, id, reader, dt);
+                    eqp.SetName(name); // RefSource.LoadXml 과 같이 (생성자의 name 은 블록명)
                     NodeReferenceByID.Add(eqp.ID, eqp);
                 }
                 catch (Exception) { }

@@ -216,10 +216,10 @@ namespace Jalvatia.Model.Base
                     var eqp = new PortEquipment(Convert.ToUInt32(reader["_id"]), name);
                     LoadXmlEQP(reader, eqp, dt);
 
-                    string ToolGroup = Convert.ToString(reader["ToolGroup"]);
+                    string ToolGroup = dt.Columns.Contains("ToolGroup") ? Convert.ToString(reader["ToolGroup"]) : string.Empty; // 편집기 배치에는 없음
                     eqp.ToolGroupName = ToolGroup;
 
-                    string Bay = Convert.ToString(reader["Bay"]);
+                    string Bay = dt.Columns.Contains("Bay") ? Convert.ToString(reader["Bay"]) : string.Empty;
                     eqp.BayName = Bay;
 
                     SimulationManager.Instance.AddNode(eqp);
@@ -310,7 +310,7 @@ namespace Jalvatia.Model.Base
                     }
                 case 47:
                     {
-                        Simulation.Engine.SimPort evt = new Simulation.Engine.SimPort(60, port.Object, this);
+                        Simulation.Engine.SimPort evt = new Simulation.Engine.SimPort((int)Simulation.Engine.SimPort.PORT_TYPE.ENTER, port.Object, this); // 60 : 원본의 ENTER
                         port.ToNode.ExternalFunction(simTime, evt);
                         break;
                     }

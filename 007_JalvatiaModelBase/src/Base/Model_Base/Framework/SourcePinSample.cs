@@ -231,7 +231,7 @@ namespace Jalvatia.Model.Base
 
         private void RegGenEvent(PartGenerationScenario pgs, int scenarioIdx, int partCnt)
         {
-            if (pgs.TimeMode == TimeConfigMode.Period)
+            if (pgs.TimeMode == TimeConfigMode.Period || pgs.TimeMode == TimeConfigMode.Interval) // 편집기(Schedule)의 이름: Interval
             {
                 if (pgs.TimeConfig.Count > partCnt)
                 {
@@ -483,9 +483,7 @@ namespace Jalvatia.Model.Base
         {
             try
             {
-                var nodelist = XmlDB.Instance.GetDataTablebyNodeName("SourcePinSample");
-                if (nodelist == null)
-                    return;
+                foreach (var nodelist in new[] { "SourcePinSample", "Source", "Sink" }.Select(XmlDB.Instance.GetDataTablebyNodeName)) // 편집기의 Source, Sink 핀도
                 foreach (DataRow dr in nodelist.Rows)
                 {
                     var _id = uint.Parse(dr["_id"].ToString());
@@ -496,7 +494,7 @@ namespace Jalvatia.Model.Base
                     var _y = Convert.ToDouble(position[1]);
                     var _z = Convert.ToDouble(position[2]);
                     var _layerId = Convert.ToInt32(dr["Node_Layer"].ToString());
-                    var _lineType = dr["_lineType"].ToString();
+                    var _lineType = nodelist.Columns.Contains("_lineType") ? dr["_lineType"].ToString() : string.Empty;
                     var _routeConvID = dr.Table.Columns.Contains("_routeConvID") ? Convert.ToInt32(dr["_routeConvID"].ToString()) : -1;
                     var _restStartTime = dr.Table.Columns.Contains("_restStartTime") ? Convert.ToInt32(dr["_restStartTime"].ToString()) : 0;
                     var _restTimeInterval = dr.Table.Columns.Contains("_restTimeInterval") ? Convert.ToInt32(dr["_restTimeInterval"].ToString()) : 0;

@@ -302,7 +302,7 @@ namespace Jalvatia.Model.Base
                     else if (part.Command == null)
                     {
                         //2-1. Part가 생성 되고 바로 ROUTE를 요청했을 때
-                        if (part.CurTXNode is Buffer || part.CurTXNode is EqpPort)
+                        if (part.CurTXNode is Buffer || part.CurTXNode is EqpPort || part.CurTXNode is SourcePinSample) // 소스 핀이 만든 부품도
                         {
                             TXNode nextTXNode = part.CurTXNode.GetNextTXNode();
 

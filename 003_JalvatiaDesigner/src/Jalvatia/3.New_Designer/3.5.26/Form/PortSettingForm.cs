@@ -255,6 +255,7 @@ public class PortSettingForm : DevExpress.XtraEditors.XtraForm
 
         var position = mesh.Position;
 
+        node.SetName("Port" + node.NodeGetOwnID(_designer.NodeReferenceByID)); // 도형의 CreatesComplete 와 같이 (이름 없는 포트는 시뮬레이터가 읽지 못함)
         node.ObjectColor = System.Drawing.Color.Transparent;
         node.Position = new THREE.Vector3(position.X * 100, position.Y * 100, position.Z * 100);
         _designer.NodeReferenceByID.Add(node.ID, node);

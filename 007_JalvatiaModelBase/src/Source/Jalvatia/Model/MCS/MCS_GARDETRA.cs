@@ -1063,6 +1063,14 @@ namespace Jalvatia.Model.Base
                 foreach (var node in eqp.OutLinkNodes)
                     nwNode.AddOutLinkNode(node);
             }
+            else // Port 설비의 링크는 그 Port 들의 링크 (PortEquipment.InitializeNode) : 없으면 Port 에서 온 링크가 가리키는 이 NW 노드가 망에 남아 경로를 못 만듦
+            {
+                foreach (Port port in ((PortEquipment)eqp).Ports)
+                {
+                    port.InLinkNodes.ForEach(nwNode.AddInLinkNode);
+                    port.OutLinkNodes.ForEach(nwNode.AddOutLinkNode);
+                }
+            }
         }
         #endregion
         private void CalRoute(NWNode startNode, NWNode endNode)
@@ -1633,7 +1641,7 @@ namespace Jalvatia.Model.Base
 
             foreach (NWNode startNW in _lstDijkNode.Where(x => x.OriID == startNode.ID && x.OutLinkNodes.Count > 0).ToList())
             {
-                foreach (NWNode endNW in startNW.OutLinkNodes.SelectMany(x => x.OutLinkNodes).OfType<NWNode>().Where(x => x.OriID != startNode.ID).ToList())
+                foreach (NWNode endNW in startNW.OutLinkNodes.SelectMany(x => x.OutLinkNodes).OfType<NWNode>().Where(x => x.OriID != startNode.ID).OrderBy(x => x.OriID != endNode.ID).ToList()) // 끝 노드에 바로 내려놓는 길 먼저
                 {
                     TXNode unloadNode = ModelManager.Instance.SimNodes[endNW.OriID] as TXNode;
                     List<TXNode> rest = null;
@@ -1652,7 +1660,7 @@ namespace Jalvatia.Model.Base
 
         public void AlarmArriveEntity(Time simTime, SubCS cs, Station StartS, Part part, TXNode loadNode, bool isLast = false)
         {
-            if (!_dicPartRoute.ContainsKey(part.ID) || !_dicPartRoute[part.ID].Contains(StartS)) // MES 의 MR (MCS 가 넘긴 부품) : MR 의 경로
+            if (!_dicPartRoute.ContainsKey(part.ID) || !_dicPartRoute[part.ID].Contains(StartS) || part.MR?.Route != null && _dicPartRoute[part.ID].Last() != part.MR.Route.Last()) // MES 의 MR (MCS 가 넘긴 부품) : MR 의 경로 (다음 MR 이면 새 경로)
                 _dicPartRoute[part.ID] = new List<TXNode>(part.MR.Route);
 
             #region 도착시 다음 명령 전달

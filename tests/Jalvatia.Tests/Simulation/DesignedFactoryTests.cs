@@ -1,0 +1,210 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Jalvatia.Animation;
+using Jalvatia.Animation.User;
+using Jalvatia.Database;
+using Jalvatia.Designer;
+using Jalvatia.Designer.UI;
+using Jalvatia.Model.Base;
+using Jalvatia.Simulation.UI;
+using THREE;
+using Xunit;
+using Shape = Jalvatia.Designer.Shape;
+
+namespace Jalvatia.Tests.Simulation
+{
+    /// <summary>A factory drawn in the designer (Editor), saved, opened with Open File and run.</summary>
+    [Collection("SimulationWindow")]
+    public class DesignedFactoryTests
+    {
+        /// <summary>A click at the point (m) of the designer's view: mouse move, down and up on its GL control, as a user makes it.</summary>
+        private static void Click(ModelDesigner d, Vector3 pos, MouseButtons button = MouseButtons.Left)
+        {
+            var camera = (OrthographicCamera)d.DESIGNER._camera;
+            var gl = d.DESIGNER.glControl;
+            int x = (int)Math.Round((pos.X - camera.Position.X - camera.Left) / (camera.Right - camera.Left) * gl.Width);
+            int y = (int)Math.Round((camera.Top - pos.Y + camera.Position.Y) / (camera.Top - camera.Bottom) * gl.Height);
+            foreach (var (name, b) in new[] { ("OnMouseMove", MouseButtons.None), ("OnMouseDown", button), ("OnMouseUp", button) })
+                typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gl, new object[] { new MouseEventArgs(b, 1, x, y, 0) });
+        }
+
+        /// <summary>A node placed as its Draw tool places it (Shape.CreatesComplete).</summary>
+        private static T Place<T>(ModelDesigner d, T node, Vector3 pos) where T : NodeReference
+        {
+            new Shape(d.DESIGNER.sm) { ParentID = -1 }.CreatesComplete(d, new Dictionary<Object3D, NodeReference> { { new Mesh { Position = pos }, node } });
+            return node;
+        }
+
+        private static void Link(ModelDesigner d, NodeReference from, NodeReference to)
+        {
+            var link = new RefLink { FromNode = from, ToNode = to };
+            from.ToLinked.Add(link);
+            to.FromLinked.Add(link);
+            Place(d, link, (from.Position + to.Position) / 200f);
+        }
+
+        private static void Press(Control form, string button) => ((Button)form.Controls.Find(button, true).Single()).PerformClick();
+
+        /// <summary>
+        /// Draw: an AGV rail loop (40 x 20 m) with a station at the source (5 m), at each PortEquipment (15 and 35 m) and at the sink;
+        /// each PortEquipment with an input and an output port (Node Setting) linked to its station; the source and sink pins.
+        /// </summary>
+        private static (ModelDesigner, RefPortEquipment[], RefSource) DrawFactory()
+        {
+            var d = new ModelDesigner();
+            d.DESIGNER.glControl.Size = new System.Drawing.Size(1000, 1000);
+            d.DESIGNER.Zoom(8);
+            d.CreateShape("AgvRailLines");
+            foreach (var p in new[] { (0, 0), (400, 0), (400, 200), (0, 200), (0, 0) })
+                Click(d, new Vector3(p.Item1, p.Item2, 0));
+            var stations = new List<NodeReference>();
+            foreach (var p in new[] { (50, 0), (150, 0), (350, 0), (200, 200) })
+            {
+                d.CreateShape("Station");
+                Click(d, new Vector3(p.Item1, p.Item2, 0), MouseButtons.Right);
+                stations.Add(d.NodeReferenceByID.Values.OfType<RefAgvRailLineStation>().Last());
+            }
+            var eqps = new List<RefPortEquipment>();
+            foreach (int x in new[] { 150, 350 })
+            {
+                d.CreateShape("PortEquipment");
+                Click(d, new Vector3(x, -100, 0), MouseButtons.Right);
+                eqps.Add(d.NodeReferenceByID.Values.OfType<RefPortEquipment>().Last());
+                var ports = new PortSettingForm(eqps.Last(), d);
+                ports.Show();
+                Press(ports, "LeftAddBtn");
+                Press(ports, "RightAddBtn");
+                ports.Close();
+                eqps.Last().PortList[1].PortType = PortType.OUTPUT;
+                Link(d, stations[eqps.Count], eqps.Last().PortList[0]);
+                Link(d, eqps.Last().PortList[1], stations[eqps.Count]);
+            }
+            var source = Place(d, new RefSource(), new Vector3(50, -100, 0));
+            Link(d, source, stations[0]);
+            Link(d, stations[3], Place(d, new RefSink(), new Vector3(200, 300, 0)));
+            foreach (var point in d.NodeReferenceByID.Values.OfType<RefAgvRailPoint>().Where(x => x.Position.X == 0))
+                point.Type = STATION_TYPE.READY; // property grid: where the AGVs rest
+            return (d, eqps.ToArray(), source);
+        }
+
+        [Fact]
+        public void BaysVehiclesAndProduction_SetInTheDialogs_SurviveSaveAndOpenFile()
+        {
+            var (d, eqps, source) = DrawFactory();
+            var typeForm = new VehicleTypeAddForm(d);
+            typeForm.Show();
+            typeForm.Controls.OfType<TextBox>().Single().Text = "T1";
+            typeForm.Controls.OfType<Button>().Single().PerformClick();
+            var bayForm = new BayAddForm(d);
+            bayForm.Show();
+            bayForm.TB_BayName.Text = "B1";
+            bayForm.CB_AGVType.SelectedItem = "Agv,T1";
+            bayForm.TB_AgvCnt.Text = "2";
+            var group = d.NodeReferenceByID.Values.OfType<RefAgvRailLines>().Single();
+            d.UpdateSelect(new List<uint> { group.ID });
+            var baySetting = new BaySettingForm(d.SelectedNodeReferences, d);
+            baySetting.Show();
+            MainFrameTests.CloseMessageBoxes(() =>
+            {
+                Press(bayForm, "BT_Apply");
+                baySetting.InitializeListBox();
+                var bays = (ListBox)baySetting.Controls.Find("LB_BayList", true).Single();
+                bays.SelectedItem = "B1,Agv";
+                Press(baySetting, "BTN_toRight");
+                Press(baySetting, "BT_Apply");
+            });
+            Assert.All(group.CoupledModels.OfType<RefAgvRailPoint>(), x => Assert.Equal(new[] { "B1" }, x.BayList)); // Apply gave the rail its bay
+
+            var schedule = new ScheduleSettingForm(d);
+            schedule.Show();
+            var stepForm = new StepSettingForm(d, schedule);
+            stepForm.Show();
+            stepForm.Controls.OfType<TextBox>().Single().Text = "S1";
+            stepForm.Controls.OfType<Button>().First(x => x.Text == "Add").PerformClick();
+            Control Find(string name) => schedule.Controls.Find(name, true).Single();
+            ((DataTable)((DevExpress.XtraGrid.GridControl)Find("gridEqpStep")).DataSource).Rows.Add(eqps[0].Name, "S1");
+            ((TabControl)Find("tabControl")).SelectedIndex = 1; // Part
+            Find("txtNewPartName").Text = "P1";
+            Press(schedule, "btnAddPart");
+            ((ListBox)Find("lbPartList")).SelectedItem = "P1";
+            ((ListBox)Find("lbStepListPart")).SelectedItem = "S1";
+            typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Find("lbStepListPart"), new object[] { EventArgs.Empty });
+            ((ListBox)Find("lbSourcePins")).SelectedIndex = 0;
+            ((ComboBox)Find("cmbScenarioPart")).SelectedItem = "P1";
+            ((NumericUpDown)Find("spinInterval")).Value = 120;
+            MainFrameTests.CloseMessageBoxes(() =>
+            {
+                Press(schedule, "btnAddScenario");
+                Press(schedule, "btnApply");
+            });
+
+            string path = Path.Combine(Path.GetTempPath(), "jv_designed_" + Guid.NewGuid().ToString("N") + ".xml");
+            Assert.True(d.SaveModel(path));
+            ModelManager.Instance.AGV_TypeList.Clear();
+            ModelManager.Instance.PartGenerationScenarios.Clear();
+
+            var opened = new ModelDesigner();
+            opened.OpenModel(path);
+            Assert.Equal(("T1", 2u, VEHICLETYPE.Agv), (opened.BayToMaxAgvCount["B1"].TypeName, opened.BayToMaxAgvCount["B1"].Default_Cnt, opened.BayToMaxAgvCount["B1"].VehicleType));
+            Assert.Equal((eqps[0].Name, PortType.OUTPUT), (opened.NodeReferenceByID[eqps[0].ID].Name, ((RefPort)opened.NodeReferenceByID[eqps[0].PortList[1].ID]).PortType));
+            Assert.All(d.NodeReferenceByID.Values.OfType<RefAgvRailLineStation>(), x => Assert.Equal(x.Position.ToString(), opened.NodeReferenceByID[x.ID].Position.ToString()));
+            Assert.Equal(new[] { "S1" }, opened._dicEqpStep[eqps[0].ID]);
+            Assert.Equal(new[] { "S1" }, opened._dicPartStep["P1"].Select(x => x.StepName));
+            Assert.Equal(120, ModelManager.Instance.PartGenerationScenarios[source.Name].Single().TimeConfig.Interval);
+
+            using (var frame = new MainFrame())
+            {
+                Assert.True(frame.OpenModel(path));
+                Assert.Equal(new[] { "T1" }, ModelManager.Instance.AGV_TypeList.Keys);
+                Assert.Equal(("B1", "T1", 2u, VEHICLETYPE.AGV), ModelManager.Instance.BayToInformation.Select(x => (x.BayName, x.TypeName, x.Default_Cnt, x.VehicleType)).Single());
+                Assert.Equal(new[] { "S1" }, FactoryManager.Instance.MES.DicPartProc["P1"].Select(x => x.StepName));
+                Assert.Equal(new[] { eqps[0].ID }, FactoryManager.Instance.MES._dicEqpByStep["S1"]);
+                Assert.Equal("P1", ModelManager.Instance.PartGenerationScenarios[source.Name].Single().RootPartName);
+            }
+        }
+
+        [Fact]
+        public void DesignedFactory_OpenFileAndPlay_ThePinsPartsGoByAgvThroughBothEquipmentsAndLeaveAtTheSink()
+        {
+            var (d, eqps, source) = DrawFactory();
+            d.AGV_TypeList["T1"] = new VehicleTypeSpec(VEHICLETYPE.AGV);
+            d.BayToMaxAgvCount["B1"] = new BayInformation("B1", 0, "T1", 2, VEHICLETYPE.Agv, 2);
+            foreach (var node in d.NodeReferenceByID.Values)
+            {
+                (node as RefAgvRailPoint)?.AddBay("B1");
+                (node as RefAgvRailLineStation)?.AddBay("B1");
+            }
+            d._dicStep = new List<string> { "S1", "S2" };
+            d._dicEqpStep[eqps[0].ID] = new HashSet<string> { "S1" };
+            d._dicEqpStep[eqps[1].ID] = new HashSet<string> { "S2" };
+            d._dicPartStep["P1"] = new System.ComponentModel.BindingList<global::Jalvatia.Designer.PartProcRow> { new global::Jalvatia.Designer.PartProcRow { StepName = "S1", Time = 60 }, new global::Jalvatia.Designer.PartProcRow { StepName = "S2", Time = 60 } };
+            var scenario = new PartGenerationScenario(source.Name, "P1");
+            scenario.TimeConfig.Interval = 120;
+            scenario.TimeConfig.Count = 3; // parts at 0, 120 and 240 s
+            ModelManager.Instance.PartGenerationScenarios = new Dictionary<string, List<PartGenerationScenario>> { { source.Name, new List<PartGenerationScenario> { scenario } } };
+            string path = Path.Combine(Path.GetTempPath(), "jv_designed_" + Guid.NewGuid().ToString("N") + ".xml");
+            Assert.True(d.SaveModel(path));
+
+            using (var frame = new MainFrame())
+            {
+                Assert.True(frame.OpenModel(path));
+                MainFrameTests.RunToEnd(frame, 20);
+                frame.SaveData();
+
+                List<DataRow> Rows(string table) => SQLiteDB.Instance.SelectDataTable(table).Rows.Cast<DataRow>().ToList();
+                var inout = Rows("FACTORY_INOUT_LOG").Select(x => ((string)x["NODE_NAME"], (string)x["STATE"], Convert.ToInt32(x["PART_ID"]))).ToList();
+                var parts = inout.Where(x => x.Item2 == "Input").Select(x => x.Item3).ToList();
+                Assert.Equal(3, parts.Count);
+                Assert.Equal(parts.Select(p => ("Sink1", "Output", p)), inout.Where(x => x.Item2 == "Output"));
+                var moves = Rows("MR_LOG").Select(x => (Convert.ToInt32(x["PART_ID"]), (string)x["TO_NODE_NAME"])).ToList();
+                Assert.All(parts, p => Assert.Equal(new[] { "PortEquipment1", "PortEquipment2", "Sink1" }, moves.Where(x => x.Item1 == p).Select(x => x.Item2)));
+                Assert.Equal(parts, Rows("COMMAND_LOG").Where(x => (string)x["PART_NAME"] == "P1").Select(x => Convert.ToInt32(x["PART_ID"])).Distinct().OrderBy(x => x));
+            }
+        }
+    }
+}
