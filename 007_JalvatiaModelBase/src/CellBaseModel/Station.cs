@@ -42,6 +42,19 @@ namespace Jalvatia.Model.Base
         /// <summary>Vehicles heading to this station.</summary>
         public List<Vehicle> DestinationObjects { get { return _destinationObjects; } }
 
+        /// <summary>
+        /// A link from the station joins the station itself to the node (as TXNode.ConnectNode does), for the stations a vehicle loads
+        /// and unloads at (their controllers and MCS_GARDETRA read the station's link nodes), where their base links the line.
+        /// </summary>
+        protected void ConnectStationItself(SimNode toNode)
+        {
+            if (toNode is TXNode node)
+            {
+                AddOutLinkNode(node);
+                node.AddInLinkNode(this);
+            }
+        }
+
         public bool IsEqualBay(List<string> bays)
         {
             return _lstBay.Exists(x => bays.Contains(x));

@@ -42,11 +42,7 @@ namespace Jalvatia.Model.Base
         /// <summary>A link from the station goes to the node itself (the crane unloads onto it), as ModelManager.ConLink joins the designer's links.</summary>
         public override void ConnectNode(SimNode toNode)
         {
-            if (toNode is TXNode node)
-            {
-                AddOutLinkNode(node);
-                node.AddInLinkNode(this);
-            }
+            ConnectStationItself(toNode);
         }
     }
 }

@@ -35,8 +35,7 @@ namespace Jalvatia.Model.Base
         /// <summary>A person loads and unloads at the station itself (PCS, MCS_GARDETRA read its link nodes, as AgvRailLineStation's), not at its line.</summary>
         public override void ConnectNode(SimNode toNode)
         {
-            AddOutLinkNode((TXNode)toNode);
-            ((TXNode)toNode).AddInLinkNode(this);
+            ConnectStationItself(toNode);
         }
 
         /// <summary>A part arrives at the station: PCS asks MCS for its command (as AgvRailLineStation asks ACS).</summary>

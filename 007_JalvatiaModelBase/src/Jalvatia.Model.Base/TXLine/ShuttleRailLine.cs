@@ -36,8 +36,7 @@ namespace Jalvatia.Model.Base
         /// <summary>A shuttle loads and unloads at the point itself (SHCS's stations are its points), not at its lines.</summary>
         public override void ConnectNode(SimNode toNode)
         {
-            AddOutLinkNode((TXNode)toNode);
-            ((TXNode)toNode).AddInLinkNode(this);
+            ConnectStationItself(toNode);
         }
 
         /// <summary>A part arrives at the point: SHCS asks MCS for its command.</summary>

@@ -669,11 +669,7 @@ namespace Jalvatia.Model.Base
         public override void ConnectNode(SimNode toNode)
         {
             base.ConnectNode(toNode);
-            if (toNode is TXNode node)
-            {
-                AddOutLinkNode(node);
-                node.AddInLinkNode(this);
-            }
+            ConnectStationItself(toNode);
         }
 
         public override void ExternalFunction(TimeSpan simTime, SimPort port)
