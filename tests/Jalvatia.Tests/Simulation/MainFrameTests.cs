@@ -306,10 +306,13 @@ namespace Jalvatia.Tests.Simulation
         [Fact]
         public void ScriptMode_TheEquipmentCostScriptSavedInEditScript_RunsInTheRun_AndMESPicksByIt()
         {
-            string path = SaveFactoryModel(200, true); // without a script MES sends the part made at 120 s to EQP2, as EQP is busy
+            string path = SaveFactoryModel(200, true);
             using (var frame = new MainFrame())
             {
                 Assert.True(frame.OpenModel(path));
+                RunToEnd(frame, 10); // without a script MES sends the part made at 120 s to EQP2, as EQP is busy; it leaves EQ_BUF for EQP2
+                Assert.Equal(new[] { ("EQP", 2), ("EQP2", 1) }, OutputsByNode().Select(x => (x.Key, x.Count())).OrderBy(x => x.Key));
+
                 var form = new global::Jalvatia.Simulation.UI.Modeling.EditScriptCodeForm(frame); // Edit Script
                 form.Show();
                 var scripts = (ComboBox)form.Controls[1];

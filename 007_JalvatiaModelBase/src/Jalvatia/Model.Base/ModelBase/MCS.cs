@@ -304,7 +304,7 @@ namespace Jalvatia.Model.Base
                         //2-1. Part가 생성 되고 바로 ROUTE를 요청했을 때
                         if (part.CurTXNode is Buffer || part.CurTXNode is EqpPort || part.CurTXNode is SourcePinSample) // 소스 핀이 만든 부품도
                         {
-                            TXNode nextTXNode = part.CurTXNode.GetNextTXNode();
+                            TXNode nextTXNode = part.CurTXNode.OutLinkNodes.FirstOrDefault(x => part.MR.Route.Contains(x)) ?? part.CurTXNode.GetNextTXNode(); // 경로가 지나는 출력 노드
 
                             SimPort sp = new SimPort(0, part, part.CurTXNode);
                             nextTXNode.ExternalFunction(simTime, sp);
