@@ -19,8 +19,8 @@ namespace Jalvatia.Tests.Simulation
     [Collection("SimulationWindow")]
     public class TransportTests
     {
-        /// <summary>IN_BUF and EQ_BUF -> EQP, step S1 (60 s) on EQP, parts into IN_BUF at 0, 120 and 240 s; addTransport joins IN_BUF to EQ_BUF (IDs from 20 on).</summary>
-        private static string SaveModel(Action<ModelManager> addTransport)
+        /// <summary>IN_BUF and EQ_BUF -> EQP, step S1 (seconds long, 60 s) on EQP, 3 parts into IN_BUF interval apart (0, 120 and 240 s); addTransport joins IN_BUF to EQ_BUF (IDs from 20 on).</summary>
+        private static string SaveModel(Action<ModelManager> addTransport, double interval = 120, double seconds = 60)
         {
             string path = Path.Combine(Path.GetTempPath(), "jv_transport_" + Guid.NewGuid().ToString("N") + ".db");
             var mm = ModelManager.Instance;
@@ -31,12 +31,12 @@ namespace Jalvatia.Tests.Simulation
             mm.AddNode(new Equipment(12, "EQP"));
             Link(mm, 13, mm.SimNodes[11], mm.SimNodes[12]);
             addTransport(mm);
-            var step = new StepData(1, "S1", "Process") { ProcessingTimeData = new ProcessingTime(DistributionType.Constant, PROCESSING_TIMEUNIT.SECOND, 60, 0) };
+            var step = new StepData(1, "S1", "Process") { ProcessingTimeData = new ProcessingTime(DistributionType.Constant, PROCESSING_TIMEUNIT.SECOND, seconds, 0) };
             step.IdsOfEqp.Add(12);
             FactoryManager.Instance.StepDatas[1] = step;
             var product = new ProductData { ProductID = 1, ProductName = "P1" };
             product.IdsOfStep.Add(1);
-            product.ProductionSchedules.Add(new ProductionSchedule(1, 10, 1, 1, 300, 0, 120));
+            product.ProductionSchedules.Add(new ProductionSchedule(1, 10, 1, 1, 2 * interval + 60, 0, interval));
             FactoryManager.Instance.ProductDatas[1] = product;
             SQLiteDB.Instance.CreateSQLiteDBFile(path);
             SQLiteDB.Instance.ConnectDB();
@@ -51,8 +51,8 @@ namespace Jalvatia.Tests.Simulation
             mm.AddNode(new Link(id, "L" + id) { FromID = from.ID, ToID = to.ID });
         }
 
-        /// <summary>Open File, Play for 20 minutes and the control panel's save at the end; then each part went in at IN_BUF and out at EQP, and MR_LOG and COMMAND_LOG hold the transport (a conveyor makes no commands).</summary>
-        private static void RunAndAssertDelivered(string path, string csName, bool commands = true)
+        /// <summary>Open File, Play for 20 minutes and the control panel's save at the end; then each part went in at IN_BUF and out at EQP, and MR_LOG and COMMAND_LOG hold the transport (commands carrying each part; a conveyor makes none).</summary>
+        private static void RunAndAssertDelivered(string path, string csName, int commands = 1)
         {
             using (var frame = new MainFrame())
             {
@@ -68,7 +68,7 @@ namespace Jalvatia.Tests.Simulation
                 Assert.Equal(parts.Select(p => ("IN_BUF", "EQP", p)), Rows("MR_LOG").Select(x => ((string)x["FROM_NODE_NAME"], (string)x["TO_NODE_NAME"], Convert.ToInt32(x["PART_ID"]))));
                 var carried = Rows("COMMAND_LOG").Where(x => (string)x["PART_NAME"] != "MHSPart"); // not the commands with no part (to a rest station)
                 Assert.All(carried, x => Assert.StartsWith(csName, (string)x["CS_NAME"]));
-                Assert.Equal(commands ? parts : new List<int>(), carried.Select(x => Convert.ToInt32(x["PART_ID"])).Distinct());
+                Assert.Equal(parts.SelectMany(p => Enumerable.Repeat(p, commands)), carried.Select(x => Convert.ToInt32(x["PART_ID"])).OrderBy(x => x));
             }
         }
 
@@ -168,7 +168,7 @@ namespace Jalvatia.Tests.Simulation
                 Link(mm, 24, conveyor, mm.SimNodes[11]);
             });
 
-            RunAndAssertDelivered(path, "CCS", commands: false);
+            RunAndAssertDelivered(path, "CCS", commands: 0);
         }
 
         [Fact]
@@ -212,7 +212,7 @@ namespace Jalvatia.Tests.Simulation
                 Link(mm, 25, mm.SimNodes[10], p1);
                 Link(mm, 26, p2, mm.SimNodes[11]);
                 mm.Shuttle_TypeList["T1"] = new VehicleTypeSpec(VEHICLETYPE.SHUTTLE);
-            });
+            }, 90, 45); // the part made at 90 s waits for the shuttle while EQP ends the first: MES sends it again, to EQP
 
             RunAndAssertDelivered(path, "SHCS");
         }
@@ -240,7 +240,7 @@ namespace Jalvatia.Tests.Simulation
                 Link(mm, 34, mm.SimNodes[30], mm.SimNodes[11]);
             });
 
-            RunAndAssertDelivered(path, "SCS");
+            RunAndAssertDelivered(path, "SCS", commands: 2); // in-port to rack, rack to out-port
         }
     }
 }

@@ -1661,6 +1661,8 @@ namespace Jalvatia.Model.Base
 
         public void AlarmArriveEntity(Time simTime, SubCS cs, Station StartS, Part part, TXNode loadNode, bool isLast = false)
         {
+            if (cs is VSubCS vcs && vcs.DicQueuedCommand.Values.Concat(vcs.DicWaitingCommand.Values).Concat(vcs.DicLoadingCommand.Values).Any(x => x.Part == part)) // 이미 명령을 받아 싣기를 기다리는 부품 : MES 가 설비를 정해 다시 보낸 부품은 그 명령으로 간다
+                return;
             if (!_dicPartRoute.ContainsKey(part.ID) || !_dicPartRoute[part.ID].Contains(StartS) || part.MR?.Route != null && _dicPartRoute[part.ID].Last() != part.MR.Route.Last()) // MES 의 MR (MCS 가 넘긴 부품) : MR 의 경로 (다음 MR 이면 새 경로)
                 _dicPartRoute[part.ID] = new List<TXNode>(part.MR.Route);
 
