@@ -69,6 +69,20 @@ namespace Jalvatia.Tests.Simulation
                 var carried = Rows("COMMAND_LOG").Where(x => (string)x["PART_NAME"] != "MHSPart"); // not the commands with no part (to a rest station)
                 Assert.All(carried, x => Assert.StartsWith(csName, (string)x["CS_NAME"]));
                 Assert.Equal(commands ? parts : new List<int>(), carried.Select(x => Convert.ToInt32(x["PART_ID"])).Distinct());
+
+                // each carrying command's times lie in the run, in order; its durations are theirs; its MR is its part's, which counts it
+                var mrs = Rows("MR_LOG").ToDictionary(x => Convert.ToInt32(x["ID"]));
+                Assert.All(carried, x =>
+                {
+                    var times = new[] { "ACTIVATED_TIME", "ASSIGNED_TIME", "LOADING_START_TIME", "LOADED_TIME", "UNLOADING_START_TIME", "COMPLETED_TIME" }.Select(c => Convert.ToDateTime(x[c])).ToList();
+                    Assert.Equal(times.OrderBy(t => t), times);
+                    Assert.InRange(times[0], frame.SimStartTime, frame.SimEndTime);
+                    Assert.InRange(times[5], frame.SimStartTime, frame.SimEndTime);
+                    Assert.InRange((double)x["LOADING_TIME"] - (times[3] - times[2]).TotalSeconds, -1, 1);
+                    Assert.InRange((double)x["UNLOADING_TIME"] - (times[5] - times[4]).TotalSeconds, -1, 1);
+                    Assert.Equal(Convert.ToInt32(x["PART_ID"]), Convert.ToInt32(mrs[Convert.ToInt32(x["MR_ID"])]["PART_ID"]));
+                });
+                Assert.All(mrs.Values, m => Assert.Equal(carried.Count(x => Convert.ToInt32(x["MR_ID"]) == Convert.ToInt32(m["ID"])), Convert.ToInt32(m["COMMAND_COUNT"])));
             }
         }
 

@@ -82,7 +82,7 @@ namespace Jalvatia.Model.Base
         public Time AssignedDateTime
         {
             get { return _assignedDateTime; }
-            set { _assignedDateTime = value; }
+            set { _assignedDateTime = value; base.AssignedDateTime = SimEngine.Instance.StartDateTime.AddSeconds(value.TotalSeconds); }
         }
         [Browsable(true), DisplayName("Assigned Time")]
         public string StringAssignedTime
@@ -107,7 +107,7 @@ namespace Jalvatia.Model.Base
         public Time LoadingStartDateTime
         {
             get { return _loadingStartDateTime; }
-            set { _loadingStartDateTime = value; }
+            set { _loadingStartDateTime = value; base.LoadingStartDateTime = SimEngine.Instance.StartDateTime.AddSeconds(value.TotalSeconds); }
         }
         #endregion
 
@@ -149,7 +149,7 @@ namespace Jalvatia.Model.Base
         public Time UnloadingStartDateTime
         {
             get { return _unloadingStartDateTime; }
-            set { _unloadingStartDateTime = value; }
+            set { _unloadingStartDateTime = value; base.UnloadingStartDateTime = SimEngine.Instance.StartDateTime.AddSeconds(value.TotalSeconds); }
         }
         #endregion
 

@@ -260,6 +260,8 @@ namespace Jalvatia.Model.Base
             command.ActivatedTime = simTime;
             command.ActivatedDateTime = SimEngine.Instance.SimDateTime;
             command.State = COMMAND_STATE.QUEUED;
+            if (command.MR != null)
+                command.MR.CurrentCommand = command;
             if (_dicQueuedCommand.TryAdd(command.Id, command))
                 Mcs.QueuedCommandList.TryAdd(command.Id, command);
             StoreAIData(simTime, command); // Generate AI Data : MCS 가 만든 운반 명령이 요청됨 (T1)

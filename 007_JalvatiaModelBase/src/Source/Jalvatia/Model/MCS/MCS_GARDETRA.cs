@@ -253,7 +253,7 @@ namespace Jalvatia.Model.Base
         public void GenOhtCommand(Time simTime, OCS cs, Part part, Station startS, Station endS, TXNode loadNode, TXNode unloadNode)
         {
             #region 로봇명령
-            OhtCommand cmd = new OhtCommand(NextCommandID, null, cs, part, startS, endS, loadNode, unloadNode, COMMAND_TYPE.JOB);
+            OhtCommand cmd = new OhtCommand(NextCommandID, part.MR, cs, part, startS, endS, loadNode, unloadNode, COMMAND_TYPE.JOB);
             NextCommandID++;
             cs.AddQueuedCommand(simTime, cmd);
 
@@ -263,7 +263,7 @@ namespace Jalvatia.Model.Base
         public void GenPersonCommand(Time simTime, PCS cs, Part part, Station startS, Station endS, TXNode loadNode, TXNode unloadNode)
         {
             #region 명령
-            PersonCommand cmd = new PersonCommand(NextCommandID, null, cs, part, startS, endS, loadNode, unloadNode, COMMAND_TYPE.JOB);
+            PersonCommand cmd = new PersonCommand(NextCommandID, part.MR, cs, part, startS, endS, loadNode, unloadNode, COMMAND_TYPE.JOB);
             NextCommandID++;
             cs.AddQueuedCommand(simTime, cmd);
             #endregion
@@ -327,7 +327,7 @@ namespace Jalvatia.Model.Base
                 }
             }
 
-            AgvCommand cmd = new AgvCommand(NextCommandID, null, cs, part, startS, endS, loadNode, unloadNode, COMMAND_TYPE.JOB);
+            AgvCommand cmd = new AgvCommand(NextCommandID, part.MR, cs, part, startS, endS, loadNode, unloadNode, COMMAND_TYPE.JOB);
             NextCommandID++;
             cs.AddQueuedCommand(simTime, cmd);
             #endregion
@@ -335,7 +335,7 @@ namespace Jalvatia.Model.Base
         public void GenAgvStageCommand(Time simTime, ACS cs, Part part, Station startS, Station endS, TXNode loadNode, TXNode unloadNode)
         {
             #region 명령
-            AgvCommand cmd = new AgvCommand(NextCommandID, null, cs, part, startS, endS, loadNode, unloadNode, COMMAND_TYPE.STAGE);
+            AgvCommand cmd = new AgvCommand(NextCommandID, part.MR, cs, part, startS, endS, loadNode, unloadNode, COMMAND_TYPE.STAGE);
             NextCommandID++;
             cs.AddQueuedCommand(simTime, cmd);
             #endregion
@@ -372,7 +372,7 @@ namespace Jalvatia.Model.Base
         public void GenShuttleCommand(Time simTime, SHCS cs, Part part, Station startS, Station endS, TXNode loadNode, TXNode unloadNode)
         {
             #region 명령
-            ShuttleCommand cmd = new ShuttleCommand(NextCommandID, null, cs, part, startS, endS, loadNode, unloadNode, COMMAND_TYPE.JOB);
+            ShuttleCommand cmd = new ShuttleCommand(NextCommandID, part.MR, cs, part, startS, endS, loadNode, unloadNode, COMMAND_TYPE.JOB);
             NextCommandID++;
             cs.AddQueuedCommand(simTime, cmd);
             #endregion
@@ -380,7 +380,7 @@ namespace Jalvatia.Model.Base
         public void GenStockerCommand(Time simTime, SCS cs, Part part, StockerRailStation startS, StockerRailStation endS, TXNode loadNode, TXNode unloadNode)
         {
             #region 명령
-            StockerCommand cmd = new StockerCommand(NextCommandID, null, cs, part, cs.Rail, startS, endS, loadNode, unloadNode, COMMAND_TYPE.JOB);
+            StockerCommand cmd = new StockerCommand(NextCommandID, part.MR, cs, part, cs.Rail, startS, endS, loadNode, unloadNode, COMMAND_TYPE.JOB);
             NextCommandID++;
             cs.AddQueuedCommand(simTime, cmd);
             #endregion
