@@ -171,6 +171,7 @@ namespace Jalvatia.Tests.Simulation
         [Fact]
         public void DesignedFactory_OpenFileAndPlay_ThePinsPartsGoByAgvThroughBothEquipmentsAndLeaveAtTheSink()
         {
+            ModelManager.Instance.ClearAllData(); // no model open in the window: the .db holds the layout only
             var (d, eqps, source) = DrawFactory();
             d.AGV_TypeList["T1"] = new VehicleTypeSpec(VEHICLETYPE.AGV);
             d.BayToMaxAgvCount["B1"] = new BayInformation("B1", 0, "T1", 2, VEHICLETYPE.Agv, 2);
@@ -190,9 +191,10 @@ namespace Jalvatia.Tests.Simulation
             string path = Path.Combine(Path.GetTempPath(), "jv_designed_" + Guid.NewGuid().ToString("N") + ".xml");
             Assert.True(d.SaveModel(path));
 
+            foreach (string file in new[] { path, Path.ChangeExtension(path, ".db") }) // Open File on the .xml, then on the .db in a fresh window
             using (var frame = new MainFrame())
             {
-                Assert.True(frame.OpenModel(path));
+                MainFrameTests.CloseMessageBoxes(() => Assert.True(frame.OpenModel(file)));
                 MainFrameTests.RunToEnd(frame, 20);
                 frame.SaveData();
 

@@ -52,7 +52,7 @@ namespace Jalvatia.Tests.Simulation
         }
 
         /// <summary>A model with one source: every hour of the run it records the parts in the factory (WIP).</summary>
-        private static string SaveModel()
+        internal static string SaveModel()
         {
             string path = Path.Combine(Path.GetTempPath(), "jv_report_model_" + Guid.NewGuid().ToString("N") + ".db");
             ModelManager.Instance.ClearAllData();

@@ -42,6 +42,8 @@ namespace Jalvatia.Tests.Simulation
             SQLiteDB.Instance.ConnectDB();
             mm.SaveSimNodes();
             FactoryManager.Instance.SaveFactoryDatas();
+            foreach (var table in mm.VehicleRecords(mm.BayToInformation)) // the vehicle types and bays the transport set
+                ModelManager.SaveRecords(table.Key, table.Value);
             SQLiteDB.Instance.DisconnectDB();
             return path;
         }
@@ -95,6 +97,28 @@ namespace Jalvatia.Tests.Simulation
         public void Agv_CarriesThePartsFromTheInputBufferToTheEquipment()
         {
             RunAndAssertDelivered(SaveModel(AddAgv), "ACS");
+        }
+
+        /// <summary>Open File of the AGV model with a source and Play for an hour (the source records the WIP), then of a model with another source and no VEHICLE_TYPE table: it has nothing of the first.</summary>
+        [Fact]
+        public void AModelOpenedAfterAnAgvModel_HasNoneOfItsVehicleTypesAndBays_AndItsSourceRecordsTheWip()
+        {
+            string second = MultiReportFormTests.SaveModel();
+            string first = SaveModel(mm => { AddAgv(mm); mm.AddNode(new SourcePinSample(30, "SRC_30") { PosVec3 = new PVector3(0, 0, 0) }); });
+            using (var frame = new MainFrame())
+            {
+                foreach (string path in new[] { first, second })
+                {
+                    Assert.True(frame.OpenModel(path));
+                    MainFrameTests.RunToEnd(frame, 60);
+                    frame.SaveData();
+                }
+
+                Assert.Empty(ModelManager.Instance.AGV_TypeList);
+                Assert.Empty(ModelManager.Instance.BayToInformation);
+                string result = Directory.GetFiles("Simulation Results", "SimResult_[" + Path.GetFileNameWithoutExtension(second) + "]_*.xml").Single();
+                Assert.Equal(new[] { "SRC_21" }, System.Xml.Linq.XDocument.Load(result).Descendants("WIP").Select(x => x.Attribute("NAME").Value));
+            }
         }
 
         /// <summary>Generate AI Data on, the control panel's Play: each transfer the AGV delivered (3 parts, IN_BUF to EQ_BUF) is an AMHS_AI row of the AI data file.</summary>

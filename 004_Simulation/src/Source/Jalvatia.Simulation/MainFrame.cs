@@ -177,6 +177,14 @@ namespace Jalvatia.Simulation.UI
                     SQLiteDB.Instance.SetDBPath(path);
                     SQLiteDB.Instance.ConnectDB();
                     loaded = ModelManager.Instance.LoadSimNodes(out simNodes);
+                    if (simNodes.All(x => x is Floor)) // 편집기가 저장한 배치 (층과 Ref 노드 표) : 노드 타입의 LoadNode_xml 이 읽는 XmlDB 에 옮겨 읽음
+                    {
+                        XmlDB.Instance.SimClassNames.Values.ToList().ForEach(x => x.RemoveNodes());
+                        foreach (string table in SQLiteDB.Instance.GetTableNames().Where(x => x.StartsWith("Ref")))
+                            foreach (System.Data.DataRow row in SQLiteDB.Instance.SelectDataTable(table).Rows)
+                                XmlDB.Instance.InsertData(XML_ELEMENT.UTC, table.Substring(3), row.Table.Columns.Cast<System.Data.DataColumn>().Select(x => Tuple.Create(x.ColumnName, row[x].ToString())).ToList());
+                        ModelManager.Instance.LoadNodesByLevel();
+                    }
                     ModelManager.Instance.LoadSpecSQLiteDB();
                     ModelManager.Instance.ConnectLinks();
                     FactoryManager.Instance.LoadFactoryDatas();
