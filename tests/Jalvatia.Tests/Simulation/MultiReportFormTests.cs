@@ -101,6 +101,42 @@ namespace Jalvatia.Tests.Simulation
             File.Delete(path);
         }
 
+        /// <summary>TransportTests' OHT loop with 2 OHTs, run to its end: KPI Report's OHT_UTIL tile shows each OHT's share per state, and OHT_SPD its drives' speeds, above 0 and at most the OHT type's speed.</summary>
+        [Fact]
+        public void KPIReport_OnARunWithOHTs_ShowsEachOHTsUtilizationAndSpeed()
+        {
+            string path = TransportTests.SaveModel(mm =>
+            {
+                TransportTests.AddOht(mm);
+                mm.BayToInformation[0].Default_Cnt = 2;
+            });
+            using (var frame = new MainFrame())
+            {
+                Assert.True(frame.OpenModel(path));
+                MainFrameTests.RunToEnd(frame, 20);
+                frame.SaveData();
+
+                string result = Directory.GetFiles("Simulation Results", "SimResult_[" + Path.GetFileNameWithoutExtension(path) + "]_*.xml").Single();
+                using (var report = new MultiReportForm(new[] { result }))
+                {
+                    report.Show();
+                    var ohts = new[] { "B1Bay_OHT_1", "B1Bay_OHT_2" };
+
+                    All(report).OfType<Button>().Single(x => x.Text.StartsWith("OHT_UTIL\n")).PerformClick();
+                    var percents = ((List<AGVPercentViewModel>)report.Dgrid_Chart.DataSource).GroupBy(x => x.VehicleName).OrderBy(x => x.Key);
+                    Assert.Equal(ohts, percents.Select(x => x.Key));
+                    Assert.All(percents, x => Assert.Equal(100, x.Sum(y => y.Percent), 0));
+                    Assert.Equal(report.Dgrid_Chart.Rows.Count, All(report).OfType<ChartControl>().SelectMany(x => x.Series).Sum(x => x.Points.Count));
+
+                    All(report).OfType<Button>().Single(x => x.Text.StartsWith("OHT_SPD\n")).PerformClick();
+                    Assert.Equal(ohts, report.Dgrid_Chart.Rows.Cast<DataGridViewRow>().Select(x => (string)x.Cells["Name"].Value).OrderBy(x => x));
+                    Assert.All(report.LstOHTSpeed, x => Assert.True(x.AvgSpeed > 0 && x.AvgSpeed <= ModelManager.Instance.OHT_TypeList["T1"].Speed, x.Name + ": " + x.AvgSpeed));
+                }
+                File.Delete(result);
+            }
+            File.Delete(path);
+        }
+
         private static IEnumerable<Control> All(Control control)
         {
             return control.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));

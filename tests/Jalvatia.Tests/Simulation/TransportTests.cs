@@ -20,7 +20,7 @@ namespace Jalvatia.Tests.Simulation
     public class TransportTests
     {
         /// <summary>IN_BUF and EQ_BUF -> EQP, step S1 (60 s) on EQP, parts into IN_BUF at 0, 120 and 240 s; addTransport joins IN_BUF to EQ_BUF (IDs from 20 on).</summary>
-        private static string SaveModel(Action<ModelManager> addTransport)
+        internal static string SaveModel(Action<ModelManager> addTransport)
         {
             string path = Path.Combine(Path.GetTempPath(), "jv_transport_" + Guid.NewGuid().ToString("N") + ".db");
             var mm = ModelManager.Instance;
@@ -129,29 +129,30 @@ namespace Jalvatia.Tests.Simulation
             Assert.All(rows, x => Assert.True((double)x["PreDrive_Time"] >= 0 && (double)x["MainDrive_Time"] > 0 && (double)x["Total_Time"] == (double)x["PreDrive_Time"] + (double)x["MainDrive_Time"]));
         }
 
+        /// <summary>An OHT rail loop in bay B1 (P1 to P2 and back) whose stations S1 and S2 join IN_BUF to EQ_BUF.</summary>
+        internal static void AddOht(ModelManager mm)
+        {
+            var p1 = new OhtRailPoint(20, "P1") { PosVec3 = new PVector3(0, 0, 0), LayerName = "0" };
+            var p2 = new OhtRailPoint(21, "P2") { PosVec3 = new PVector3(10000, 0, 0), LayerName = "0" };
+            var r1 = new OhtRailLine(22, "R1", p1, p2, false);
+            var r2 = new OhtRailLine(23, "R2", p2, p1, false); // back to P1: a loop
+            var s1 = new OhtRailLineStation(24, "S1", r1, new PVector3(2000, 0, 0));
+            var s2 = new OhtRailLineStation(25, "S2", r1, new PVector3(8000, 0, 0));
+            foreach (var node in new TXNode[] { p1, p2, r1, r2, s1, s2 })
+            {
+                node.LstBay.Add("B1");
+                mm.AddNode(node);
+            }
+            Link(mm, 26, mm.SimNodes[10], s1);
+            Link(mm, 27, s2, mm.SimNodes[11]);
+            mm.OHT_TypeList["T1"] = new VehicleTypeSpec(VEHICLETYPE.OHT);
+            mm.BayToInformation = new List<BayInformation> { new BayInformation("B1", 1, "T1", 1, VEHICLETYPE.OHT, 0) };
+        }
+
         [Fact]
         public void Oht_CarriesThePartsFromTheInputBufferToTheEquipment()
         {
-            string path = SaveModel(mm =>
-            {
-                var p1 = new OhtRailPoint(20, "P1") { PosVec3 = new PVector3(0, 0, 0), LayerName = "0" };
-                var p2 = new OhtRailPoint(21, "P2") { PosVec3 = new PVector3(10000, 0, 0), LayerName = "0" };
-                var r1 = new OhtRailLine(22, "R1", p1, p2, false);
-                var r2 = new OhtRailLine(23, "R2", p2, p1, false); // back to P1: a loop
-                var s1 = new OhtRailLineStation(24, "S1", r1, new PVector3(2000, 0, 0));
-                var s2 = new OhtRailLineStation(25, "S2", r1, new PVector3(8000, 0, 0));
-                foreach (var node in new TXNode[] { p1, p2, r1, r2, s1, s2 })
-                {
-                    node.LstBay.Add("B1");
-                    mm.AddNode(node);
-                }
-                Link(mm, 26, mm.SimNodes[10], s1);
-                Link(mm, 27, s2, mm.SimNodes[11]);
-                mm.OHT_TypeList["T1"] = new VehicleTypeSpec(VEHICLETYPE.OHT);
-                mm.BayToInformation = new List<BayInformation> { new BayInformation("B1", 1, "T1", 1, VEHICLETYPE.OHT, 0) };
-            });
-
-            RunAndAssertDelivered(path, "OCS");
+            RunAndAssertDelivered(SaveModel(AddOht), "OCS");
         }
 
         [Fact]

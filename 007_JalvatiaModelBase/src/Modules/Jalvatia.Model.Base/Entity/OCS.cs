@@ -94,7 +94,7 @@ namespace Jalvatia.Model.Base
                 }
             }
             if (select != null)
-                SetRoute(select, command.StartNode);
+                select.LoadCost = SetRoute(select, command.StartNode);
             return select;
         }
 
@@ -115,12 +115,13 @@ namespace Jalvatia.Model.Base
                 oht.ExternalFunction(simTime, new SimPort(OHT_EVT.LINE_START));
         }
 
-        /// <summary>The OHT's next rails (CandidateRoute), the stations it passes (LstRouteStation) and its destination.</summary>
-        private void SetRoute(Oht oht, Station station)
+        /// <summary>The OHT's next rails (CandidateRoute), the stations it passes (LstRouteStation) and its destination; returns the length it drives.</summary>
+        private double SetRoute(Oht oht, Station station)
         {
-            oht.CandidateRoute = FindRoute(oht, station, out List<Station> stations, out _);
+            oht.CandidateRoute = FindRoute(oht, station, out List<Station> stations, out double cost);
             oht.LstRouteStation = stations;
             oht.Destination = station;
+            return cost;
         }
 
         /// <summary>The rails from where the OHT is (its rail first) to the station, and the stations on the way: the points where it changes rail, then the station.</summary>
@@ -218,7 +219,7 @@ namespace Jalvatia.Model.Base
         /// <summary>The part is on the OHT (which has made the command transferring): it drives to the command's end station.</summary>
         public void AlarmCompleteLoad(Time simTime, Oht oht)
         {
-            SetRoute(oht, oht.Command.EndNode);
+            oht.UnLoadCost = SetRoute(oht, oht.Command.EndNode);
             oht.Route = oht.CandidateRoute;
             StartMove(simTime, oht);
         }

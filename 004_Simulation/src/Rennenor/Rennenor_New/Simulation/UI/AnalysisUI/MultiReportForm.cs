@@ -173,7 +173,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
 
             foreach (var FileName in LstOHTUtil.Select(x => x.FileName).Distinct())
             {
-                foreach (string LogTypes in LstOHTUtil.Select(x => x.LogType.ToString()).Distinct())
+                foreach (string LogTypes in LstOHTUtil.Select(x => x.LogType.ToString()).Append(OHT_LOG_TYPE.NONE.ToString()).Distinct())
                 {
                     if (Series.Find(x => x.Name == LogTypes) == null)
                     {
@@ -240,7 +240,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
             if (checkEdit_Merge.Checked == true)
             {
                 Series.Clear();
-                foreach (string LogTypes in LstOHTUtil.Select(x => x.LogType.ToString()).Distinct())
+                foreach (string LogTypes in LstOHTUtil.Select(x => x.LogType.ToString()).Append(OHT_LOG_TYPE.NONE.ToString()).Distinct())
                 {
                     if (Series.Find(x => x.Name == LogTypes) == null)
                     {
