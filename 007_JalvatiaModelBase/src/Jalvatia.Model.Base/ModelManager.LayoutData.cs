@@ -90,13 +90,19 @@ namespace Jalvatia.Model.Base
             return new Dictionary<string, List<List<Tuple<string, string>>>> { { "VEHICLE_TYPE", types }, { "BAY_INFO", bayRows } };
         }
 
+        /// <summary>Empties every vehicle type list.</summary>
+        private void ClearVehicleTypes()
+        {
+            foreach (string kind in VehicleTypeLists)
+                ((Dictionary<string, VehicleTypeSpec>)GetType().GetProperty(kind).GetValue(this)).Clear();
+        }
+
         /// <summary>The vehicle type lists become those of VEHICLE_TYPE (when the file has the table).</summary>
         public void LoadVehicleTypes(DataTable dt)
         {
             if (dt == null)
                 return;
-            foreach (string kind in VehicleTypeLists)
-                ((Dictionary<string, VehicleTypeSpec>)GetType().GetProperty(kind).GetValue(this)).Clear();
+            ClearVehicleTypes();
             foreach (DataRow row in Rows(dt))
             {
                 var spec = new VehicleTypeSpec((VEHICLETYPE)FromText(row[nameof(VehicleTypeSpec.VehicleType)].ToString(), typeof(VEHICLETYPE)));

@@ -1489,8 +1489,7 @@ namespace Jalvatia.Model.Base
             this.SimNodesByName.Clear();
             this._curAbleID = 0;
             this._curAblePartID = 0;
-            foreach (string kind in VehicleTypeLists) // 앞서 연 모델의 차량 타입, 베이, 생성 시나리오, WIP 를 기록하는 소스도 비움
-                ((Dictionary<string, VehicleTypeSpec>)GetType().GetProperty(kind).GetValue(this)).Clear();
+            ClearVehicleTypes(); // 앞서 연 모델의 차량 타입, 베이, 생성 시나리오, WIP 를 기록하는 소스도 비움
             this.BayToInformation.Clear();
             this.PartGenerationScenarios.Clear();
             this.sourceID = -1;
