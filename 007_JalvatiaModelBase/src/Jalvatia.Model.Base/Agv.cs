@@ -20,6 +20,7 @@ namespace Jalvatia.Model.Base
         private const int ARRIVE_STATION = 421;
         private const int COMPLETE_LOAD = 422;
         private const int BATTERY_LIMIT = 423;
+        private const int COMPLETE_UNLOAD = 424;
         /// <summary>Sent by the AgvRailLine the AGV has entered.</summary>
         private const int LINE_ENTERED = 64;
 
@@ -134,6 +135,9 @@ namespace Jalvatia.Model.Base
                 case BATTERY_LIMIT:
                     BatteryLimit(simTime);
                     break;
+                case COMPLETE_UNLOAD:
+                    port.FromNode.ExternalFunction(simTime, new SimPort((int)SimPort.PORT_TYPE.ENTER, port.Object, this));
+                    break;
             }
         }
 
@@ -229,10 +233,11 @@ namespace Jalvatia.Model.Base
             acs.AlarmCompleteLoad(simTime, this);
         }
 
-        /// <summary>The unload node asks for the part: the AGV hands it over (ENTER), as every TXNode does.</summary>
+        /// <summary>The unload node asks for the part: the AGV hands it over (ENTER), as every TXNode does, once its UnloadTime has passed.</summary>
         public override void RequestEntity(Time simTime, SimPort port)
         {
-            port.FromNode.ExternalFunction(simTime, new SimPort((int)SimPort.PORT_TYPE.ENTER, port.Object, this));
+            _scheduledTime = simTime + UnloadTime;
+            EvtCalendar.AddEvent(_scheduledTime, this, new SimPort(COMPLETE_UNLOAD, port.Object, port.FromNode));
         }
 
         /// <summary>The unload node has taken the part: the command is complete.</summary>

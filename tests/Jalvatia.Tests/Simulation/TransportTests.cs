@@ -54,7 +54,7 @@ namespace Jalvatia.Tests.Simulation
         }
 
         /// <summary>Open File, Play for 20 minutes and the control panel's save at the end; then each part went in at IN_BUF and out at EQP, and MR_LOG and COMMAND_LOG hold the transport (commands carrying each part; a conveyor makes none).</summary>
-        private static void RunAndAssertDelivered(string path, string csName, int commands = 1)
+        private static void RunAndAssertDelivered(string path, string csName, int commands = 1, double? unloadingTime = null)
         {
             using (var frame = new MainFrame())
             {
@@ -82,6 +82,8 @@ namespace Jalvatia.Tests.Simulation
                     Assert.InRange(times[5], frame.SimStartTime, frame.SimEndTime);
                     Assert.InRange((double)x["LOADING_TIME"] - (times[3] - times[2]).TotalSeconds, -1, 1);
                     Assert.InRange((double)x["UNLOADING_TIME"] - (times[5] - times[4]).TotalSeconds, -1, 1);
+                    if (unloadingTime != null) // the vehicle spends its type's unloading time before it hands the part over
+                        Assert.Equal(unloadingTime.Value, (double)x["UNLOADING_TIME"], 1);
                     Assert.Equal(Convert.ToInt32(x["PART_ID"]), Convert.ToInt32(mrs[Convert.ToInt32(x["MR_ID"])]["PART_ID"]));
                 });
                 Assert.All(mrs.Values, m => Assert.Equal(carried.Count(x => Convert.ToInt32(x["MR_ID"]) == Convert.ToInt32(m["ID"])), Convert.ToInt32(m["COMMAND_COUNT"])));
@@ -110,7 +112,7 @@ namespace Jalvatia.Tests.Simulation
         [Fact]
         public void Agv_CarriesThePartsFromTheInputBufferToTheEquipment()
         {
-            RunAndAssertDelivered(SaveModel(AddAgv), "ACS");
+            RunAndAssertDelivered(SaveModel(AddAgv), "ACS", unloadingTime: new VehicleTypeSpec(VEHICLETYPE.AGV).UnLoadingTime);
         }
 
         /// <summary>Open File of the AGV model with a source and Play for an hour (the source records the WIP), then of a model with another source and no VEHICLE_TYPE table: it has nothing of the first.</summary>
