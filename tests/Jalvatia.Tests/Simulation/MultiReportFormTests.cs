@@ -101,15 +101,11 @@ namespace Jalvatia.Tests.Simulation
             File.Delete(path);
         }
 
-        /// <summary>TransportTests' OHT loop with 2 OHTs, run to its end: KPI Report's OHT_UTIL tile shows each OHT's share per state, and OHT_SPD its drives' speeds, above 0 and at most the OHT type's speed.</summary>
+        /// <summary>TransportTests' OHT loop (2 OHTs), run to its end: KPI Report's OHT_UTIL tile shows each OHT's share per state, and OHT_SPD its drives' speeds, above 0 and at most the OHT type's speed.</summary>
         [Fact]
         public void KPIReport_OnARunWithOHTs_ShowsEachOHTsUtilizationAndSpeed()
         {
-            string path = TransportTests.SaveModel(mm =>
-            {
-                TransportTests.AddOht(mm);
-                mm.BayToInformation[0].Default_Cnt = 2;
-            });
+            string path = TransportTests.SaveModel(TransportTests.AddOht);
             using (var frame = new MainFrame())
             {
                 Assert.True(frame.OpenModel(path));

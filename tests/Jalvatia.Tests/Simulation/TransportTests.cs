@@ -53,7 +53,7 @@ namespace Jalvatia.Tests.Simulation
             mm.AddNode(new Link(id, "L" + id) { FromID = from.ID, ToID = to.ID });
         }
 
-        /// <summary>Open File, Play for 20 minutes and the control panel's save at the end; then each part went in at IN_BUF and out at EQP, and MR_LOG and COMMAND_LOG hold the transport (commands carrying each part; a conveyor makes none).</summary>
+        /// <summary>Open File, Play for 20 minutes and the control panel's save at the end; then each part went in at IN_BUF and out at EQP, the Log tab has no error of a rail's index of its vehicles, and MR_LOG and COMMAND_LOG hold the transport (commands carrying each part; a conveyor makes none).</summary>
         private static void RunAndAssertDelivered(string path, string csName, int commands = 1, double? unloadingTime = null)
         {
             using (var frame = new MainFrame())
@@ -61,6 +61,9 @@ namespace Jalvatia.Tests.Simulation
                 Assert.True(frame.OpenModel(path));
                 MainFrameTests.RunToEnd(frame, 20);
                 frame.SaveData();
+                System.Windows.Forms.Application.DoEvents();
+                var log = (System.ComponentModel.BindingList<LogItem>)((DevExpress.XtraGrid.GridControl)frame.Controls.Find("Grid_Log", true).Single()).DataSource;
+                Assert.DoesNotContain(log, x => x.Message.Contains("TransportLine."));
 
                 List<System.Data.DataRow> Rows(string table) => SQLiteDB.Instance.SelectDataTable(table).Rows.Cast<System.Data.DataRow>().ToList();
                 var inout = Rows("FACTORY_INOUT_LOG").Select(x => ((string)x["NODE_NAME"], (string)x["STATE"], Convert.ToInt32(x["PART_ID"]))).ToList();
@@ -169,7 +172,7 @@ namespace Jalvatia.Tests.Simulation
             Assert.All(rows, x => Assert.True((double)x["PreDrive_Time"] >= 0 && (double)x["MainDrive_Time"] > 0 && (double)x["Total_Time"] == (double)x["PreDrive_Time"] + (double)x["MainDrive_Time"]));
         }
 
-        /// <summary>An OHT rail loop in bay B1 (P1 to P2 and back) whose stations S1 and S2 join IN_BUF to EQ_BUF.</summary>
+        /// <summary>An OHT rail loop in bay B1 (P1 to P2 and back) whose stations S1 and S2 join IN_BUF to EQ_BUF, with 2 OHTs and a ready station for each on the way back.</summary>
         internal static void AddOht(ModelManager mm)
         {
             var p1 = new OhtRailPoint(20, "P1") { PosVec3 = new PVector3(0, 0, 0), LayerName = "0" };
@@ -178,7 +181,9 @@ namespace Jalvatia.Tests.Simulation
             var r2 = new OhtRailLine(23, "R2", p2, p1, false); // back to P1: a loop
             var s1 = new OhtRailLineStation(24, "S1", r1, new PVector3(2000, 0, 0));
             var s2 = new OhtRailLineStation(25, "S2", r1, new PVector3(8000, 0, 0));
-            foreach (var node in new TXNode[] { p1, p2, r1, r2, s1, s2 })
+            var ready1 = new OhtRailLineStation(28, "RDY1", r2, new PVector3(6000, 0, 0)) { StationType = STATION_TYPE.READY };
+            var ready2 = new OhtRailLineStation(29, "RDY2", r2, new PVector3(3000, 0, 0)) { StationType = STATION_TYPE.READY };
+            foreach (var node in new TXNode[] { p1, p2, r1, r2, s1, s2, ready1, ready2 })
             {
                 node.LstBay.Add("B1");
                 mm.AddNode(node);
@@ -186,7 +191,7 @@ namespace Jalvatia.Tests.Simulation
             Link(mm, 26, mm.SimNodes[10], s1);
             Link(mm, 27, s2, mm.SimNodes[11]);
             mm.OHT_TypeList["T1"] = new VehicleTypeSpec(VEHICLETYPE.OHT);
-            mm.BayToInformation = new List<BayInformation> { new BayInformation("B1", 1, "T1", 1, VEHICLETYPE.OHT, 0) };
+            mm.BayToInformation = new List<BayInformation> { new BayInformation("B1", 2, "T1", 2, VEHICLETYPE.OHT, 0) };
         }
 
         [Fact]

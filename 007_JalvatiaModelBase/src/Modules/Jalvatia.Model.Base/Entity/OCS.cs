@@ -10,6 +10,8 @@ namespace Jalvatia.Model.Base
     {
         private List<Station> _lstStation = new List<Station>();
         private List<string> _lstBay = new List<string>();
+        /// <summary>The READY stations and the OHT each is given to (null: free), as ACS keeps them for its AGVs.</summary>
+        private Dictionary<Station, Oht> _dicReadyStations = new Dictionary<Station, Oht>();
 
         public OCS(MCS mcs) : base(mcs)
         {
@@ -47,6 +49,7 @@ namespace Jalvatia.Model.Base
             foreach (TransportLine line in LstLine)
                 line.Cost = line.Length;
             CSharpDijkstra = new CSharpDijkstra(_lstStation.OfType<OhtRailPoint>().Cast<TXNode>().ToList());
+            _dicReadyStations = _lstStation.Where(x => x.StationType.Equals(STATION_TYPE.READY)).ToDictionary(x => x, x => (Oht)null);
             GenOht(evtCal);
         }
 
@@ -102,6 +105,9 @@ namespace Jalvatia.Model.Base
         {
             Oht oht = (com as VCommand).GetVehicle as Oht;
             oht.IsBusy = true;
+            if ((com as VCommand).CmdType.Equals(COMMAND_TYPE.JOB)) // its ready station is free again
+                foreach (Station station in _dicReadyStations.Where(x => x.Value == oht).Select(x => x.Key).ToList())
+                    _dicReadyStations[station] = null;
             oht.AlarmStartCmd(com as VCommand);
             StartMove(simTime, oht);
         }
@@ -199,11 +205,31 @@ namespace Jalvatia.Model.Base
                 _lstReadyVehicle.Add(oht);
         }
 
-        /// <summary>An idle OHT asks for work.</summary>
+        /// <summary>An idle OHT goes to the nearest free ready station of its bay (a READY command), as ACS sends an AGV; one that has its ready station keeps it.</summary>
         public void AssignReadyCommand(Oht oht, Time simTime)
         {
-            AlarmIdle(oht, simTime);
-            DispatchCommands(simTime);
+            if (_dicReadyStations.ContainsValue(oht))
+                return;
+
+            Station select = null;
+            double minCost = double.MaxValue;
+            foreach (Station station in _dicReadyStations.Where(x => x.Value == null && x.Key.IsEqualBay(oht.Bay)).Select(x => x.Key))
+            {
+                if (FindRoute(oht, station, out _, out double cost) != null && cost < minCost)
+                {
+                    minCost = cost;
+                    select = station;
+                }
+            }
+            if (select == null)
+                return;
+
+            _dicReadyStations[select] = oht;
+            OhtCommand command = new OhtCommand(Mcs.NextCommandID, null, this, null, oht.GetCurStation() ?? oht.Line.StartPoint, select, null, null, COMMAND_TYPE.READY);
+            Mcs.NextCommandID++;
+            AddQueuedCommand(simTime, command);
+            SetRoute(oht, select);
+            AssignCommand(simTime, command, oht);
         }
 
         public void AlarmArriveEntity(Time simTime, Station startS, Part part, TXNode loadNode)
@@ -229,7 +255,7 @@ namespace Jalvatia.Model.Base
             AddUnloadingCommand(simTime, command);
         }
 
-        /// <summary>The part is delivered: the OHT rests and takes the next command.</summary>
+        /// <summary>The part is delivered (or the OHT is at its ready station): the OHT rests and takes the next command; with none for it, it goes to a ready station.</summary>
         public override void AlarmCompleteCommand(Time simTime, Command com)
         {
             base.AlarmCompleteCommand(simTime, com);
@@ -238,6 +264,8 @@ namespace Jalvatia.Model.Base
             oht.StartRest(SimEngine.Instance.SimDateTime);
             AlarmIdle(oht, simTime);
             DispatchCommands(simTime);
+            if (!oht.IsBusy)
+                AssignReadyCommand(oht, simTime);
         }
     }
 }

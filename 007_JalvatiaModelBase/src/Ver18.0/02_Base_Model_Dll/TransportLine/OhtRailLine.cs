@@ -296,7 +296,7 @@ namespace Jalvatia.Model.Base
                     part.GoToParkCost += Length - part.InitDistance;
                     part.InitDistance = 0;
                 }
-                part.Route.RemoveAt(0);
+                RemoveObject(part); // TransportLine's index of the rail's OHTs, and the route's head
 
                 if (part.EvtUpateRoute != null)
                     part.EvtUpateRoute(part, null);
@@ -411,7 +411,7 @@ namespace Jalvatia.Model.Base
         {
             if (_lstEnteredEntities.Count == 0)
             {
-                _lstEnteredEntities.Add(oht);
+                EnterObject4Line(SimEngine.Instance.TimeNow, oht, oht.Distance, 0); // with TransportLine's index, as GuidedLine.AddVehicle
                 this.RecordInObj(oht.ID, SimEngine.Instance.TimeNow);
                 InitializeReport(1, 1);
                 return;
@@ -421,7 +421,7 @@ namespace Jalvatia.Model.Base
             {
                 if (oht.Distance < LstOht[i].Distance)
                 {
-                    _lstEnteredEntities.Insert(i + 1, oht);
+                    EnterObject4Line(SimEngine.Instance.TimeNow, oht, oht.Distance, 0);
                     this.RecordInObj(oht.ID, SimEngine.Instance.TimeNow);
                     DicOutCnt[PART_TYPE.NONE]++;
                     InitializeReport(1, 1);
@@ -430,7 +430,7 @@ namespace Jalvatia.Model.Base
             }
 
 
-            _lstEnteredEntities.Insert(0, oht);
+            EnterObject4Line(SimEngine.Instance.TimeNow, oht, oht.Distance, 0);
             this.RecordInObj(oht.ID, SimEngine.Instance.TimeNow);
             DicOutCnt[PART_TYPE.NONE]++;
             InitializeReport(1, 1);
