@@ -192,7 +192,7 @@ namespace THREE
             mesh.Materials = new List<Material>(Materials);
             mesh.Children = new List<Object3D>();
             foreach (var child in Children)
-                mesh.Add(child is Mesh m ? m.Clone() : child);
+                mesh.Add(child is Mesh m ? m.Clone() : child is LineSegments l ? l.Clone() : child);
             return mesh;
         }
     }
@@ -264,6 +264,16 @@ namespace THREE
         {
             Geometry = geometry;
             Material = material;
+        }
+
+        // shares geometry and material, copies the transform
+        public LineSegments Clone()
+        {
+            var line = new LineSegments(Geometry, Material) { Name = Name, Visible = Visible };
+            line.Position.Copy(Position);
+            line.Quaternion.Copy(Quaternion);
+            line.Scale.Copy(Scale);
+            return line;
         }
     }
 
