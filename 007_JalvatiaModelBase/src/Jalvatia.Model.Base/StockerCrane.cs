@@ -44,14 +44,16 @@ namespace Jalvatia.Model.Base
         public int SumCraneInputCnt { get { return SumPlaceCnt; } }
         public double SumCraneInputTime { get { return SumPlaceTime; } }
 
+        /// <summary>The rail the crane runs on (StockerRail.AddCrane); the view turns the crane along it.</summary>
+        public new StockerRail Line
+        {
+            get { return ModelManager.Instance.SimNodes.Values.OfType<StockerRail>().FirstOrDefault(x => x.EnteredEntities.Contains(this)); }
+        }
+
         /// <summary>The stocker whose rail the crane runs on.</summary>
         public Stocker ConnectedStocker
         {
-            get
-            {
-                StockerRail rail = ModelManager.Instance.SimNodes.Values.OfType<StockerRail>().FirstOrDefault(x => x.EnteredEntities.Contains(this));
-                return rail != null ? rail.ConnectedStocker : null;
-            }
+            get { return Line != null ? Line.ConnectedStocker : null; }
         }
 
         /// <summary>The SCS has given the crane its command (or the next leg of it): the crane drives to its Destination.</summary>
