@@ -417,20 +417,7 @@ namespace Jalvatia.Model.Base
                 return;
             }
 
-            for (int i = _lstEnteredEntities.Count - 1; i >= 0; i--)
-            {
-                if (oht.Distance < LstOht[i].Distance)
-                {
-                    EnterObject4Line(SimEngine.Instance.TimeNow, oht, oht.Distance, 0);
-                    this.RecordInObj(oht.ID, SimEngine.Instance.TimeNow);
-                    DicOutCnt[PART_TYPE.NONE]++;
-                    InitializeReport(1, 1);
-                    return;
-                }
-            }
-
-
-            EnterObject4Line(SimEngine.Instance.TimeNow, oht, oht.Distance, 0);
+            EnterObject4Line(SimEngine.Instance.TimeNow, oht, oht.Distance, 0); // EnterObject4Line puts it in its place by distance
             this.RecordInObj(oht.ID, SimEngine.Instance.TimeNow);
             DicOutCnt[PART_TYPE.NONE]++;
             InitializeReport(1, 1);
