@@ -1,7 +1,9 @@
+using Jalvatia.Database;
 using Jalvatia.Geometry;
 using Simulation.Engine;
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 
 namespace Jalvatia.Model.Base
@@ -54,6 +56,31 @@ namespace Jalvatia.Model.Base
         public Stocker ConnectedStocker
         {
             get { return Line != null ? Line.ConnectedStocker : null; }
+        }
+
+        public static int LoadLevel = 3;
+
+        /// <summary>
+        /// 편집기 배치의 StockerCrane 행 : 레일 (_line_id) 위의 크레인, 그 스토커의 크레인 (내려놓고 집는 시간은 _loadingTime)
+        /// </summary>
+        public static void LoadNode_xml()
+        {
+            foreach (DataRow row in XmlDB.Instance.GetDataTablebyNodeName("StockerCrane").Rows)
+            {
+                string[] pos = row["Position"].ToString().Split(',');
+                var crane = new StockerCrane { ID = Convert.ToUInt32(row["_id"].ToString()), Name = row["_name"].ToString() };
+                crane.PosVec3 = new PVector3(Convert.ToDouble(pos[0]), Convert.ToDouble(pos[1]), Convert.ToDouble(pos[2]));
+                crane.Speed = Convert.ToDouble(row["_speed"].ToString());
+                crane.StopTime = Convert.ToDouble(row["_loadingTime"].ToString());
+                crane.IsTwinFork = Convert.ToBoolean(row["_isTwinFork"].ToString());
+                crane.TwinWaitTime = Convert.ToDouble(row["_twinWaitTime"].ToString());
+                crane.LayerName = row["Node_Layer"].ToString();
+                crane.Layer = Convert.ToInt32(crane.LayerName);
+                var rail = (StockerRail)ModelManager.Instance.SimNodes[Convert.ToUInt32(row["_line_id"].ToString())];
+                rail.AddCrane(crane);
+                rail.ConnectedStocker.Crane = crane;
+                ModelManager.Instance.AddNode(crane);
+            }
         }
 
         /// <summary>The SCS has given the crane its command (or the next leg of it): the crane drives to its Destination.</summary>

@@ -50,6 +50,36 @@ namespace Jalvatia.Tests.Simulation
 
         private static void Press(Control form, string button) => ((Button)form.Controls.Find(button, true).Single()).PerformClick();
 
+        /// <summary>Draw > PortEquipment (a right click), Node Setting: an input port on its left and an output port on its right.</summary>
+        private static RefPortEquipment PortEquipment(ModelDesigner d, Vector3 pos)
+        {
+            d.CreateShape("PortEquipment");
+            Click(d, pos, MouseButtons.Right);
+            var eqp = d.NodeReferenceByID.Values.OfType<RefPortEquipment>().Last();
+            var ports = new PortSettingForm(eqp, d);
+            ports.Show();
+            Press(ports, "LeftAddBtn");
+            Press(ports, "RightAddBtn");
+            ports.Close();
+            eqp.PortList[1].PortType = PortType.OUTPUT;
+            return eqp;
+        }
+
+        /// <summary>Step S1 (seconds long) on the equipment, part P1 of that step, and the source's scenario: count parts interval apart from 0 s.</summary>
+        private static void Schedule(ModelDesigner d, NodeReference eqp, NodeReference source, int seconds, int interval, int count)
+        {
+            d._dicStep = new List<string> { "S1" };
+            d._dicEqpStep[eqp.ID] = new HashSet<string> { "S1" };
+            d._dicPartStep["P1"] = new System.ComponentModel.BindingList<global::Jalvatia.Designer.PartProcRow> { new global::Jalvatia.Designer.PartProcRow { StepName = "S1", Time = seconds } };
+            var scenario = new PartGenerationScenario(source.Name, "P1");
+            scenario.TimeConfig.Interval = interval;
+            scenario.TimeConfig.Count = count;
+            ModelManager.Instance.PartGenerationScenarios = new Dictionary<string, List<PartGenerationScenario>> { { source.Name, new List<PartGenerationScenario> { scenario } } };
+        }
+
+        /// <summary>Rows of a table of the run's result database.</summary>
+        private static List<DataRow> Rows(string table) => SQLiteDB.Instance.SelectDataTable(table).Rows.Cast<DataRow>().ToList();
+
         /// <summary>
         /// Draw: an AGV rail loop (40 x 20 m) with a station at the source (5 m), at each PortEquipment (15 and 35 m) and at the sink;
         /// each PortEquipment with an input and an output port (Node Setting) linked to its station; the source and sink pins.
@@ -72,15 +102,7 @@ namespace Jalvatia.Tests.Simulation
             var eqps = new List<RefPortEquipment>();
             foreach (int x in new[] { 150, 350 })
             {
-                d.CreateShape("PortEquipment");
-                Click(d, new Vector3(x, -100, 0), MouseButtons.Right);
-                eqps.Add(d.NodeReferenceByID.Values.OfType<RefPortEquipment>().Last());
-                var ports = new PortSettingForm(eqps.Last(), d);
-                ports.Show();
-                Press(ports, "LeftAddBtn");
-                Press(ports, "RightAddBtn");
-                ports.Close();
-                eqps.Last().PortList[1].PortType = PortType.OUTPUT;
+                eqps.Add(PortEquipment(d, new Vector3(x, -100, 0)));
                 Link(d, stations[eqps.Count], eqps.Last().PortList[0]);
                 Link(d, eqps.Last().PortList[1], stations[eqps.Count]);
             }
@@ -198,7 +220,6 @@ namespace Jalvatia.Tests.Simulation
                 MainFrameTests.RunToEnd(frame, 20);
                 frame.SaveData();
 
-                List<DataRow> Rows(string table) => SQLiteDB.Instance.SelectDataTable(table).Rows.Cast<DataRow>().ToList();
                 var inout = Rows("FACTORY_INOUT_LOG").Select(x => ((string)x["NODE_NAME"], (string)x["STATE"], Convert.ToInt32(x["PART_ID"]))).ToList();
                 var parts = inout.Where(x => x.Item2 == "Input").Select(x => x.Item3).ToList();
                 Assert.Equal(3, parts.Count);
@@ -206,6 +227,59 @@ namespace Jalvatia.Tests.Simulation
                 var moves = Rows("MR_LOG").Select(x => (Convert.ToInt32(x["PART_ID"]), (string)x["TO_NODE_NAME"])).ToList();
                 Assert.All(parts, p => Assert.Equal(new[] { "PortEquipment1", "PortEquipment2", "Sink1" }, moves.Where(x => x.Item1 == p).Select(x => x.Item2)));
                 Assert.Equal(parts, Rows("COMMAND_LOG").Where(x => (string)x["PART_NAME"] == "P1").Select(x => Convert.ToInt32(x["PART_ID"])).Distinct().OrderBy(x => x));
+            }
+        }
+
+        /// <summary>
+        /// Draw: Source → conveyor C1; a stocker (two clicks, Esc); Draw > Link from C1 to the stocker's rail and from the rail to conveyor C2
+        /// (each conveyor gets a station linked to a rack station of the rail); C2 → PortEquipment → Sink; 4 parts 90 s apart, a 30 s step.
+        /// </summary>
+        [Fact]
+        public void DesignedStocker_OpenFileAndPlay_TheCraneTakesEachPartOffTheConveyorIntoARackAndOutOntoTheNextConveyor()
+        {
+            ModelManager.Instance.ClearAllData();
+            var d = new ModelDesigner();
+            d.DESIGNER.glControl.Size = new System.Drawing.Size(1000, 1000);
+            d.DESIGNER.Zoom(8);
+            RefConveyor Conveyor(float x1, float x2, float y)
+            {
+                d.CreateShape("ConveyorLines");
+                Click(d, new Vector3(x1, y, 0));
+                Click(d, new Vector3(x2, y, 0));
+                d.DESIGNER.sm.Object.KeyDown(d, new PreviewKeyDownEventArgs(Keys.Escape), d.DESIGNER.sm);
+                return d.NodeReferenceByID.Values.OfType<RefConveyor>().Last();
+            }
+            var source = Place(d, new RefSource(), new Vector3(-300, 0, 0));
+            var c1 = Conveyor(-200, 0, 0);
+            Link(d, source, c1);
+            d.CreateShape("Stocker");
+            Click(d, new Vector3(50, -50, 0));
+            Click(d, new Vector3(50, 250, 0));
+            d.DESIGNER.sm.Object.KeyDown(d, new PreviewKeyDownEventArgs(Keys.Escape), d.DESIGNER.sm);
+            var rail = d.NodeReferenceByID.Values.OfType<RefStockerRail>().Single();
+            var c2 = Conveyor(250, 450, 200);
+            var linkTool = (global::Jalvatia.Designer.Link)d.CreateShape("Link");
+            Assert.True(linkTool.MakeLink(d, c1.ID, rail.ID, (Vector3)c1.Position / 100, new Vector3(rail.Position.X / 100, 0, 0)));
+            Assert.True(linkTool.MakeLink(d, rail.ID, c2.ID, new Vector3(rail.Position.X / 100, 200, 0), (Vector3)c2.Position / 100));
+            var eqp = PortEquipment(d, new Vector3(600, 200, 0));
+            Link(d, c2, eqp.PortList[0]);
+            Link(d, eqp.PortList[1], Place(d, new RefSink(), new Vector3(750, 200, 0)));
+            Schedule(d, eqp, source, 30, 90, 4);
+            string path = Path.Combine(Path.GetTempPath(), "jv_stocker_" + Guid.NewGuid().ToString("N") + ".xml");
+            Assert.True(d.SaveModel(path));
+
+            using (var frame = new MainFrame())
+            {
+                MainFrameTests.CloseMessageBoxes(() => Assert.True(frame.OpenModel(path)));
+                MainFrameTests.RunToEnd(frame, 20);
+                frame.SaveData();
+
+                var parts = Rows("FACTORY_INOUT_LOG").Where(x => (string)x["STATE"] == "Input").Select(x => Convert.ToInt32(x["PART_ID"])).ToList();
+                Assert.Equal(4, parts.Count);
+                Assert.Equal(parts.Select(p => ("Sink1", p)), Rows("FACTORY_INOUT_LOG").Where(x => (string)x["STATE"] == "Output").Select(x => ((string)x["NODE_NAME"], Convert.ToInt32(x["PART_ID"]))));
+                var commands = Rows("COMMAND_LOG");
+                Assert.All(commands, x => Assert.StartsWith("SCS", (string)x["CS_NAME"]));
+                Assert.Equal(parts.SelectMany(p => new[] { p, p }), commands.Select(x => Convert.ToInt32(x["PART_ID"])).OrderBy(x => x)); // into a rack, and out of it
             }
         }
     }

@@ -293,6 +293,8 @@ namespace Jalvatia.Model.Base
 
                         AddZone(this, rb.Idx.Item1, rb.Idx.Item2, rb.Idx.Item3, rb);
                     }
+                    else if (node is ConveyorStation port) // 출고 컨베이어 : 비면 기다리던 출고 명령을 (OutAlarmEvt)
+                        port.Line.OutEvt += OutAlarmEvt;
                 }
             }
             ScriptCode_GetEmptyRack = @"
@@ -523,7 +525,7 @@ namespace Jalvatia.Model.Base
             int floor = 0;
             for (int i = 0; i < Rail.LineStations.Count; i++)
             {
-                if (Rail.LineStations[i].OutLinkNodes.Count > 0 && Rail.LineStations[i].OutLinkNodes.First() is RackBuffer)
+                if (Rail.LineStations[i].OutLinkNodes.Exists(x => x is RackBuffer)) // 포트로 링크된 정거장도 랙을 맡는다 (편집기)
                 {
                     floor++;
 
@@ -1586,7 +1588,7 @@ namespace Jalvatia.Model.Base
                     if (cmd.UnloadNode is Conveyor)
                     {
                         Conveyor conv = cmd.UnloadNode as Conveyor;
-                        Conveyor conv2 = conv.OutLinkNodes.First() as Conveyor;         // Unload Conv 두 개
+                        Conveyor conv2 = conv.OutLinkNodes.First() as Conveyor ?? conv;         // Unload Conv 두 개 (하나면 그 컨베이어)
 
                         if (cmd.UnloadNode.EnteredEntities.Count > 0 ||         //변경 전 unloader 직전 파트 체크(통상적으로 이 조건에 걸림)
                             cmd.UnloadNode.RequestedEntities.Count > 0 ||

@@ -522,7 +522,7 @@ namespace Jalvatia.Model.Base
 
             for (var height = 1; height <= rack.Height; height++)
             {
-                string bufferName = station.ID.ToString() + "_" + width.ToString() + "_" + height.ToString();
+                string bufferName = station.ID.ToString() + "_" + rack.ID.ToString() + "_" + width.ToString() + "_" + height.ToString(); // 정거장이 양쪽 랙을 맡으면 (편집기) 랙마다
                 var buffer = new RackBuffer(ModelManager.Instance.GetNodeAbleID, bufferName, rack, station);
                 buffer.Layer = rack.Layer;
                 buffer.PartTypeList = station.PartTypeList;

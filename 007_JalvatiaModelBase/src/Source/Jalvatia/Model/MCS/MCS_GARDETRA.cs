@@ -684,6 +684,7 @@ namespace Jalvatia.Model.Base
 
                 //기존 node를 대체하여 만들어진 node들을 탐단에 제외시치지 않도록 lstNW에 더해줌.
                 _lstDijkNode.AddRange(lstNWForAdd);
+                _lstDijkNode.ForEach(n => { n.InLinkNodes.RemoveAll(x => nwToRemove.Contains(x as NWNode)); n.OutLinkNodes.RemoveAll(x => nwToRemove.Contains(x as NWNode)); }); // 대체된 node 는 링크에서도 뺀다 (Port 의 node 가 가리키던 설비 node : 망에 없으면 Dijkstra 가 멈춤)
 
             }
 
@@ -1923,6 +1924,7 @@ namespace Jalvatia.Model.Base
                             if (_dicPartRoute[part.ID][1] is ConveyorStation)
                             {
                                 end = (_dicPartRoute[part.ID][1] as ConveyorStation).Line;
+                                part.UsingHomposition = end.TYPE.Equals(CONVEYOR_TYPE.HOMEPOSTION); // 스테이션으로 나감 : 홈 포지션에서 스토커 크레인이 가져간다
                             }
                         }
 
@@ -2027,6 +2029,11 @@ namespace Jalvatia.Model.Base
         {
             if (part.CurNode is RackBuffer rack && _dicPartRoute.TryGetValue(part.ID, out List<TXNode> route) && route.Count > 0) // 경로가 스토커를 지나감 : 다음 노드로 가는 출고 포트로
             {
+                if (route[0] is ConveyorStation port) // 컨베이어로 나감 (GARDETRA_CREATE_LOT 처럼) : 그 스테이션에 링크된 레일 정거장에서 컨베이어에 내려놓는다
+                {
+                    GenStockerCommand(simTime, rack.CS as SCS, part, rack.ConnectedStation, port.InLinkNodes.First() as StockerRailStation, rack, port.Line);
+                    return;
+                }
                 StockerInOutPort outPort = rack.ConnectedStation.Line.LineStations.SelectMany(x => x.OutLinkNodes).OfType<StockerInOutPort>().First(x => x.OutLinkNodes.Contains(route[0]));
                 GenStockerCommand(simTime, rack.CS as SCS, part, rack.ConnectedStation, outPort.InLinkNodes.First() as StockerRailStation, rack, outPort);
                 return;

@@ -669,6 +669,7 @@ namespace Jalvatia.Model.Base
 
             if (_isLoading)
                 _isLoading = false;
+            part.UsingHomposition = false;
 
 
             // 2웨이 컨베이어의 한쪽이 점유 상태라면 미리 잡았던 다른 쪽도 해제 
@@ -1079,6 +1080,8 @@ namespace Jalvatia.Model.Base
 
         protected override void Move(Time simTime, Part entity, SimPort port = null)
         {
+            if (entity.UsingHomposition && LineStations.Count > 0 && GetPos(simTime, entity.ID) == LineStations.First().Length && ArriveToStation(simTime, entity)) // 홈 포지션 스테이션에 선 부품 : 스토커 크레인을 기다린다
+                return;
             if (_moveType.Equals(CONVEYOR_MOVE_TYPE.ROLL))
             {
                 RollMove(simTime, entity);
