@@ -50,6 +50,33 @@ namespace Jalvatia.Tests.Simulation
 
         private static void Press(Control form, string button) => ((Button)form.Controls.Find(button, true).Single()).PerformClick();
 
+        /// <summary>The source pin's scenario (count parts P1, interval s apart), then File > Save: the .xml's path.</summary>
+        private static string SaveWithScenario(ModelDesigner d, NodeReference source, int interval, int count)
+        {
+            var scenario = new PartGenerationScenario(source.Name, "P1");
+            scenario.TimeConfig.Interval = interval;
+            scenario.TimeConfig.Count = count;
+            ModelManager.Instance.PartGenerationScenarios = new Dictionary<string, List<PartGenerationScenario>> { { source.Name, new List<PartGenerationScenario> { scenario } } };
+            string path = Path.Combine(Path.GetTempPath(), "jv_designed_" + Guid.NewGuid().ToString("N") + ".xml");
+            Assert.True(d.SaveModel(path));
+            return path;
+        }
+
+        private static List<DataRow> Rows(string table) => SQLiteDB.Instance.SelectDataTable(table).Rows.Cast<DataRow>().ToList();
+
+        /// <summary>Open File, Play for 20 minutes and save: count parts went in and each left at Sink1; their IDs.</summary>
+        private static List<int> RunToTheSink(MainFrame frame, string file, int count)
+        {
+            MainFrameTests.CloseMessageBoxes(() => Assert.True(frame.OpenModel(file)));
+            MainFrameTests.RunToEnd(frame, 20);
+            frame.SaveData();
+            var inout = Rows("FACTORY_INOUT_LOG").Select(x => ((string)x["NODE_NAME"], (string)x["STATE"], Convert.ToInt32(x["PART_ID"]))).ToList();
+            var parts = inout.Where(x => x.Item2 == "Input").Select(x => x.Item3).ToList();
+            Assert.Equal(count, parts.Count);
+            Assert.Equal(parts.Select(p => ("Sink1", "Output", p)), inout.Where(x => x.Item2 == "Output"));
+            return parts;
+        }
+
         /// <summary>
         /// Draw: an AGV rail loop (40 x 20 m) with a station at the source (5 m), at each PortEquipment (15 and 35 m) and at the sink;
         /// each PortEquipment with an input and an output port (Node Setting) linked to its station; the source and sink pins.
@@ -184,28 +211,60 @@ namespace Jalvatia.Tests.Simulation
             d._dicEqpStep[eqps[0].ID] = new HashSet<string> { "S1" };
             d._dicEqpStep[eqps[1].ID] = new HashSet<string> { "S2" };
             d._dicPartStep["P1"] = new System.ComponentModel.BindingList<global::Jalvatia.Designer.PartProcRow> { new global::Jalvatia.Designer.PartProcRow { StepName = "S1", Time = 60 }, new global::Jalvatia.Designer.PartProcRow { StepName = "S2", Time = 60 } };
-            var scenario = new PartGenerationScenario(source.Name, "P1");
-            scenario.TimeConfig.Interval = 120;
-            scenario.TimeConfig.Count = 3; // parts at 0, 120 and 240 s
-            ModelManager.Instance.PartGenerationScenarios = new Dictionary<string, List<PartGenerationScenario>> { { source.Name, new List<PartGenerationScenario> { scenario } } };
-            string path = Path.Combine(Path.GetTempPath(), "jv_designed_" + Guid.NewGuid().ToString("N") + ".xml");
-            Assert.True(d.SaveModel(path));
+            string path = SaveWithScenario(d, source, 120, 3); // parts at 0, 120 and 240 s
 
             foreach (string file in new[] { path, Path.ChangeExtension(path, ".db") }) // Open File on the .xml, then on the .db in a fresh window
             using (var frame = new MainFrame())
             {
-                MainFrameTests.CloseMessageBoxes(() => Assert.True(frame.OpenModel(file)));
-                MainFrameTests.RunToEnd(frame, 20);
-                frame.SaveData();
-
-                List<DataRow> Rows(string table) => SQLiteDB.Instance.SelectDataTable(table).Rows.Cast<DataRow>().ToList();
-                var inout = Rows("FACTORY_INOUT_LOG").Select(x => ((string)x["NODE_NAME"], (string)x["STATE"], Convert.ToInt32(x["PART_ID"]))).ToList();
-                var parts = inout.Where(x => x.Item2 == "Input").Select(x => x.Item3).ToList();
-                Assert.Equal(3, parts.Count);
-                Assert.Equal(parts.Select(p => ("Sink1", "Output", p)), inout.Where(x => x.Item2 == "Output"));
+                var parts = RunToTheSink(frame, file, 3);
                 var moves = Rows("MR_LOG").Select(x => (Convert.ToInt32(x["PART_ID"]), (string)x["TO_NODE_NAME"])).ToList();
                 Assert.All(parts, p => Assert.Equal(new[] { "PortEquipment1", "PortEquipment2", "Sink1" }, moves.Where(x => x.Item1 == p).Select(x => x.Item2)));
                 Assert.Equal(parts, Rows("COMMAND_LOG").Where(x => (string)x["PART_NAME"] == "P1").Select(x => Convert.ToInt32(x["PART_ID"])).Distinct().OrderBy(x => x));
+            }
+        }
+
+        [Fact]
+        public void DesignedShuttle_OpenFileAndPlay_TheShuttleCarriesEveryPartToTheEquipment()
+        {
+            ModelManager.Instance.ClearAllData();
+            var d = new ModelDesigner();
+            d.DESIGNER.glControl.Size = new System.Drawing.Size(1000, 1000);
+            d.DESIGNER.Zoom(8);
+            d.CreateShape("ShuttleRailLines");
+            Click(d, new Vector3(-30, 0, 0));
+            Click(d, new Vector3(30, 0, 0));
+            var points = d.NodeReferenceByID.Values.OfType<RefShuttleRailPoint>().OrderBy(x => x.Position.X).ToList();
+            points[0].StartPort = true; // property grid: a shuttle of type T1 is made here
+            points[0].GenShuttleType = "T1";
+            var typeForm = new VehicleTypeAddForm(d);
+            typeForm.Show();
+            typeForm.Controls.OfType<ComboBox>().Single().SelectedItem = VEHICLETYPE.SHUTTLE;
+            typeForm.Controls.OfType<TextBox>().Single().Text = "T1";
+            typeForm.Controls.OfType<Button>().Single().PerformClick();
+            d.CreateShape("PortEquipment");
+            Click(d, new Vector3(45, 20, 0), MouseButtons.Right);
+            var eqp = d.NodeReferenceByID.Values.OfType<RefPortEquipment>().Single();
+            var ports = new PortSettingForm(eqp, d);
+            ports.Show();
+            Press(ports, "LeftAddBtn");
+            Press(ports, "RightAddBtn");
+            ports.Close();
+            eqp.PortList[1].PortType = PortType.OUTPUT;
+            var source = Place(d, new RefSource(), new Vector3(-40, 0, 0));
+            Link(d, source, points[0]);
+            Link(d, points[1], eqp.PortList[0]);
+            Link(d, eqp.PortList[1], Place(d, new RefSink(), new Vector3(65, 20, 0)));
+            d._dicStep = new List<string> { "S1" };
+            d._dicEqpStep[eqp.ID] = new HashSet<string> { "S1" };
+            d._dicPartStep["P1"] = new System.ComponentModel.BindingList<global::Jalvatia.Designer.PartProcRow> { new global::Jalvatia.Designer.PartProcRow { StepName = "S1", Time = 30 } };
+            string path = SaveWithScenario(d, source, 90, 4);
+
+            using (var frame = new MainFrame())
+            {
+                var parts = RunToTheSink(frame, path, 4);
+                var commands = Rows("COMMAND_LOG");
+                Assert.All(commands, x => Assert.StartsWith("SHCS", (string)x["CS_NAME"]));
+                Assert.Equal(parts, commands.Select(x => Convert.ToInt32(x["PART_ID"])).OrderBy(x => x));
             }
         }
     }
