@@ -65,14 +65,6 @@ namespace Jalvatia.Tests.Simulation
             return eqp;
         }
 
-        /// <summary>Step S1 (seconds long) on the equipment and part P1 of that step.</summary>
-        private static void Schedule(ModelDesigner d, NodeReference eqp, int seconds)
-        {
-            d._dicStep = new List<string> { "S1" };
-            d._dicEqpStep[eqp.ID] = new HashSet<string> { "S1" };
-            d._dicPartStep["P1"] = new System.ComponentModel.BindingList<global::Jalvatia.Designer.PartProcRow> { new global::Jalvatia.Designer.PartProcRow { StepName = "S1", Time = seconds } };
-        }
-
         /// <summary>The source pin's scenario (count parts P1, interval s apart), then File > Save: the .xml's path.</summary>
         private static string SaveWithScenario(ModelDesigner d, NodeReference source, int interval, int count)
         {
@@ -102,14 +94,41 @@ namespace Jalvatia.Tests.Simulation
         }
 
         /// <summary>
+        /// The equipment's output port linked to a Sink pin, step S1 (30 s) on the equipment, 4 parts P1 90 s apart, File > Save, then Open File and Play:
+        /// each part reaches the sink, carried by commandsPerPart commands of the csName controller.
+        /// </summary>
+        private static void RunFourPartsToTheSink(ModelDesigner d, RefPortEquipment eqp, NodeReference source, Vector3 sinkAt, string csName, int commandsPerPart)
+        {
+            Link(d, eqp.PortList[1], Place(d, new RefSink(), sinkAt));
+            d._dicStep = new List<string> { "S1" };
+            d._dicEqpStep[eqp.ID] = new HashSet<string> { "S1" };
+            d._dicPartStep["P1"] = new System.ComponentModel.BindingList<global::Jalvatia.Designer.PartProcRow> { new global::Jalvatia.Designer.PartProcRow { StepName = "S1", Time = 30 } };
+            string path = SaveWithScenario(d, source, 90, 4);
+            using (var frame = new MainFrame())
+            {
+                var parts = RunToTheSink(frame, path, 4);
+                var commands = Rows("COMMAND_LOG");
+                Assert.All(commands, x => Assert.StartsWith(csName, (string)x["CS_NAME"]));
+                Assert.Equal(parts.SelectMany(p => Enumerable.Repeat(p, commandsPerPart)), commands.Select(x => Convert.ToInt32(x["PART_ID"])).OrderBy(x => x));
+            }
+        }
+
+        /// <summary>A new designer whose view is 1000 pixels square, zoomed as the layouts here are drawn.</summary>
+        private static ModelDesigner NewDesigner()
+        {
+            var d = new ModelDesigner();
+            d.DESIGNER.glControl.Size = new System.Drawing.Size(1000, 1000);
+            d.DESIGNER.Zoom(8);
+            return d;
+        }
+
+        /// <summary>
         /// Draw: an AGV rail loop (40 x 20 m) with a station at the source (5 m), at each PortEquipment (15 and 35 m) and at the sink;
         /// each PortEquipment with an input and an output port (Node Setting) linked to its station; the source and sink pins.
         /// </summary>
         private static (ModelDesigner, RefPortEquipment[], RefSource) DrawFactory()
         {
-            var d = new ModelDesigner();
-            d.DESIGNER.glControl.Size = new System.Drawing.Size(1000, 1000);
-            d.DESIGNER.Zoom(8);
+            var d = NewDesigner();
             d.CreateShape("AgvRailLines");
             foreach (var p in new[] { (0, 0), (400, 0), (400, 200), (0, 200), (0, 0) })
                 Click(d, new Vector3(p.Item1, p.Item2, 0));
@@ -247,9 +266,7 @@ namespace Jalvatia.Tests.Simulation
         public void DesignedStocker_OpenFileAndPlay_TheCraneTakesEachPartOffTheConveyorIntoARackAndOutOntoTheNextConveyor()
         {
             ModelManager.Instance.ClearAllData();
-            var d = new ModelDesigner();
-            d.DESIGNER.glControl.Size = new System.Drawing.Size(1000, 1000);
-            d.DESIGNER.Zoom(8);
+            var d = NewDesigner();
             RefConveyor Conveyor(float x1, float x2, float y)
             {
                 d.CreateShape("ConveyorLines");
@@ -272,26 +289,14 @@ namespace Jalvatia.Tests.Simulation
             Assert.True(linkTool.MakeLink(d, rail.ID, c2.ID, new Vector3(rail.Position.X / 100, 200, 0), (Vector3)c2.Position / 100));
             var eqp = PortEquipment(d, new Vector3(600, 200, 0));
             Link(d, c2, eqp.PortList[0]);
-            Link(d, eqp.PortList[1], Place(d, new RefSink(), new Vector3(750, 200, 0)));
-            Schedule(d, eqp, 30);
-            string path = SaveWithScenario(d, source, 90, 4);
-
-            using (var frame = new MainFrame())
-            {
-                var parts = RunToTheSink(frame, path, 4);
-                var commands = Rows("COMMAND_LOG");
-                Assert.All(commands, x => Assert.StartsWith("SCS", (string)x["CS_NAME"]));
-                Assert.Equal(parts.SelectMany(p => new[] { p, p }), commands.Select(x => Convert.ToInt32(x["PART_ID"])).OrderBy(x => x)); // into a rack, and out of it
-            }
+            RunFourPartsToTheSink(d, eqp, source, new Vector3(750, 200, 0), "SCS", 2); // into a rack, and out of it
         }
 
         [Fact]
         public void DesignedShuttle_OpenFileAndPlay_TheShuttleCarriesEveryPartToTheEquipment()
         {
             ModelManager.Instance.ClearAllData();
-            var d = new ModelDesigner();
-            d.DESIGNER.glControl.Size = new System.Drawing.Size(1000, 1000);
-            d.DESIGNER.Zoom(8);
+            var d = NewDesigner();
             d.CreateShape("ShuttleRailLines");
             Click(d, new Vector3(-30, 0, 0));
             Click(d, new Vector3(30, 0, 0));
@@ -307,17 +312,7 @@ namespace Jalvatia.Tests.Simulation
             var source = Place(d, new RefSource(), new Vector3(-40, 0, 0));
             Link(d, source, points[0]);
             Link(d, points[1], eqp.PortList[0]);
-            Link(d, eqp.PortList[1], Place(d, new RefSink(), new Vector3(65, 20, 0)));
-            Schedule(d, eqp, 30);
-            string path = SaveWithScenario(d, source, 90, 4);
-
-            using (var frame = new MainFrame())
-            {
-                var parts = RunToTheSink(frame, path, 4);
-                var commands = Rows("COMMAND_LOG");
-                Assert.All(commands, x => Assert.StartsWith("SHCS", (string)x["CS_NAME"]));
-                Assert.Equal(parts, commands.Select(x => Convert.ToInt32(x["PART_ID"])).OrderBy(x => x));
-            }
+            RunFourPartsToTheSink(d, eqp, source, new Vector3(65, 20, 0), "SHCS", 1);
         }
     }
 }
