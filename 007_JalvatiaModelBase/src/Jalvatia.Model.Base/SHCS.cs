@@ -390,6 +390,7 @@ namespace Jalvatia.Model.Base
         public override void ProcessCommand(Time simTime, Command com)
         {
             Shuttle shuttle = (com as ShuttleCommand).GetVehicle as Shuttle;
+            com.AcquireRoute = shuttle.Route.ToList(); // 싣는 곳까지의 경로 : 라인을 떠날 때 (TransportLine.Leave) 대기 거리를 잰다
 
 
             if (shuttle.Parent != null && shuttle.Parent.CheckSharePosEmpty(simTime, shuttle))//셔틀이 현재 공유 위치에 있다(들어온 적 있다)
@@ -532,6 +533,7 @@ namespace Jalvatia.Model.Base
         private void calPathNAddEvt(Time simTime, Shuttle shuttle, Station station, int exPort)
         {
             shuttle.Route = CalRoute(shuttle, station);
+            shuttle.Command.ActualRoute = shuttle.Route.ToList(); // 내려놓는 곳까지의 경로 : 라인을 떠날 때 (TransportLine.Leave) 운반 거리를 잰다
             shuttle.EvtUpateRoute?.Invoke(shuttle, null);
             shuttle.Destination = station;
             shuttle.SetChangeRoute(true);

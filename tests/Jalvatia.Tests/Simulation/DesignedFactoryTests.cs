@@ -297,9 +297,9 @@ namespace Jalvatia.Tests.Simulation
         {
             ModelManager.Instance.ClearAllData();
             var d = NewDesigner();
-            d.CreateShape("ShuttleRailLines");
-            Click(d, new Vector3(-30, 0, 0));
-            Click(d, new Vector3(30, 0, 0));
+            d.CreateShape("ShuttleRailLines"); // 3 lines: the shuttle changes line on the way out and back
+            foreach (int x in new[] { -30, -10, 10, 30 })
+                Click(d, new Vector3(x, 0, 0));
             var points = d.NodeReferenceByID.Values.OfType<RefShuttleRailPoint>().OrderBy(x => x.Position.X).ToList();
             points[0].StartPort = true; // property grid: a shuttle of type T1 is made here
             points[0].GenShuttleType = "T1";
@@ -311,7 +311,7 @@ namespace Jalvatia.Tests.Simulation
             var eqp = PortEquipment(d, new Vector3(45, 20, 0));
             var source = Place(d, new RefSource(), new Vector3(-40, 0, 0));
             Link(d, source, points[0]);
-            Link(d, points[1], eqp.PortList[0]);
+            Link(d, points[3], eqp.PortList[0]);
             RunFourPartsToTheSink(d, eqp, source, new Vector3(65, 20, 0), "SHCS", 1);
         }
     }

@@ -562,6 +562,9 @@ namespace Jalvatia.Model.Base
                             Route[0].ExternalFunction(simTime, myport); // 다음 Route Line으로 ExternalFunction 호출하여 entiy in 처리 수행
                         }
                         break;
+                    case (int)Jalvatia.Model.Common.NodeProcessPort.CheckTransportChange: // 다음 라인에 들어옴 (GuidedLine.Enter) : 앞 라인의 이동 (LstPosData) 을 지우고 그 라인에서 출발
+                        LstPosData.Clear();
+                        goto case (int)RT_EVT_TYPE.EVT_READYTO_START;
                     case (int)RT_EVT_TYPE.EVT_READYTO_START:
                         SetTransfering(false);
                         _isReadyToNextLine = false;

@@ -51,7 +51,7 @@ namespace Jalvatia.Model.Base
         public void AddShuttle(Shuttle shuttle)
         {
             if (!EnteredEntities.Contains(shuttle))
-                EnteredEntities.Add(shuttle);
+                EnterObject4Line(SimEngine.Instance.TimeNow, shuttle, shuttle.Distance, 0); // with TransportLine's index, as GuidedLine.AddVehicle: the line finds the shuttle when it leaves for the next
         }
     }
 
