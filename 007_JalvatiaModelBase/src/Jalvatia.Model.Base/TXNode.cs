@@ -349,7 +349,7 @@ namespace Jalvatia.Model.Base
                     else if (curSimPort.Object is Part && this is Equipment)
                     {
 
-                        if (((Part)curSimPort.Object).MR != null
+                        if (((Part)curSimPort.Object).MR != null && ((Part)curSimPort.Object).PartStep != null // 편집기 Schedule 의 부품 (PartStep 없음) 은 설비가 빌 때까지 기다림
                             && !((Equipment)this).DispatchedParts.Contains(curSimPort.Object))
                         {
                             if (((Part)curSimPort.Object).MR.RouteIDString.Contains(this.ID.ToString()) && !((Part)curSimPort.Object).PartStep.StepData.IdsOfEqp.Contains(this.ID))

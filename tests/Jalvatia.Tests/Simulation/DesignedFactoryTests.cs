@@ -208,5 +208,46 @@ namespace Jalvatia.Tests.Simulation
                 Assert.Equal(parts, Rows("COMMAND_LOG").Where(x => (string)x["PART_NAME"] == "P1").Select(x => Convert.ToInt32(x["PART_ID"])).Distinct().OrderBy(x => x));
             }
         }
+        [Fact]
+        public void DesignedBufferAndEquipment_OpenFileAndPlay_ThePinsPartsGoThroughThemToTheSink()
+        {
+            ModelManager.Instance.ClearAllData();
+            var d = new ModelDesigner();
+            d.DESIGNER.glControl.Size = new System.Drawing.Size(1000, 1000);
+            d.DESIGNER.Zoom(8);
+            d.CreateShape("BufferGroup"); // a group of one buffer: its two clicks 1 m apart
+            Click(d, new Vector3(-10, 0, 0));
+            Click(d, new Vector3(-9, 0, 0));
+            d.CreateShape("Equipment");
+            Designer.DesignerCommandTests.Gesture(d, MouseButtons.Middle, 10, -5, 20, 5);
+            var buffer = d.NodeReferenceByID.Values.OfType<RefBuffer>().Single();
+            var eqp = d.NodeReferenceByID.Values.OfType<RefEquipment>().Single();
+            var source = Place(d, new RefSource(), new Vector3(-30, 0, 0));
+            Link(d, source, buffer);
+            Link(d, buffer, eqp);
+            Link(d, eqp, Place(d, new RefSink(), new Vector3(40, 0, 0)));
+            d._dicStep = new List<string> { "S1" };
+            d._dicEqpStep[eqp.ID] = new HashSet<string> { "S1" };
+            d._dicPartStep["P1"] = new System.ComponentModel.BindingList<global::Jalvatia.Designer.PartProcRow> { new global::Jalvatia.Designer.PartProcRow { StepName = "S1", Time = 30 } };
+            var scenario = new PartGenerationScenario(source.Name, "P1");
+            scenario.TimeConfig.Interval = 90;
+            scenario.TimeConfig.Count = 4;
+            ModelManager.Instance.PartGenerationScenarios = new Dictionary<string, List<PartGenerationScenario>> { { source.Name, new List<PartGenerationScenario> { scenario } } };
+            string path = Path.Combine(Path.GetTempPath(), "jv_buffer_eqp_" + Guid.NewGuid().ToString("N") + ".xml");
+            Assert.True(d.SaveModel(path));
+
+            using (var frame = new MainFrame())
+            {
+                MainFrameTests.CloseMessageBoxes(() => Assert.True(frame.OpenModel(path)));
+                Assert.Equal(buffer.ID, ((Jalvatia.Model.Base.BufferGroup)ModelManager.Instance.SimNodes[(uint)buffer.ParentID]).BufferList.Single().ID);
+                MainFrameTests.RunToEnd(frame, 10);
+                frame.SaveData();
+
+                var inout = SQLiteDB.Instance.SelectDataTable("FACTORY_INOUT_LOG").Rows.Cast<DataRow>().ToList();
+                DateTime At(string state, int part) => Convert.ToDateTime(inout.Single(x => (string)x["STATE"] == state && Convert.ToInt32(x["PART_ID"]) == part)["INOUT_TIME"]);
+                Assert.Equal(new[] { "Sink1" }, inout.Where(x => (string)x["STATE"] == "Output").Select(x => (string)x["NODE_NAME"]).Distinct());
+                Assert.All(Enumerable.Range(0, 4), p => Assert.Equal(30, (At("Output", p) - At("Input", p)).TotalSeconds)); // the step's time at the equipment
+            }
+        }
     }
 }

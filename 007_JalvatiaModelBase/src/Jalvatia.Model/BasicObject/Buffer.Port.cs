@@ -30,12 +30,39 @@ namespace Jalvatia.Model.Base
         {
             ParentID = parentID;
         }
+
+        public static int LoadLevel = 4;
+
+        /// <summary>The designer's buffers (Buffer rows), each in the BufferList of its BufferGroup (its _parentID) when it has one.</summary>
+        public static void LoadNode_xml()
+        {
+            foreach (DataRow row in XmlDB.Instance.GetDataTablebyNodeName("Buffer").Rows)
+            {
+                string[] pos = row["Position"].ToString().Split(',');
+                var buffer = new Buffer(Convert.ToUInt32(row["_id"]), row["_name"].ToString(), Convert.ToInt32(row["_capa"]))
+                {
+                    IsGenEmptyPart = Convert.ToBoolean(row["_isGenEmptyPart"]),
+                    GenPartType = row["_genPartType"].ToString(),
+                    LoadingTime = Convert.ToDouble(row["_loadingTime"]),
+                    UnLoadingTime = Convert.ToDouble(row["_unloadingTime"]),
+                    PosVec3 = new PVector3(Convert.ToDouble(pos[0]), Convert.ToDouble(pos[1]), Convert.ToDouble(pos[2])),
+                    LayerName = row["Node_Layer"].ToString(),
+                };
+                ModelManager.Instance.AddNode(buffer);
+                int groupID = Convert.ToInt32(row["_parentID"]);
+                if (groupID != -1)
+                {
+                    ((BufferGroup)ModelManager.Instance.SimNodes[(uint)groupID]).BufferList.Add(buffer);
+                    buffer.SetParentID((uint)groupID);
+                }
+            }
+        }
     }
 
     /// <summary>Port of a PortEquipment: a buffer the equipment takes parts in from or puts them out to.</summary>
     public class Port : Buffer
     {
-        public static int LoadLevel = 2;
+        public static new int LoadLevel = 2;
 
         public Port()
         {
@@ -46,7 +73,7 @@ namespace Jalvatia.Model.Base
         }
 
         /// <summary>The designer's ports (Port rows), each in the Ports of its PortEquipment (its _parentID).</summary>
-        public static void LoadNode_xml()
+        public static new void LoadNode_xml()
         {
             foreach (DataRow row in XmlDB.Instance.GetDataTablebyNodeName("Port").Rows)
             {

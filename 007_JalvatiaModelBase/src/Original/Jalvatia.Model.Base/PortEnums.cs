@@ -13,7 +13,12 @@ namespace Jalvatia.Model.Base
 
     public enum ConveyorPortTypes { FAILURE = 20, RequestNext, REPAIR }
 
-    public enum DefaultPortTypes { INTERNAL_MOVE = 30, ARRIVE_TO_LOAD, REQ_ENT, ENT_EXIT, ARRIVE_TO_UNLOAD, ARRIVE_TO_IDLE, END_UNLOAD, ENTER }
+    /// <summary>
+    /// A diverter hands a part on with the same protocol: turned to the node the part waits on, it asks for it (SimPortType's
+    /// FINISHED_TURNING is the REQUEST); turned to the part's next node, it offers it there (ENTER is the ARRIVE), and the
+    /// unloading that node's REQUEST starts ends with the hand-over (END_UNLOAD is the ENTER).
+    /// </summary>
+    public enum DefaultPortTypes { INTERNAL_MOVE = 30, ARRIVE_TO_LOAD, REQ_ENT, ENT_EXIT, ARRIVE_TO_UNLOAD, ARRIVE_TO_IDLE, END_UNLOAD = SimPort.PORT_TYPE.ENTER, ENTER = SimPort.PORT_TYPE.ARRIVE }
 
     /// <summary>
     /// Equipment and MES name their messages each their own way: MES's RESERVED_EQPSTEP lets the equipment take in the
@@ -24,7 +29,7 @@ namespace Jalvatia.Model.Base
     /// </summary>
     public enum SimPortType
     {
-        START_LOADINGnTURN = 40, COMPLETE_STEP, PRODUCT_TRANSFORM, TRACK_OUT_PART_STEP, END_LOADINGnTURN, END_UNLOADINGnTURN, FINISHED_TURNING,
+        START_LOADINGnTURN = 40, COMPLETE_STEP, PRODUCT_TRANSFORM, TRACK_OUT_PART_STEP, END_LOADINGnTURN, END_UNLOADINGnTURN, FINISHED_TURNING = SimPort.PORT_TYPE.REQUEST,
         REQUEST_2_ENTER_ARRIVED_OBJECT = PORT_TYPE.RESERVED_EQPSTEP, END_OF_PROCESS_STEPPING_PART = PORT_TYPE.COMPLETE_EQP_JOB,
         DEQUEUEING_CHECK = PORT_TYPE.RESERVED_EQPSTEP, TRY_TRACK_OUT = 50, REQUEST_TRANSPORT = SimPort.PORT_TYPE.LEAVE,
         DONE_PROCESS_STEPPING_PART = PORT_TYPE.ALARM_REGIST_MR, DONE_TRACK_OUT_PART_STEP = PORT_TYPE.COMPLETE_TRANSPORT_JOB

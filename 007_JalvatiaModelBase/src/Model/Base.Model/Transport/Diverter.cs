@@ -311,7 +311,7 @@ namespace Jalvatia.Model.Base
             {
                 toVec = ((TransportLine)toNode).OutLinkNodeConnections[this].PosVec3;
             }
-            else if (toNode is TransportLine)
+            else if (toNode is TransportLine && ((TransportLine)toNode).InLinkNodeConnections.ContainsKey(this))
             {
                 toVec = ((TransportLine)toNode).InLinkNodeConnections[this].PosVec3;
             }

@@ -385,7 +385,7 @@ namespace Jalvatia.Model.Base
                     uint key = Convert.ToUInt32(r["_id"]);
                     int pTime = Convert.ToInt32(r["processingTime"]);
                     string nodeLayer = r["Node_Layer"].ToString();
-                    string[] currentPos = Convert.ToString(r["CurrentPoint"]).Split(',');
+                    string[] currentPos = Convert.ToString(nodeDt.Columns.Contains("CurrentPoint") ? r["CurrentPoint"] : r["Position"]).Split(','); // 편집기 배치는 Position
                     double x = Convert.ToDouble(currentPos[0]);
                     double y = Convert.ToDouble(currentPos[1]);
                     double z = Convert.ToDouble(currentPos[2]);

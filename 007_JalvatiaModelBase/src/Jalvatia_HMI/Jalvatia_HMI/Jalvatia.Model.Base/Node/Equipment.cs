@@ -1,11 +1,13 @@
 using Geometry;
 using Newtonsoft.Json;
+using Jalvatia.Database;
 using Jalvatia.Geometry;
 using Jalvatia.Model.Base.Structure;
 using Simulation.Engine;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Data;
 using System.Linq;
 
 namespace Jalvatia.Model.Base
@@ -660,6 +662,11 @@ namespace Jalvatia.Model.Base
                     EndStep(simTime, (EqpSimPort)port);
                 }
             }
+            else if (port.PortType == (int)SimPortType.TRY_TRACK_OUT) // 편집기 Schedule 의 부품 : 공정을 마치면 MES 가 다음 MR 을 주고, 다음 노드로
+            {
+                FactoryManager.Instance.MES.AlarmCompleteProcess(simTime, (Part)port.Object, this);
+                GetNextTXNode().ExternalFunction(simTime, new SimPort((int)SimPort.PORT_TYPE.ARRIVE, port.Object, this));
+            }
         }
 
         protected virtual void EndStep(Time simTime, EqpSimPort port)
@@ -988,6 +995,14 @@ namespace Jalvatia.Model.Base
 
             part.PosVec3 = PosVec3;
 
+            if (part.PartStep == null) // 편집기 Schedule 의 부품 (소스 핀이 만듦) : MR 을 마치고 그 공정 시간 뒤 다음 노드로
+            {
+                var mes = FactoryManager.Instance.MES;
+                mes.AlarmCompleteMR(simTime, part, this);
+                EvtCalendar.AddEvent(simTime + mes.DicPartProc[part.Name].First(x => mes._dicEqpByStep[x.StepName].Contains(ID)).Time, this, new SimPort((int)SimPortType.TRY_TRACK_OUT, part));
+                return;
+            }
+
             SimPort newPart = new SimPort((int)SimPortType.DONE_PROCESS_STEPPING_PART, part);
             MES.ExternalFunction(simTime, newPart);
 
@@ -1102,6 +1117,30 @@ namespace Jalvatia.Model.Base
             }
 
             return null;
+        }
+        #endregion
+
+        #region Import
+        /// <summary>The designer's equipments (Equipment rows: Draw > Equipment), with the size and rotation the window draws them by.</summary>
+        public static void LoadNode_xml()
+        {
+            foreach (DataRow row in XmlDB.Instance.GetDataTablebyNodeName("Equipment").Rows)
+            {
+                string[] pos = row["Position"].ToString().Split(',');
+                ModelManager.Instance.AddNode(new Equipment(Convert.ToUInt32(row["_id"]), row["_name"].ToString())
+                {
+                    ProcessingCapa = Convert.ToInt32(row["_processingCapa"]),
+                    Width = Convert.ToDouble(row["_width"]),
+                    Height = Convert.ToDouble(row["_height"]),
+                    Depth = Convert.ToDouble(row["_depth"]),
+                    RotateX = Convert.ToSingle(row["CurrentRotateX"]),
+                    RotateY = Convert.ToSingle(row["CurrentRotateY"]),
+                    RotateZ = Convert.ToSingle(row["CurrentRotateZ"]),
+                    PosVec3 = new PVector3(Convert.ToDouble(pos[0]), Convert.ToDouble(pos[1]), Convert.ToDouble(pos[2])),
+                    LayerName = row["Node_Layer"].ToString(),
+                    DispatchingType = false, // 편집기 Schedule 의 MES 는 디스패칭하지 않음 : 경로가 데려온 부품을 받는다
+                });
+            }
         }
         #endregion
 
