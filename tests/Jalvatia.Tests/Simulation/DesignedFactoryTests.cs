@@ -314,5 +314,36 @@ namespace Jalvatia.Tests.Simulation
             Link(d, points[3], eqp.PortList[0]);
             RunFourPartsToTheSink(d, eqp, source, new Vector3(65, 20, 0), "SHCS", 1);
         }
+
+        [Fact]
+        public void DesignedBufferAndEquipment_OpenFileAndPlay_ThePinsPartsGoThroughThemToTheSink()
+        {
+            ModelManager.Instance.ClearAllData();
+            var d = NewDesigner();
+            d.CreateShape("BufferGroup"); // a group of one buffer: its two clicks 1 m apart
+            Click(d, new Vector3(-10, 0, 0));
+            Click(d, new Vector3(-9, 0, 0));
+            d.CreateShape("Equipment");
+            Designer.DesignerCommandTests.Gesture(d, MouseButtons.Middle, 10, -5, 20, 5);
+            var buffer = d.NodeReferenceByID.Values.OfType<RefBuffer>().Single();
+            var eqp = d.NodeReferenceByID.Values.OfType<RefEquipment>().Single();
+            var source = Place(d, new RefSource(), new Vector3(-30, 0, 0));
+            Link(d, source, buffer);
+            Link(d, buffer, eqp);
+            Link(d, eqp, Place(d, new RefSink(), new Vector3(40, 0, 0)));
+            d._dicStep = new List<string> { "S1" };
+            d._dicEqpStep[eqp.ID] = new HashSet<string> { "S1" };
+            d._dicPartStep["P1"] = new System.ComponentModel.BindingList<global::Jalvatia.Designer.PartProcRow> { new global::Jalvatia.Designer.PartProcRow { StepName = "S1", Time = 30 } };
+            string path = SaveWithScenario(d, source, 90, 4);
+
+            using (var frame = new MainFrame())
+            {
+                var parts = RunToTheSink(frame, path, 4);
+                Assert.Equal(buffer.ID, ((Jalvatia.Model.Base.BufferGroup)ModelManager.Instance.SimNodes[(uint)buffer.ParentID]).BufferList.Single().ID);
+                var inout = Rows("FACTORY_INOUT_LOG");
+                DateTime At(string state, int part) => Convert.ToDateTime(inout.Single(x => (string)x["STATE"] == state && Convert.ToInt32(x["PART_ID"]) == part)["INOUT_TIME"]);
+                Assert.All(parts, p => Assert.Equal(30, (At("Output", p) - At("Input", p)).TotalSeconds)); // the step's time at the equipment
+            }
+        }
     }
 }
