@@ -77,6 +77,16 @@ namespace Jalvatia.Tests.Simulation
             return path;
         }
 
+        /// <summary>Step S1 (30 s) on the equipment, part P1 of that step, 4 parts P1 90 s apart from the source, then File > Save: the .xml's path.</summary>
+        private static string SaveWithStep(ModelDesigner d, NodeReference eqp, NodeReference source)
+        {
+            d._dicStep = new List<string> { "S1" };
+            d._dicEqpStep[eqp.ID] = new HashSet<string> { "S1" };
+            d._dicPartStep["P1"] = new System.ComponentModel.BindingList<global::Jalvatia.Designer.PartProcRow> { new global::Jalvatia.Designer.PartProcRow { StepName = "S1", Time = 30 } };
+            string path = SaveWithScenario(d, source, 90, 4);
+            return path;
+        }
+
         /// <summary>Rows of a table of the run's result database.</summary>
         private static List<DataRow> Rows(string table) => SQLiteDB.Instance.SelectDataTable(table).Rows.Cast<DataRow>().ToList();
 
@@ -94,16 +104,13 @@ namespace Jalvatia.Tests.Simulation
         }
 
         /// <summary>
-        /// The equipment's output port linked to a Sink pin, step S1 (30 s) on the equipment, 4 parts P1 90 s apart, File > Save, then Open File and Play:
+        /// The equipment's output port linked to a Sink pin, SaveWithStep, then Open File and Play:
         /// each part reaches the sink, carried by commandsPerPart commands of the csName controller.
         /// </summary>
         private static void RunFourPartsToTheSink(ModelDesigner d, RefPortEquipment eqp, NodeReference source, Vector3 sinkAt, string csName, int commandsPerPart)
         {
             Link(d, eqp.PortList[1], Place(d, new RefSink(), sinkAt));
-            d._dicStep = new List<string> { "S1" };
-            d._dicEqpStep[eqp.ID] = new HashSet<string> { "S1" };
-            d._dicPartStep["P1"] = new System.ComponentModel.BindingList<global::Jalvatia.Designer.PartProcRow> { new global::Jalvatia.Designer.PartProcRow { StepName = "S1", Time = 30 } };
-            string path = SaveWithScenario(d, source, 90, 4);
+            string path = SaveWithStep(d, eqp, source);
             using (var frame = new MainFrame())
             {
                 var parts = RunToTheSink(frame, path, 4);
@@ -331,10 +338,7 @@ namespace Jalvatia.Tests.Simulation
             Link(d, source, buffer);
             Link(d, buffer, eqp);
             Link(d, eqp, Place(d, new RefSink(), new Vector3(40, 0, 0)));
-            d._dicStep = new List<string> { "S1" };
-            d._dicEqpStep[eqp.ID] = new HashSet<string> { "S1" };
-            d._dicPartStep["P1"] = new System.ComponentModel.BindingList<global::Jalvatia.Designer.PartProcRow> { new global::Jalvatia.Designer.PartProcRow { StepName = "S1", Time = 30 } };
-            string path = SaveWithScenario(d, source, 90, 4);
+            string path = SaveWithStep(d, eqp, source);
 
             using (var frame = new MainFrame())
             {
