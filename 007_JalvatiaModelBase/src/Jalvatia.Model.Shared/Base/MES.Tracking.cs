@@ -78,6 +78,12 @@ namespace Jalvatia.Model.Base
         /// <summary>The step each part made by a source is on (its index in DicPartProc), by part ID.</summary>
         private readonly Dictionary<uint, int> _stepIdxByPart = new Dictionary<uint, int>();
 
+        /// <summary>The time of the step the part's MR takes it to (RequestNextStep's step), for a part a source made.</summary>
+        public int GetStepTime(Part part)
+        {
+            return DicPartProc[part.Name][_stepIdxByPart[part.ID] - 1].Time;
+        }
+
         /// <summary>A source has made the part: it is moved (MCS) to an equipment of its first step.</summary>
         public void AlarmGenPart(Time simTime, TXNode source, Part part, bool isLast, int index)
         {

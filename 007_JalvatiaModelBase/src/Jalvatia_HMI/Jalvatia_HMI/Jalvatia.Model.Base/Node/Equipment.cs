@@ -999,7 +999,7 @@ namespace Jalvatia.Model.Base
             {
                 var mes = FactoryManager.Instance.MES;
                 mes.AlarmCompleteMR(simTime, part, this);
-                EvtCalendar.AddEvent(simTime + mes.DicPartProc[part.Name].First(x => mes._dicEqpByStep[x.StepName].Contains(ID)).Time, this, new SimPort((int)SimPortType.TRY_TRACK_OUT, part));
+                EvtCalendar.AddEvent(simTime + mes.GetStepTime(part), this, new SimPort((int)SimPortType.TRY_TRACK_OUT, part));
                 return;
             }
 
