@@ -299,6 +299,40 @@ namespace Jalvatia.Tests.Simulation
             RunFourPartsToTheSink(d, eqp, source, new Vector3(750, 200, 0), "SCS", 2); // into a rack, and out of it
         }
 
+        /// <summary>
+        /// Draw: conveyor C1 (20 m); Draw > IROCV, a right click on it (its ConveyorStation, linked both ways), ProcessingTime 30 s;
+        /// Source → C1 → Sink; a step on the IROCV, 4 parts 90 s apart.
+        /// </summary>
+        [Fact]
+        public void DesignedIROCV_OpenFileAndPlay_EachPartIsTakenOffTheConveyorForItsProcessingTimeAndGoesOnToTheSink()
+        {
+            ModelManager.Instance.ClearAllData();
+            var d = NewDesigner();
+            d.CreateShape("ConveyorLines");
+            Click(d, new Vector3(0, 0, 0));
+            Click(d, new Vector3(200, 0, 0));
+            d.DESIGNER.sm.Object.KeyDown(d, new PreviewKeyDownEventArgs(Keys.Escape), d.DESIGNER.sm);
+            var conveyor = d.NodeReferenceByID.Values.OfType<RefConveyor>().Single();
+            d.CreateShape("IROCV");
+            Click(d, (Vector3)conveyor.Position / 100, MouseButtons.Right);
+            var irocv = d.NodeReferenceByID.Values.OfType<RefIROCV>().Single();
+            irocv.ProcessingTime = 30; // property grid
+            var source = Place(d, new RefSource(), new Vector3(-100, 0, 0));
+            Link(d, source, conveyor);
+            Link(d, conveyor, Place(d, new RefSink(), new Vector3(300, 0, 0)));
+            string path = SaveWithStep(d, irocv, source);
+
+            using (var frame = new MainFrame())
+            {
+                var parts = RunToTheSink(frame, path, 4);
+                var moves = Rows("MR_LOG").Select(x => (Convert.ToInt32(x["PART_ID"]), (string)x["TO_NODE_NAME"])).ToList();
+                Assert.All(parts, p => Assert.Equal(new[] { irocv.Name, "Sink1" }, moves.Where(x => x.Item1 == p).Select(x => x.Item2)));
+                var inout = Rows("FACTORY_INOUT_LOG");
+                DateTime At(string state, int part) => Convert.ToDateTime(inout.Single(x => (string)x["STATE"] == state && Convert.ToInt32(x["PART_ID"]) == part)["INOUT_TIME"]);
+                Assert.All(parts, p => Assert.InRange((At("Output", p) - At("Input", p)).TotalSeconds, 30, 40));
+            }
+        }
+
         [Fact]
         public void DesignedShuttle_OpenFileAndPlay_TheShuttleCarriesEveryPartToTheEquipment()
         {

@@ -83,7 +83,8 @@ namespace Jalvatia.Model.Base
 
     public enum StockerRailPortTypes { Request = 180 }
 
-    public enum IROCV_PortType { Request = 182 }
+    /// <summary>A conveyor offers the part at its EQP port's station to the IROCV linked to it (Request is the ARRIVE): the IROCV asks for it and takes it in.</summary>
+    public enum IROCV_PortType { Request = SimPort.PORT_TYPE.ARRIVE }
 
     public enum SystemPortType { SPT_LIFTER_MOVE = 185, SPT_LIFTER_COMMAND_FIN_CHECK }
 

@@ -303,7 +303,7 @@ namespace Jalvatia.Model.Base
 
                         SetUtilLog(SimResultDBManager.EQP_UTIL_TYPE.IDLE);
                         SimPort sp2 = new SimPort(0, part, this);
-                        this.InLinkNodes.First().ExternalFunction(simTime, sp2);
+                        (this.InLinkNodes.First() as ConveyorStation).Line.ExternalFunction(simTime, sp2); // 스테이션 뒤의 컨베이어로
                     }
                     break;
                 case (int)USER_EVENT_TYPE.SETMTBF_FUNC:
@@ -390,6 +390,7 @@ namespace Jalvatia.Model.Base
                     double y = Convert.ToDouble(currentPos[1]);
                     double z = Convert.ToDouble(currentPos[2]);
                     var lift = new IROCV(key, name);
+                    lift.ProcessingTime = pTime;
 
 
                     if (nodeDt.Columns.Contains("_bufferConvID"))

@@ -706,6 +706,11 @@ namespace Jalvatia.Model.Base
             else if (_moveType.Equals(CONVEYOR_MOVE_TYPE.BELT) || _moveType.Equals(CONVEYOR_MOVE_TYPE.FIXED_INTERVAL))
             {
                 _dicFrontLen.Remove(part.ID);
+                // IROCV 에 들어간 파트가 돌아와 떠나면 (RequestEntity 의 IROCV 점유) 점유 해제
+                if (TYPE.Equals(CONVEYOR_TYPE.EQPPORT) && !(port.FromNode is IROCV))
+                {
+                    _isOccupied = false;
+                }
                 if (EnteredEntities.Count > 0)
                 {
                     AddMoveEvt(EnteredEntities.First() as Part, simTime);
@@ -1041,7 +1046,7 @@ namespace Jalvatia.Model.Base
             if (TYPE.Equals(CONVEYOR_TYPE.EQPPORT))
             {
                 if (!entity.IsEmpty && LineStations.First().OutLinkNodes.Count > 0
-                    && entity.MR != null && (entity.MR.EndNode as NWNode).OriID == LineStations.First().OutLinkNodes.First().ID)
+                    && entity.MR != null && entity.MR.EndNode.ID == LineStations.First().OutLinkNodes.First().ID)
                 {
                     if (entity.PrevNode != null && entity.PrevNode.ID == LineStations.First().OutLinkNodes.First().ID)
                         return false;
@@ -1080,7 +1085,7 @@ namespace Jalvatia.Model.Base
 
         protected override void Move(Time simTime, Part entity, SimPort port = null)
         {
-            if (entity.UsingHomposition && LineStations.Count > 0 && GetPos(simTime, entity.ID) == LineStations.First().Length && ArriveToStation(simTime, entity)) // 홈 포지션 스테이션에 선 부품 : 스토커 크레인을 기다린다
+            if ((entity.UsingHomposition || TYPE.Equals(CONVEYOR_TYPE.EQPPORT)) && LineStations.Count > 0 && GetPos(simTime, entity.ID) == LineStations.First().Length && ArriveToStation(simTime, entity)) // 스테이션에 선 부품 : 홈 포지션은 스토커 크레인을, EQP 포트는 IROCV 를 기다린다
                 return;
             if (_moveType.Equals(CONVEYOR_MOVE_TYPE.ROLL))
             {
