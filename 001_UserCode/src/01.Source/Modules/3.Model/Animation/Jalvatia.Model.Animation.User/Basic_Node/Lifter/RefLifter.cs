@@ -151,12 +151,12 @@ namespace Jalvatia.Animation.User
                 }
                 if (StartFloor != EndFloor)
                 {
-                    _lifterHeight = value;
+                    _lifterHeight = value * SettingList.Instance.UnitMaching;
                 }
                 else
                 {
 
-                    _lifterHeight = value;
+                    _lifterHeight = value * SettingList.Instance.UnitMaching;
                 }
             }
         }
@@ -236,7 +236,7 @@ namespace Jalvatia.Animation.User
 
                     double lifterHeight = NodeReference.TryGetDouble(datarow, "_lifterHeight", 0);
                     RefLifter refLifter = new RefLifter();
-                    refLifter.ParentID = NodeReference.TryGetInt(datarow, "_parentID") + (int)IndexFactor;
+                    refLifter.ParentID = parentid == -1 ? -1 : parentid + (int)IndexFactor;
 
                     if (IndexFactor != 0)
                     {
@@ -261,6 +261,9 @@ namespace Jalvatia.Animation.User
                     refLifter._MachingName = _machingName;
                     refLifter.AccSpeed = NodeReference.TryGetDouble(datarow, "_accSpeed", 300);
                     refLifter.DecSpeed = NodeReference.TryGetDouble(datarow, "_decSpeed", 300);
+                    refLifter._loadingTime = NodeReference.TryGetDouble(datarow, "_loadingTime", 30);
+                    refLifter._unloadingTime = NodeReference.TryGetDouble(datarow, "_unloadingTime", 30);
+                    refLifter._positionDelay = NodeReference.TryGetDouble(datarow, "_positionDelay", 2);
                     refLifter.ObjectColor = NodeReference.TryGetColor(datarow);
                     refLifter.IsAndoe = (ANODE)NodeReference.TryGetInt(datarow, "_isAnode", 0);
                     refLifter.HeightSpeed = NodeReference.TryGetInt(datarow, "_heightSpeed", 667);
