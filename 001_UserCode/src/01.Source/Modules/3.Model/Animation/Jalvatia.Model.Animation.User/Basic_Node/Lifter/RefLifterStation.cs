@@ -66,12 +66,16 @@ namespace Jalvatia.Animation.User
                     if (tblRefNodes.Columns.Contains("_lifter_ID"))
                     {
                         LifterId = Convert.ToUInt32(datarow["_lifter_ID"]);
+                        if (IndexFactor != 0)
+                        {
+                            LifterId += (uint)IndexFactor;
+                        }
                         RefLifter lifter = NodeReferenceByID[LifterId] as RefLifter;
                         lifter.FloorByNode.Add(layer, refLifter);
                     }
-                    if (refLifter.LifterID != 0)
+                    if (LifterId != 0)
                     {
-                        refLifter.ParentID = (int)refLifter.LifterID;
+                        refLifter.ParentID = (int)LifterId;
                     }
 
                     refLifter.Node_Layer = layer;
