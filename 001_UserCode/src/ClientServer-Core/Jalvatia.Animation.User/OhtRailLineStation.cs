@@ -237,7 +237,8 @@ namespace Jalvatia.Animation.User
             if (selectIDs.Contains((uint)ParentID))
                 return (null, removedIds, isMove);
 
-            var parentNode = nodeReferenceByID[(uint)ParentID];
+            if (!nodeReferenceByID.TryGetValue((uint)ParentID, out NodeReference parentNode))
+                return (this, removedIds, isMove);
             if (parentNode is RefOhtRailLines group)
             {
                 List<uint> nodeIdList = group.CoupledModels
