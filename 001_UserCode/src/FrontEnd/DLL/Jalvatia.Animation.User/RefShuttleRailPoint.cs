@@ -177,7 +177,8 @@ namespace Jalvatia.Animation.User
                 return (null, returnIDs, isMove);
             }
 
-            var parentObject = nodeReferenceByID[(uint)ParentID];
+            if (!nodeReferenceByID.TryGetValue((uint)ParentID, out var parentObject))
+                return (this, returnIDs, isMove);
 
             switch (parentObject)
             {
