@@ -220,8 +220,9 @@ namespace Jalvatia.Animation.User
 
                     nodeList.Add(nodeReference);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Logger.ErrorLogger.SaveLog(ex);
                 }
             }
 
