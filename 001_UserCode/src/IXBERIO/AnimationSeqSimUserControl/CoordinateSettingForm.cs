@@ -86,10 +86,10 @@ namespace Jalvatia.Animation.User
         {
             // ComboBox 및 ColorEdit 값을 읽어오기
             Zone.Side = comboBoxGetSide.EditValue.ToString();
-            Zone.StartX = (int)comboBoxStartX.EditValue;
-            Zone.EndX = (int)comboBoxEndX.EditValue;
-            Zone.StartY = (int)comboBoxStartY.EditValue;
-            Zone.EndY = (int)comboBoxEndY.EditValue;
+            Zone.StartX = int.Parse(comboBoxStartX.EditValue.ToString());
+            Zone.EndX = int.Parse(comboBoxEndX.EditValue.ToString());
+            Zone.StartY = int.Parse(comboBoxStartY.EditValue.ToString());
+            Zone.EndY = int.Parse(comboBoxEndY.EditValue.ToString());
             Zone.SetColor = (Color)colorEdit.EditValue;
             Zone.Part = (string)comboBoxPartList.EditValue;
             foreach (RefStocker stk in stockers)
