@@ -143,7 +143,7 @@ namespace Jalvatia.Animation.User
         public double Width
         {
             get { return _width / SettingList.Instance.UnitMaching; }
-            set { _width = value; }
+            set { _width = value * SettingList.Instance.UnitMaching; }
         }
         [System.ComponentModel.Category("1. Node Info")]
         [System.ComponentModel.DisplayName("9.PartDegree Setting")]
@@ -423,7 +423,7 @@ namespace Jalvatia.Animation.User
                 return (null, returnValues, isMove);
             }
 
-            NodeReference parent = nodeReferenceByID[(uint)ParentID];
+            nodeReferenceByID.TryGetValue((uint)ParentID, out NodeReference parent);
             if (parent is RefConveyorLines line)
             {
                 var conveyorIDs = line.CoupledModels
@@ -479,6 +479,11 @@ namespace Jalvatia.Animation.User
 
             if (returnValues.Any(node => node.ID == this.ID))
             {
+                return;
+            }
+            if (parent == null)
+            {
+                base.Delete(nodeReferenceByID, ref returnValues, deleteNodeIDs);
                 return;
             }
 
