@@ -253,7 +253,7 @@ namespace Jalvatia.Animation.User
 
                 if (ToLine.Count == 0 || FromLine.Count == 0)
                 {
-                    if (ToLine.Count > 1 || FromLine.Count > 1)
+                    if ((ToLine.Count == 0 && FromLine.Count == 0) || ToLine.Count > 1 || FromLine.Count > 1)
                     {
                         var twoWayLines = ToLine.FindAll(x => x.IsTwoWay);
                         twoWayLines.AddRange(FromLine.FindAll(x => x.IsTwoWay));
@@ -374,7 +374,7 @@ namespace Jalvatia.Animation.User
                 return (null, coupledModelIDs, isMove);
             }
 
-            NodeReference parentNode = nodeReferenceByID[(uint)ParentID];
+            nodeReferenceByID.TryGetValue((uint)ParentID, out NodeReference parentNode);
 
             // 선택된 포인트가 라인 안의 포인트일 시, 상위 라인에 속한 모델들이 모두 선택됐는지 확인
             if (parentNode is RefAgvRailLines railLine)
