@@ -92,7 +92,7 @@ namespace Jalvatia.Animation.User
                 try
                 {
                     string _name = TryGetString(row, "_name");
-                    uint _id = TryGetUInt(row, "_id");
+                    uint _id = TryGetUInt(row, "_id") + IndexFactor;
 
                     uint layer = TryGetUInt(row, "Node_Layer", 1);
 
@@ -129,6 +129,7 @@ namespace Jalvatia.Animation.User
 
             var newObj = obj as RefAssembler;
             newObj.Size = Size;
+            newObj.AssemblyRecipe = _assemblyRecipe.ToDictionary(kv => kv.Key, kv => new List<string>(kv.Value));
 
             base.Copy(ref nodeReferenceByID, CopiedNodeByOriID, pos, layerName, newObj);
             return newObj;
