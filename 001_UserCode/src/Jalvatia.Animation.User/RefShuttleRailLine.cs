@@ -148,7 +148,7 @@ namespace Jalvatia.Animation.User
                 return (null, additional, isMove);
             }
 
-            NodeReference parent = nodeReferenceByID[(uint)this.ParentID];
+            nodeReferenceByID.TryGetValue((uint)this.ParentID, out NodeReference parent);
 
             if (parent is RefShuttleRailLines ReferenceLine)
             {
