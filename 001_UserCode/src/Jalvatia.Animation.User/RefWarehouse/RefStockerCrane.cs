@@ -275,7 +275,7 @@ namespace Jalvatia.Animation.User
         public override bool Move(Dictionary<uint, NodeReference> nodeReferenceByID, Vector3 changePos, Dictionary<uint, Vector3> returnValues, Dictionary<uint, List<(string, object)>> returnData, bool isUpdate = false)
         {
             if(isUpdate) return false;
-            RefStockerRail rail = nodeReferenceByID[Line_ID] as RefStockerRail;
+            RefStockerRail rail = nodeReferenceByID.ContainsKey(Line_ID) ? nodeReferenceByID[Line_ID] as RefStockerRail : null;
             if(rail != null)
             {
                 Vector3 startPos = nodeReferenceByID[rail.StartPoint_ID].Position;
@@ -361,6 +361,10 @@ namespace Jalvatia.Animation.User
                     Position.X = changedPos.X;
                 }                
             }
+            else
+            {
+                Position += changePos;
+            }
             return true;
         }
         public override (NodeReference, List<uint>, bool) Select(Dictionary<uint, NodeReference> nodeReferenceByID, List<uint> selectIDs, bool isMove = true)
@@ -375,7 +379,7 @@ namespace Jalvatia.Animation.User
             }
             else
             {
-                if (!selectIDs.Contains((uint)ParentID))
+                if (ParentID != -1 && nodeReferenceByID.ContainsKey((uint)ParentID) && !selectIDs.Contains((uint)ParentID))
                 {
                     var parentNode = nodeReferenceByID[(uint)ParentID];
                     var coupledList = parentNode.CoupledModels.Select(model => model.ID).ToList();
