@@ -140,6 +140,10 @@ namespace Jalvatia.Animation.User
                     NewPalletBufferBlock.PickingConvID = TryGetUInt(dr, "_pickingConvID", 0);
                     NewPalletBufferBlock.MachingPartList = TryGetString(dr, "_machingPartList", string.Empty);
                     NewPalletBufferBlock.ReturnPartGen = TryGetBoolean(dr, "_returnPartGen", true);
+                    if (double.TryParse(TryGetString(dr, "_processingTime", string.Empty), out double _processingTime))
+                    {
+                        NewPalletBufferBlock._processingTime = _processingTime;
+                    }
 
                     if (_parentID != -1)
                     {
