@@ -284,7 +284,7 @@ namespace Jalvatia.Animation.User
                 return (null, removeFlag, isMove);
             }
 
-            var parentLinesNode = nodeReferenceByID[(uint)this.ParentID];
+            nodeReferenceByID.TryGetValue((uint)this.ParentID, out var parentLinesNode);
             if (parentLinesNode is RefAgvRailLines parentLines)
             {
                 var pointIDs = parentLines.CoupledModels
