@@ -47,6 +47,8 @@ namespace Jalvatia.Animation.User
                     port._portType = TryGetInt(reader, "_portType", 0); // 저장하는 이름 (_equipmentType 은 설비의 열)
                     port.Node_Layer = TryGetUInt(reader, "Node_Layer", 1);
                     port.ParentID = TryGetInt(reader, "_parentID", -1);
+                    if (IndexFactor != 0 && port.ParentID != -1)
+                        port.ParentID += (int)IndexFactor;
                     port.Position = TryGetPosition(reader, "Position", "0,0,0");
                     if (NodeReferenceByID.TryGetValue((uint)port.ParentID, out var parent))
                     {
@@ -79,7 +81,7 @@ namespace Jalvatia.Animation.User
             }
 
             // 부모 모델을 선택
-            var parentModel = nodeReferenceByID[(uint)ParentID];
+            nodeReferenceByID.TryGetValue((uint)ParentID, out var parentModel);
             if (parentModel is RefPortEquipment equipment)
             {
                 // 부모 모델에 속한 다른 포트 선택
