@@ -103,11 +103,14 @@ namespace Jalvatia.Animation.User
                     {
                         // 정방향 역방향이 변경됐다면 위치로 Station의 연결을 유추후 재연결
                         System.Collections.Generic.List<NodeReference> currentList = NodeReferenceByID.Values.ToList();
-                        var line = currentList.Find(x => x.Position.X == equalpos.X && x.Position.Y == equalpos.Y);
+                        var line = currentList.Find(x => x is RefConveyor && x.Position.X == equalpos.X && x.Position.Y == equalpos.Y);
                         if (line == null)
-                            line = currentList.Find(x => System.Math.Abs(x.Position.X - equalpos.X) < 20 && System.Math.Abs(x.Position.Y - equalpos.Y) < 20);
-                        refStation._lineID = line.ID;
-                        conveyor = line as RefConveyor;
+                            line = currentList.Find(x => x is RefConveyor && System.Math.Abs(x.Position.X - equalpos.X) < 20 && System.Math.Abs(x.Position.Y - equalpos.Y) < 20);
+                        if (line != null)
+                        {
+                            refStation._lineID = line.ID;
+                            conveyor = line as RefConveyor;
+                        }
                     }
                     conveyor.StationList.Add(refStation);
                 }
