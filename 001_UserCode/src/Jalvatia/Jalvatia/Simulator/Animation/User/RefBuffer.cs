@@ -171,7 +171,7 @@ namespace Jalvatia.Animation.User
             }
             if (selectIDs.Contains((uint)this.ParentID))
                 return (null, retList, isMove);
-            NodeReference parentNode = nodeReferenceByID[(uint)this.ParentID];
+            nodeReferenceByID.TryGetValue((uint)this.ParentID, out NodeReference parentNode);
             if (parentNode is RefBufferGroup bufferGroup)
             {
                 List<uint> modelIDs = bufferGroup.CoupledModels.Where(model => model is RefBuffer).Select(model => model.ID).ToList();
@@ -215,6 +215,7 @@ namespace Jalvatia.Animation.User
             RefBuffer originalProcessOpNode = (RefBuffer)obj;
 
             originalProcessOpNode.IsGenEmptyPart = this.IsGenEmptyPart;
+            originalProcessOpNode.Capa = this.Capa;
             originalProcessOpNode.GenPartType = this.GenPartType;
             originalProcessOpNode._bufWidth = this._bufWidth;
             originalProcessOpNode._bufDepth = this._bufDepth;
