@@ -34,7 +34,7 @@ namespace Jalvatia.Animation.User
                 try
                 {
                     string name = TryGetString(row, "_name", string.Empty);
-                    uint id = TryGetUInt(row, "_id", 0);
+                    uint id = TryGetUInt(row, "_id", 0) + IndexFactor;
 
                     uint layer = TryGetUInt(row, "Node_Layer", 1);
 
