@@ -197,13 +197,20 @@ namespace Jalvatia.Animation.User
 
                 foreach (DataRow dr in dt.Rows)
                 {
-                    string name = TryGetString(dr, "_name", string.Empty);
-                    uint qID = TryGetUInt(dr, "_id", 0); // 파일에서 읽는 ID
-                    RefEQP refE = new RefEQP(name);
-                    refE = LoadEqpXml(IndexFactor, refE, qID, dr, dt);
-                    refE.SetName(name);
-                    NodeReferenceByID.Add(refE.ID, refE);
-                    returnData.Add(refE);
+                    try
+                    {
+                        string name = TryGetString(dr, "_name", string.Empty);
+                        uint qID = TryGetUInt(dr, "_id", 0); // 파일에서 읽는 ID
+                        RefEQP refE = new RefEQP(name);
+                        refE = LoadEqpXml(IndexFactor, refE, qID, dr, dt);
+                        refE.SetName(name);
+                        NodeReferenceByID.Add(refE.ID, refE);
+                        returnData.Add(refE);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.ErrorLogger.SaveLog(ex);
+                    }
                 }
             }
 
@@ -227,8 +234,9 @@ namespace Jalvatia.Animation.User
 
 
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Logger.ErrorLogger.SaveLog(ex);
                 }
             }
             return returnData;
@@ -311,7 +319,7 @@ namespace Jalvatia.Animation.User
             }
             catch (Exception)
             {
-                return new RefEQP();
+                throw;
             }
         }
 
@@ -335,6 +343,10 @@ namespace Jalvatia.Animation.User
             clone.Height = this.Height;
             clone.Depth = this.Depth;
             clone.ExportPartIsEmpty = this.ExportPartIsEmpty;
+            clone.IsPush = this.IsPush;
+            clone.IsDeleteOnComplete = this.IsDeleteOnComplete;
+            clone.InViaConvID = this.InViaConvID;
+            clone.OutViaConvID = this.OutViaConvID;
             base.Copy(ref nodeReferenceByID, CopiedNodeByOriID, pos, layerName, clone);
             return clone;
         }
