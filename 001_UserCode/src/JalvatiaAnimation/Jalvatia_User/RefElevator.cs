@@ -49,13 +49,12 @@ namespace Jalvatia.Animation.User
                 RefElevator refElevtor = new RefElevator(Name);  
                 refElevtor.SetID(id);
                 refElevtor.SetName(Name);
-                refElevtor.Speed = Convert.ToInt32(row["_speed"].ToString());
-                TryGetInt(row, "_speed", 40);
-                refElevtor.Rotation = Convert.ToInt32(row["_rotation"].ToString());
-                TryGetInt(row, "_rotation", 15);
+                refElevtor.Speed = TryGetInt(row, "_speed", 40);
+                refElevtor.Rotation = TryGetInt(row, "_rotation", 15);
                 uint Node_Layer = TryGetUInt(row, "Node_Layer", 1);
                 refElevtor.Node_Layer = Node_Layer;
-                refElevtor.ParentID = TryGetInt(row, "_parentID", -1) + (int)IndexFactor;
+                int parentID = TryGetInt(row, "_parentID", -1);
+                refElevtor.ParentID = parentID == -1 ? -1 : parentID + (int)IndexFactor;
                 refElevtor.ObjectColor = TryGetColor(row);
                 refElevtor.Position = TryGetPosition(row, "Position", "0,0,0");
                 NodeReferenceByID.Add(refElevtor.ID, refElevtor);
@@ -89,7 +88,7 @@ namespace Jalvatia.Animation.User
                 return (null, returnSelect, isMove);
             }
 
-            NodeReference parent = nodeReferenceByID[(uint)ParentID];
+            nodeReferenceByID.TryGetValue((uint)ParentID, out NodeReference parent);
             if(parent is RefLifter) 
             {
                 selectIDs.Add(parent.ID);
