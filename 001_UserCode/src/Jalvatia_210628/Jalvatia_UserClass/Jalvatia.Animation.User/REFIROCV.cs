@@ -242,26 +242,36 @@ namespace Jalvatia.Animation.User
 
         private bool ExistFrontDispenser(RefConveyor conv, Dictionary<uint, NodeReference> nodeReferenceByID)
         {
-            RefConveyorPoint fromPoint = nodeReferenceByID[conv.FromPoint_ID] as RefConveyorPoint;
-            if (fromPoint.FromLine.Count == 0)
-                return false;
+            HashSet<RefConveyor> visited = new HashSet<RefConveyor>();
+            while (visited.Add(conv))
+            {
+                RefConveyorPoint fromPoint = nodeReferenceByID[conv.FromPoint_ID] as RefConveyorPoint;
+                if (fromPoint.FromLine.Count == 0)
+                    return false;
 
-            RefConveyor fromConv = fromPoint.FromLine.First();
-            if (fromConv.ConveyorType == CONVEYOR_TYPE.Dispenser)
-                return true;
-            return ExistFrontDispenser(fromConv, nodeReferenceByID);
+                RefConveyor fromConv = fromPoint.FromLine.First();
+                if (fromConv.ConveyorType == CONVEYOR_TYPE.Dispenser)
+                    return true;
+                conv = fromConv;
+            }
+            return false;
         }
 
         private bool ExistFrontMagazine(RefConveyor conv, Dictionary<uint, NodeReference> nodeReferenceByID)
         {
-            RefConveyorPoint toPoint = nodeReferenceByID[conv.ToPoint_ID] as RefConveyorPoint;
-            if (toPoint.ToLine.Count == 0)
-                return false;
+            HashSet<RefConveyor> visited = new HashSet<RefConveyor>();
+            while (visited.Add(conv))
+            {
+                RefConveyorPoint toPoint = nodeReferenceByID[conv.ToPoint_ID] as RefConveyorPoint;
+                if (toPoint.ToLine.Count == 0)
+                    return false;
 
-            RefConveyor toConv = toPoint.ToLine.First();
-            if (toConv.ConveyorType == CONVEYOR_TYPE.Magazine)
-                return true;
-            return ExistFrontMagazine(toConv, nodeReferenceByID);
+                RefConveyor toConv = toPoint.ToLine.First();
+                if (toConv.ConveyorType == CONVEYOR_TYPE.Magazine)
+                    return true;
+                conv = toConv;
+            }
+            return false;
         }
     }
 }
