@@ -34,7 +34,7 @@ namespace Jalvatia.Animation.User
                 {
                      //여기에 데이터 하나씩 Models에 넣어 준다. 
                     string _name = TryGetString(dr, "_name", string.Empty);
-                    uint _id = TryGetUInt(dr, "_id", 0);
+                    uint _id = TryGetUInt(dr, "_id", 0) + IndexFactor;
                     uint _layer = TryGetUInt(dr, "Node_Layer", 1);
                    
 
