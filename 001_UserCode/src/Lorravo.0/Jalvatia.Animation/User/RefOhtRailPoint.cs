@@ -356,7 +356,7 @@ namespace Jalvatia.Animation.User
             {
                 return (null, _lineids, isMove);
             }
-            NodeReference parentModel = nodeReferenceByID[(uint)ParentID];
+            nodeReferenceByID.TryGetValue((uint)ParentID, out NodeReference parentModel);
             RefOhtRailLines railLines = parentModel as RefOhtRailLines;
             if (railLines != null)
             {
