@@ -367,7 +367,7 @@ namespace Jalvatia.Animation.User
 
 
             //대상 지정
-            if (layer.CoupledModels.Count == 0)
+            if (layer != null && layer.CoupledModels.Count == 0)
             {
                 returnValues.Add(layer);
             }
