@@ -176,9 +176,13 @@ namespace Jalvatia.Animation.User
             {
                 GridView gridView = GridControl.FocusedView as GridView;
                 object curRow = gridView.GetFocusedRowCellValue(gridView.Columns["Name"]);
+                if (curRow == null)
+                {
+                    return null;
+                }
 
                 RefOCU ocu = RefOCU.Nodes.Find(x => x.Name == curRow.ToString()) as RefOCU;
-                if ((Items as List<RefOCU>).Contains(ocu))
+                if (ocu == null || (Items as List<RefOCU>).Contains(ocu))
                 {
                     return null;
                 }
