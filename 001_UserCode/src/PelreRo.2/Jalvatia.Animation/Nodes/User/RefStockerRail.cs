@@ -107,7 +107,7 @@ namespace Jalvatia.Animation.User
                     RefStockerRail tempObj = new RefStockerRail(name);
                     RefStockerRailPoint tempStartPoint = (RefStockerRailPoint)NodeReferenceByID[tempfromPointID];
                     RefStockerRailPoint tempEndPoint = (RefStockerRailPoint)NodeReferenceByID[temptoPointID];
-                    RefStocker tempParent = (RefStocker)NodeReferenceByID[(uint)tempParentID];
+                    RefStocker tempParent = tempParentID != -1 ? (RefStocker)NodeReferenceByID[(uint)tempParentID] : null;
 
                     if (tempParentID != -1)
                     {
@@ -128,7 +128,7 @@ namespace Jalvatia.Animation.User
                     tempObj.EndPos = tempEndPoint.Position;
                     tempObj.Position = (tempStartPoint.Position + tempEndPoint.Position) / 2;
 
-                    if (tempParent.Position.X == 0 && tempParent.Position.Y == 0)
+                    if (tempParent != null && tempParent.Position.X == 0 && tempParent.Position.Y == 0)
                     {
                         tempParent.Position = tempObj.Position;
                     }
@@ -180,7 +180,7 @@ namespace Jalvatia.Animation.User
                 return (this, selectChildModelIds, isMove);
             }
 
-            if (!selectIDs.Contains((uint)ParentID))
+            if (ParentID != -1 && !selectIDs.Contains((uint)ParentID))
             {
                 NodeReference link = nodeReferenceByID[(uint)ParentID];
                 selectIDs.Add(link.ID);
