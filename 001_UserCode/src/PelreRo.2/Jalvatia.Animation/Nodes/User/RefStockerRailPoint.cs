@@ -93,9 +93,9 @@ namespace Jalvatia.Animation.User
 
                 Vector3 toPos = nodeReferenceByID[parentLine.EndPoint_ID].Position;
 
-                Vector3 minPos = null;
+                Vector3 minPos = toPos;
 
-                Vector3 maxPos = null;
+                Vector3 maxPos = fromPos;
 
                 double dis1 = double.MaxValue;
 
@@ -271,7 +271,7 @@ namespace Jalvatia.Animation.User
                 selectChildModelIds.Add(ID);
                 return (this, selectChildModelIds, isMove);
             }
-            if (!selectIDs.Contains((uint)ParentID))
+            if (ParentID != -1 && !selectIDs.Contains((uint)ParentID))
             {
                 NodeReference link = nodeReferenceByID[(uint)ParentID];
 
