@@ -97,12 +97,21 @@ namespace Jalvatia.Animation.User
             gridControl1.RepositoryItems.Add(itemSpinEdit);
             gridControl1.RepositoryItems.Add(itemSpinEditFloat);
 
-            gridView1.Columns["Capa"].ColumnEdit = itemSpinEdit;
-            gridView1.Columns["ExitTime"].ColumnEdit = itemSpinEditFloat;
-            gridView1.Columns["UnpackTime"].ColumnEdit = itemSpinEditFloat;
-            gridView1.Columns["ReadyTime"].ColumnEdit = itemSpinEditFloat;
+            SetColumnEdit("Capa", itemSpinEdit);
+            SetColumnEdit("ExitTime", itemSpinEditFloat);
+            SetColumnEdit("UnpackTime", itemSpinEditFloat);
+            SetColumnEdit("ReadyTime", itemSpinEditFloat);
 
          }
+
+        private void SetColumnEdit(string fieldName, RepositoryItem item)
+        {
+            GridColumn column = gridView1.Columns[fieldName];
+            if (column != null)
+            {
+                column.ColumnEdit = item;
+            }
+        }
 
         private void UpdateDataGridView()
         {
