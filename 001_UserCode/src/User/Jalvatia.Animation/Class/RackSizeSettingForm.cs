@@ -114,10 +114,10 @@ namespace Jalvatia.Animation.User
         {
             getValue = false;
             RackSize.Side = comboBoxGetSide.EditValue.ToString();
-            RackSize.StartX = (int)comboBoxStartX.EditValue;
-            RackSize.StartY = (int)comboBoxStartY.EditValue;
-            RackSize.EndX = (int)comboBoxEndX.EditValue;
-            RackSize.EndY = (int)comboBoxEndY.EditValue;
+            RackSize.StartX = Convert.ToInt32(comboBoxStartX.EditValue);
+            RackSize.StartY = Convert.ToInt32(comboBoxStartY.EditValue);
+            RackSize.EndX = Convert.ToInt32(comboBoxEndX.EditValue);
+            RackSize.EndY = Convert.ToInt32(comboBoxEndY.EditValue);
             RackSize.SetColor = (Color)colorEdit.EditValue;
             var selectedValues = checkedComboBoxPart.Properties.Items.GetCheckedValues();
             string values = string.Join(",", selectedValues.Cast<string>());
@@ -276,8 +276,8 @@ namespace Jalvatia.Animation.User
 
         private void CalculateWidthAndHeight()
         {
-            int x1 = (int)comboBoxStartX.EditValue;
-            int x2 = (int)comboBoxEndX.EditValue;
+            int x1 = Convert.ToInt32(comboBoxStartX.EditValue);
+            int x2 = Convert.ToInt32(comboBoxEndX.EditValue);
             if (x1 > 0 && x2 >= x1)
             {
                 // Update the width and height values
@@ -363,8 +363,8 @@ namespace Jalvatia.Animation.User
                 else if (e.Column.FieldName == "Part") rackSizeValueCheck = true;
                 else if (e.Column.FieldName == "SetColor") rackSizeValueCheck = true;
                 else if (e.Column.FieldName == "RackWidth") rackSizeValueCheck = true;
-                else if (e.Column.FieldName == "Width") rackSizeValueCheck = true;
-                else if (e.Column.FieldName == "Height") rackSizeValueCheck = true;
+                else if (e.Column.FieldName == "Width") rackSizeValueCheck = changeRackSize.Width != 0;
+                else if (e.Column.FieldName == "Height") rackSizeValueCheck = changeRackSize.Height != 0;
 
                 if (rackSizeValueCheck)
                 {
@@ -387,6 +387,8 @@ namespace Jalvatia.Animation.User
                     changeRackSize.StartY = copyRackSize.StartY;
                     changeRackSize.EndX = copyRackSize.EndX;
                     changeRackSize.EndY = copyRackSize.EndY;
+                    changeRackSize.Width = copyRackSize.Width;
+                    changeRackSize.Height = copyRackSize.Height;
                 }
 
                 gridView1.RefreshRow(handle);
@@ -432,7 +434,7 @@ namespace Jalvatia.Animation.User
                 if (existingRackSize.EndY != copyRackSize.EndY) number++;
                 if (existingRackSize.Side != copyRackSize.Side) number++;
 
-                if (number <= 1)
+                if (ReferenceEquals(existingRackSize, changeRackSize))
                 {
                     if (existingRackSize.StartX != copyRackSize.StartX)
                     {
@@ -474,7 +476,7 @@ namespace Jalvatia.Animation.User
                     }
                     continue;
                 }
-                if (existingRackSize.Side == copyRackSize.Side || copyRackSize.Side == "Both" || existingRackSize.Side == "Both")
+                if (existingRackSize.Side == changeRackSize.Side || changeRackSize.Side == "Both" || existingRackSize.Side == "Both")
                 {
                     if (changeRackSize.StartX <= existingRackSize.EndX && changeRackSize.EndX >= existingRackSize.StartX
                         && changeRackSize.StartY <= existingRackSize.EndY && changeRackSize.EndY >= existingRackSize.StartY)
@@ -525,10 +527,10 @@ namespace Jalvatia.Animation.User
 
         private void widthHeightValueChange()
         {
-            int x1 = (int)comboBoxStartX.EditValue;
-            int y1 = (int)comboBoxStartY.EditValue;
-            int x2 = (int)comboBoxEndX.EditValue;
-            int y2 = (int)comboBoxEndY.EditValue;
+            int x1 = Convert.ToInt32(comboBoxStartX.EditValue);
+            int y1 = Convert.ToInt32(comboBoxStartY.EditValue);
+            int x2 = Convert.ToInt32(comboBoxEndX.EditValue);
+            int y2 = Convert.ToInt32(comboBoxEndY.EditValue);
             int newWidth = Math.Abs(x2 - x1) + 1;
             int newHeight = Math.Abs(y2 - y1) + 1;
             spinWidth.Value = newWidth;
@@ -539,10 +541,10 @@ namespace Jalvatia.Animation.User
         {
             int rackDepth = (int)stocker.RackSizeDepth;
             int rackHeight = (int)stocker.RackSizeHeight;
-            int x1 = (int)comboBoxStartX.EditValue;
-            int y1 = (int)comboBoxStartY.EditValue;
-            int x2 = (int)comboBoxEndX.EditValue;
-            int y2 = (int)comboBoxEndY.EditValue;
+            int x1 = Convert.ToInt32(comboBoxStartX.EditValue);
+            int y1 = Convert.ToInt32(comboBoxStartY.EditValue);
+            int x2 = Convert.ToInt32(comboBoxEndX.EditValue);
+            int y2 = Convert.ToInt32(comboBoxEndY.EditValue);
             int xCount = Math.Abs(x2 - x1) + 1;
             int yCount = Math.Abs(y2 - y1) + 1;
             int rsWidth = Convert.ToInt32(spinWidth.EditValue);
