@@ -162,6 +162,7 @@ namespace Jalvatia.Animation.User.UserClass
                 }
                 catch (Exception ex)
                 {
+                    Logger.ErrorLogger.SaveLog(ex);
                 }
             }
             return lstNode;
@@ -205,7 +206,7 @@ namespace Jalvatia.Animation.User.UserClass
             }
             catch (Exception ex)
             {
-                return new RefLiftCrane();
+                throw;
             }
 
         }
