@@ -156,6 +156,7 @@ namespace Jalvatia.Animation.User.UserClass
                 }
                 catch (Exception ex)
                 {
+                    Logger.ErrorLogger.SaveLog(ex);
                 }
             }
             return lstNode;
@@ -199,7 +200,7 @@ namespace Jalvatia.Animation.User.UserClass
             }
             catch (Exception ex)
             {
-                return new RefWeldingCrane();
+                throw;
             }
 
         }
