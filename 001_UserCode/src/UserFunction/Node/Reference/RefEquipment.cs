@@ -219,6 +219,7 @@ namespace Jalvatia.Animation.User
                 }
                 catch (Exception ex)
                 {
+                    Logger.ErrorLogger.SaveLog(ex);
                 }
             }
         }
@@ -287,7 +288,7 @@ namespace Jalvatia.Animation.User
             }
             catch (Exception ex)
             {
-                return new RefEquipment();
+                throw;
             }
 
         }
@@ -301,6 +302,12 @@ namespace Jalvatia.Animation.User
             refEQP.ImportCapa = ImportCapa;
             refEQP.ExportCapa = ExportCapa;
             refEQP.ProcessingCapa = ProcessingCapa;
+            refEQP.ImportTime = ImportTime;
+            refEQP.MoveToProcTime = MoveToProcTime;
+            refEQP.MoveToExportTime = MoveToExportTime;
+            refEQP.ExportTime = ExportTime;
+            refEQP.IsPush = IsPush;
+            refEQP._equipmentType = _equipmentType;
             refEQP.bAvailableMTBF = bAvailableMTBF;
             refEQP.DistMttf = DistMttf;
             refEQP.DistMttr = DistMttr;
