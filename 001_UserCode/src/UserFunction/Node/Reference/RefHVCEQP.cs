@@ -159,7 +159,7 @@ namespace Jalvatia.Animation.User
                         var readString = rowData["_name"].ToString();
                         var readID = Convert.ToUInt32(rowData["_id"]);
                         var HVCAddSpec = new RefHVCEQP();
-                        HVCAddSpec = (RefHVCEQP)LoadEqpXml(IndexFactor, HVCAddSpec, readID, rowData, dtEQP);
+                        HVCAddSpec = (RefHVCEQP)LoadEqpXml(IndexFactor, HVCAddSpec, readID, rowData, dtHVC);
                         HVCAddSpec.InEmptyPartCapa = TryGetInt(rowData, "_inEmptyPartCapa", 6);
                         HVCAddSpec.OutEmptyPartCapa = TryGetInt(rowData, "_outEmptyPartCapa", 6);
                         HVCAddSpec.InFillPartCapa = TryGetInt(rowData, "_inFillPartCapa", 6);
