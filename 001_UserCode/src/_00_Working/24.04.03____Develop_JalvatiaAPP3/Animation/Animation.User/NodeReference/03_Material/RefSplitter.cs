@@ -105,7 +105,7 @@ namespace Jalvatia.Animation.User
                 return (null, retVal, isMove);
             else
             {
-                NodeReference parent = nodeReferenceByID[(uint)this.ParentID];
+                nodeReferenceByID.TryGetValue((uint)this.ParentID, out NodeReference parent);
                 if (parent is RefReelSplitter)
                 {
                     selectIDs.Add(parent.ID);
