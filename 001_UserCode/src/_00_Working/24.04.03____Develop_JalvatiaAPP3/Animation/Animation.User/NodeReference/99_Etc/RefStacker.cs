@@ -48,7 +48,7 @@ namespace Jalvatia.Animation.User
                 try
                 {
                     string name = TryGetString(row, "_name", string.Empty);
-                    uint id = TryGetUInt(row, "_id", 0);
+                    uint id = TryGetUInt(row, "_id", 0) + IndexFactor;
                     uint layerNo = TryGetUInt(row, "Node_Layer", 1);
 
                     RefStacker stacker = new RefStacker(id, name);
