@@ -82,8 +82,10 @@ namespace Jalvatia.Animation.User
                         line.StationList.Add(node);
 
                         if (_pid != -1)
+                        {
                             node.ParentID = _pid + (int)IndexFactor;
-                        NodeReferenceByID[(uint)node.ParentID].CoupledModels.Add(node);
+                            NodeReferenceByID[(uint)node.ParentID].CoupledModels.Add(node);
+                        }
 
                         if (_rackIDText != string.Empty)
                         {
@@ -161,7 +163,7 @@ namespace Jalvatia.Animation.User
                 isMove = false;
                 return (this, parents, isMove);
             }
-            else if (!selectIDs.Contains((uint)ParentID))
+            else if (ParentID != -1 && !selectIDs.Contains((uint)ParentID))
             {
                 var parent = nodeReferenceByID[(uint)ParentID];
                 var ids = parent.CoupledModels.Select(model => model.ID).ToList();
