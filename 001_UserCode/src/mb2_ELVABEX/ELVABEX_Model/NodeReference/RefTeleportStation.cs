@@ -73,7 +73,8 @@ namespace Jalvatia.Animation.User
                     node.SetName(_name);
 
                     node.Node_Layer = TryGetUInt(data, "Node_Layer", 1);
-                    node.ParentID = TryGetInt(data, "_parentID", -1) + (int)IndexFactor;
+                    var _parentID = TryGetInt(data, "_parentID", -1);
+                    node.ParentID = _parentID == -1 ? -1 : _parentID + (int)IndexFactor;
 
                     node.Position = TryGetPosition(data, "Position", "0,0,0");
                     node.ObjectColor = TryGetColor(data);
