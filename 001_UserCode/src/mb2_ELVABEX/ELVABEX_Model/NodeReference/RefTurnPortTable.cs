@@ -166,6 +166,9 @@ namespace Jalvatia.Animation.User
             node.AnglerSpeed_sec = this.AnglerSpeed_sec;
             node.DiverterType = this.DiverterType;
             node.IsWait = this.IsWait;
+            node._processingTime = this._processingTime;
+            node._angle = this._angle;
+            node._rotationDirection = this._rotationDirection;
 
             base.Copy(ref nodeReferenceByID, CopiedNodeByOriID, pos, layerName, node);
             return node;
