@@ -35,7 +35,7 @@ namespace Jalvatia.Animation.User
                 try
                 {
                     var _name = TryGetString(data, "_name", string.Empty);
-                    var _id = TryGetUInt(data, "_id", 0);
+                    var _id = TryGetUInt(data, "_id", 0) + IndexFactor;
                     var _layer = TryGetUInt(data, "Node_Layer", 1);
 
                     var node = new RefUnStacker(_id, _name);
