@@ -168,7 +168,7 @@ namespace Jalvatia.Animation.User
                             });
                             error = true;
                         }
-                        else if (pos.Contains(line.FromPointID) && !line.StationList.Any(i => StopListIDs.Contains(i.ID)))
+                        else if (line.StationList.Count > 0 && !StopListIDs.Contains(line.ToPointID) && !line.StationList.Any(i => StopListIDs.Contains(i.ID)))
                         {
                             //ray 검사의 경우 라인에 out이 설정되어 있어도 정상적이다.
                             ErrorList.Add(new LogData()
@@ -214,7 +214,7 @@ namespace Jalvatia.Animation.User
                             });
                             error = true;
                         }
-                        else if (pos.Contains(line.ToPointID) && !line.StationList.Any(i => ResetListIDs.Contains(i.ID)))
+                        else if (line.StationList.Count > 0 && !ResetListIDs.Contains(line.FromPointID) && !line.StationList.Any(i => ResetListIDs.Contains(i.ID)))
                         {
                             //ray 검사의 경우 라인에 out이 설정되어 있어도 정상적이다.
                             ErrorList.Add(new LogData()
