@@ -244,11 +244,12 @@ namespace Jalvatia.Designer
 
             using (var childForm = new ChildPartConfigForm(_result.PartName, allowedChildren, existingChildConfig))
             {
-                if (childForm.ShowDialog() == DialogResult.OK && childForm.Result != null)
+                if (childForm.ShowDialog() == DialogResult.OK)
                 {
-                    // Clear existing children and add the new one
+                    // Clear existing children and add the new one, if any
                     _result.Children.Clear();
-                    _result.Children.Add(childForm.Result);
+                    if (childForm.Result != null)
+                        _result.Children.Add(childForm.Result);
 
                     UpdatePreview();
                 }
