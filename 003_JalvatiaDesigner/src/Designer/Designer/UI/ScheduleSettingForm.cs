@@ -617,6 +617,7 @@ namespace Jalvatia.Designer.UI
             {
                 lblChildConfigDisplay.Text = scenario.ChildConfigPath;
                 lblChildConfigDisplay.Appearance.ForeColor = System.Drawing.Color.Black;
+                _currentChildConfig = scenario.InitialChildren?.FirstOrDefault();
             }
             else if (scenario.InitialChildren != null && scenario.InitialChildren.Count > 0)
             {
