@@ -64,7 +64,7 @@ namespace Jalvatia.Designer.UI
     float newZoom = Zoom + zoomDelta;
     float minZoom = (this.ClientSize.Width - Padding * 2) / (MaxFrame * BaseTickSpacing);
     MinZoom = minZoom;
-    newZoom = Math.Clamp(newZoom, MinZoom, 5f);
+    newZoom = Math.Clamp(newZoom, Math.Min(MinZoom, 5f), 5f);
     // 1️⃣ 확대 시 - 현재 프레임을 앵커로 저장
     float anchorFrame;
     
