@@ -158,7 +158,7 @@ namespace Jalvatia.Designer.UI
                 {
                     int padding = 20;
                     float tickSpacing = GetTickSpacing();
-                    int frame = (int)Math.Round((selectedClip.Bounds.X - padding) / tickSpacing);
+                    int frame = (int)Math.Round((selectedClip.Bounds.X + Header.ScrollX - padding) / tickSpacing);
                     frame = Math.Max(0, Math.Min(MaxFrame - selectedClip.FrameLength, frame));
                     selectedClip.FrameStart = frame;
 
