@@ -318,6 +318,7 @@ namespace Jalvatia.Designer
                     // 객체 선택했을 때 이펙트
                     GenSelectEffect();
                     isSelecting = false;
+                    isAddRemoveMode = false;
 
                     if (selectionBox.collection.Count > 0)
                     {
@@ -611,7 +612,8 @@ namespace Jalvatia.Designer
                                 else if (endNode is RefPoint || endNode is RefStation)
                                 {
                                     lstUsed.Add((uint)startNode.ParentID);
-                                    selectionBox.collection.RemoveAt(i);
+                                    isFind = false;
+                                    break;
                                 }
                                 else if (endNode is RefLink link)
                                 {
