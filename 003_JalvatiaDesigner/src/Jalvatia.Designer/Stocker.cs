@@ -211,7 +211,10 @@ namespace Jalvatia.Designer
                 }
 
             }
-            catch (System.Exception ex) { }
+            catch (System.Exception ex)
+            {
+                Logger.ErrorLogger.SaveLog(ex);
+            }
         }
         public override void MouseUp(ModelDesigner editor, System.Windows.Forms.MouseEventArgs eventArgs, Vector3 mousePos, ShapeManager shapeManager)
         {
@@ -886,10 +889,10 @@ namespace Jalvatia.Designer
                                             {
                                                 editor.DESIGNER.SetPositionReturn(movedTo);
                                             }
-                                            if (movedFrom.Count > 0)
-                                            {
-                                                editor.DESIGNER.SendReturnData(movedFrom);
-                                            }
+                                        }
+                                        if (movedFrom.Count > 0)
+                                        {
+                                            editor.DESIGNER.SendReturnData(movedFrom);
                                         }
                                     }
                                     else
