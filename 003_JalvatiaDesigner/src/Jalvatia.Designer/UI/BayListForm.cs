@@ -278,7 +278,7 @@ namespace Jalvatia.Designer.UI
                         }
                         else
                         {
-                            var newBayInfo = new BayInformation(s.BayName, s.MaxCount, s.TypeName, s.Default_Cnt, s.VehicleType, s.BayBalanceCnt, s.BayType, s.NeighborBay.ToString());
+                            var newBayInfo = s;
                             _parent.BayToMaxAgvCount.Remove(selectedBayinfo);
                             _parent.BayToMaxAgvCount.Add(newBayInfo.BayName, newBayInfo);
 
@@ -320,7 +320,7 @@ namespace Jalvatia.Designer.UI
                         }
                         else
                         {
-                            var newBayInfo = new BayInformation(s.BayName, s.MaxCount, s.TypeName, s.Default_Cnt, s.VehicleType, s.BayBalanceCnt, s.BayType, s.NeighborBay.ToString());
+                            var newBayInfo = s;
                             _parent.BayToMaxPersonCount.Remove(selectedBayinfo);
                             _parent.BayToMaxPersonCount.Add(newBayInfo.BayName, newBayInfo);
 
@@ -362,7 +362,7 @@ namespace Jalvatia.Designer.UI
                         }
                         else
                         {
-                            var newBayInfo = new BayInformation(s.BayName, s.MaxCount, s.TypeName, s.Default_Cnt, s.VehicleType, s.BayBalanceCnt, s.BayType, s.NeighborBay.ToString());
+                            var newBayInfo = s;
                             _parent.BayToMaxDualArmAgvCount.Remove(selectedBayinfo);
                             _parent.BayToMaxDualArmAgvCount.Add(newBayInfo.BayName, newBayInfo);
 
@@ -404,7 +404,7 @@ namespace Jalvatia.Designer.UI
                         }
                         else
                         {
-                            var newBayInfo = new BayInformation(s.BayName, s.MaxCount, s.TypeName, s.Default_Cnt, s.VehicleType, s.BayBalanceCnt, s.BayType, s.NeighborBay.ToString());
+                            var newBayInfo = s;
                             _parent.BayToMaxOhtCount.Remove(selectedBayinfo);
                             _parent.BayToMaxOhtCount.Add(newBayInfo.BayName, newBayInfo);
 
@@ -429,6 +429,7 @@ namespace Jalvatia.Designer.UI
                 }
 
                 InitializeListBox();
+                LB_AGVType.SelectedIndex = LB_AGVType.Items.IndexOf(s.BayName + "," + s.VehicleType.ToString());
 
                 LB_AGVType.Refresh();
                 propertyGridControl1.Refresh();
