@@ -478,17 +478,20 @@ namespace Jalvatia.Designer.UI
 
                 if (_designer._dicPartPlan.TryGetValue(part, out var bindingList) && bindingList != null)
                 {
+                    bool removed = false;
                     for (int i = bindingList.Count - 1; i >= 0; i--)
                     {
                         var value = bindingList[i];
                         if (value.startDate.ToString() == startDate)
                         {
                             bindingList.RemoveAt(i);
+                            removed = true;
                             break;
                         }
                     }
 
-                    view.DeleteRow(rowHandle);
+                    if (!removed)
+                        view.DeleteRow(rowHandle);
                     view.RefreshData();
                 }
             }
