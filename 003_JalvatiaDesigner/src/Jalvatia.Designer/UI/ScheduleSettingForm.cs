@@ -271,7 +271,7 @@ public partial class ScheduleSettingForm : XtraForm
     {
         int focusedRowHandle = gridViewPartStep.FocusedRowHandle;
         BindingList<PartProcRow> bindingList = (BindingList<PartProcRow>)gridPartStep.DataSource;
-        if (bindingList != null && focusedRowHandle < bindingList.Count - 1)
+        if (bindingList != null && focusedRowHandle >= 0 && focusedRowHandle < bindingList.Count - 1)
         {
             gridViewPartStep.MoveNext();
             bindingList.RaiseListChangedEvents = false;
