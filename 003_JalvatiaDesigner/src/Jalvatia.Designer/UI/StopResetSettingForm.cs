@@ -362,7 +362,7 @@ namespace Jalvatia.Designer.UI
                 }
                 _designer.UpdatepropertyGridControl(_designer.NodeReferenceByID[point.ID]);
             }
-            AllPointList.SelectedIndex = _zcu.POList.Count - 1;
+            AllPointList.SelectedIndex = AllPointList.Items.Count - 1;
         }
         void RemoveZCU(NodeReference node)
         {
