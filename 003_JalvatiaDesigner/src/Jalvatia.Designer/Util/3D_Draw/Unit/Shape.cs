@@ -185,10 +185,10 @@ namespace Jalvatia.Designer
                 RefLink refLine = node.FromLinked[i];
                 refLine.FromNode.ToLinked.Remove(refLine);
                 editor.RemoveObjReference(refLine);
-                Designer.DataClass.InsertTreeItem refLinetTreeItem = editor.treeSourceBysimId[refLine.ID];
+                editor.treeSourceBysimId.TryGetValue(refLine.ID, out var refLinetTreeItem);
                 if (refLinetTreeItem != null)
                 {
-                    Designer.DataClass.InsertTreeItem ctreeItem = editor.treeSourceByTreeId[refLinetTreeItem.ParentID];
+                    editor.treeSourceByTreeId.TryGetValue(refLinetTreeItem.ParentID, out var ctreeItem);
                     insertTreeItems.Remove(refLinetTreeItem);
                 }
             }
@@ -200,10 +200,10 @@ namespace Jalvatia.Designer
 
                 editor.RemoveObjReference(refLine);
 
-                Designer.DataClass.InsertTreeItem refLinetTreeItem = editor.treeSourceBysimId[refLine.ID];
+                editor.treeSourceBysimId.TryGetValue(refLine.ID, out var refLinetTreeItem);
                 if (refLinetTreeItem != null)
                 {
-                    Designer.DataClass.InsertTreeItem ctreeItem = editor.treeSourceByTreeId[refLinetTreeItem.ParentID];
+                    editor.treeSourceByTreeId.TryGetValue(refLinetTreeItem.ParentID, out var ctreeItem);
                     insertTreeItems.Remove(refLinetTreeItem);
                 }
 
@@ -730,7 +730,7 @@ namespace Jalvatia.Designer
             {
                 if (GroupNode.Value is RefPoint point)
                 {
-                    if (checkPointType(point))
+                    if (checkPointType(point) && point.Node_Layer == editor.SelectedFloor)
                     {
                         var mousePos_ = editor.DESIGNER._vector * 100;
                         var distance = point.Position.DistanceTo(mousePos_);
@@ -776,13 +776,13 @@ namespace Jalvatia.Designer
             var dir = new Vector2(editor.DESIGNER._vector.X, editor.DESIGNER._vector.Y); // 2D 투영
             foreach (var GroupNode in editor.NodeReferenceByID)
             {
-                if (GroupNode.Value is RefStation || GroupNode.Value is RefStockerRailStation || GroupNode.Value is RefPoint)
+                if ((GroupNode.Value is RefStation || GroupNode.Value is RefStockerRailStation || GroupNode.Value is RefPoint) && GroupNode.Value.Node_Layer == editor.SelectedFloor)
                 {
                     if (!isStart && GroupNode.Value.ParentID > 0)
                     {
                         if (editor.DESIGNER._GroupByChildID[(uint)GroupNode.Value.ParentID].Contains(startNodeID))
                         {
-                            return 0;
+                            continue;
                         }
                     }
                     var mousePos_ = editor.DESIGNER._vector * 100;
