@@ -53,6 +53,9 @@ namespace Jalvatia.Designer
                     {
                         var OR = editor.NodeReferenceByID[ID];
                         mesh1.Position = OR.Position / 100f;
+                        mesh1.Rotation.X = 0;
+                        mesh1.Rotation.Y = 0;
+                        mesh1.Rotation.Z = 0;
                         editor.DESIGNER.DicNameLabel[ID] = (OR.Name, OR.Position.Clone() / 100f);
                         if (OR is RefAssyEQP assyEQP)
                         {
