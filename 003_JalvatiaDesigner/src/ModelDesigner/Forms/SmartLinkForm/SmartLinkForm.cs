@@ -160,7 +160,7 @@ namespace Jalvatia.Designer.UI
             }
 
             ToTree.DataSource = addNodeData;
-            FromTree.DataSource = new List<TreeNodeData>(addNodeData);
+            FromTree.DataSource = addNodeData.Select(x => new TreeNodeData() { ID = x.ID, ParentID = x.ParentID, IsChecked = x.IsChecked, Name = x.Name }).ToList();
 
             ToTree.OptionsView.ShowCheckBoxes = true;
             FromTree.OptionsView.ShowCheckBoxes = true;
@@ -255,6 +255,9 @@ namespace Jalvatia.Designer.UI
                 dicFloor.Add((uint)floorPlan.FloorNum, floorPlan);
             }
 
+            List<InsertTreeItem> treeitemList = new List<InsertTreeItem>();
+            Dictionary<uint, InsertTreeItem> idbyTreeItem = new Dictionary<uint, InsertTreeItem>();
+            Dictionary<string, Dictionary<Type, int>> TypeIndexByName = new Dictionary<string, Dictionary<Type, int>>();
             for (int i = 0; i < addNodes.Count; i++)
             {
                 var newNode = addNodes[i];
@@ -263,9 +266,6 @@ namespace Jalvatia.Designer.UI
 
                 if (!(newNode is RefOCU) && !(newNode is RefZCU))
                 {
-                    List<InsertTreeItem> treeitemList = new List<InsertTreeItem>();
-                    Dictionary<uint, InsertTreeItem> idbyTreeItem = new Dictionary<uint, InsertTreeItem>();
-                    Dictionary<string, Dictionary<Type, int>> TypeIndexByName = new Dictionary<string, Dictionary<Type, int>>();
                     {
                         if (newNode.ParentID != -1)
                         {
