@@ -563,6 +563,12 @@ namespace Jalvatia.Designer
             XmlDB.LoadInstance(path);
             var loaded = new Dictionary<uint, NodeReference>();
             AnimationModelManager.LoadXml(0, loaded);
+            if (NodeReferenceByID.Count > 0)
+            {
+                var removeOld = new RemoveObjectCommand(NodeReferenceByID.Keys.ToList(), this);
+                removeOld.Execute();
+                removeOld.RemoveCommand();
+            }
             ModelPath = path;
             foreach (var node in loaded.Values.OrderBy(x => x.ParentID == -1 ? 0 : 1))
                 AddNodeReference(node);
