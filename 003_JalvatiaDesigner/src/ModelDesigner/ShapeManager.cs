@@ -121,7 +121,17 @@ namespace Jalvatia.Designer
             var viewPort = editor.DESIGNER;
             if (!viewPort._Object3DByID.TryGetValue(mesh.SimID, out var lst))
                 return copied;
-            foreach (var item in lst.ToList())
+            var items = lst.ToList();
+            Mesh group = null;
+            if (items.Count > 1)
+            {
+                group = new Mesh();
+                group.Geometry = null;
+                group.SimID = mesh.SimID;
+                copied[mesh.SimID] = group;
+                viewPort._scene.Add(group);
+            }
+            foreach (var item in items)
             {
                 var inst = viewPort._InstanceByTypeNum[item.Type];
                 var data = viewPort.GetDatafromInstaced(inst, item.Index);
@@ -130,6 +140,11 @@ namespace Jalvatia.Designer
                 copy.Quaternion.Copy(data.destRot);
                 copy.Scale = data.scaleVector.Clone();
                 copy.SimID = mesh.SimID;
+                if (group != null)
+                {
+                    group.Add(copy);
+                    continue;
+                }
                 copied[mesh.SimID] = copy;
                 viewPort._scene.Add(copy);
             }
