@@ -604,7 +604,7 @@ public class Lines : Shape
         line.Position = new THREE.Vector3().AddVectors(startP, endP).MultiplyScalar(0.5f);
         SM.ApplyQuaternionToMesh(line, scale, distance, 1);
         editor.DESIGNER.ColorLabelAdd((uint)ParentID, $"Distance : {Math.Round(FixFloat(distance * 100f))}", new THREE.Vector3(line.Position.X + 5, line.Position.Y - 5, line.Position.Z));
-        return (float)Math.Round(FixFloat(distance));
+        return (float)(Math.Round(FixFloat(distance * 100f)) / 100);
 
     }
     private Jalvatia.Animation.User.RefPoint GenPoint(Jalvatia.Animation.User.RefPoint pt, THREE.Object3D objPt)
@@ -1061,8 +1061,8 @@ public class Lines : Shape
         var direction = y2.Clone().Sub(y1).Normalize();
         var lineToMouse = mousePos.Clone().Sub(y1);
 
-        var dotProduct = Math.Max(0, Math.Min(1, Vector3.Dot(lineToMouse, direction)));
-        var projection = y1.Clone().Add(direction.MultiplyScalar(dotProduct * lineToMouse.Length()));
+        var dotProduct = Math.Max(0, Math.Min(y2.Clone().Sub(y1).Length(), Vector3.Dot(lineToMouse, direction)));
+        var projection = y1.Clone().Add(direction.MultiplyScalar(dotProduct));
 
         return y1.Clone().Add(projection.Clone().Sub(y1));
 
