@@ -106,14 +106,8 @@ namespace Jalvatia.Designer.UI
 
 			propertyGridControl1.SelectedObject = type;
 
-			propertyGridControl1.CustomDrawRowHeaderCell += (g, h) =>
-			{
-				if (h.Row != null && VehicleNameCheck(h.Row.Properties.FieldName))
-				{
-					h.Appearance.ForeColor = System.Drawing.Color.Yellow;
-					h.Appearance.Font = new Font(h.Appearance.Font, FontStyle.Bold);
-				}
-			};
+			propertyGridControl1.CustomDrawRowHeaderCell -= PropertyGridControl1_CustomDrawRowHeaderCell;
+			propertyGridControl1.CustomDrawRowHeaderCell += PropertyGridControl1_CustomDrawRowHeaderCell;
 			propertyGridControl1.Refresh();
 
 			BaseRow availableMTBFRow = propertyGridControl1.GetRowByFieldName("AvailableMTBF");			
@@ -429,6 +423,15 @@ namespace Jalvatia.Designer.UI
 			if (AGVNameCheck.Any(field => vehicleName.Equals(field)))
 				return true;
 			return false;
+		}
+
+		private void PropertyGridControl1_CustomDrawRowHeaderCell(object g, CustomDrawRowHeaderCellEventArgs h)
+		{
+			if (h.Row != null && VehicleNameCheck(h.Row.Properties.FieldName))
+			{
+				h.Appearance.ForeColor = System.Drawing.Color.Yellow;
+				h.Appearance.Font = new Font(h.Appearance.Font, FontStyle.Bold);
+			}
 		}
 
 		private void VehicleTypeForm_FormClosed(object sender, FormClosedEventArgs e)
