@@ -129,12 +129,12 @@ public class Link : Shape
                                               .Sub(StartPoint);
 
                             // 선분 방향에 대한 마우스 위치의 프로젝션 비율
-                            // t는 0(선 시작점) ~ 1(선 끝점) 범위로 클램프됩니다.
-                            float t = Math.Max(0, Math.Min(1, Vector3.Dot(pointVector, segmentDir)));
+                            // t는 0(선 시작점) ~ 선분 길이(선 끝점) 범위로 클램프됩니다.
+                            float t = Math.Max(0, Math.Min(EndPoint.Clone().Sub(StartPoint).Length(), Vector3.Dot(pointVector, segmentDir)));
 
                             // t를 이용해 프로젝션된 점 계산 (X, Y 보간)
                             THREE.Vector3 projectedPoints = StartPoint.Clone()
-                                                               .Add(segmentDir.MultiplyScalar(t * pointVector.Length()));
+                                                               .Add(segmentDir.MultiplyScalar(t));
 
                             THREE.Vector3 projected = StartPoint.Clone()
                                                               .Add(projectedPoints.Clone().Sub(StartPoint));
@@ -475,12 +475,12 @@ public class Link : Shape
                                       .Sub(startP);
 
                     // 선분 방향에 대한 마우스 위치의 프로젝션 비율
-                    // t는 0(선 시작점) ~ 1(선 끝점) 범위로 클램프됩니다.
-                    float t = Math.Max(0, Math.Min(1, Vector3.Dot(pointVector, segmentDir)));
+                    // t는 0(선 시작점) ~ 선분 길이(선 끝점) 범위로 클램프됩니다.
+                    float t = Math.Max(0, Math.Min(endP.Clone().Sub(startP).Length(), Vector3.Dot(pointVector, segmentDir)));
 
                     // t를 이용해 프로젝션된 점 계산 (X, Y 보간)
                     THREE.Vector3 projectedPoints = startP.Clone()
-                                                       .Add(segmentDir.MultiplyScalar(t * pointVector.Length()));
+                                                       .Add(segmentDir.MultiplyScalar(t));
 
                     THREE.Vector3 projected = startP.Clone()
                                                       .Add(projectedPoints.Clone().Sub(startP));
