@@ -241,13 +241,13 @@ namespace Jalvatia.Designer.UI
                     string partname = ls_inputs["Part Name"].ToString();
                     uint count = Convert.ToUInt32(ls_inputs["Count"].ToString());
 
-                    _viewData[this.AssemblyName_TE.Text].Inputs.Add(partname, count);
+                    _viewData[this.AssemblyName_TE.Text].Inputs[partname] = count;
                 }
 
                 DataRow ls_release = release.Rows[0];
                 _viewData[this.AssemblyName_TE.Text].Output = ls_release["Part Name"].ToString();
                 _viewData[this.AssemblyName_TE.Text].OutputCount = Convert.ToUInt32(ls_release["Count"].ToString());
-                _viewData[this.AssemblyName_TE.Text].ProcessDay = Convert.ToDouble(ls_release["Time"].ToString()); ;
+                _viewData[this.AssemblyName_TE.Text].ProcessDay = ls_release.IsNull("Time") ? 0 : Convert.ToDouble(ls_release["Time"].ToString()); ;
 
                 this.Assembly_LB.Items.Add(this.AssemblyName_TE.Text);
 
@@ -290,21 +290,22 @@ namespace Jalvatia.Designer.UI
 
             DataTable release = this.gridControl1.DataSource as DataTable;
             DataTable dataTable = this.GC_InputList.DataSource as DataTable;
+            if (release.Rows.Count == 0)
+                return;
 
             Dictionary<string, uint> oldInputs = new Dictionary<string, uint>(this._viewData[this.Assembly_LB.SelectedValue.ToString()].Inputs);
             this._viewData[this.Assembly_LB.SelectedValue.ToString()].Inputs.Clear();
-            foreach (var v in oldInputs)
+            foreach (DataRow v in dataTable.Rows)
             {
-                string partname = v.Key;
-                uint count = v.Value;
+                string partname = v["Part Name"].ToString();
+                uint count = Convert.ToUInt32(v["Count"].ToString());
 
-                this._viewData[this.Assembly_LB.SelectedValue.ToString()].Inputs.Add(partname, count);
-                dataTable.Rows.Add(partname, count);
+                this._viewData[this.Assembly_LB.SelectedValue.ToString()].Inputs[partname] = count;
             }
 
             this._viewData[this.Assembly_LB.SelectedValue.ToString()].Output = release.Rows[0]["Part Name"].ToString();
             this._viewData[this.Assembly_LB.SelectedValue.ToString()].OutputCount = Convert.ToUInt32(release.Rows[0]["Count"].ToString());
-            this._viewData[this.Assembly_LB.SelectedValue.ToString()].ProcessDay = Convert.ToDouble(release.Rows[0]["Time"].ToString());
+            this._viewData[this.Assembly_LB.SelectedValue.ToString()].ProcessDay = release.Rows[0].IsNull("Time") ? 0 : Convert.ToDouble(release.Rows[0]["Time"].ToString());
 
             DevExpress.XtraEditors.XtraMessageBox.Show("Complete");
             TableClear();
