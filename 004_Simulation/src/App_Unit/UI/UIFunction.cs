@@ -194,7 +194,7 @@ namespace Jalvatia.Simulation.UI
                     Attribute attr = info.GetCustomAttribute(typeof(UnitVariable));
                     if (attr == null)
                     {
-                        return;
+                        continue;
                     }
                     if ((attr as UnitVariable).isUnit)
                     {
@@ -207,7 +207,7 @@ namespace Jalvatia.Simulation.UI
                         }
                         else
                         {
-                            ridm.Buttons[0].Caption = "inch";
+                            ridm.Buttons[0].Caption = UnitChange(SettingList.Instance.Unit);
                         }
                        
                         button.Kind = ButtonPredefines.Glyph;
@@ -228,7 +228,7 @@ namespace Jalvatia.Simulation.UI
             }
             else
             {
-                ridm.Buttons[0].Caption = "inch";
+                ridm.Buttons[0].Caption = UnitChange(SettingList.Instance.Unit);
             }
            
             grid.Columns["Value"].ColumnEdit = ridm;
