@@ -25,7 +25,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                 {
                     Series series = new Series("#" + filename + "_" + bay + " BAY", ViewType.Bar);
                     List<ReportViewModel> lst = new List<ReportViewModel>();
-                    foreach (var data in LstAGVDeadLock.FindAll(x => x.BayName == bay && (x.ST >= timeEdit1.Time && x.ST <= timeEdit2.Time)))
+                    foreach (var data in LstAGVDeadLock.FindAll(x => x.FileName == filename && x.BayName == bay && (x.ST >= timeEdit1.Time && x.ST <= timeEdit2.Time)))
                     {
                         var obj = IsContain(lst, data, getTimeUnit(), true);
                         if (obj != null)
@@ -145,7 +145,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                 foreach (var series in seriesLst)
                 {
                     series.LabelsVisibility = DefaultBoolean.True;
-                    if(!checkEdit_Merge.Checked)
+                    if(!checkEdit_Merge.Checked && !MainChart.Series.Contains(series))
                         MainChart.Series.Add(series);
                 }
             }
@@ -292,7 +292,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                 foreach (var series in seriesLst)
                 {
                     series.LabelsVisibility = DefaultBoolean.True;
-                    if(!checkEdit_Merge.Checked)
+                    if(!checkEdit_Merge.Checked && !MainChart.Series.Contains(series))
                         MainChart.Series.Add(series);
                 }
             }
