@@ -191,7 +191,7 @@ namespace Jalvatia.Simulation.UI
                                             if (w < removeDupe.First().EndX)
                                             {
                                                 w = w - 1;
-                                                w += removeDupe.First().Width == 1 ? widthClassList.First().EndX : (double)(removeDupe.First().EndX - removeDupe.First().StartX) / (removeDupe.First().Width - 1);
+                                                w += removeDupe.First().Width == 1 ? removeDupe.First().EndX : (double)(removeDupe.First().EndX - removeDupe.First().StartX) / (removeDupe.First().Width - 1);
                                                 // 소수주 둘째자리 까지만 적용
                                                 w = Math.Round(w, 2);
                                             }
@@ -339,7 +339,7 @@ namespace Jalvatia.Simulation.UI
                                                 var forMainObs = new Object3D();
                                                 forMainObs.Position = cellOdjClass.Position;
                                                 forMainObs.Scale = cellOdjClass.Scale;
-                                                forMainObs.Position.Z = cellOdjClass.Position.Z - per.Height_Size / 100;
+                                                forMainObs.Position.Z = cellOdjClass.Position.Z - per.Height_Size / 100f;
                                                 forMainObs.UpdateMatrix();
                                                 stockerrackMesh.setMatrixAt(cnt, forMainObs.Matrix);
                                                 stockerrackMesh.setColorAt(cnt, cellcolorClass);
