@@ -45,7 +45,7 @@ namespace Jalvatia.Simulation.UI
 
             if (TYPE == VIEWTYPE.PART_RECIPE && FactoryManager.Instance == null)
             {
-                this.Close();
+                this.Load += (s, e) => this.Close();
 
             }
 
@@ -330,6 +330,7 @@ namespace Jalvatia.Simulation.UI
 
                     return;
                 }
+                focusedRecipe.Nodes.Clear();
             }
             else
             {
@@ -433,6 +434,7 @@ namespace Jalvatia.Simulation.UI
                     focusedRecipe = null;
                     return;
                 }
+                focusedRecipe.Nodes.Clear();
             }
             else
             {
