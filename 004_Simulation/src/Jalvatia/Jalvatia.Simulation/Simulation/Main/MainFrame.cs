@@ -98,7 +98,7 @@ namespace Jalvatia.Simulation.UI
                     var minClaimValue = stk.CS == null ? 0 : (stk.CS as SCS).MinClaimCnt;
                     minClaimValue = minClaimValue == 0 ? 0 : stk.CS == null ? 0 : (stk.CS as SCS).MinClaimCnt;
 
-                    var utilizationInfo = (stk.CS as SCS).Utilization;
+                    var utilizationInfo = stk.CS == null ? default : (stk.CS as SCS).Utilization;
                     var utilization = stk.CS == null ? "-" : utilizationInfo.Item2.ToString() + " / " + utilizationInfo.Item3.ToString() + " [" + (Math.Round(utilizationInfo.Item1 * 100, 2)).ToString() + "%]";
                     var avgWaitTime = stk.CS == null ? "-" : Math.Round((stk.CS as SCS).Stocker.GetAvgWaitObjTime4Stk(), 2).ToString();
 
@@ -121,7 +121,7 @@ namespace Jalvatia.Simulation.UI
                     listST.Add(new KeyValuePair<string, string>("MinClaimCnt", minClaimValue.ToString()));
                     listST.Add(new KeyValuePair<string, string>("Utilization", utilization));
                     // Zone내 빈공간 추가
-                    for (int j = 0; j < (stk.CS as SCS).ZoneUtil.Count; j++)
+                    for (int j = 0; stk.CS != null && j < (stk.CS as SCS).ZoneUtil.Count; j++)
                     {
                         var item = (stk.CS as SCS).ZoneUtil[j];
 
