@@ -31,7 +31,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
 
             foreach (var FileName in LstAGVUtil.Select(x => x.FileName).Distinct())
             {
-                foreach (string LogTypes in LstAGVUtil.Select(x => x.LogType.ToString()).Distinct())
+                foreach (string LogTypes in LstAGVUtil.Select(x => x.LogType.ToString()).Append(AGV_LOG_TYPE.NONE.ToString()).Distinct())
                 {
                     if (Series.Find(x => x.Name == LogTypes) == null)
                     {
@@ -89,7 +89,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                 foreach (Series series in Series)
                 {
                     series.LabelsVisibility = DevExpress.Utils.DefaultBoolean.True;
-                    if (checkEdit_Merge.Checked == false)
+                    if (checkEdit_Merge.Checked == false && !MainChart.Series.Contains(series))
                         MainChart.Series.Add(series);
                 }
             }
@@ -97,7 +97,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
             if (checkEdit_Merge.Checked == true)
             {
                 Series.Clear();
-                foreach (string LogTypes in LstAGVUtil.Select(x => x.LogType.ToString()).Distinct())
+                foreach (string LogTypes in LstAGVUtil.Select(x => x.LogType.ToString()).Append(AGV_LOG_TYPE.NONE.ToString()).Distinct())
                 {
                     if (Series.Find(x => x.Name == LogTypes) == null)
                     {
@@ -232,7 +232,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                 foreach (Series series in Series)
                 {
                     series.LabelsVisibility = DevExpress.Utils.DefaultBoolean.True;
-                    if (checkEdit_Merge.Checked == false)
+                    if (checkEdit_Merge.Checked == false && !MainChart.Series.Contains(series))
                         MainChart.Series.Add(series);
                 }
             }
