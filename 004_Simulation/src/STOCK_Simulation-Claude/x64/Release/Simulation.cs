@@ -199,7 +199,7 @@ namespace Jalvatia.Simulation.UI
                         var shuttle = ModelManager.Instance.SimNodes[objShuttle.Key];
                         obj.Position.X = (float)shuttle.PosVec3.X / 100;
                         obj.Position.Y = (float)shuttle.PosVec3.Y / 100;
-                        obj.Position.Z = (float)shuttle.PosVec3.Z / 100 + (float)shuttle.Size.Z / 2;
+                        obj.Position.Z = (float)shuttle.PosVec3.Z / 100 + (float)shuttle.Size.Z / 100 / 2;
                     }
 
                     //Oht Matrix Update
@@ -376,7 +376,7 @@ namespace Jalvatia.Simulation.UI
                                                     var dictOffsetMatrix = ani.StateByMatrix;
                                                     stateKey = machineObject.LstUtil.Last().Item1;
 
-                                                    foreach (var updatePart in dictOffsetMatrix[stateKey.ToString()])
+                                                    foreach (var updatePart in dictOffsetMatrix[stateKey.ToString().ToLower()])
                                                     {
                                                         if (ani.JointData.ContainsKey(updatePart.Key))
                                                         {
@@ -384,10 +384,10 @@ namespace Jalvatia.Simulation.UI
 
                                                             Quaternion info = new THREE.Quaternion();
 
-                                                            leafObject.Matrix = _nodeByMatrix[(ani.ID, stateKey.ToString(), updatePart.Key)].Item2.Clone() as Matrix4;
-                                                            _nodeByMatrix[(ani.ID, stateKey.ToString(), updatePart.Key)].Item2.Decompose(new Vector3(), info, new Vector3());
+                                                            leafObject.Matrix = _nodeByMatrix[(ani.ID, stateKey.ToString().ToLower(), updatePart.Key)].Item2.Clone() as Matrix4;
+                                                            _nodeByMatrix[(ani.ID, stateKey.ToString().ToLower(), updatePart.Key)].Item2.Decompose(new Vector3(), info, new Vector3());
 
-                                                            leafObject.Position = _nodeByMatrix[(ani.ID, stateKey.ToString(), updatePart.Key)].Item1.Clone();
+                                                            leafObject.Position = _nodeByMatrix[(ani.ID, stateKey.ToString().ToLower(), updatePart.Key)].Item1.Clone();
                                                             leafObject.Quaternion = info.Clone() as Quaternion;
 
                                                             if (ani.LstPartMesh.Contains(updatePart.Key) && ani.EnteredEntities.Count > 0)
