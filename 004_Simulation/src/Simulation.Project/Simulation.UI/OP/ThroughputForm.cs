@@ -291,7 +291,10 @@ namespace Jalvatia.Simulation.UI
                 }
                 string fromValue = dataGridView.Rows[i].Cells["From"].Value.ToString();
                 string toValue = dataGridView.Rows[i].Cells["To"].Value.ToString();
-                int amount = Convert.ToInt32(dataGridView.Rows[i].Cells["Amount"].Value);
+                if (!int.TryParse(dataGridView.Rows[i].Cells["Amount"].Value.ToString(), out int amount))
+                {
+                    continue;
+                }
 
                 Station fromNode =
                     (Station)LstAgvPoints.Find(x => x.Name == fromValue) ?? 
