@@ -157,7 +157,7 @@ namespace Jalvatia.Simulation.UI {
                                             if (w2 < listwidth.First().EndX) {
 
                                                 w2 -= 1;
-                                                w2 += listwidth.First().Width == 1 ? list1.First().EndX : (listwidth.First().EndX - listwidth.First().StartX) / (listwidth.First().Width - 1.0);
+                                                w2 += listwidth.First().Width == 1 ? listwidth.First().EndX : (listwidth.First().EndX - listwidth.First().StartX) / (listwidth.First().Width - 1.0);
                                                 w2 = Math.Round(w2, 2);
                                             }
                                             if (w2 > listwidth.First().EndX) {
