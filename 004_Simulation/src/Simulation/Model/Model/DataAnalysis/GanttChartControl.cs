@@ -116,7 +116,7 @@ public class GanttChartControl : UserControl
 
         // 시간 축 (X축)
         double totalMinutes = (_endTime - _startTime).TotalMinutes;
-        double timeScale = (Width - EquipmentNameWidth) / (totalMinutes * _zoomFactor); // 줌 비율 적용
+        double timeScale = (Width - EquipmentNameWidth) / totalMinutes * _zoomFactor; // 줌 비율 적용
 
         // 보이는 시작 시간 계산
         double visibleStartMinutes = (_scrollOffsetX / timeScale);
@@ -294,7 +294,7 @@ public class GanttChartControl : UserControl
     {
         double oldTimeScale = _zoomFactor;
         double oldTotalMinutes = (_endTime - _startTime).TotalMinutes;
-        double oldTimeScaleCalc = (Width - EquipmentNameWidth) / (oldTotalMinutes * oldTimeScale);
+        double oldTimeScaleCalc = (Width - EquipmentNameWidth) / oldTotalMinutes * oldTimeScale;
         // 줌 비율 조정 (10% 증가/감소)
         if (e.Delta > 0) // 위로 스크롤 (줌 인)
         {
@@ -310,7 +310,7 @@ public class GanttChartControl : UserControl
 
         // 최대 스크롤 오프셋 재계산
         double totalMinutes = (_endTime - _startTime).TotalMinutes;
-        double timeScale = (Width - EquipmentNameWidth) / (totalMinutes * _zoomFactor);
+        double timeScale = (Width - EquipmentNameWidth) / totalMinutes * _zoomFactor;
         double totalWidth = totalMinutes * timeScale;
         double maxScroll = Math.Max(0, totalWidth - (Width - EquipmentNameWidth));
 
@@ -320,6 +320,7 @@ public class GanttChartControl : UserControl
 
         // 스크롤 오프셋 제한
         _scrollOffsetX = Math.Max(0, Math.Min(_scrollOffsetX, maxScroll));
+        if (double.IsNaN(_scrollOffsetX)) _scrollOffsetX = 0;
 
         Invalidate(); // 다시 그리기
     }
@@ -332,7 +333,7 @@ public class GanttChartControl : UserControl
         if (_isDragging && e.X >= EquipmentNameWidth && e.X <= Width)
         {
             double totalMinutes = (_endTime - _startTime).TotalMinutes;
-            double timeScale = (Width - EquipmentNameWidth) / (totalMinutes * _zoomFactor);
+            double timeScale = (Width - EquipmentNameWidth) / totalMinutes * _zoomFactor;
             double totalWidth = totalMinutes * timeScale;
             double thumbWidth = (Width - EquipmentNameWidth) * (Width - EquipmentNameWidth) / totalWidth;
             double scrollbarWidth = Math.Max(1, (Width - EquipmentNameWidth) - thumbWidth); // 0으로 나누는 것 방지
@@ -351,7 +352,7 @@ public class GanttChartControl : UserControl
         if (e.Y > Height - ScrollBarHeight && e.X > EquipmentNameWidth && e.X < Width)
         {
             double totalMinutes = (_endTime - _startTime).TotalMinutes;
-            double timeScale = (Width - EquipmentNameWidth) / (totalMinutes * _zoomFactor);
+            double timeScale = (Width - EquipmentNameWidth) / totalMinutes * _zoomFactor;
             double totalWidth = totalMinutes * timeScale;
             double thumbWidth = (Width - EquipmentNameWidth) * (Width - EquipmentNameWidth) / totalWidth;
             double thumbX = (_scrollOffsetX * (Width - EquipmentNameWidth - thumbWidth) / (totalWidth - (Width - EquipmentNameWidth))) + EquipmentNameWidth;
