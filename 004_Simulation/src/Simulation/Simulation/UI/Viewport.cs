@@ -556,7 +556,7 @@ namespace Jalvatia.Simulation.UI
 
                     if (partData.PartName == "Plate")
                     {
-                        this._lstTrayMesh.Add(new InstancedMesh(partGeometry, partMaterial, 1000));
+                        this._lstTrayMesh.Add(new InstancedMesh(partGeometry, partMaterial, this._trayCount));
                     }
                     else
                     {
@@ -575,7 +575,7 @@ namespace Jalvatia.Simulation.UI
                         loader.SetMaterials(materials);
                     }
 
-                    THREE.Group group = loader.Parse($"{Application.StartupPath}/asset/SteelPlate.obj");
+                    THREE.Group group = loader.Parse(partData.PartOBJPath);
 
                     if (group != null && group.Children.Count == 1)
                     {
