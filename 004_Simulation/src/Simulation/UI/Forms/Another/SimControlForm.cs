@@ -211,6 +211,7 @@ public partial class SimControlForm : XtraForm
             {
                 randomEditText = randomEdit.Text.Replace(",", "");
             }
+            int seed = int.Parse(randomEditText);
 
             if (_mainFrame.GenAIData && !ModelManager.Instance.EnginePauseNode.IsPause) // 일시정지에서 다시 실행이면 이번 실행의 AI 데이터 파일에 이어 씀
             {
@@ -226,7 +227,7 @@ public partial class SimControlForm : XtraForm
             Simulator.Instance.SimEndEvt += SimEndEventHandler;
             Simulator.Instance.ChangetoggleSwitchEvt += ToggleSwitchEventHandler;
 
-            _mainFrame.StartSimulation(randomToggleSwitch.IsOn, int.Parse(randomEditText));
+            _mainFrame.StartSimulation(randomToggleSwitch.IsOn, seed);
 
             _mainFrame.ChangeAnimationSpeed(rangeTrackBarControl1.Value.ToString());
 
@@ -246,6 +247,8 @@ public partial class SimControlForm : XtraForm
         catch (Exception ex)
         {
             Console.WriteLine(ex);
+            toggleSwitchAnimationOnOff.Enabled = true;
+            MessageBox.Show(ex.Message);
         }
     }
 
