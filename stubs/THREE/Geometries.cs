@@ -333,6 +333,12 @@ namespace THREE
         public bool Wireframe;
         public int Blending = Constants.NormalBlending;
         public Action<Hashtable, IGLRenderer> OnBeforeCompile;
+
+        // a material of the same kind with the same values, which can then be changed alone
+        public Material Clone()
+        {
+            return (Material)MemberwiseClone();
+        }
     }
 
     public class MeshBasicMaterial : Material

@@ -144,7 +144,9 @@ namespace Jalvatia.Simulation.UI
                     var rgb = NormalizeRGB(stockerCrane.MeshColor.R , stockerCrane.MeshColor.G , stockerCrane.MeshColor.B);
                     foreach (Object3D obj in group.Children)
                     {
-                        ((Mesh)obj).Materials.First().Color = new Color(rgb.r , rgb.g , rgb.b);
+                        var craneMat = ((Mesh)obj).Materials.First().Clone();
+                        craneMat.Color = new Color(rgb.r , rgb.g , rgb.b);
+                        ((Mesh)obj).Materials[0] = craneMat;
                     }
                 }
 
