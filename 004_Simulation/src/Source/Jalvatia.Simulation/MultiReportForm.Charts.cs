@@ -74,7 +74,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
             }).ToList();
 
             Series series = new Series("AvgSpeed", ViewType.Bar) { LabelsVisibility = DefaultBoolean.True };
-            rslst.ForEach(x => series.Points.Add(new SeriesPoint("#" + x.FileName + "_" + x.Name, x.AvgSpeed)));
+            rslst.ForEach(x => series.Points.Add(new SeriesPoint("#" + x.FileName + "_" + x.Name + "_" + x.Bay, x.AvgSpeed)));
             MainChart.Series.Add(series);
             ((XYDiagram)MainChart.Diagram).AxisX.Title.Text = "#FileName/OHTName";
             ((XYDiagram)MainChart.Diagram).AxisY.Title.Text = "Average Speed";
