@@ -150,7 +150,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                                 break;
                         }
 
-                        if (!tableNames.Contains(xr.Name))
+                        if (!tableNames.Contains(xr.Name) && CopyDataSet.Tables.Contains(xr.Name))
                         {
                             tableNames.Add(xr.Name);
                         }
