@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraGrid.Columns;
@@ -19,6 +20,8 @@ namespace Jalvatia.Animation
 {
     public static class UIFunction
     {
+        private static readonly ConditionalWeakTable<PropertyGridControl, object> colorChangedGrids = new ConditionalWeakTable<PropertyGridControl, object>();
+
         public static void SetPropertiesUnitSetting(Type type)
         {
             PropertyInfo[] info = type.GetProperties();
@@ -164,8 +167,10 @@ namespace Jalvatia.Animation
             List<PropertyInfo> infos = grid.SelectedObject.GetType().GetProperties().ToList();
 
             PropertyInfo list = infos.Find(x => x.Name == row.Name.Replace("row", ""));
-            if(infos.Count != 0)
+            object colorChanged;
+            if(infos.Count != 0 && !colorChangedGrids.TryGetValue(grid, out colorChanged))
             {
+                colorChangedGrids.Add(grid, new object());
                 PropertyGridRowNameColorChange(grid, false);
             }
             if (list != null)
@@ -249,7 +254,7 @@ namespace Jalvatia.Animation
                     Attribute defaultvalue = list.GetCustomAttribute(typeof(UnitVariable));
                     if (defaultvalue == null)
                     {
-                        return;
+                        continue;
                     }
                     else
                     {
@@ -264,7 +269,7 @@ namespace Jalvatia.Animation
                             }
                             else
                             {
-                                rp.Buttons[0].Caption = "inch";
+                                rp.Buttons[0].Caption = UnitChange(SettingList.Instance.Unit);
                             }
                             
                             buttonEdit.Kind = ButtonPredefines.Glyph;
@@ -286,7 +291,7 @@ namespace Jalvatia.Animation
             }
             else
             {
-                rp.Buttons[0].Caption = "inch";
+                rp.Buttons[0].Caption = UnitChange(SettingList.Instance.Unit);
             }
             grid.Columns["Value"].ColumnEdit = rp;
             buttonEdit.Kind = ButtonPredefines.Glyph;
