@@ -447,7 +447,8 @@ namespace Jalvatia.Animation
             objectToAdd.Core = core;
             objectToAdd.Height = this.Height;
             Vehicle vehicle = (Vehicle)this.Core;
-            RefTransportLine objectToAdd1 = (RefTransportLine)model.NodeReferenceByID[beforeAfterNodes[(SimNode)vehicle.Line].ID];
+            SimNode pastedLine;
+            RefTransportLine objectToAdd1 = beforeAfterNodes.TryGetValue((SimNode)vehicle.Line, out pastedLine) ? (RefTransportLine)model.NodeReferenceByID[pastedLine.ID] : null;
             if (objectToAdd1 != null)
             {
                 GuidedLine core1 = objectToAdd1.Core as GuidedLine;
