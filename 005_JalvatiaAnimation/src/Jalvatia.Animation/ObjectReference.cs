@@ -1048,7 +1048,7 @@ namespace Jalvatia.Animation
                 var delta = Point3D.Subtract(moveTo, moveFrom);
                 Translate(delta.X, delta.Y, delta.Z);
 
-                CurrentPoint = CurrentPoint + delta;
+                SetTransformationCore();
 
                 model.Entities.Regen();
                 model.Invalidate();
@@ -1067,7 +1067,7 @@ namespace Jalvatia.Animation
                 var delta = Point3D.Subtract(moveTo, moveFrom);
                 Translate(delta.X, delta.Y, delta.Z);
 
-                CurrentPoint = CurrentPoint + delta;
+                SetTransformationCore();
 
                 model.Entities.Regen();
                 model.Invalidate();
