@@ -537,7 +537,7 @@ namespace Jalvatia.Animation
                 {
                     this.EndStation = checkInsideNodeRef as RefTransportPoint;
                     endPosition = new Point3D(this.EndStation.CurrentPoint.X, this.EndStation.CurrentPoint.Y, this.EndStation.CurrentPoint.Z);
-                    if (Math.Round(this.EndStation.CurrentPoint.Z) != Math.Round(this.Height))
+                    if (Math.Round(this.EndStation.CurrentPoint.Z) != Math.Round(model.SelectedFloorHeight + this.Height))
                     {
                         MessageBox.Show("Cannot connect a line to points with different heights.");
                         return false;
@@ -779,7 +779,7 @@ namespace Jalvatia.Animation
         {
             var frontLine = asisFrontRefLine.Core as TransportLine;
             var backLine = asisBackRefLine.Core as TransportLine;
-            var combinedLength = frontLine.Length - backLine.Length;
+            var combinedLength = frontLine.Length;
 
             if (frontLine is GuidedLine)
             {
@@ -1187,7 +1187,7 @@ namespace Jalvatia.Animation
                 }
                 else
                 {
-                    (this._core as TransportLine).IsCurve = false;
+                    if (this._core is TransportLine) (this._core as TransportLine).IsCurve = false;
 
                     var count = Point3D.Distance(startPosition, endPosition) / ReferenceDefine.StraightConveyorInterver;
                     var dis = new Vector3D(startPosition, endPosition);
@@ -1392,6 +1392,7 @@ namespace Jalvatia.Animation
             {
                 var ctl = this.Core as ICurvedLine;
                 this.CurvedLineSpec.ArcDegree = ctl.ArcDegree;
+                this.CurvedLineSpec.Radius = ctl.Radius;
                 this.CurvedLineSpec.StartDegree = ctl.StartDegree;
                 this.CurvedLineSpec.Origin = ctl.Origin;
             }
