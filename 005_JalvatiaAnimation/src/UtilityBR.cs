@@ -130,7 +130,7 @@ namespace Jalvatia.Animation
                             {
                                 if (mesh.MeshNature != tmpMesh.MeshNature)
                                 {
-                                    tmpMesh = new Mesh(mesh.Vertices, mesh.Triangles);
+                                    tmpMesh = new Mesh(tmpMesh.Vertices, tmpMesh.Triangles);
                                 }
                                 mesh.MergeWith(tmpMesh);
                             }
