@@ -36,7 +36,7 @@ namespace Jalvatia.Geometry
     {
         public static Distribution GetDistribution(DistributionType type, int procTimeUnitInt, double mean, double offset = 0)
         {
-            Distribution distr = null;
+            Distribution distr = new Distribution(type);
             switch (type)
             {
                 case DistributionType.Constant:
