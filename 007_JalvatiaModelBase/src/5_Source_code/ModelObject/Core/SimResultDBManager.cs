@@ -1041,7 +1041,7 @@ namespace Jalvatia.Model.Base
                 "SELECT * FROM " + tableName + " WHERE " + MR_LOG_COL.ACTIVATED_TIME.ToString() + " >= '" + fromTime.ToString("yyyy-MM-dd HH:mm:ss") + "'" +
                 " AND " + MR_LOG_COL.ACTIVATED_TIME.ToString() + " < '" + toTime.ToString("yyyy-MM-dd HH:mm:ss") + "'";
 
-            if (selectedStartMRName.Count > 0)
+            if (selectedStartMRName.Any(name => !name.Contains("ALL")))
             {
                 queryString += " AND ( ";
                 foreach (string selectedMRName in selectedStartMRName)
@@ -1051,14 +1051,14 @@ namespace Jalvatia.Model.Base
                         continue;
                     }
                     queryString += MR_LOG_COL.FROM_NODE_NAME.ToString() + " = " + QuoteValue(selectedMRName);
-                    if (selectedMRName != selectedStartMRName.Last())
+                    if (selectedMRName != selectedStartMRName.Last(name => !name.Contains("ALL")))
                     {
                         queryString += " OR ";
                     }
                 }
                 queryString += ") ";
             }
-            if (selectedEndMRName.Count > 0 && isEndbtn == false && selectedStartMRName.Count > 0)
+            if (selectedEndMRName.Any(name => !name.Contains("ALL")) && isEndbtn == false && selectedStartMRName.Count > 0)
             {
                 queryString += " AND ( ";
                 foreach (string selectedMRName in selectedEndMRName)
@@ -1069,7 +1069,7 @@ namespace Jalvatia.Model.Base
                     }
 
                     queryString += MR_LOG_COL.TO_NODE_NAME.ToString() + " = " + QuoteValue(selectedMRName);
-                    if (selectedMRName != selectedEndMRName.Last())
+                    if (selectedMRName != selectedEndMRName.Last(name => !name.Contains("ALL")))
                     {
                         queryString += " OR ";
                     }
@@ -1118,7 +1118,7 @@ namespace Jalvatia.Model.Base
                 "SELECT * FROM " + tableName + " WHERE " + EQP_STEP_LOG_COL.ACTIVATED_TIME.ToString() + " >= '" + fromTime.ToString("yyyy-MM-dd HH:mm:ss") + "'" +
                 " AND " + EQP_STEP_LOG_COL.ACTIVATED_TIME.ToString() + " < '" + toTime.ToString("yyyy-MM-dd HH:mm:ss") + "'";
 
-            if (selectedGroupByNames.Count > 0)
+            if (selectedGroupByNames.Any(name => !name.Contains("ALL")))
             {
                 queryString += " AND ( ";
                 foreach (string selectedEqpName in selectedGroupByNames)
@@ -1133,7 +1133,7 @@ namespace Jalvatia.Model.Base
                     else
                         queryString += EQP_STEP_LOG_COL.STEP_GROUP.ToString() + " = " + QuoteValue(selectedEqpName);
 
-                    if (selectedEqpName != selectedGroupByNames.Last())
+                    if (selectedEqpName != selectedGroupByNames.Last(name => !name.Contains("ALL")))
                     {
                         queryString += " OR ";
                     }
@@ -1141,7 +1141,7 @@ namespace Jalvatia.Model.Base
                 queryString += ") ";
             }
 
-            if (isCheckGroup == true && selectedGroupNames.Count > 0)
+            if (isCheckGroup == true && selectedGroupNames.Any(name => !name.Contains("ALL")))
             {
                 queryString += " AND ( ";
 
@@ -1153,7 +1153,7 @@ namespace Jalvatia.Model.Base
                     }
                     queryString += EQP_STEP_LOG_COL.EQP_NAME.ToString() + " = " + QuoteValue(selectedEqpName);
 
-                    if (selectedEqpName != selectedGroupNames.Last())
+                    if (selectedEqpName != selectedGroupNames.Last(name => !name.Contains("ALL")))
                     {
                         queryString += " OR ";
                     }
@@ -1170,7 +1170,7 @@ namespace Jalvatia.Model.Base
                 "SELECT * FROM " + tableName + " WHERE " + FACTORY_INOUT_COL.INOUT_TIME.ToString() + " >= '" + fromTime.ToString("yyyy-MM-dd HH:mm:ss") + "'" +
                 " AND " + FACTORY_INOUT_COL.INOUT_TIME.ToString() + " < '" + toTime.ToString("yyyy-MM-dd HH:mm:ss") + "'";
 
-            if (SelectedNodeInoutNames.Count > 0)
+            if (SelectedNodeInoutNames.Any(name => !name.Contains("ALL")))
             {
                 queryString += " AND ( ";
                 foreach (string NodeName in SelectedNodeInoutNames)
@@ -1185,7 +1185,7 @@ namespace Jalvatia.Model.Base
                     else
                         queryString += FACTORY_INOUT_COL.PRODUCT_NAME.ToString() + " = " + QuoteValue(NodeName);
 
-                    if (NodeName != SelectedNodeInoutNames.Last())
+                    if (NodeName != SelectedNodeInoutNames.Last(name => !name.Contains("ALL")))
                     {
                         queryString += " OR ";
                     }
