@@ -523,7 +523,7 @@ namespace Jalvatia.Model.Base
         {
             var nodelist = XmlDB.Instance.GetDataTablebyNodeName("SOURCE_PART");
             if (nodelist == null)
-                return null;
+                return new Dictionary<Tuple<string, string>, Tuple<PartInterval, Time>>();
             var dic = new Dictionary<Tuple<string, string>, Tuple<PartInterval, Time>>();
 
             foreach (DataRow dr in nodelist.Rows)
@@ -590,7 +590,7 @@ namespace Jalvatia.Model.Base
         private static List<DateTime> GetPlanList(uint id, string part)
         {
             var nodelist = XmlDB.Instance.GetDataTablebyNodeName("PLAN_LIST");
-            if (nodelist == null) return null;
+            if (nodelist == null) return new List<DateTime>();
             var dic = new List<DateTime>();
             foreach (DataRow dr in nodelist.Rows)
             {
