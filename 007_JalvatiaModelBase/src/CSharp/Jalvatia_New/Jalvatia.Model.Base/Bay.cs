@@ -343,7 +343,12 @@ namespace Jalvatia.Model.Base
 
             if (_portBuffers4Serial != null)
             {
-                portBuffers = null;
+                portBuffers = new List<Buffer>();
+                foreach (var buffer in _portBuffers4Serial)
+                {
+                    portBuffers.Add(FactoryManager.Instance.PortBuffers.Values.First(x => x.ID == buffer));
+                }
+                _portBuffers4Serial = null;
             }
         }
     }
