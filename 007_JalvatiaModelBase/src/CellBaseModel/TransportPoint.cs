@@ -39,7 +39,7 @@ namespace Jalvatia.Model.Base
             set
             {
                 _inNodes = value;
-                _inLines = _inNodes.Where(x => x.GetType().Equals(typeof(TransportLine))).ToList().ConvertAll(x => (TransportLine)x);
+                _inLines = _inNodes.Where(x => x is TransportLine).ToList().ConvertAll(x => (TransportLine)x);
             }
         }
 
@@ -49,7 +49,7 @@ namespace Jalvatia.Model.Base
             set
             {
                 _outNodes = value;
-                _outLines = _outNodes.Where(x => x.GetType().Equals(typeof(TransportLine))).ToList().ConvertAll(x => (TransportLine)x);
+                _outLines = _outNodes.Where(x => x is TransportLine).ToList().ConvertAll(x => (TransportLine)x);
             }
         }
 
@@ -230,12 +230,12 @@ namespace Jalvatia.Model.Base
             for (int i = 0; i < InLines.Count; i++)
             {
                 if (InLines[i].StartPoint.InLines.Count == 0 && InLines[i].StartPoint.OutLines.Count == 1)
-                    InLines.Remove(InLines[i]);
+                    InLines.Remove(InLines[i--]);
             }
             for (int i = 0; i < OutLines.Count; i++)
             {
                 if (OutLines[i].EndPoint.InLines.Count == 1 && OutLines[i].EndPoint.OutLines.Count == 0)
-                    OutLines.Remove(OutLines[i]);
+                    OutLines.Remove(OutLines[i--]);
             }
 
             base.Clear();
