@@ -101,7 +101,10 @@ namespace Jalvatia.Model.Base
 
                         ModelManager.Instance.AddNode(s);
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        ErrorLogger.SaveLog(ex);
+                    }
                 }
             }
             catch (Exception ex)
