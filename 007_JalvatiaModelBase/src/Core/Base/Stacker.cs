@@ -111,7 +111,8 @@ namespace Jalvatia.Model.Base
                         pt.SetCurNode(this);
                         pt.PosVec3 = new PVector3(PosVec3.X, PosVec3.Y, PosVec3.Z + Size.Z / 2);
                         SimPort port2 = new SimPort(162, pt, this);
-                        EvtCalendar.AddEvent(simTime + _bundleSetting[pt.Name].AssembleTime, this, port2);
+                        double assembleTime = _bundleSetting.ContainsKey(pt.Name) ? _bundleSetting[pt.Name].AssembleTime : 0;
+                        EvtCalendar.AddEvent(simTime + assembleTime, this, port2);
                     }
                     break;
                 case 162:
@@ -131,7 +132,7 @@ namespace Jalvatia.Model.Base
                             _nowPartList[pt.Name].Add(pt);
                         }
 
-                        if (_nowPartList[pt.Name].Count == _bundleSetting[pt.Name].PartCnt)
+                        if (_bundleSetting.ContainsKey(pt.Name) && _nowPartList[pt.Name].Count == _bundleSetting[pt.Name].PartCnt)
                         {
                             SimPort port2 = new SimPort(166, _nowPartList[pt.Name].First(), this);
                             EvtCalendar.AddEvent(simTime + _bundleSetting[pt.Name].ExitTime, this, port2);
