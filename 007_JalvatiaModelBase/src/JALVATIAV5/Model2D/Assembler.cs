@@ -195,12 +195,11 @@ namespace Jalvatia.Model.Base
                 case SimPort.PORT_INT.START_ASSEMBLY:
                     Part parent = _parentEmptyPart[_selPartByChild[part.Name]].First();
                     parent.LstPart.Add(part);
-                    CheckFillEmptyPart(simTime, parent);
 
                     if (parent.LstPart.Count == _assembleSetting[_selPartByChild[part.Name]].ChildPartCnt)
                     {
                         parent.IsEmpty = false;
-                        if (_selPartByChild.ContainsKey(parent.Name) && _parentEmptyPart[parent.Name].Count > 0 && _assembleSetting[parent.Name].Release)
+                        if (_selPartByChild.ContainsKey(parent.Name) && _parentEmptyPart[_selPartByChild[parent.Name]].Count > 0 && _assembleSetting[parent.Name].Release)
                         {
                             //방출 가능하러라~
                             SimPort port1 = new SimPort(SimPort.PORT_INT.START_ASSEMBLY, parent, this);
@@ -219,6 +218,8 @@ namespace Jalvatia.Model.Base
                         _parentEmptyPart[_selPartByChild[part.Name]].RemoveAt(0);
 
                     }
+                    if (_parentEmptyPart[_selPartByChild[part.Name]].Count > 0)
+                        CheckFillEmptyPart(simTime, parent);
                     break;
                 case SimPort.PORT_INT.READY_TO_OUT:
                     FactoryManager.Instance.MES.AlarmCompleteProcess(simTime, part, null);
@@ -238,6 +239,7 @@ namespace Jalvatia.Model.Base
                     if (!_partBycompleteAssemble[item.ID] && !item.IsEmpty)
                     {
                         _selectSetting[name]++;
+                        _partBycompleteAssemble[item.ID] = true;
                         SimPort port1 = new SimPort(SimPort.PORT_INT.START_ASSEMBLY, item, this);
                         EvtCalendar.AddEvent(simTime + _assembleSetting[_selPartByChild[name]].AssembleTime, this, port1);
                         return;
