@@ -111,7 +111,7 @@ namespace Jalvatia.Model.Base
                         }
                         foreach (TXNode linkNode in node.OutLinkNodes)
                         {
-                            if ((linkNode != null))
+                            if ((linkNode != null) && DijkstraIDBySimID.ContainsKey(linkNode.ID))
                             {
                                 costValue.id = (int)GetDijkstraID(linkNode.ID);
                                 float cost = (float)node.GetCostForOutPath(linkNode);
@@ -164,7 +164,7 @@ namespace Jalvatia.Model.Base
             foreach (TXNode node in nodes)
             {
                 RefNode.Add(node.ID, new Dictionary<uint, int>());
-                NodesByID.Add(node.ID, node);
+                NodesByID[node.ID] = node;
                 foreach (TXNode rfNode in nodes)
                 {
                     if (node.ID == rfNode.ID)
@@ -185,7 +185,7 @@ namespace Jalvatia.Model.Base
                         if (curXNode.Item2.OutLinkNodes.Count == 1)
                         {
                             var nextNode = curXNode.Item2.OutLinkNodes[0];
-                            if (nextNode != null)
+                            if (nextNode != null && !netPath.Contains(nextNode.ID))
                             {
                                 netPath.Add(nextNode.ID);
                                 queue.Add(new Tuple<uint, TXNode>(nextNode.ID, nextNode));
