@@ -362,8 +362,11 @@ namespace Jalvatia.Model.Base
                     {
                         SaveProductDatas();
                         SaveStepDatas();
-                        SaveZone();
-                        SaveZoneNetwork();
+                        if (!SaveZone() || !SaveZoneNetwork())
+                        {
+                            transaction.Rollback();
+                            return false;
+                        }
                         transaction.Commit();
                         Console.WriteLine("Bulk Insert 완료!");
                         return true;
@@ -573,6 +576,7 @@ namespace Jalvatia.Model.Base
                     list1.Add(new Tuple<string, string>(PRODUCTION_SCHEDULE_COL.INTERVAL_TIME.ToString(), productionSchedule.IntervalTime.ToString()));
                     list1.Add(new Tuple<string, string>(PRODUCTION_SCHEDULE_COL.LIMIT_TIME.ToString(), productionSchedule.LimitTime.ToString()));
                     list1.Add(new Tuple<string, string>(PRODUCTION_SCHEDULE_COL.PRODUCTION_SCHEDULE_MANUFACTURE_QTY.ToString(), productionSchedule.ManufactureQty.ToString()));
+                    list1.Add(new Tuple<string, string>(PRODUCTION_SCHEDULE_COL.UNIT_VALUE.ToString(), productionSchedule.UnitValue.ToString()));
 
                     XmlDB.SaveInstance.InsertData(XML_ELEMENT.RECORD, TABLE_TYPE.PRODUCTION_SCHEDULE.ToString(), list1);
                 }
