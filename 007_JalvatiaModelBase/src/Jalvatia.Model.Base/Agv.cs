@@ -162,7 +162,8 @@ namespace Jalvatia.Model.Base
             _moveStart = simTime;
             _moveEnd = simTime + (Speed > 0 ? PVector3.Distance(CurStation.PosVec3, next.PosVec3) / Speed : 0);
             _scheduledTime = _moveEnd;
-            State = Command != null && EnteredEntities.Count > 0 ? STATE.GOING_TO_UNLOAD : STATE.GOING_TO_LOAD;
+            if (Command != null && Command.CmdType.Equals(COMMAND_TYPE.JOB))
+                State = EnteredEntities.Count > 0 ? STATE.GOING_TO_UNLOAD : STATE.GOING_TO_LOAD;
             EvtCalendar.AddEvent(_moveEnd, this, new SimPort(ARRIVE_STATION, this));
         }
 
@@ -281,7 +282,11 @@ namespace Jalvatia.Model.Base
             if (point != null)
                 result.AddRange(point.OutLines.Select(x => x.LineStations.Count > 0 ? x.LineStations.First() : x.EndPoint));
             else if (station is AgvRailLineStation)
-                result.Add((station as AgvRailLineStation).Line.EndPoint);
+            {
+                AgvRailLineStation railStation = station as AgvRailLineStation;
+                int idx = railStation.Line.LineStations.IndexOf(railStation);
+                result.Add(idx >= 0 && idx + 1 < railStation.Line.LineStations.Count ? railStation.Line.LineStations[idx + 1] : railStation.Line.EndPoint);
+            }
             return result;
         }
 
