@@ -3361,7 +3361,7 @@ namespace Jalvatia.Model.Base
         bool AssignChargeCommand(Time simTime, Agv agv, Station chargeS) //<chargeS, null>(urgent에서) or <null, chargeS>(fully)
         {
             //이미 배정됨.
-            if (_dicChargeStations.ContainsValue(agv))
+            if (agv != null && _dicChargeStations.ContainsValue(agv))
             {
                 return true;
             }
