@@ -519,12 +519,22 @@ namespace Jalvatia.Model.Base
                     if (cln != null)
                     {
                         //router에 있는 컨베이어중 conveyor에 연결된 컨베이어와 같은 컨베이어가 있는지 찾음
-                        Conveyor destConv = cln.FirstConv;
+                        Conveyor destConv = cln.LstConveyor.Count > 0 ? cln.FirstConv : null;
 
                         //그 앞에 있는 컨베이어가 어떤 diverter 갈래인지 알려줘서
                         //diverter에서 array 뽑는거에서 route를 설정해줘야함
                         for (int i = 0; i < diverter.OutLinkNodes.Count; i++)
                         {
+                            if (destConv == null)
+                            {
+                                //컨베이어 없이 바로 연결된 라인인 경우 끝 point로 갈래 찾기
+                                if (_dicCPoint.ContainsKey(diverter.OutLinkNodes[i].ID) && ReferenceEquals(_dicCPoint[diverter.OutLinkNodes[i].ID], cln.EndPoint))
+                                {
+                                    diverter.SendDirectionDecision(simTime, part, diverter.OutLinkNodes[i]);
+                                    return;
+                                }
+                                continue;
+                            }
                             if (diverter.OutLinkNodes[i] is Diverter) continue;
                             if (diverter.OutLinkNodes[i].ID == destConv.ID)
                             {
