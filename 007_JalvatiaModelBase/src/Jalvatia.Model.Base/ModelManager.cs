@@ -106,6 +106,7 @@ namespace Jalvatia.Model.Base
                 {
                     transaction.Rollback();
                     Console.WriteLine("Error: " + ex.Message);
+                    return false;
                 }
             }
 
@@ -319,6 +320,7 @@ namespace Jalvatia.Model.Base
                 int totalRowCount = 0;
                 List<List<DataColumn>> dataColumns = new List<List<DataColumn>>();
                 Dictionary<Type, Dictionary<string, MemberInfo>> typeMemberInfos = new Dictionary<Type, Dictionary<string, MemberInfo>>();
+                HashSet<Type> activeLoadedTypes = new HashSet<Type>();
                 for (int i = 0; i < typeList.Count; i++)
                 {
                     string tblName = typeList[i].Name;
@@ -369,7 +371,7 @@ namespace Jalvatia.Model.Base
                     if (activeLoad)
                     {
                         var minfo = t.GetMethods().ToList().Find(x => x.Name == "LoadNode" || x.Name == "LoadNode_xml");
-                        if (minfo != null)
+                        if (minfo != null && activeLoadedTypes.Add(t))
                         {
                             minfo.Invoke(null, null);
                         }
@@ -400,6 +402,7 @@ namespace Jalvatia.Model.Base
                 List<int> lstReadIndex = new List<int>();
                 int totalRowCount = 0;
                 List<List<DataColumn>> dataColumns = new List<List<DataColumn>>();
+                HashSet<Type> activeLoadedTypes = new HashSet<Type>();
                 for (int i = 0; i < typeList.Count; i++)
                 {
                     string tblName = typeList[i].Name;
@@ -455,7 +458,7 @@ namespace Jalvatia.Model.Base
                     if (activeLoad)
                     {
                         var minfo = t.GetMethods().ToList().Find(x => x.Name == "LoadNode" || x.Name == "LoadNode_xml");
-                        if (minfo != null)
+                        if (minfo != null && activeLoadedTypes.Add(t))
                         {
                             minfo.Invoke(null, null);
                         }
@@ -1487,6 +1490,7 @@ namespace Jalvatia.Model.Base
             this.SimEntities.Clear();
             this.SimNodes.Clear();
             this.SimNodesByName.Clear();
+            this.DicCoupledModel.Clear();
             this._curAbleID = 0;
             this._curAblePartID = 0;
             ClearVehicleTypes(); // 앞서 연 모델의 차량 타입, 베이, 생성 시나리오, WIP 를 기록하는 소스도 비움
