@@ -205,6 +205,7 @@ namespace Jalvatia.Model.Base
                 ShuttleRailPoint p2 = (ShuttleRailPoint)calFindPath[i + 1];
 
                 route.Add(p1);
+                int lineCount = lstLine.Count;
                 foreach (TransportLine line in p1.OutLines)
                 {
                     if (line.EndPoint.ID == p2.ID)
@@ -219,7 +220,7 @@ namespace Jalvatia.Model.Base
                 }
                 foreach (TransportLine line in p1.InLines)
                 {
-                    if (line.StartPoint.ID == p2.ID)
+                    if (lstLine.Count == lineCount && line.StartPoint.ID == p2.ID)
                     {
                         lstLine.Add(line);
                         for (int m = line.LineStations.Count - 1; m > -1; m--)
@@ -453,7 +454,7 @@ namespace Jalvatia.Model.Base
             shuttle.StartRest(SimEngine.Instance.SimDateTime);
             if (shuttle.Parent != null && shuttle.CurStation.ID == shuttle.BornStation.ID)
             {
-                if (shuttle.Parent.ReservedShuttle != null && ID != shuttle.Parent.ReservedShuttle.ID)
+                if (shuttle.Parent.ReservedShuttle != null && shuttle.ID != shuttle.Parent.ReservedShuttle.ID)
                 {
                     shuttle.Parent.CompleteAvoid(simTime);
                 }
