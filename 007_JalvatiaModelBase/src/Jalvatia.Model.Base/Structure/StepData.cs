@@ -254,6 +254,19 @@ namespace Jalvatia.Model.Base.Structure
 
             _idsOfEqp = new List<uint>(stepData.IdsOfEqp);
 
+            _stepType = stepData._stepType;
+            _processingUnit = stepData._processingUnit;
+            _processingTimeUnit = stepData._processingTimeUnit;
+            _cascadingIntervalTime = stepData._cascadingIntervalTime;
+            _processingProbability = stepData._processingProbability;
+            _samplingProbability = stepData._samplingProbability;
+            _batchMinimum = stepData._batchMinimum;
+            _batchMaximum = stepData._batchMaximum;
+            _processingTime = stepData._processingTime;
+            _processingTimeData = stepData._processingTimeData;
+            _inputProducts = new Dictionary<uint, Tuple<uint, UNIT_TYPE>>(stepData._inputProducts);
+            _outputProducts = new Dictionary<uint, Tuple<uint, UNIT_TYPE>>(stepData._outputProducts);
+
             _bufferEqps = new Dictionary<Buffer, Dictionary<uint, Equipment>>(stepData.BufferEqps);
         }
         #endregion
