@@ -352,9 +352,10 @@ namespace Jalvatia.Model.Base
                         if (((Part)curSimPort.Object).MR != null && ((Part)curSimPort.Object).PartStep != null // 편집기 Schedule 의 부품 (PartStep 없음) 은 설비가 빌 때까지 기다림
                             && !((Equipment)this).DispatchedParts.Contains(curSimPort.Object))
                         {
-                            if (((Part)curSimPort.Object).MR.RouteIDString.Contains(this.ID.ToString()) && !((Part)curSimPort.Object).PartStep.StepData.IdsOfEqp.Contains(this.ID))
+                            if (((Part)curSimPort.Object).MR.Route.Contains(this) && !((Part)curSimPort.Object).PartStep.StepData.IdsOfEqp.Contains(this.ID))
                             {
                                 ArrivedPorts.Remove(curSimPort);
+                                i--;
                                 int idx = ((Part)curSimPort.Object).MR.Route.IndexOf(this) + 1;
                                 var curNode = ((Part)curSimPort.Object).MR.Route[idx];
                                 curSimPort.ToNode = curNode;
@@ -562,6 +563,16 @@ namespace Jalvatia.Model.Base
                             fromTXNode.RemoveOutLinkNode(toTXNode);
                             toTXNode.RemoveInLinkNode(fromTXNode);
                         }
+                    }
+                }
+
+                foreach (var tl in toStation.InNodes)
+                {
+                    if (tl != this && tl is TransportLine && ((TransportLine)tl).IsTwoWay)
+                    {
+                        TransportLine toTXNode = tl as TransportLine;
+                        fromTXNode.RemoveOutLinkNode(toTXNode);
+                        toTXNode.RemoveInLinkNode(fromTXNode);
                     }
                 }
             }
