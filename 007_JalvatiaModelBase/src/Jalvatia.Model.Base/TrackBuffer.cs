@@ -201,11 +201,14 @@ namespace Jalvatia.Model.Base
                 DistanceToLine = Height;
             }
 
-            PosVec3 = LineStation.PosVec3 + new PVector3(0, 0, DistanceToLine);
-            var dirTo = new PVector3(LineStation.Line.Direction.X, LineStation.Line.Direction.Y, LineStation.Line.Direction.Z);
-            double degree = PVector3.AngleRadian(new PVector3(0, 1, 0), dirTo, PVector3.Coordinate.Z);
+            if (LineStation != null)
+            {
+                PosVec3 = LineStation.PosVec3 + new PVector3(0, 0, DistanceToLine);
+                var dirTo = new PVector3(LineStation.Line.Direction.X, LineStation.Line.Direction.Y, LineStation.Line.Direction.Z);
+                double degree = PVector3.AngleRadian(new PVector3(0, 1, 0), dirTo, PVector3.Coordinate.Z);
 
-            this.SetRotate(degree, PVector3.UnitZ);
+                this.SetRotate(degree, PVector3.UnitZ);
+            }
             base.UpdateAnimationPos();
             #endregion
         }
