@@ -1222,7 +1222,7 @@ namespace Jalvatia.Model.Base
                         curTXNode = (line.EnteredObjects[0] as Vehicle).Line;
                     }
 
-                    if (line.Name == curTXNode.Name)
+                    if (line.EnteredObjects[0] is Vehicle && line.Name == curTXNode.Name)
                     {
                         meetingVehicles.Add(line.EnteredObjects[0] as Vehicle);
                         meetingLines.Add(line);
@@ -2432,7 +2432,7 @@ namespace Jalvatia.Model.Base
                     {
                         PosData curPd = pd;
                         // 시간 = 거리 / 스피드
-                        val = curPd._startTime + Physics.GetTime_v_s(curPd._startSpeed, distance);
+                        val = curPd._startTime + Physics.GetTime_v_s(curPd._startSpeed, distance - curPd._startPos);
                         break;
                     }
                     /// 시간범위 체크를 안하고 startTime >= SimTime end값을 리턴해주면 PosDatas0이 마지막 PosData가 됨
