@@ -189,6 +189,20 @@ namespace Jalvatia.Tests.Simulation
         }
 
         [Fact]
+        public void ProductionSchedule_AtTheEndOfMESsBookingWindow_MakesItsPartOnce()
+        {
+            string path = SaveFactoryModel(90);
+            using (var frame = new MainFrame())
+            {
+                Assert.True(frame.OpenModel(path));
+                FactoryManager.Instance.ProductDatas[1].ProductionSchedules[0] = new ProductionSchedule(1, 10, 1, 1, 660, 600, 120); // one part at 600 s, where MES's first 10-minute window ends and the next begins
+                RunToEnd(frame, 25);
+
+                Assert.Single(SQLiteDB.Instance.SelectDataTable("FACTORY_INOUT_LOG").Rows.Cast<System.Data.DataRow>(), x => (string)x["STATE"] == "Input");
+            }
+        }
+
+        [Fact]
         public void Play_WritesTheRunsStartAndEndIntoTheResultDatabase()
         {
             string path = SaveFactoryModel(90);

@@ -595,7 +595,7 @@ namespace Jalvatia.Model.Base
             {
                 // "Product_" 뒤의 첫 "_"를 찾기 위한 로직
                 int lastUnderscoreIndex = part.ProductName.IndexOf("_", part.ProductName.IndexOf("Product_") + "Product_".Length);
-                string productSetName = part.ProductName.Substring(0, lastUnderscoreIndex);
+                string productSetName = lastUnderscoreIndex < 0 ? part.ProductName : part.ProductName.Substring(0, lastUnderscoreIndex);
 
                 if (partLists.Count == 0)
                 {
@@ -697,7 +697,9 @@ namespace Jalvatia.Model.Base
                     foreach (var kv in eqpStep.InputProductParts)
                     {
                         var productID = kv.Key.ProductID;
-                        var matchedPartSteps = WipCacheByStepID[eqpStep.StepID].Where(x => x.ProductID == productID).ToList();
+                        var matchedPartSteps = WipCacheByStepID.TryGetValue(eqpStep.StepID, out var stepPartSteps)
+                            ? stepPartSteps.Where(x => x.ProductID == productID).ToList()
+                            : new List<PartStep>();
                         candidatedParts.Clear();
                         foreach (var partStep in matchedPartSteps)
                         {
@@ -845,7 +847,7 @@ namespace Jalvatia.Model.Base
                         if (scheduleTime < searchTime4ReservationProdcutSchdule)
                             continue;
 
-                        if (scheduleTime > searchEndTime)
+                        if (scheduleTime >= searchEndTime)
                             break;
 
 
@@ -1009,6 +1011,9 @@ namespace Jalvatia.Model.Base
                     }
                 }
             }
+
+            if (part.LstStep.Count == 0)
+                return;
 
             var partStep = new PartStep(FactoryManager.Instance.StepDatas[part.LstStep.First()], part);
 
