@@ -153,8 +153,11 @@ namespace Jalvatia.Model.Base
                     #endregion
                 }
 
-                SimPort simPort = new SimPort((int)Jalvatia.Model.Common.NodeProcessPort.RequestExitPart, port.Object, this);
-                findNode.ExternalFunction(simTime, simPort);
+                if (findNode != null)
+                {
+                    SimPort simPort = new SimPort((int)Jalvatia.Model.Common.NodeProcessPort.RequestExitPart, port.Object, this);
+                    findNode.ExternalFunction(simTime, simPort);
+                }
                 #endregion
             }
         }
