@@ -304,6 +304,7 @@ namespace Jalvatia.Model.Base
             set
             {
                 this._arcDegree = value;
+                this._origin = PVector2.GetOrigin(_radius, _startDegree, _arcDegree);
             }
         }
         #endregion Properties
@@ -930,17 +931,17 @@ namespace Jalvatia.Model.Base
                         foreach (SimNode subNode in (node as TransportPoint).InNodes)
                         {
                             if (subNode is TXNode && subNode != this &&
-                            OutLinkNodeConnections.ContainsKey(subNode as TXNode) == false)
+                            InLinkNodeConnections.ContainsKey(subNode as TXNode) == false)
                             {
-                                if (OutLinkNodes.Contains(subNode) == false)
-                                    OutLinkNodes.Add(subNode as TXNode);
+                                if (InLinkNodes.Contains(subNode) == false)
+                                    InLinkNodes.Add(subNode as TXNode);
 
-                                if (OutLinkNodeConnections.ContainsKey(subNode as TXNode) == false)
-                                    OutLinkNodeConnections.Add(subNode as TXNode, ls);
+                                if (InLinkNodeConnections.ContainsKey(subNode as TXNode) == false)
+                                    InLinkNodeConnections.Add(subNode as TXNode, ls);
 
-                                // InLinkNodes는 반드시 추가
-                                if ((subNode as TXNode).InLinkNodes.Contains(this) == false)
-                                    (subNode as TXNode).InLinkNodes.Add(this);
+                                // OutLinkNodes는 반드시 추가
+                                if ((subNode as TXNode).OutLinkNodes.Contains(this) == false)
+                                    (subNode as TXNode).OutLinkNodes.Add(this);
                             }
                         }
                     }
@@ -1217,6 +1218,14 @@ namespace Jalvatia.Model.Base
             this.EndPoint.InLines.Remove(this);
             this.EndPoint.InNodes.Remove(this);
 
+            if (this.IsTwoWay)
+            {
+                this.StartPoint.InLines.Remove(this);
+                this.StartPoint.InNodes.Remove(this);
+                this.EndPoint.OutLines.Remove(this);
+                this.EndPoint.OutNodes.Remove(this);
+            }
+
             base.Clear();
         }
 
@@ -1276,7 +1285,7 @@ namespace Jalvatia.Model.Base
             {
                 _lineStations4Serial = new List<uint>();
 
-                foreach (LineStation station in _lineStations)
+                foreach (Station station in _lineStations)
                     _lineStations4Serial.Add(station.ID);
 
                 _lineStations = null;
@@ -1343,8 +1352,8 @@ namespace Jalvatia.Model.Base
 
                 foreach (uint stationID in _lineStations4Serial)
                 {
-                    if (_lineStations.Contains((LineStation)ModelManager.Instance.SimNodes[stationID]) == false)
-                        _lineStations.Add((LineStation)ModelManager.Instance.SimNodes[stationID]);
+                    if (_lineStations.Contains((Station)ModelManager.Instance.SimNodes[stationID]) == false)
+                        _lineStations.Add((Station)ModelManager.Instance.SimNodes[stationID]);
                 }
             }
 
@@ -1743,7 +1752,7 @@ namespace Jalvatia.Model.Base
             List<PosData> posDatas = LstPosData[idx];
 
             if (posDatas.Count == 0)
-                time = (Time)LstStartPos[idx];
+                time = LstStartTime[idx];
 
             else
             {
@@ -1755,7 +1764,7 @@ namespace Jalvatia.Model.Base
                     {
                         PosData posData2 = posData;
 
-                        time = posData2._startTime + (Time)Physics.GetTime_v_s(posData2._startSpeed, distance);
+                        time = posData2._startTime + (Time)Physics.GetTime_v_s(posData2._startSpeed, distance - posData2._startPos);
 
                         break;
                     }
