@@ -419,7 +419,7 @@ namespace Jalvatia.Model.Base
             Buffer buffer = null;
 
             var jit = bufferEqps.Where(x => x.Key.Port == false);
-            var maxEqpCont = jit.Max(y => y.Value.Count);
+            var maxEqpCont = jit.Select(y => y.Value.Count).DefaultIfEmpty(0).Max();
 
             Dictionary<Buffer, List<Equipment>> sortedDict = jit.OrderByDescending(entry => entry.Value.Count) // 각 항목의 List<Equipment> Count 개수로 정렬
             .ToDictionary(entry => entry.Key, entry => entry.Value);
