@@ -147,7 +147,8 @@ namespace Jalvatia.Model
             {
                 var seg = path[i];
                 double vMag = vin[i];
-                double vOut = (i < n - 1) ? vin[i + 1] : Math.Min(vEnd, vmaxPath[i]);
+                double vOut = (i < n - 1) ? vin[i + 1] : Math.Min(Math.Min(vEnd, vmaxPath[i]),
+                    ReachableVOutByAccel_Piecewise(vin[i], seg.L, vmaxPath[i], oht));
 
                 // 밴드별 분해 수행
                 double L = seg.L;
