@@ -177,7 +177,7 @@ namespace Jalvatia.Model.Base
                     double posX = Convert.ToDouble(pos[0]);
                     double posY = Convert.ToDouble(pos[1]);
                     double posZ = Convert.ToDouble(pos[2]);
-                    uint default_Height = uint.Parse(row["_sizeHeight"].ToString());
+                    uint default_Height = tempTable.Columns.Contains("_sizeHeight") ? uint.Parse(row["_sizeHeight"].ToString()) : (uint)heightSize;
                     Stocker stocker = ModelManager.Instance.SimNodes[(uint)parentID] as Stocker;
                     if (stocker.RackWidth == 0)
                     {
