@@ -166,7 +166,7 @@ namespace Jalvatia.Model.Base
                         }
                         else
                         {
-                            fromNode = fromNode.OutLines[0].StartPoint;
+                            return null;
                         }
                     }
                     else
@@ -391,7 +391,7 @@ namespace Jalvatia.Model.Base
             fromLines.Add(startLine);
             while (fromNode.NWPoint == null)
             {
-                if (fromNode.OutLines.Count > 0)
+                if (fromNode.OutLines.Count > 0 && !fromLines.Contains(fromNode.OutLines[0]))
                 {
                     fromLines.Add(fromNode.OutLines[0]);
                     fromNode = fromNode.OutLines[0].EndPoint;
@@ -434,7 +434,8 @@ namespace Jalvatia.Model.Base
                 {
                     if (!last.ContainsKey(toNetNode.ID) || last[toNetNode.ID] == -1)
                     {
-                        return route;
+                        currCost = double.PositiveInfinity;
+                        break;
                     }
 
                     fromNetNode = toNetNode;
@@ -504,13 +505,24 @@ namespace Jalvatia.Model.Base
         {
             try
             {
+                var oldPoints = this._networkPoints;
+                var oldLines = this._networkLines;
+                var oldOverlab = this._overlabNetworkLines;
                 this._networkLines = new List<NetworkLine>();
                 this._overlabNetworkLines = new Dictionary<Tuple<uint, uint>, List<NetworkLine>>();
                 this._networkPoints = new List<NetworkPoint>();
                 this._networkLineID = 0;
                 this._networkPointID = 0;
-                ModelManager.Instance.NetworkLines.Clear();
-                ModelManager.Instance.NetworkPoints.Clear();
+                if (oldLines != null)
+                    foreach (var nl in oldLines)
+                        ModelManager.Instance.NetworkLines.Remove(nl.ExternalID);
+                if (oldOverlab != null)
+                    foreach (var list in oldOverlab.Values)
+                        foreach (var nl in list)
+                            ModelManager.Instance.NetworkLines.Remove(nl.ExternalID);
+                if (oldPoints != null)
+                    foreach (var np in oldPoints)
+                        ModelManager.Instance.NetworkPoints.Remove(np.ExternalID);
 
                 foreach (var line in _subCS.Lines)
                 {
@@ -679,7 +691,7 @@ namespace Jalvatia.Model.Base
         {
             try
             {
-                graph = new CostGraph[this._networkLineID];
+                graph = new CostGraph[this._networkPointID];
 
                 foreach (var line in _networkLines)
                 {
@@ -713,9 +725,9 @@ namespace Jalvatia.Model.Base
                     graph[lines.Key.Item1].currentIndex = graph[lines.Key.Item1].currentIndex + 1;
                 }
             }
-            catch(Exception)
+            catch(Exception ex)
             {
-
+                ErrorLogger.SaveLog(ex);
             }
         }
 
@@ -728,7 +740,7 @@ namespace Jalvatia.Model.Base
         {
             for (uint i = 0; i < vertices; ++i)
             {
-                for (uint j = 0; j < vertices; ++j)
+                foreach (var j in adjList[i].Keys.ToList())
                 {
                     if (i != j)
                     {
