@@ -118,7 +118,7 @@ namespace Jalvatia.Model.Base
                 {
 
                     double dist = CalDistanceAgvCmd(Person, command);
-                    if (dist != 0 && dist < cost)
+                    if (dist < cost)
                     {
                         cost = dist;
                         optimalVeh = Person;
@@ -708,8 +708,11 @@ namespace Jalvatia.Model.Base
 
         public void processPerson(Time simTime, Person Person)
         {
-            Person.IsBusy = true;
-            Person.State = PERSON_STATE.RUN_TO_START;
+            if (Person.Command == null || Person.Command.CmdType.Equals(COMMAND_TYPE.JOB))
+            {
+                Person.IsBusy = true;
+                Person.State = PERSON_STATE.RUN_TO_START;
+            }
             
             Person.SetChangeRoute(true);
             Person.AlarmStartCmd(Person.Command);
@@ -755,6 +758,16 @@ namespace Jalvatia.Model.Base
                 if (key.Value == person)
                 {
                     _dicStandbyStations[key.Key] = null;
+
+                    break;
+                }
+            }
+
+            foreach (var key in _dicReadyStations.ToList())
+            {
+                if (key.Value == person)
+                {
+                    _dicReadyStations[key.Key] = null;
 
                     break;
                 }
