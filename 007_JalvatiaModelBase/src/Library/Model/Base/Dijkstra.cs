@@ -1073,7 +1073,7 @@ namespace Jalvatia.Model.Base
                         }
                         else
                         {
-                            startPoint = startPoint.OutLines[0].StartPoint;
+                            return null;
                         }
                     }
                     else
