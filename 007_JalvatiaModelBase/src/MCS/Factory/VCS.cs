@@ -377,11 +377,19 @@ namespace Jalvatia.Model.Base
             {
                 candidateRoute = vehicle.Route.ToList();
                 List<TransportLine> afterPath = FindPath(startLine, startDistance, endLine, endDistance);
+                if (afterPath == null)
+                {
+                    return new CandidateVehicleInfo(vehicle, null, candidateDistance, candidateTotalCost);
+                }
                 candidateRoute.AddRange(afterPath);
             }
             else if (vehicle.State == VEHICLE_STATE.UNLOADING)
             {
                 candidateRoute = FindPath(startLine, startDistance, endLine, endDistance);
+                if (candidateRoute == null)
+                {
+                    return new CandidateVehicleInfo(vehicle, candidateRoute, candidateDistance, candidateTotalCost);
+                }
             }
             else//에러나는 부분(초반 Idle vehicle상태, 최대한 앞 라인을 출발지로 찾았을 때 endpoint의 outLines이 없을 경우)
             {
@@ -629,7 +637,7 @@ namespace Jalvatia.Model.Base
                     {
                         command.Part.Command.Vehicle.Destination = command.EndStation;
                         command.Part.Command.Vehicle.Route = GetPath(simTime, command.Part.Command.Vehicle);
-                        command.Part.Command.Route = command.Part.Command.Vehicle.Route.ConvertAll(x => (TXNode)x);
+                        command.Part.Command.Route = command.Part.Command.Vehicle.Route?.ConvertAll(x => (TXNode)x);
                         command.RerouteCount++;
                     }
                     if (command.Part.Command.EndNode != null && command.Part.Command.EndNode.ArrivedPorts.Count > 0)
@@ -803,7 +811,7 @@ namespace Jalvatia.Model.Base
             Vehicle finalVehicle = null;
             foreach (var cvi in listCVI)
             {
-                if (cvi.Vehicle != null)
+                if (cvi.Vehicle != null && cvi.CandidateRoute != null)
                 {
                     if (finalVehicle == null)
                     {
@@ -866,11 +874,19 @@ namespace Jalvatia.Model.Base
             {
                 candidateRoute = vehicle.Route.ToList();
                 List<TransportLine> afterPath = FindPath(startLine, startDistance, endLine, endDistance);
+                if (afterPath == null)
+                {
+                    return new CandidateVehicleInfo(vehicle, null, candidateDistance, candidateTotalCost);
+                }
                 candidateRoute.AddRange(afterPath);
             }
             else if (vehicle.State == VEHICLE_STATE.UNLOADING)
             {
                 candidateRoute = FindPath(startLine, startDistance, endLine, endDistance);
+                if (candidateRoute == null)
+                {
+                    return new CandidateVehicleInfo(vehicle, candidateRoute, candidateDistance, candidateTotalCost);
+                }
             }
             else//에러나는 부분(초반 Idle vehicle상태, 최대한 앞 라인을 출발지로 찾았을 때 endpoint의 outLines이 없을 경우)
             {
@@ -1198,6 +1214,8 @@ namespace Jalvatia.Model.Base
                                 RealRoute = CalculateRouteToCurrent(tLine, vehicle.Route[0], bay.Name);
                                 return ls;
                             }
+                            if (ls == pivotStation)
+                                break;
                             if (pivotStation.Line == ls.Line)
                                 startLength += ls.Length - pivotStation.Length;
                             else
@@ -1241,6 +1259,7 @@ namespace Jalvatia.Model.Base
             route.Add(nowLine);
             while (nowLine != curLine)
             {
+                TransportLine prevLine = nowLine;
                 
                 foreach(TransportLine line in nowLine.StartPoint.InLines)
                 {
@@ -1296,7 +1315,9 @@ namespace Jalvatia.Model.Base
                     }
                     route.Add(line);
                     nowLine = line;
+                    break;
                 }
+                if (nowLine == prevLine) break;
             }
             route.Reverse();
             
