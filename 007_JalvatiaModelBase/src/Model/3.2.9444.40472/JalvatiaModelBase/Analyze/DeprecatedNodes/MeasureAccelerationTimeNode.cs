@@ -30,7 +30,7 @@ namespace Jalvatia.Model.Base
             try
             {
                 stopwatch.Stop();
-                double rate = Math.Round((UpdateTimeSec * 10000000) / Convert.ToDouble(stopwatch.ElapsedTicks), 1);
+                double rate = Math.Round((UpdateTimeSec * Stopwatch.Frequency) / Convert.ToDouble(stopwatch.ElapsedTicks), 1);
                 ModelManager.Instance.AccelerationRate = rate;
 
                 stopwatch.Restart();
