@@ -62,7 +62,7 @@ namespace Jalvatia.Model.Base
                 }
 
                 stopwatch.Stop();
-                long calc = (long)(UpdateTimeSec * 10000000 / ModelManager.Instance.AnimationSpeedRate - stopwatch.ElapsedTicks) + Queue;
+                long calc = (long)(UpdateTimeSec * Stopwatch.Frequency / ModelManager.Instance.AnimationSpeedRate - stopwatch.ElapsedTicks) + Queue;
 
                 Queue = 0;
                 if (calc < 0)
