@@ -6,6 +6,7 @@ namespace Jalvatia.Model.Base
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
+    using System.Globalization;
     using System.Linq;
 
     [Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
@@ -146,7 +147,7 @@ namespace Jalvatia.Model.Base
                     string[] times = ckTime.Split(',');
                     if (times.Count() == 3)
                     {
-                        fromToTurnTimes.Add(new FromToTurnTime(Convert.ToUInt32(times[0]), Convert.ToUInt32(times[1]), Convert.ToDouble(times[2])));
+                        fromToTurnTimes.Add(new FromToTurnTime(Convert.ToUInt32(times[0]), Convert.ToUInt32(times[1]), Convert.ToDouble(times[2], CultureInfo.InvariantCulture)));
                     }
                 }
 
@@ -159,7 +160,7 @@ namespace Jalvatia.Model.Base
             stringFromToTurnTimes = string.Empty;
             foreach(var ck in fromToTurnTimes)
             {
-                stringFromToTurnTimes += ck.FromID.ToString() + "," + ck.ToID.ToString() + "," + ck.TurnTime.ToString() + ";";
+                stringFromToTurnTimes += ck.FromID.ToString() + "," + ck.ToID.ToString() + "," + ck.TurnTime.ToString(CultureInfo.InvariantCulture) + ";";
             }
         }
 
@@ -433,7 +434,7 @@ namespace Jalvatia.Model.Base
                 Part part = port.Object as Part;
                 if (part.Command != null && part.Command.Route.Contains(this) && part.Command.Route.Count > 2)
                 {
-                    toNode = part.Command.Route[2];
+                    toNode = part.Command.Route[part.Command.Route.IndexOf(this) + 1];
                 }
                 else if (part.MR != null && part.MR.Route.Count > 2)
                 {
@@ -614,7 +615,9 @@ namespace Jalvatia.Model.Base
             }
             else
             {
-                turnTime = (Time)fromToTurnTimes.First(x => x.FromID == fromNode.ID && x.ToID == toNode.ID).TurnTime;
+                uint fromID = GetTurnTimeID(fromNode);
+                uint toID = GetTurnTimeID(toNode);
+                turnTime = (Time)fromToTurnTimes.First(x => x.FromID == fromID && x.ToID == toID).TurnTime;
                 turnSpeed = GetTurnAngle(startRadian, toRadian) / turnTime.ToSecond();
             }
 
@@ -636,6 +639,12 @@ namespace Jalvatia.Model.Base
 
             SimPortType.ToNode = toNode;
             base.EvtCalendar.AddEvent(simTime + turnTime, this, SimPortType);
+        }
+
+        private uint GetTurnTimeID(TXNode node)
+        {
+            var link = InLinkNodes.FirstOrDefault(x => x is Vehicle && ReferenceEquals(((Vehicle)x).Line, node));
+            return link != null ? link.ID : node.ID;
         }
 
         protected double GetTurnTime(double fromRadian, double toRadian, double turnTime)
