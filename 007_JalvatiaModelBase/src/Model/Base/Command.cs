@@ -708,7 +708,7 @@ namespace Jalvatia.Model.Base
         
         public Command()
         {
-            _id = SubCS.CurrentID++;
+            _id = this.SubCS != null ? this.SubCS.CurrentID++ : 0;
             _lstAcquireRoute = new List<TransportLine>();
             _lstRoute = new List<TransportLine>();
         }
