@@ -110,7 +110,7 @@ namespace Jalvatia.Model.Base
 			if (!ModelManager.Instance.IsSaveKPI)
 				return;
 			
-			double processingTime = _currentUtil;
+			double processingTime = _processingTime * 60;
 
 			for (int i = 0; i < _util.Count; i++)
 			{
@@ -172,21 +172,21 @@ namespace Jalvatia.Model.Base
 					case KPI_TABLE_NAME.EQP_PROCESS:
 						foreach (var tuple in _partProcess)
 						{
-							List<object> param = new List<object>() { SimEngine.Instance.TimeNow.TotalSeconds, ID, tuple.Item1, tuple.Item2, tuple.Item3 };
+							List<object> param = new List<object>() { SimEngine.Instance.TimeNow.TotalSeconds, ID, tuple.Item1, tuple.Item2.TotalSeconds, tuple.Item3.TotalSeconds };
 							Database.SQLiteDB.Instance.Insert(type.ToString(), param);
 						}
 						break;
 					case KPI_TABLE_NAME.EQP_TRAFFIC:
 						foreach (var tuple in _traffic)
 						{
-							List<object> param = new List<object>() { SimEngine.Instance.TimeNow.TotalSeconds, ID, tuple.Item1, tuple.Item2, tuple.Item3 };
+							List<object> param = new List<object>() { SimEngine.Instance.TimeNow.TotalSeconds, ID, tuple.Item1, tuple.Item2, tuple.Item3.TotalSeconds };
 							Database.SQLiteDB.Instance.Insert(type.ToString(), param);
 						}
 						break;
 					case KPI_TABLE_NAME.EQP_UTIL:
 						foreach (var tuple in _util)
 						{
-							List<object> param = new List<object>() { SimEngine.Instance.TimeNow.TotalSeconds, ID, tuple.Item1.ToString(), tuple.Item2, tuple.Item3 };
+							List<object> param = new List<object>() { SimEngine.Instance.TimeNow.TotalSeconds, ID, tuple.Item1.ToString(), tuple.Item2.TotalSeconds, tuple.Item3.TotalSeconds };
 							Database.SQLiteDB.Instance.Insert(type.ToString(), param);
 						}
 						break;
