@@ -81,7 +81,7 @@ namespace Jalvatia.Model.Base
 			if (!ModelManager.Instance.IsSaveKPI)
 				return;
 
-			_trafficContainer.Add(SimEngine.Instance.TimeNow, count);
+			_trafficContainer[SimEngine.Instance.TimeNow] = count;
 			if (_trafficContainer.Count > _threshold)
 			{
 				Flush(KPI_TABLE_NAME.OHTRAIL_TRAFFIC);
@@ -105,7 +105,7 @@ namespace Jalvatia.Model.Base
 					case KPI_TABLE_NAME.OHTRAIL_TRAFFIC:
 						foreach (var Traffic in _trafficContainer)
 						{
-							List<object> param = new List<object>() { SimEngine.Instance.TimeNow.TotalSeconds, ID, Traffic.Key, Traffic.Value };
+							List<object> param = new List<object>() { SimEngine.Instance.TimeNow.TotalSeconds, ID, Traffic.Key.TotalSeconds, Traffic.Value };
 							Database.SQLiteDB.Instance.Insert(type.ToString(), param);
 						}
 						break;
