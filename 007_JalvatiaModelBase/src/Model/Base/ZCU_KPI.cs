@@ -75,7 +75,7 @@ namespace Jalvatia.Model.Base
 					case KPI_TABLE_NAME.ZCU_UTIL:
 						foreach (var tuple in _util)
 						{
-							List<object> param = new List<object>() { SimEngine.Instance.TimeNow.TotalSeconds, ID, tuple.Item1, tuple.Item2.TotalSeconds };
+							List<object> param = new List<object>() { SimEngine.Instance.TimeNow.TotalSeconds, ID, tuple.Item1.TotalSeconds, tuple.Item2.TotalSeconds };
 							Database.SQLiteDB.Instance.Insert(type.ToString(), param);
 						}
 						break;
