@@ -357,7 +357,7 @@ namespace Jalvatia.Model.Base
             }
             if (line.LstAgv.Count == 0)
             {
-                if (cs.IsOCUPoint(EndPoint))
+                if (cs.IsOCUPoint(line.EndPoint))
                 {
                     for (var i = 0; i < agv.Route.Count; i++)
                     {
@@ -371,7 +371,7 @@ namespace Jalvatia.Model.Base
                 }
                 else
                 {
-                    return EnterCheck(agv, cs, EndPoint.OutLines.First() as AgvRailLine, sumLen + line.Length);
+                    return EnterCheck(agv, cs, line.EndPoint.OutLines.First() as AgvRailLine, sumLen + line.Length);
                 }
             }
             else
