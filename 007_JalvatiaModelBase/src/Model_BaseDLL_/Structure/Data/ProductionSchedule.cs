@@ -9,7 +9,7 @@ namespace Jalvatia.Model.Base.Structure
     [JsonObject(MemberSerialization.Fields)]
     public class ProductionSchedule
     {
-        public uint _creationID = 0;
+        public static uint _creationID = 0;
 
         private uint _id;
         protected uint _productID;
