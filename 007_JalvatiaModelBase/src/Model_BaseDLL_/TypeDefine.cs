@@ -52,6 +52,7 @@ namespace Jalvatia.Model.Base
                     catch (Exception e)
                     {
                         ErrorLogger.SaveLog(e);
+                        simNodeTypes.RemoveAll(t => t == null || !t.IsSameBaseType(typeof(SimNode)));
                     }
 
                     _simNodeTypes = simNodeTypes;
@@ -122,6 +123,10 @@ namespace Jalvatia.Model.Base
         {
             get
             {
+                if (_insertableSimNodeTypes == null)
+                {
+                    List<Type> simNodeTypes = SimNodeTypes;
+                }
                 return _insertableSimNodeTypes;
             }
         }
@@ -160,6 +165,7 @@ namespace Jalvatia.Model.Base
                     catch(Exception e)
                     {
                         ErrorLogger.SaveLog(e);
+                        TxNodeTypes.RemoveAll(t => t == null || !t.IsSameBaseType(typeof(TXNode)));
                     }
                     _txNodeTypes = TxNodeTypes;
                 }
@@ -201,6 +207,7 @@ namespace Jalvatia.Model.Base
                     catch (Exception e)
                     {
                         ErrorLogger.SaveLog(e);
+                        simNodeTypes.RemoveAll(t => t == null || !t.IsSameBaseType(typeof(SimObj)));
                     }
                     _simObjTypes = simNodeTypes;
                 }
@@ -242,6 +249,7 @@ namespace Jalvatia.Model.Base
                     catch (Exception e)
                     {
                         ErrorLogger.SaveLog(e);
+                        coupledModelTypes.RemoveAll(t => t == null || !t.IsSameBaseType(typeof(CoupledModel)));
                     }
                     _coupledModelTypes = coupledModelTypes;
                 }
