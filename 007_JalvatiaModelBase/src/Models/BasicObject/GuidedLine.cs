@@ -65,6 +65,7 @@ namespace Jalvatia.Model.Base
         public GuidedLine(string name, TransportPoint start, TransportPoint end, int width, int height)
             : base(name, start, end)
         {   
+            _lstWaitingRailPort = new List<GuidedLineStation>();
 		}
         #endregion
 
