@@ -359,6 +359,7 @@ namespace Jalvatia.Tests.Simulation
                 var logs = (System.ComponentModel.BindingList<LogItem>)((DevExpress.XtraGrid.GridControl)frame.Controls.Find("Grid_Log", true).Single()).DataSource;
                 Assert.Single(logs, x => x.Level == "ERROR" && x.Message.Contains("Script compile error")); // mcs: CS1525 Unexpected symbol `}', expecting `;'
                 Assert.Equal(3, OutputsByNode()["EQP"].Count()); // MES dispatched by its own cost
+                Assert.NotNull(FactoryManager.Instance.MES.ScriptFunctionSelectPart); // the script after the broken one still compiles
             }
         }
 

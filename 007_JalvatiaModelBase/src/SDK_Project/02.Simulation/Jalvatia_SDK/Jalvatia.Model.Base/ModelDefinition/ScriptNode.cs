@@ -119,11 +119,18 @@ namespace Jalvatia.Model.Base
 
                             if (!string.IsNullOrEmpty(script)) // 모델 파일은 비어 있는 스크립트를 "" 로 읽음
                             {
-                                CSScript.Evaluator.Reset(true);
+                                try
+                                {
+                                    CSScript.Evaluator.Reset(true);
 
-                                dynamic getFunc = CSScript.Evaluator.CreateDelegate(script);
+                                    dynamic getFunc = CSScript.Evaluator.CreateDelegate(script);
 
-                                find.SetValue(this, getFunc);
+                                    find.SetValue(this, getFunc);
+                                }
+                                catch (Exception e)
+                                {
+                                    Console.WriteLine(e);
+                                }
                             }
                         }
                     }
