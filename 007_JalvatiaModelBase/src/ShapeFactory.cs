@@ -74,9 +74,6 @@ namespace Jalvatia.Model.Base
             glu.Add("uColor", new GLUniform() { { "value", color} });
 
             string vertexShader = @"
-            attribute vec3 position;
-            uniform mat4 modelViewMatrix;
-            uniform mat4 projectionMatrix;
             void main() {
                 gl_Position = projectionMatrix * modelViewMatrix * vec4(position, 1.0);
             }
