@@ -144,7 +144,6 @@ namespace Jalvatia.Model.Base
 
             this.IsFailure = false;
             Time failureTime = SimEngine.Instance.TimeNow + (Time)BaseUtill.SetDist(DistMttf);
-            SumDownTime += failureTime.ToSecond();
             SimPort evt = new SimPort((int)USER_EVENT_TYPE.SETMTBF_FUNC, this);
             this.EvtCalendar.AddEvent(SimEngine.Instance.TimeNow + failureTime, this, evt);
         }
@@ -165,7 +164,7 @@ namespace Jalvatia.Model.Base
             this.IsFailure = false;
             _mtbfLog = SimResultDBManager.EQP_MTBF_TYPE.UP;
             Time failureTime = SimEngine.Instance.TimeNow + (Time)BaseUtill.SetDist(DistMttf);
-            SumDownTime += failureTime.ToSecond();
+            SumDownTime += (SimEngine.Instance.TimeNow - _lstUtil.Last(u => u.Item1.Equals(SimResultDBManager.EQP_UTIL_TYPE.FAILURE)).Item2).TotalSeconds;
             SetUtilLog(SimResultDBManager.EQP_UTIL_TYPE.PROCESSING);
             SimPort evt = new SimPort((int)USER_EVENT_TYPE.SETMTBF_FUNC, this);
             this.EvtCalendar.AddEvent(failureTime, this, evt);
@@ -301,6 +300,8 @@ namespace Jalvatia.Model.Base
                         Part part = port.Object as Part;
                         FactoryManager.Instance.MES.AlarmCompleteProcess(simTime, part);
 
+                        if (_lstUtil.Last().Item1.Equals(SimResultDBManager.EQP_UTIL_TYPE.PROCESSING))
+                            EndRecoredUtil();
                         SetUtilLog(SimResultDBManager.EQP_UTIL_TYPE.IDLE);
                         SimPort sp2 = new SimPort(0, part, this);
                         (this.InLinkNodes.First() as ConveyorStation).Line.ExternalFunction(simTime, sp2); // 스테이션 뒤의 컨베이어로
