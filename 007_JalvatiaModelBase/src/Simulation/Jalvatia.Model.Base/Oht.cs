@@ -345,7 +345,7 @@ namespace Jalvatia.Model.Base
             }
             else
             {
-                if (_lstUtil.Last().Item3 == OHT_LOG_TYPE.NONE)
+                if (_lstUtil.Last().Item3 == OHT_LOG_TYPE.REST || _lstUtil.Last().Item3 == OHT_LOG_TYPE.NONE)
                 {
                     RestNum++;
                     RestAccumTime += procTime;
@@ -453,7 +453,7 @@ namespace Jalvatia.Model.Base
 
             if (Route.Count > 1)
             {
-                for (int i = 0; i < Route.Count; i++)
+                for (int i = Route.Count - 1; i >= 0; i--)
                 {
                     if (i == Route.Count - 1)
                     {
@@ -956,7 +956,7 @@ namespace Jalvatia.Model.Base
         private double CalculateMaxReachableSpeed(double entrySpeed, double exitSpeed, double distance)
         {
             double minSpeed = Math.Max(entrySpeed, exitSpeed);
-            double maxSpeed = 1000;
+            double maxSpeed = Math.Max(minSpeed, Speed);
 
             for (int i = 0; i < 30; i++)
             {
@@ -2274,7 +2274,7 @@ namespace Jalvatia.Model.Base
                 if (simTime > pData._endTime) continue;
                 if (tTime < pData._startTime)
                 {
-                    double timeDist = (double)(tTime - pData._startTime);
+                    double timeDist = (double)(pData._startTime - tTime);
                     double moveDist = Speed * timeDist;
                     if (moveDist > followDistLeaderCalc)
                     {
@@ -2603,7 +2603,7 @@ namespace Jalvatia.Model.Base
                 if (simTime > pData._endTime) continue;
                 if (tTime < pData._startTime)
                 {
-                    var timeDist = (double)(tTime - pData._startTime);
+                    var timeDist = (double)(pData._startTime - tTime);
                     var moveDist = Speed * timeDist;
                     if (moveDist > followDistLeaderCalc)
                     {
@@ -2926,7 +2926,7 @@ namespace Jalvatia.Model.Base
             maxCmd = null;
             //min max 중 더 작은, 큰 값으로 할당해서 최소 최대값 갱신
             double minCmdCost = double.MaxValue;
-            double maxCmdCost = double.MaxValue;
+            double maxCmdCost = double.MinValue;
 
             if (CS == null)
                 return;
@@ -2941,7 +2941,7 @@ namespace Jalvatia.Model.Base
                     minCmd = cmd;
                 }
                 double hCost = (CS as OCS).getCost(CurStation, cmd.EndNode);
-                if (maxCmdCost >= hCost)
+                if (maxCmdCost <= hCost)
                 {
                     maxCmdCost = hCost;
                     maxCmd = cmd;
@@ -2976,7 +2976,7 @@ namespace Jalvatia.Model.Base
                 {
                     ClearEvt();
                     cs.AlarmStartLoad(simTime, this, command);
-                    if (Command.UnloadNode is Buffer node)
+                    if (command.LoadNode is Buffer node)
                     {
                         AddOhtEvt(simTime + node.LoadingTime, OHT_EVT.LOADED);
                     }
