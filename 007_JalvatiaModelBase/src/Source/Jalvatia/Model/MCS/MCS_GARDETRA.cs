@@ -650,7 +650,7 @@ namespace Jalvatia.Model.Base
                                                 lk = links.Find(x =>
                                                 {
                                                     uint fr = (uint)x.FromID;
-                                                    if (ModelManager.Instance.SimNodes[(uint)x.ToID] is Port toP)
+                                                    if (ModelManager.Instance.SimNodes[fr] is Port toP)
                                                         fr = toP.ParentID;
                                                     return fr == simNode.ID;
                                                 });
