@@ -554,6 +554,18 @@ namespace Jalvatia.Model.Base
                 port.Object.PosVec3 = new PVector3(LineStations.First().PosVec3.X, LineStations.First().PosVec3.Y, PosVec3.Z);
                 DicInitialLength.Add(port.Object.ID, (LineStations.First() as ConveyorStation).Length);
                 DicLengthData.Add(port.Object.ID, new List<PosData>());
+                if (_moveType.Equals(CONVEYOR_MOVE_TYPE.BELT) || _moveType.Equals(CONVEYOR_MOVE_TYPE.FIXED_INTERVAL))
+                {
+                    _dicFrontLen.Add(port.Object.ID, double.MaxValue);
+                    for (int i = EnteredEntities.Count - 1; i >= 0; i--)
+                    {
+                        if (EnteredEntities[i].ID == port.Object.ID && i > 0)
+                        {
+                            _dicFrontLen[port.Object.ID] = GetPos(simTime, EnteredEntities[i - 1].ID);
+                            break;
+                        }
+                    }
+                }
             }
             else if (_moveType.Equals(CONVEYOR_MOVE_TYPE.ROLL))
             {
@@ -881,7 +893,8 @@ namespace Jalvatia.Model.Base
             IsFailure = true;
             Color = THREE.Color.Hex(0xFF6666);
             //진행중인 이벤트를 지워야한다
-            Time repairTime = BaseUtill.SetDist(DistMttr);
+            double failTime = BaseUtill.SetDist(distMttr);
+            Time repairTime = failTime;
             NeedColorUpdate = true;
             if (_curEvt.Count != 0)
             {
@@ -911,8 +924,6 @@ namespace Jalvatia.Model.Base
                     _curEvt.Remove(item.Key);
                 }
             }
-
-            double failTime = BaseUtill.SetDist(distMttr);
 
             SimPort portMTBF = new SimPort((byte)ConveyorPortTypes.REPAIR, this);
             AddEvt(simTime + failTime, portMTBF);
