@@ -163,7 +163,7 @@ namespace Jalvatia.Model.Base
                 /// (ENG) Function to determine the line's cost based on the WeightSum.                
                 /// (KR) Line의 Cost를 WeightSum으로 결정하는 함수.
                 /// </summary>
-                public void CalculateNodeCost(List<TXNode> nodes)
+                public void CalculateLineCost(List<TransportLine> nodes)
                 {
                     double weight1 = 1;  //Minimum passing time in this line
                     foreach (TXNode node in nodes)
@@ -325,7 +325,7 @@ namespace Jalvatia.Model.Base
                 double toDistance = 0;
                 TransportLine toLine = command.EndStation.GetLineNStationLength(ref toDistance);
 
-                command.Route = FindPath(fromLine, fromPos, toLine, toDistance).ConvertAll(x => (TXNode)x);
+                command.Part.Command.Route = FindPath(fromLine, fromPos, toLine, toDistance).ConvertAll(x => (TXNode)x);
 
                 SimPort port = new SimPort(25, command.Part, this);
                 fromLine.ExternalFunction(simTime, port);
@@ -512,7 +512,7 @@ namespace Jalvatia.Model.Base
                 {
                     foreach (NetworkPoint point in _dijkstra.NetworkPoints)
                     {
-                        ModelManager.Instance.NetworkPoints.Remove(point.ID);
+                        ModelManager.Instance.NetworkPoints.Remove(point.ExternalID);
                     }
                 }
 
@@ -520,7 +520,7 @@ namespace Jalvatia.Model.Base
                 {
                     foreach (NetworkLine line in _dijkstra.NetworkLines)
                     {
-                        ModelManager.Instance.NetworkLines.Remove(line.ID);
+                        ModelManager.Instance.NetworkLines.Remove(line.ExternalID);
                     }
                 }
             }
