@@ -123,7 +123,7 @@ namespace Jalvatia.Model.Base
             double printDistance = 0;
             if (IsPassOnThisSensor(ref printDistance, newPosData, IsRightDirection))
             {
-                double caculatedTime = printDistance / newPosData._startSpeed;
+                double caculatedTime = newPosData._startSpeed != 0 ? printDistance / newPosData._startSpeed : 0;
                 DateTime expectedTime = SimEngine.Instance.SimDateTime.AddSeconds(caculatedTime);
                 uint partID = uint.MaxValue;
                 string partName = string.Empty;
