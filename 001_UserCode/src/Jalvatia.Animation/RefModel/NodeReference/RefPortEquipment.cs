@@ -101,7 +101,7 @@ namespace Jalvatia.Animation.User
                     eqp.SetName(name); // RefSource.LoadXml 과 같이 (생성자의 name 은 블록명)
                     NodeReferenceByID.Add(eqp.ID, eqp);
                 }
-                catch (Exception) { }
+                catch (Exception ex) { Logger.ErrorLogger.SaveLog(ex); }
             }
         }
 
@@ -176,7 +176,7 @@ namespace Jalvatia.Animation.User
             }
             catch (Exception)
             {
-                return new RefPortEquipment();
+                throw;
             }
         }
         /// <summary>
