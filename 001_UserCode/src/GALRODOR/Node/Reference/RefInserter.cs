@@ -102,7 +102,7 @@ namespace Jalvatia.Animation.User
                 try
                 {
                     var readString = TryGetString(rowData, "_name", string.Empty);
-                    var readID = TryGetUInt(rowData, "_id", 0);
+                    var readID = TryGetUInt(rowData, "_id", 0) + IndexFactor;
                     var loaduint = TryGetUInt(rowData, "Node_Layer", 1);
                     var refInserter = new RefInserter(readID, readString);
                     refInserter.Size = TryGetDouble(rowData, "_size", 1500);
@@ -131,6 +131,7 @@ namespace Jalvatia.Animation.User
             }
             RefInserter refInserter = obj as RefInserter;
             refInserter.Size = Size;
+            refInserter.InserterRecipe = new Dictionary<string, (string, int)>(_inserterRecipe);
             base.Copy(ref nodeReferenceByID, CopiedNodeByOriID, pos, layerName, refInserter);
             return refInserter;
         }
