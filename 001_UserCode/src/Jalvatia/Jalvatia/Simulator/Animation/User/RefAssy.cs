@@ -103,7 +103,7 @@ namespace Jalvatia.Animation.User
                 try
                 {
                     string name = TryGetString(row, "_name", string.Empty);
-                    var id = TryGetUInt(row, "_id", 0U);
+                    var id = TryGetUInt(row, "_id", 0U) + IndexFactor;
                     var Node_Layer = TryGetUInt(row, "Node_Layer", 1U);
                     RefAssyEQP refAssyEqp = new RefAssyEQP(name);
 
