@@ -36,7 +36,7 @@ namespace Jalvatia.Animation.User.UserClass
                 try
                 {
                     string name = NodeReference.TryGetString(reader, "_name", string.Empty);
-                    uint ID = NodeReference.TryGetUInt(reader, "_id", 0);
+                    uint ID = NodeReference.TryGetUInt(reader, "_id", 0) + IndexFactor;
                     uint NodeLayer = NodeReference.TryGetUInt(reader, "Node_Layer", 1);
                     RefWeldingRobot_MC progress = new RefWeldingRobot_MC(ID, name);
 
