@@ -33,7 +33,7 @@ namespace Jalvatia.Animation.User.UserClass
                 try
                 {
                     string name = NodeReference.TryGetString(reader, "_name", string.Empty);
-                    uint ID = NodeReference.TryGetUInt(reader, "_id", 0);
+                    uint ID = NodeReference.TryGetUInt(reader, "_id", 0) + IndexFactor;
                     uint NodeLayer = NodeReference.TryGetUInt(reader, "Node_Layer", 1);
                     RefOverheadCrane progress = new RefOverheadCrane(ID, name);
 
