@@ -44,7 +44,7 @@ namespace Jalvatia.Animation.User
                 try
                 {
                     var readString = TryGetString(rowData, "_name", string.Empty);
-                    var readID = TryGetUInt(rowData, "_id", 0);
+                    var readID = TryGetUInt(rowData, "_id", 0) + IndexFactor;
                     var loaduint = TryGetUInt(rowData, "Node_Layer", 1);
                     var refExtractor = new RefExtractor(readID, readString);
                     refExtractor.Size = TryGetDouble(rowData, "_size", 1500);
