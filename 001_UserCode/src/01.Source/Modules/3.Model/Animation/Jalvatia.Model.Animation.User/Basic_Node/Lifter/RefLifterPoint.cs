@@ -48,7 +48,7 @@ namespace Jalvatia.Animation.User
                     {
                         id += (uint)IndexFactor;
                     }
-                    refLifter.ParentID = NodeReference.TryGetInt(datarow, "_parentID") + (int)IndexFactor;
+                    refLifter.ParentID = parentID == -1 ? -1 : parentID + (int)IndexFactor;
                     refLifter.Node_Layer = layer;
                     refLifter.SetID(id);
                     refLifter.SetName(Name);
@@ -76,7 +76,7 @@ namespace Jalvatia.Animation.User
                 return (null, vs, isMove);
             }
 
-            NodeReference parnetNode = nodeReferenceByID[(uint)ParentID];
+            nodeReferenceByID.TryGetValue((uint)ParentID, out NodeReference parnetNode);
             if (parnetNode is RefLifter)
             {
                 selectIDs.Add(parnetNode.ID);
