@@ -448,12 +448,12 @@ namespace Jalvatia.Animation
             if (Core is LineStation)
             {
                 LineStation thisStation = (LineStation)Core;
-                refLine = (RefTransportLine)model.NodeReferenceByID[beforeAfterNodes[thisStation.Line].ID];
+                refLine = beforeAfterNodes.TryGetValue(thisStation.Line, out SimNode pastedLine) ? (RefTransportLine)model.NodeReferenceByID[pastedLine.ID] : null;
             }
             else if (Core is Sensor)
             {
                 Sensor thisSensor = (Sensor)Core;
-                refLine = (RefTransportLine)model.NodeReferenceByID[beforeAfterNodes[thisSensor.Line].ID];
+                refLine = beforeAfterNodes.TryGetValue(thisSensor.Line, out SimNode pastedLine) ? (RefTransportLine)model.NodeReferenceByID[pastedLine.ID] : null;
             }
             else
             {
