@@ -95,7 +95,7 @@ namespace Jalvatia.Model.Base
             #endregion
             
             SimPort newPort = new SimPort((int)Jalvatia.Model.Common.NodeProcessPort.RequestExitPart, port.Object, this);
-            findNode.ExternalFunction(simTime, newPort);
+            findNode?.ExternalFunction(simTime, newPort);
         }
 
         public override bool IsEnter(SimPort port)
