@@ -378,7 +378,7 @@ namespace Jalvatia.Model.Base
             {
                 if (line.LstOht.Count == 0)
                 {
-                    if (cs.IsOCUPoint(EndPoint))
+                    if (cs.IsOCUPoint(line.EndPoint))
                     {
                         for (int i = 0; i < oht.Route.Count; i++)
                         {
@@ -394,7 +394,7 @@ namespace Jalvatia.Model.Base
                     }
                     else
                     {
-                        return EnterCheck(oht, cs, EndPoint.OutLines.First() as OhtRailLine, sumLen + line.Length);
+                        return EnterCheck(oht, cs, line.EndPoint.OutLines.First() as OhtRailLine, sumLen + line.Length);
                     }
                 }
                 else
