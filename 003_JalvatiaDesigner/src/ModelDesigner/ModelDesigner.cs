@@ -437,11 +437,6 @@ namespace Jalvatia.Designer
             _zcuGrid.DataSource = table;
         }
 
-        public void DORVADORListGridUpdate()
-        {
-            OCUZCUListGridUpdate();
-        }
-
         public void InitializeListBox()
         {
             OCUZCUListGridUpdate();

@@ -399,7 +399,7 @@ namespace Jalvatia.Designer.DataClass.Command
                     this.Designer.DESIGNER.SendReturnData(ReturnData);
                 }
 
-                this.Designer.DORVADORListGridUpdate();
+                this.Designer.OCUZCUListGridUpdate();
                 this.Designer.UpdateSelect(ReturnData.Keys.ToList());
 
 
