@@ -519,7 +519,7 @@ namespace Jalvatia.Model.Base
                     if (cln != null)
                     {
                         //router에 있는 컨베이어중 conveyor에 연결된 컨베이어와 같은 컨베이어가 있는지 찾음
-                        Conveyor destConv = cln.LstConveyor.Count > 0 ? cln.FirstConv : null;
+                        Conveyor destConv = cln.FirstConv;
 
                         //그 앞에 있는 컨베이어가 어떤 diverter 갈래인지 알려줘서
                         //diverter에서 array 뽑는거에서 route를 설정해줘야함
