@@ -427,13 +427,6 @@ namespace Jalvatia.Animation.User
         {
             foreach (RackSizeClass existingRackSize in stocker.RackSize)
             {
-                int number = 0;
-                if (existingRackSize.StartX != copyRackSize.StartX) number++;
-                if (existingRackSize.StartY != copyRackSize.StartY) number++;
-                if (existingRackSize.EndX != copyRackSize.EndX) number++;
-                if (existingRackSize.EndY != copyRackSize.EndY) number++;
-                if (existingRackSize.Side != copyRackSize.Side) number++;
-
                 if (ReferenceEquals(existingRackSize, changeRackSize))
                 {
                     if (existingRackSize.StartX != copyRackSize.StartX)

@@ -293,7 +293,6 @@ namespace Jalvatia.Designer.UI
             if (release.Rows.Count == 0)
                 return;
 
-            Dictionary<string, uint> oldInputs = new Dictionary<string, uint>(this._viewData[this.Assembly_LB.SelectedValue.ToString()].Inputs);
             this._viewData[this.Assembly_LB.SelectedValue.ToString()].Inputs.Clear();
             foreach (DataRow v in dataTable.Rows)
             {
