@@ -126,7 +126,6 @@ namespace Jalvatia.Designer
             if (items.Count > 1)
             {
                 group = new Mesh();
-                group.Geometry = null;
                 group.SimID = mesh.SimID;
                 copied[mesh.SimID] = group;
                 viewPort._scene.Add(group);
