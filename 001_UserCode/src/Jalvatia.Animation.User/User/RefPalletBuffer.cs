@@ -140,10 +140,7 @@ namespace Jalvatia.Animation.User
                     NewPalletBufferBlock.PickingConvID = TryGetUInt(dr, "_pickingConvID", 0);
                     NewPalletBufferBlock.MachingPartList = TryGetString(dr, "_machingPartList", string.Empty);
                     NewPalletBufferBlock.ReturnPartGen = TryGetBoolean(dr, "_returnPartGen", true);
-                    if (double.TryParse(TryGetString(dr, "_processingTime", string.Empty), out double _processingTime))
-                    {
-                        NewPalletBufferBlock._processingTime = _processingTime;
-                    }
+                    NewPalletBufferBlock._processingTime = TryGetDouble(dr, "_processingTime", 10);
 
                     if (_parentID != -1)
                     {
