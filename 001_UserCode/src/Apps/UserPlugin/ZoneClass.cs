@@ -36,5 +36,15 @@ namespace Jalvatia.Animation.User
 
             return sb.ToString();
         }
+
+        /// <summary>
+        /// GetValuesAsString 이 만든 문자열을 구역 목록으로 되돌린다
+        /// </summary>
+        public static List<ZoneClass> SetValuesFromString(string values)
+        {
+            return values.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Split(','))
+                .Select(z => new ZoneClass { Side = z[0], StartX = int.Parse(z[1]), StartY = int.Parse(z[2]), EndX = int.Parse(z[3]), EndY = int.Parse(z[4]), Part = z[5], SetColor = Color.FromArgb(int.Parse(z[6])) })
+                .ToList();
+        }
     }
 }

@@ -238,8 +238,7 @@ namespace Jalvatia.Animation.User
 
                 block._rackSizeString = TryGetString(row, "_rackSizeString");
                 block._zoneString = TryGetString(row, "_zoneString");
-                foreach (string[] z in block._zoneString.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Split(',')))
-                    zone.Add(new ZoneClass { Side = z[0], StartX = int.Parse(z[1]), StartY = int.Parse(z[2]), EndX = int.Parse(z[3]), EndY = int.Parse(z[4]), Part = z[5], SetColor = System.Drawing.Color.FromArgb(int.Parse(z[6])) });
+                zone = ZoneClass.SetValuesFromString(block._zoneString);
                 block._rackHeight = TryGetInt(row, "_rackHeight", 1);
                 block._rackWidth = TryGetInt(row, "_rackWidth", 1);
                 block.Radian = TryGetDouble(row, "_radian");
