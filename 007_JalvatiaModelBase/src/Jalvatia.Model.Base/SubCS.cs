@@ -506,24 +506,7 @@ namespace Jalvatia.Model.Base
         }
         public override void Clear()
         {
-            if (_dijkstra != null)
-            {
-                if (_dijkstra.NetworkPoints != null)
-                {
-                    foreach (NetworkPoint point in _dijkstra.NetworkPoints)
-                    {
-                        ModelManager.Instance.NetworkPoints.Remove(point.ExternalID);
-                    }
-                }
-
-                if (_dijkstra.NetworkLines != null)
-                {
-                    foreach (NetworkLine line in _dijkstra.NetworkLines)
-                    {
-                        ModelManager.Instance.NetworkLines.Remove(line.ExternalID);
-                    }
-                }
-            }
+            _dijkstra?.UnregisterNetwork();
 
 
             base.Clear();

@@ -501,28 +501,33 @@ namespace Jalvatia.Model.Base
             return networkPoint;
         }
 
+        /// <summary>
+        /// 이 구간의 네트워크 포인트와 라인 (겹친 라인 포함) 을 ModelManager 의 목록에서 뺀다 (다른 구간의 것은 그대로)
+        /// </summary>
+        public void UnregisterNetwork()
+        {
+            if (_networkLines != null)
+                foreach (var nl in _networkLines)
+                    ModelManager.Instance.NetworkLines.Remove(nl.ExternalID);
+            if (_overlabNetworkLines != null)
+                foreach (var list in _overlabNetworkLines.Values)
+                    foreach (var nl in list)
+                        ModelManager.Instance.NetworkLines.Remove(nl.ExternalID);
+            if (_networkPoints != null)
+                foreach (var np in _networkPoints)
+                    ModelManager.Instance.NetworkPoints.Remove(np.ExternalID);
+        }
+
         public void CreateNetworkLineStructure()
         {
             try
             {
-                var oldPoints = this._networkPoints;
-                var oldLines = this._networkLines;
-                var oldOverlab = this._overlabNetworkLines;
+                UnregisterNetwork();
                 this._networkLines = new List<NetworkLine>();
                 this._overlabNetworkLines = new Dictionary<Tuple<uint, uint>, List<NetworkLine>>();
                 this._networkPoints = new List<NetworkPoint>();
                 this._networkLineID = 0;
                 this._networkPointID = 0;
-                if (oldLines != null)
-                    foreach (var nl in oldLines)
-                        ModelManager.Instance.NetworkLines.Remove(nl.ExternalID);
-                if (oldOverlab != null)
-                    foreach (var list in oldOverlab.Values)
-                        foreach (var nl in list)
-                            ModelManager.Instance.NetworkLines.Remove(nl.ExternalID);
-                if (oldPoints != null)
-                    foreach (var np in oldPoints)
-                        ModelManager.Instance.NetworkPoints.Remove(np.ExternalID);
 
                 foreach (var line in _subCS.Lines)
                 {
