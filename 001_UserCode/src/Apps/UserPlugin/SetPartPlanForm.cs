@@ -6,6 +6,7 @@ namespace Jalvatia.Animation.User
     {
         public SetPartPlanForm()
         {
+            InitializeComponent();
         }
     }
 }
