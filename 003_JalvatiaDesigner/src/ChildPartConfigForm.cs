@@ -37,7 +37,7 @@ namespace Jalvatia.Designer
         {
             _parentPartName = parentPartName;
             _availableChildren = availableChildren ?? new List<string>();
-            _result = existingConfig;
+            _result = Copy(existingConfig); // the dialog edits a copy: Cancel leaves the caller's configuration as it was
             InitializeComponent();
             InitializeCustomControls();
             LoadExistingConfig(existingConfig);
@@ -187,6 +187,16 @@ namespace Jalvatia.Designer
             }
 
             UpdatePreview();
+        }
+
+        private static Jalvatia.Model.Base.ChildPartConfig Copy(Jalvatia.Model.Base.ChildPartConfig config)
+        {
+            if (config == null)
+                return null;
+
+            var copy = new Jalvatia.Model.Base.ChildPartConfig(config.PartName, config.Quantity);
+            copy.Children.AddRange(config.Children.Select(Copy));
+            return copy;
         }
 
         private void RadioGroupParts_SelectedIndexChanged(object sender, EventArgs e)

@@ -126,6 +126,17 @@ namespace Jalvatia.Tests.Designer
             Assert.InRange(designer.NodeReferenceByID.Values.OfType<RefEQP>().Max(x => x.Width), 1450, 1550);
         }
 
+        /// <summary>Setting > Schedule > Configure Children on a part's configuration: a quantity changed and then cancelled leaves the configuration as it was.</summary>
+        [Fact]
+        public void ConfigureChildren_ChangedThenCancelled_LeavesTheConfigurationAsItWas()
+        {
+            var config = new Jalvatia.Model.Base.ChildPartConfig("B", 2);
+            using (var form = new ChildPartConfigForm("A", new List<string> { "B" }, config))
+                form.Controls.OfType<DevExpress.XtraEditors.SpinEdit>().Single().Value = 5;
+
+            Assert.Equal(2, config.Quantity);
+        }
+
         [Fact]
         public void SavedLayout_OpensAgainWithTheSameNodesAndLinks()
         {
