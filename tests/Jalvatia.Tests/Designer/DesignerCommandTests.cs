@@ -107,6 +107,22 @@ namespace Jalvatia.Tests.Designer
         }
 
         [Fact]
+        public void DeleteTheFirstConveyorOfALine_RemovesIt_AndKeepsTheNext()
+        {
+            var designer = new ModelDesigner();
+            designer.CreateShape("ConveyorLines");
+            foreach (var x in new[] { 0f, 20f, 40f })
+                Gesture(designer, MouseButtons.Left, x, 0, x, 0);
+            var conveyors = designer.NodeReferenceByID.Values.OfType<RefConveyor>().OrderBy(x => x.Position.X).ToList();
+            Assert.Equal(2, conveyors.Count);
+
+            designer.UpdateSelect(new List<uint> { conveyors[0].ID });
+            designer.RunFunction(functionList.Delete);
+
+            Assert.Equal(new[] { conveyors[1].ID }, designer.NodeReferenceByID.Values.OfType<RefConveyor>().Select(x => x.ID));
+        }
+
+        [Fact]
         public void RightAndMiddleButtonTools_PlaceTheirNodes_AfterAnEmptyCustomEQP()
         {
             var designer = new ModelDesigner();

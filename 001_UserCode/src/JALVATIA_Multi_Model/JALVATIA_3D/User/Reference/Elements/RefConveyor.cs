@@ -491,7 +491,7 @@ namespace Jalvatia.Animation.User
 
             foreach (RefConveyor conv in targetConvs)
             {
-                var startPoint = parent.CoupledModels.OfType<RefConveyorPoint>().FirstOrDefault(point => point.ToLine.Count == 0).FromLine.First();
+                var startPoint = conv; // each selected conveyor of the line
                 if (deleteNodeIDs.Contains(startPoint.ID))
                 {
                     if (nodeReferenceByID.ContainsKey(startPoint.ID))
