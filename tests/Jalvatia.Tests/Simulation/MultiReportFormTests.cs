@@ -19,16 +19,17 @@ namespace Jalvatia.Tests.Simulation
     [Collection("SimulationWindow")]
     public class MultiReportFormTests
     {
-        /// <summary>A result file: one AGV moving 900 s, charging 600 s and idle 300 s.</summary>
-        private static string WriteResult()
+        /// <summary>A result file: one AGV moving 900 s, charging 600 s and idle 300 s (and agvs more AGVs idle all the time), from start to end.</summary>
+        private static string WriteResult(string start = "2026-01-01 00:00:00.000", string end = "2026-01-01 10:00:00.000", int agvs = 0)
         {
             string path = Path.Combine(Path.GetTempPath(), "jv_result_" + Guid.NewGuid().ToString("N") + ".xml");
             File.WriteAllText(path,
                 "<Result><Tables>" +
                 "<LOGTYPE LOG_TYPE=\"BASE\" REUNTIME=\"00:10:00\" />" +
-                "<SIM_TIME NAME=\"SIMULATION_START_TIME\" VALUE=\"2026-01-01 00:00:00.000\" />" +
-                "<SIM_TIME NAME=\"SIMULATION_END_TIME\" VALUE=\"2026-01-01 10:00:00.000\" />" +
+                "<SIM_TIME NAME=\"SIMULATION_START_TIME\" VALUE=\"" + start + "\" />" +
+                "<SIM_TIME NAME=\"SIMULATION_END_TIME\" VALUE=\"" + end + "\" />" +
                 "<AGVUTIL NAME=\"AGV1\" BAY=\"1\"><Data>Moving^0^600</Data><Data>Charged^600^1200</Data><Data>Moving^1200^1500</Data><Data>NONE^1500^1800</Data></AGVUTIL>" +
+                string.Concat(Enumerable.Range(2, agvs).Select(i => "<AGVUTIL NAME=\"AGV" + i + "\" BAY=\"1\"><Data>NONE^0^1800</Data></AGVUTIL>")) +
                 "</Tables></Result>");
             return path;
         }
@@ -49,6 +50,19 @@ namespace Jalvatia.Tests.Simulation
                 Assert.Equal(16.67, percents["NONE"]);
             }
             File.Delete(path);
+        }
+
+        /// <summary>KPI Report of two result files, the first long enough to be read in several pieces: its Period spans both runs.</summary>
+        [Fact]
+        public void KPIReport_OfTwoResultFiles_ThePeriodSpansBothRuns()
+        {
+            var paths = new[] { WriteResult(agvs: 5000), WriteResult("2026-01-02 00:00:00.000", "2026-01-02 06:00:00.000") };
+            using (var form = new MultiReportForm(paths))
+            {
+                Assert.Equal(new[] { "1", "2" }, form.LstSimTimes.Keys);
+                Assert.Equal(new[] { new DateTime(2026, 1, 1, 0, 0, 0), new DateTime(2026, 1, 2, 6, 0, 0) }, All(form).OfType<TimeEdit>().Select(x => x.Time));
+            }
+            Array.ForEach(paths, File.Delete);
         }
 
         /// <summary>A model with one source: every hour of the run it records the parts in the factory (WIP).</summary>

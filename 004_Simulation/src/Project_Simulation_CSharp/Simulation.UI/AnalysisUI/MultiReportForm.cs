@@ -246,7 +246,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
 
             return new Tuple<string, string, string>(logtype, option, runtime);
         }
-        public async void loadXML(List<string> filePath)
+        public void loadXML(List<string> filePath) // the constructor reads the files' sim times (Period) right after it
         {
             int Fileindex = 1;
             var settings = new XmlReaderSettings() { Async = true };
@@ -261,7 +261,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
                 {
                     xmlReader.MoveToContent();
 
-                    while (await xmlReader.ReadAsync())
+                    while (xmlReader.Read())
                     {
                         if (xmlReader.IsStartElement())
                         {
