@@ -131,6 +131,12 @@ namespace Jalvatia.Model.Base
                 List<TransportLine> lstRoute2 = new List<TransportLine>();
                 shuttle.LstRouteStation = FindPath(sStation, midS, ref lstRoute, ref distance);
                 List<Station> lstStation = FindPath(midS, endS, ref lstRoute2, ref distance);
+                if (shuttle.LstRouteStation.Count == 0 || lstStation.Count == 0) // 중간 지점을 거쳐 가는 길이 없으면 (FindPath 가 빈 목록) 곧장 가는 경로
+                {
+                    lstRoute.Clear();
+                    shuttle.LstRouteStation = FindPath(sStation, endS, ref lstRoute, ref distance);
+                    return lstRoute;
+                }
                 lstStation.RemoveAt(0);//첫번쨰 역은 지우고
 
               
