@@ -294,6 +294,10 @@ namespace Jalvatia.Tests.Simulation
             var linkTool = (global::Jalvatia.Designer.Link)d.CreateShape("Link");
             Assert.True(linkTool.MakeLink(d, c1.ID, rail.ID, (Vector3)c1.Position / 100, new Vector3(rail.Position.X / 100, 0, 0)));
             Assert.True(linkTool.MakeLink(d, rail.ID, c2.ID, new Vector3(rail.Position.X / 100, 200, 0), (Vector3)c2.Position / 100));
+            var railStations = d.NodeReferenceByID.Values.OfType<RefStockerRailStation>().Select(x => x.ID).OrderBy(x => x).ToList();
+            Assert.False(linkTool.MakeLink(d, c1.ID, rail.ID, (Vector3)c1.Position / 100, new Vector3(rail.Position.X / 100, 0, 0))); // C1 is linked already: no second rail station for it
+            Assert.Equal(railStations, d.NodeReferenceByID.Values.OfType<RefStockerRailStation>().Select(x => x.ID).OrderBy(x => x));
+            Assert.Equal(railStations, rail.StationList.Select(x => x.ID).OrderBy(x => x));
             var eqp = PortEquipment(d, new Vector3(600, 200, 0));
             Link(d, c2, eqp.PortList[0]);
             RunFourPartsToTheSink(d, eqp, source, new Vector3(750, 200, 0), "SCS", 2); // into a rack, and out of it

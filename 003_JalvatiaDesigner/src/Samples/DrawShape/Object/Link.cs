@@ -637,7 +637,16 @@ public class Link : Shape
             }
 
             if (createNodes.Count == 0)
+            {
+                // no link to make: the rail station made for it goes again (a conveyor's new station always gets its link)
+                foreach (var station in SPTmakeLink.Values.OfType<RefStockerRailStation>())
+                {
+                    station.Line.StationList.Remove(station);
+                    editor.DESIGNER._GroupByChildID[(uint)station.ParentID].Remove(station.ID);
+                }
+                this.MultipleRemove(editor, SPTmakeLink.Values.ToList());
                 return false;
+            }
             this.CreatesComplete(editor, createNodes);
 
 
