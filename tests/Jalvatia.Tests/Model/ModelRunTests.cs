@@ -61,6 +61,24 @@ namespace Jalvatia.Tests.Model
             return link;
         }
 
+        /// <summary>A source offers a Tray at 5 s to node, linked on to a sink; a minute's run.</summary>
+        private static (TimedSink sink, Part part) RunThrough(ModelManager model, TXNode node)
+        {
+            var source = new PartSource(model.GetNodeAbleID) { OfferTime = 5 };
+            var sink = new TimedSink(model.GetNodeAbleID);
+            model.AddNode(node);
+            model.AddNode(source);
+            model.AddNode(sink);
+            AddLink(model, source, node);
+            AddLink(model, node, sink);
+            model.ConnectLinks();
+            source.Part = new Part("Tray");
+            model.AddPart(source.Part, source.Part.Name, new PVector3(0, 0, 0));
+
+            SimEngine.Instance.Start(model.SimNodes.Values.ToList(), Start, Start.AddSeconds(60)).Wait(10000);
+            return (sink, source.Part);
+        }
+
         [Fact]
         public void SourceConveyorSink_ThePartRunsTheBeltAtItsSpeed()
         {
@@ -71,19 +89,8 @@ namespace Jalvatia.Tests.Model
             model.AddNode(end);
             var conveyor = new Conveyor(model.GetNodeAbleID, "Conveyor", 10, start, end, CONVEYOR_TYPE.GENERAL, CONVEYOR_MOVE_TYPE.BELT,
                 0, 0, 0, 0, 500, PART_ATTACHMENT.RIGID) { Speed = 1000 };
-            var source = new PartSource(model.GetNodeAbleID) { OfferTime = 5 };
-            var sink = new TimedSink(model.GetNodeAbleID);
-            model.AddNode(conveyor);
-            model.AddNode(source);
-            model.AddNode(sink);
-            AddLink(model, source, conveyor);
-            AddLink(model, conveyor, sink);
-            model.ConnectLinks();
-            var part = new Part("Tray");
-            model.AddPart(part, part.Name, new PVector3(0, 0, 0));
-            source.Part = part;
 
-            SimEngine.Instance.Start(model.SimNodes.Values.ToList(), Start, Start.AddSeconds(60)).Wait(10000);
+            var (sink, part) = RunThrough(model, conveyor);
 
             Assert.Equal(ENGINE_STATE.ENGINE_END, SimEngine.Instance.EngineState);
             // offered at 5 s, 10 m of belt at 1 m/s
@@ -91,6 +98,18 @@ namespace Jalvatia.Tests.Model
             Assert.Same(sink, part.CurTXNode);
             Assert.Empty(conveyor.EnteredObjects);
             Assert.Contains(part, sink.EnteredObjects);
+        }
+
+        [Fact]
+        public void Stacker_HoldsThePartForItsBundleSettingsTimes()
+        {
+            var model = new ModelManager();
+            var stacker = new Stacker(model.GetNodeAbleID, "Stacker");
+            stacker.SplitBundleList("Tray,1,4,1.5,0.5,2.5"); // part, count, capacity, exit, ready and assemble time
+
+            var sink = RunThrough(model, stacker).sink;
+
+            Assert.Equal(5 + 0.5 + 2.5 + 1.5, sink.EnteredAt);
         }
 
         [Fact]

@@ -25,7 +25,7 @@ namespace Jalvatia.Model.Base
         {
             if (string.IsNullOrEmpty(_bundlerString))
                 return;
-            var cellList = _bundlerString.Split('.');
+            var cellList = _bundlerString.Split(';');
             _bundleSetting.Clear();
 
             for (int i = 0; i < cellList.Length; i++)
