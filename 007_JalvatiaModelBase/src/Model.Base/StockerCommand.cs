@@ -21,6 +21,7 @@ namespace Jalvatia.Model.Base
             : base(Id, mr, cs, part, startS, endS, loadNode, unloadNode)
         {
             this._type = type;
+            base.CmdType = type; // read through Command and VCommand too
         }
     }
 
