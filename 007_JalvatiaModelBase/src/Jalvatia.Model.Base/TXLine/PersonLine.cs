@@ -15,7 +15,7 @@ namespace Jalvatia.Model.Base
         public void AddPerson(Person person)
         {
             if (!EnteredEntities.Contains(person))
-                EnteredEntities.Add(person);
+                EnterObject4Line(SimEngine.Instance.TimeNow, person, person.Distance, 0); // with TransportLine's index, as ShuttleRailLine.AddShuttle: the line finds the person when it leaves for the next
         }
     }
 
