@@ -249,7 +249,7 @@ namespace Jalvatia.Simulation.UI.AnalysisUI
         public void loadXML(List<string> filePath) // the constructor reads the files' sim times (Period) right after it
         {
             int Fileindex = 1;
-            var settings = new XmlReaderSettings() { Async = true };
+            var settings = new XmlReaderSettings();
             foreach (var path in filePath)
             {
                 SimST = DateTime.MinValue;
